@@ -1,0 +1,12 @@
+namespace Symelor.Shared.Communication.BatchProcessing
+{
+    /// <summary>
+    /// Chooses whether a task waits for each response before sending the next command.
+    /// </summary>
+    public enum ProcessType
+    {
+        ProcessOneAndWaitForItsResponse,
+        ProcessAndForget,
+        ProcessAllBeforeWaitForResponse
+    }
+}

@@ -1,0 +1,26 @@
+using Symelor.Shared.Globalization.Translation;
+using Symelor.Shared.Wpf.Wizard.Data;
+
+namespace Symelor.Est.Plugin.Bweb9108Update
+{
+    #region Classes
+
+    /// <summary>
+    /// Carries the chosen firmware file between the wizard steps; the path may name a zip or an s19
+    /// file.
+    /// </summary>
+    public class BWeb9108UpdateData
+    {
+        #region Properties
+
+        public string FullFileName
+        {
+            get;
+            set;
+        }
+
+        #endregion
+    }
+
+    #endregion
+}

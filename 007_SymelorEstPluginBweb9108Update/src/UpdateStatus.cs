@@ -1,0 +1,15 @@
+namespace Symelor.Est.Plugin.Bweb9108Update
+{
+    /// <summary>
+    /// Stages reported while flashing, listed in the order the updating step names them.
+    /// </summary>
+    public enum UpdateStatus
+    {
+        EreaseMemory,
+        BlankCheck,
+        ProgramMCU,
+        VerifyDevice,
+        SwitchToStandardMode,
+        Finished
+    }
+}

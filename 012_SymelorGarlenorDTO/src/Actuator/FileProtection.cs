@@ -1,0 +1,14 @@
+namespace Symelor.Garlenor.DTO.Actuator
+{
+    [PD1364Compatible]
+    public enum FileProtection : byte
+    {
+        /// <summary>
+        /// Zero means writable.
+        /// </summary>
+        [PD1364Compatible]
+        FileAccessReadWrite = 0,
+        [PD1364Compatible]
+        FileAccessReadOnly = 1,
+    }
+}

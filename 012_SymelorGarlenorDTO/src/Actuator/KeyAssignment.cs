@@ -1,0 +1,11 @@
+namespace Symelor.Garlenor.DTO.Actuator
+{
+    public enum KeyAssignment : byte
+    {
+        /// <summary>
+        /// Zero selects the site key.
+        /// </summary>
+        SiteKey = 0,
+        KCA = 1
+    }
+}

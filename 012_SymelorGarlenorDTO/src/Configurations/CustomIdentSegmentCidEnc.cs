@@ -1,0 +1,16 @@
+namespace Symelor.Garlenor.DTO.Configurations
+{
+    [LegicMediaCompatible]
+    public enum CustomIdentSegmentCidEnc : byte
+    {
+        /// <summary>
+        /// Here Hex is zero, but in CustomNumberEncoding ASCII is zero.
+        /// </summary>
+        [LegicMediaCompatible]
+        Hex     = 0,
+        [LegicMediaCompatible]
+        Ascii   = 0x1,
+        [LegicMediaCompatible]
+        Bcd     = 0x2,
+    }
+}

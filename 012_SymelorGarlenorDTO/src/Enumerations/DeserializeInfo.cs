@@ -1,0 +1,15 @@
+namespace Symelor.Garlenor.DTO.Enumerations
+{
+    /// <summary>
+    /// Outcome of deserializing card data; anything other than OK means the data was rejected.
+    /// </summary>
+    public enum DeserializeInfo
+    {
+        OK,
+        InvalidDataStructureType,
+        InvalidDataStructure,
+        UnknownEnumValue,
+        WrongCrc,
+        DateTimeOutOfRange
+    }
+}

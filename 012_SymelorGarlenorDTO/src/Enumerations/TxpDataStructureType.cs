@@ -1,0 +1,12 @@
+namespace Symelor.Garlenor.DTO.Enumerations
+{
+    /// <summary>
+    /// Kind of transponder data structure.
+    /// </summary>
+    public enum TxpDataStructureType
+    {
+        Segment,
+        DesFireFile,
+        Classic
+    }
+}

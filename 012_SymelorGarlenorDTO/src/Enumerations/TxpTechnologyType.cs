@@ -1,0 +1,19 @@
+namespace Symelor.Garlenor.DTO.Enumerations
+{
+    /// <summary>
+    /// Legic values 1 to 3 and Mifare values 4 to 7 form separate ranges.
+    /// </summary>
+    public enum TxpTechnologyType
+    {
+        Unknown = 0,
+
+        LegicPrime = 1,
+        LegicAdvant = 2,
+        LegicCrossStandard = 3,
+
+        MifareDesFire = 4,
+        MifareClassic = 5,
+        MifareUltraLight = 6,
+        MifarePlus = 7
+    }
+}

@@ -1,0 +1,13 @@
+namespace Symelor.Garlenor.DTO.Enumerations
+{
+    /// <summary>
+    /// Lock state of a device, with or without a password.
+    /// </summary>
+    public enum UnlockState
+    {
+        UnknownState,
+        UnlockedNoPassword,
+        Unlocked,
+        LockedAndPasswordSet,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Symelor.Garlenor.DTO.Enumerations
+{
+    /// <summary>
+    /// Byte status codes of a write operation; Ok is 0x00.
+    /// </summary>
+    public enum WriteState : byte
+    {
+        Ok = 0x00,
+        WrongAddressRange = 0x01,
+        CommunicationLost = 0x40,
+        UnknownSegmentType = 0x50,
+        AccessDenied = 0x60,
+        WrongSegmentType = 0x68
+    }
+}

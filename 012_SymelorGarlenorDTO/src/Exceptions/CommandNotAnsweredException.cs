@@ -1,0 +1,27 @@
+using System;
+
+namespace Symelor.Garlenor.DTO.Exceptions
+{
+    /// <summary>
+    /// CommandNotAnsweredException.
+    /// PD1364 compatible.
+    /// </summary>
+    [Serializable]
+    public class CommandNotAnsweredException : System.Exception
+    {
+        /// <summary>
+        /// Gets the uncompleted command.
+        /// </summary>
+        public string Command { get; private set; }
+
+        /// <summary>
+        /// Instantiates a new instance of the CommandNotAnsweredException class.
+        /// </summary>
+        /// <param name="command">The incomplete command.</param>
+        public CommandNotAnsweredException(string command)
+        {
+            // Only the command text is kept; the exception message stays the base default.
+            Command = command;
+        }
+    }
+}

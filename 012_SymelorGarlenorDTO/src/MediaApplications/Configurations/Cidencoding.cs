@@ -1,0 +1,12 @@
+namespace Symelor.Garlenor.DTO.MediaApplications.Configurations
+{
+    /// <summary>
+    /// Encoding of the card id.
+    /// </summary>
+    public enum CidEncoding
+    {
+        ASCII = 0x0,
+        Hex = 0x1,
+        BCD = 0x2
+    }
+}

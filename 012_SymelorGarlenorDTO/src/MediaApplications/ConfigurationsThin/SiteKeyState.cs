@@ -1,0 +1,15 @@
+namespace Symelor.Garlenor.DTO.MediaApplications.ConfigurationsThin
+{
+    using System.Xml.Serialization;
+
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    public enum SiteKeyState
+    {
+        None = 0,
+        GeneratedOnSecurityCard = 1,
+        EnteredByHand = 2,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
+{
+    /// <summary>
+    /// Value 1 is not assigned.
+    /// </summary>
+    public enum ServiceFunction : byte
+    {
+        Blacklist = 0,
+        BoxLock = 2
+    }
+}

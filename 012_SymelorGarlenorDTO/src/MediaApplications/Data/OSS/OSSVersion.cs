@@ -1,0 +1,10 @@
+namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
+{
+    /// <summary>
+    /// Only version 1 is defined.
+    /// </summary>
+    public enum OSSVersion : byte
+    {
+        OSSVersion1 = 0x01
+    }
+}

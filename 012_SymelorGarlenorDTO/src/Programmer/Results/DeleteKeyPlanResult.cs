@@ -1,0 +1,24 @@
+namespace Symelor.Garlenor.DTO.Programmer.Results
+{
+    /// <summary>
+    /// All values apply to both models.
+    /// </summary>
+    [PD1364Compatible] [PD1460Compatible]
+    public enum DeleteKeyPlanResult
+    {
+        [PD1364Compatible] [PD1460Compatible] 
+        Successful = 0x00,
+
+        [PD1364Compatible] [PD1460Compatible] 
+        GeneralError = 0x01,
+
+        [PD1364Compatible] [PD1460Compatible] 
+        UnspecifiedError = 0x02,
+
+        [PD1364Compatible] [PD1460Compatible] 
+        MemoryCardNotAvailable = 0x03,
+
+        [PD1364Compatible] [PD1460Compatible] 
+        MemoryCardNotFormatted = 0x04
+    }
+}

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using Symelor.Garlenor.LegicAdvant2000.Enums;
+using Symelor.Shared.Common.Extensions;
+using Symelor.Shared.Communication.BatchProcessing;
+using Symelor.Shared.Communication.Framing;
+
+namespace Symelor.Garlenor.LegicAdvant2000.Commands
+{
+	/// <summary>
+	/// Unlock command.
+	/// </summary>	
+	public sealed class UnlockCommand : LegicAdvant2000Command<PasswordUnlockState>
+	{
+		/// <summary>
+		/// The string is parsed as hex, so two characters become one password byte.
+		/// </summary>
+		public UnlockCommand(string password) :
+			this(password.ToHexByteArray())
+		{
+		}
+
+		public UnlockCommand(List<byte> password) :
+			this(password.ToArray())
+		{
+		}
+
+		/// <summary>
+		/// Frame layout is the code 0x02 followed by the password bytes as given, with no length
+		/// byte.
+		/// </summary>
+		public UnlockCommand(byte[] password)
+		{
+			IFrame frame = new Frame();
+			frame.FrameData.Add(0x02);
+			frame.FrameData.AddRange(password);
+			AddFrame(frame);
+		}
+
+		protected override bool IsFrameForThisCommand(IFrame frame)
+		{
+			return frame.FrameData.Count > 1 && frame.FrameData[0] == 0x02;
+		}
+
+		protected override AnalyzeFeedback AnalyzeFrame(IFrame receivedFrame)
+		{
+			base.AnalyzeFrame(receivedFrame);
+
+			// Once a status frame has arrived the command stops waiting, so a later unlock reply
+			// is not parsed.
+			if (Status != null)
+				return AnalyzeFeedback.RuningCommandNoFurtherFrameNeededAnymore;
+
+			if (IsFrameForThisCommand(receivedFrame))
+			{
+				// The check in IsFrameForThisCommand requires at least two bytes, so index 1 is
+				// always present here.
+				Result = (PasswordUnlockState)receivedFrame.FrameData[1];
+
+				return AnalyzeFeedback.FrameAnalyzed;
+			}
+
+			return AnalyzeFeedback.FrameNotRecognized;
+		}
+	}
+}

@@ -1,0 +1,44 @@
+namespace Symelor.Garlenor.Kabafile
+{
+    using Symelor.Garlenor.Kabafile.Domain;
+    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+
+    /// <summary>
+    /// Elostar summary file; the type-taking constructor lets other summary file types reuse this
+    /// layout.
+    /// </summary>
+    public sealed class FileActuatorElostarInfo : FileActuatorInfo
+    {
+        #region Construction
+
+        public FileActuatorElostarInfo(DeviceId deviceId, int version)
+            : base(deviceId, version, enumFILETYPE.FT_FILETYPE_ACT_EST_SUMMARY)
+        {
+        }
+
+        public FileActuatorElostarInfo()
+            : base(DeviceId.Undefined_Actuator, 1, enumFILETYPE.FT_FILETYPE_ACT_EST_SUMMARY)
+        {
+        }
+
+        /// <summary>
+        /// The caller picks the file type; device and version default to the undefined actuator and
+        /// 1.
+        /// </summary>
+        public FileActuatorElostarInfo(enumFILETYPE type)
+            : base(DeviceId.Undefined_Actuator, 1, type)
+        {
+        }
+
+        #endregion
+
+        #region Methods
+
+        internal override void HandleLoadedData(ushort tag, byte[] data)
+        {
+            base.HandleLoadedData(tag, data);
+        }
+
+        #endregion
+    }
+}

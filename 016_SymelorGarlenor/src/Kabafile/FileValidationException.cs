@@ -1,0 +1,11 @@
+using System;
+
+namespace Symelor.Garlenor.Kabafile
+{
+    public class FileValidationException : Exception
+    {
+        public FileValidationException() : base("Invalid hash detected")
+        {
+        }
+    }
+}
