@@ -85,6 +85,30 @@ namespace TordeZa
     }
 
     /// <summary>
+    /// A GUID in the native Windows layout, for usb_open_device: the device interface GUID that the
+    /// bootloader's WinUSB driver registers.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct GUID_APP
+    {
+        public uint Data1;
+        public ushort Data2;
+        public ushort Data3;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+        public byte[] Data4;
+
+        public GUID_APP(Guid guid)
+        {
+            byte[] bytes = guid.ToByteArray();
+            Data1 = BitConverter.ToUInt32(bytes, 0);
+            Data2 = BitConverter.ToUInt16(bytes, 4);
+            Data3 = BitConverter.ToUInt16(bytes, 6);
+            Data4 = new byte[8];
+            Array.Copy(bytes, 8, Data4, 0, 8);
+        }
+    }
+
+    /// <summary>
     /// The values start at 1, so a zeroed field does not match any member.
     /// </summary>
     public enum USB_DEVICE_SPEED

@@ -250,6 +250,34 @@ namespace TordeZa
 		}
 
 		
+		/// <summary>
+		/// Opens the bootloader's WinUSB interface and reads its interface descriptor and pipes into
+		/// sWinusb and sWinusb_ep0..3. The interface GUID is the one the bootloader driver's INF
+		/// registers, taken from the appSetting "WinusbDeviceInterfaceGuid".
+		/// </summary>
+		public static bool fnWinusb_OpenConfig_DeviceB()
+		{
+			bool functionReturnValue = false;
+			Guid guid;
+
+			if (bDebugMode) {
+				return true;
+			}
+
+			Guid.TryParse(System.Configuration.ConfigurationManager.AppSettings["WinusbDeviceInterfaceGuid"], out guid);
+			GUID_APP guidApp = new GUID_APP(guid);
+
+			if (Module1.usb_open_device(ref guidApp) && Module1.usb_QueryInterfaceSettings(0, ref sWinusb)) {
+				functionReturnValue = true;
+				if (sWinusb.bNumEndpoints > 0) functionReturnValue &= fnWinusb_QueryPipe(0, 0, ref sWinusb_ep0);
+				if (sWinusb.bNumEndpoints > 1) functionReturnValue &= fnWinusb_QueryPipe(0, 1, ref sWinusb_ep1);
+				if (sWinusb.bNumEndpoints > 2) functionReturnValue &= fnWinusb_QueryPipe(0, 2, ref sWinusb_ep2);
+				if (sWinusb.bNumEndpoints > 3) functionReturnValue &= fnWinusb_QueryPipe(0, 3, ref sWinusb_ep3);
+			}
+			return functionReturnValue;
+		}
+
+		
 		//just a check to see if the correct device was opened
 		public static bool fnWinusbAlive()
 		{
