@@ -8,6 +8,19 @@ namespace Symelor.Shared.Drivers
         Opening,
         Open,
         Closing,
-        Closed
+        Closed,
+
+        /// <summary>
+        /// States that upper parts test for; no driver here reports them.
+        /// </summary>
+        Detected,
+        Connected,
+        Failed,
+        Erroneous,
+
+        /// <summary>
+        /// Other name of Open, as callers use it.
+        /// </summary>
+        Opened = Open
     }
 }

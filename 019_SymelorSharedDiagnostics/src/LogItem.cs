@@ -33,6 +33,18 @@ namespace Symelor.Shared.Diagnostics
 			}
 		}
 
+		/// <summary>
+		/// 	The level's own name (Error, Warning, Info or Debug); ToString of a level with other names may give any of them.
+		/// </summary>
+		internal string LogLevelName
+		{
+			get
+			{
+				var names = new[] { "Error", "Warning", "Info", "Debug" };
+				return (int)_LogLevel >= 0 && (int)_LogLevel < names.Length ? names[(int)_LogLevel] : _LogLevel.ToString();
+			}
+		}
+
 		internal MethodBase Method
 		{
 			get

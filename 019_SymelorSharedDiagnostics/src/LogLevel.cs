@@ -23,6 +23,26 @@ namespace Symelor.Shared.Diagnostics
 		/// <summary>
 		/// 	Log error, warning, info and debug situations.
 		/// </summary>
-		Debug
+		Debug,
+
+		/// <summary>
+		/// 	Other names of the levels above, as callers use them.
+		/// </summary>
+		ERROR = Error,
+		Fatal = Error,
+		Critical = Error,
+		Fault = Error,
+		MassiveError = Error,
+		Warn = Warning,
+		WARN = Warning,
+		Information = Info,
+		INF = Info,
+		Message = Info,
+		DEBUG = Debug,
+		Trace = Debug,
+		Fine = Debug,
+		Verbose = Debug,
+		Detail = Debug,
+		VeryInformational = Debug
 	}
 }

@@ -196,6 +196,26 @@ namespace Symelor.Shared.Diagnostics
 		}
 
 		/// <summary>
+		/// 	Logs the call of the specified method with the specified logging level.
+		/// </summary>
+		/// <param name="method">The method.</param>
+		/// <param name="logLevel">The logging level.</param>
+		public static void Log(MethodBase method, LogLevel logLevel)
+		{
+			Instance.WriteLog(new LogItem(method, logLevel, null));
+		}
+
+		/// <summary>
+		/// 	Logs the specified message with the debug logging level.
+		/// </summary>
+		/// <param name="method">The method.</param>
+		/// <param name="msg">The log message.</param>
+		public static void Log(MethodBase method, string msg)
+		{
+			Instance.WriteLog(new LogItem(method, LogLevel.Debug, msg));
+		}
+
+		/// <summary>
 		/// 	Logs the specified exception and specified logging level.
 		/// </summary>
 		/// <param name="method">The method.</param>
@@ -370,7 +390,7 @@ namespace Symelor.Shared.Diagnostics
             // Tab-separated fields, for example "05.03.2024 14:07:09,123\tThreadId:
             // 7\tInfo\tmsg\tNs.Type\tVoid Run()"; a null message leaves that field empty.
             return string.Format("{0:dd.MM.yyyy HH:mm:ss,fff}\tThreadId: {1}\t{2}\t{3}\t{4}\t{5}", logItem.LogDateTime, logItem.ThreadId,
-                                 logItem.LogLevel, logItem.LogMessage, logItem.Method.DeclaringType, logItem.Method);
+                                 logItem.LogLevelName, logItem.LogMessage, logItem.Method.DeclaringType, logItem.Method);
 		}
 		#endregion
 

@@ -24,7 +24,7 @@ namespace Symelor.Shared.Drivers.Serial
             {
                 Port = new FtdiSerialPort(SerialPortName, Settings.BaudRate, Settings.Parity, Settings.DataBits, Settings.StopBits);
 
-                Port.Open();
+                ((FtdiSerialPort)Port).Open();
                 Port.DiscardInBuffer();
                 Port.DiscardOutBuffer();
 

@@ -7,6 +7,11 @@ namespace Symelor.Shared.Communication.BatchProcessing
     {
         ProcessOneAndWaitForItsResponse,
         ProcessAndForget,
-        ProcessAllBeforeWaitForResponse
+        ProcessAllBeforeWaitForResponse,
+
+        /// <summary>
+        /// Other name of ProcessOneAndWaitForItsResponse, as callers use it.
+        /// </summary>
+        Serial = ProcessOneAndWaitForItsResponse
     }
 }

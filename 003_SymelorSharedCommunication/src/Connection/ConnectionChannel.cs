@@ -20,6 +20,12 @@ namespace Symelor.Shared.Communication.Connection
         /// <summary>
         /// Ethernet Connection
         /// </summary>
-        Ethernet
+        Ethernet,
+
+        /// <summary>
+        /// Other names of the channels above, as callers use them.
+        /// </summary>
+        Com = Serial,
+        VCom = VirtualSerial
     }
 }

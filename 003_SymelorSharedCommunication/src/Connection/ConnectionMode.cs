@@ -14,5 +14,10 @@ namespace Symelor.Shared.Communication.Connection
         /// The connection must be connected manual. If message is sent and  no connection is available, the sending will be failed.
         /// </summary>
         ManualConnect,
+
+        /// <summary>
+        /// Other name of ManualConnect, as callers use it: devices are still looked up, but nothing is connected automatically.
+        /// </summary>
+        Discover = ManualConnect
     }
 }

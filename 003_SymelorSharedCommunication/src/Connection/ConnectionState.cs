@@ -30,6 +30,25 @@ namespace Symelor.Shared.Communication.Connection
         /// Connection state where the connection is currently disconnecting.
         /// </summary>
         [EnumMember]
-        Disconnecting
+        Disconnecting,
+
+        /// <summary>
+        /// A device is found, but the connection is not established yet.
+        /// </summary>
+        [EnumMember]
+        Detected,
+
+        /// <summary>
+        /// The devices of the connection are gone.
+        /// </summary>
+        [EnumMember]
+        DevicesLost,
+
+        /// <summary>
+        /// Other names of the states above, as callers use them.
+        /// </summary>
+        Closed = Disconnected,
+        ConnectionLost = Disconnected,
+        CommunicationActive = Connected
     }
 }

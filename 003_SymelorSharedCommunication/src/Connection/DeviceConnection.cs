@@ -334,7 +334,7 @@ namespace Symelor.Shared.Communication.Connection
         /// <param name="e">The <see cref="DeviceDriverStateEventArgs"/> instance containing the event data.</param>
         protected virtual void OnDeviceDriverStateChanged(object sender, DeviceDriverStateEventArgs e)
         {
-            if (e.DeviceDriverState == DeviceDriverState.Opened)
+            if (e.DeviceDriverState == DeviceDriverState.Open)
             {
                 this.State = ConnectionState.Connected;
             }

@@ -21,6 +21,12 @@ namespace Symelor.Shared.Communication.Framing
         /// <summary>
         /// If this flag is passed as Frame Controlling parameter, the frame controlling mode of the device connection is taken. This fag cannot send as device connection controlling type.
         /// </summary>
-        TakeFrameControlling = 0x04
+        TakeFrameControlling = 0x04,
+
+        /// <summary>
+        /// Other names of controlled frame sending, as callers use them.
+        /// </summary>
+        InternetFramingSts = SendControlled,
+        Binary = SendControlled
     }
 }

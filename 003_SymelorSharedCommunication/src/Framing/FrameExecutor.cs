@@ -196,6 +196,11 @@ namespace Symelor.Shared.Communication.Framing
 
         public IFrame ExecutingFrame { get; private set; }
 
+        /// <summary>
+        /// The frame as it was handed to SendFrame, before WrapFrame; errors are reported with it.
+        /// </summary>
+        public IFrame RequestFrame { get; internal set; }
+
         public bool IsRunning { get; private set; }
 
         public object Key { get; private set; }

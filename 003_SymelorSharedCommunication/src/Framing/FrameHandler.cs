@@ -107,7 +107,7 @@ namespace Symelor.Shared.Communication.Framing
                 _sendQueue.ItemDequeued -= OnSendQueueFrameDequeued;
                 // Shut down first so no new frame is dequeued and sent while the rest of the
                 // handler is being torn down.
-                _sendQueue.ShutDown(synchronous: true);
+                _sendQueue.ShutDown(true);
             }
 
             if (NotificationQueue != null)
@@ -250,11 +250,12 @@ namespace Symelor.Shared.Communication.Framing
         {
             lock (_frameExecutorLock)
             {
-                // Each pending frame gets its own error event; the executors are not terminated
-                // here and keep running until their timeout or retries end.
+                // Each pending frame gets its own error event, with the frame as it was handed to
+                // SendFrame; the executors are not terminated here and keep running until their
+                // timeout or retries end.
                 foreach (FrameExecutor fe in FrameExecutors.Values)
                 {
-                    IFrame ef = fe.ExecutingFrame;
+                    IFrame ef = fe.RequestFrame;
 
                     // Other ErrorType values raise no event.
                     switch (e.Error)
@@ -262,10 +263,10 @@ namespace Symelor.Shared.Communication.Framing
                         case ErrorType.DataSendingError:
                             FireErrorOccuredEvent(FrameError.DataSendingError, ef);
                             break;
-                        case ErrorType.DeviceClosed:
+                        case ErrorType.DriverClosed:
                             FireErrorOccuredEvent(FrameError.DeviceClosed, ef);
                             break;
-                        case ErrorType.Unspecified:
+                        case ErrorType.Other:
                             FireErrorOccuredEvent(FrameError.UnspecifiedError, ef);
                             break;
                     }
@@ -384,11 +385,16 @@ namespace Symelor.Shared.Communication.Framing
         /// </summary>
         private void OnFrameExecutionTimeout(object sender, FrameEventArgs e)
         {
+            // The error carries the frame as it was handed to SendFrame, so the waiting command
+            // recognizes it as its own.
+            IFrame requestFrame = e.Frame;
             lock (_frameExecutorLock)
             {
                 FrameExecutor fe = sender as FrameExecutor;
                 if (fe != null)
                 {
+                    requestFrame = fe.RequestFrame;
+
                     object key = fe.Key;
 
                     if (Logger.IsOn)
@@ -402,7 +408,7 @@ namespace Symelor.Shared.Communication.Framing
                 }
             }
 
-            FireErrorOccuredEvent(FrameError.Timeout, e.Frame);
+            FireErrorOccuredEvent(FrameError.Timeout, requestFrame);
         }
 
         private void OnSendQueueFrameDequeued(object sender, EventArgs<IFrame> e)
@@ -434,7 +440,7 @@ namespace Symelor.Shared.Communication.Framing
                             // Example with Frame defaults: 2 s timeout and 3 retries give up to 4
                             // sends and about 8 s before the Timeout error.
                             var f = new FrameExecutor(wrappedFrame.Retries, true, timeout.TotalMilliseconds,
-                                 SendFrameInternal, wrappedFrame, key);
+                                 SendFrameInternal, wrappedFrame, key) { RequestFrame = e.Data };
                             FrameExecutors.Add(key, f);
 
                             // now start the frame Executor

@@ -44,6 +44,14 @@ namespace Symelor.Shared.Common.Extensions
         }
 
         /// <summary>
+        /// One byte per character through the ISO 8859-1 table.
+        /// </summary>
+        public static byte[] ToAsciiByteArray(this string value)
+        {
+            return value.ToAsciiByteArray(StringEncoding.Iso8859_1);
+        }
+
+        /// <summary>
         /// Writes one byte per UTF-16 code unit, so the result length always equals value.Length.
         /// </summary>
         public static byte[] ToAsciiByteArray(this string value, StringEncoding encoding)

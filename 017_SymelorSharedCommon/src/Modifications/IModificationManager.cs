@@ -42,13 +42,13 @@ namespace Symelor.Shared.Common.Modifications
         /// Undo multiple actions for given
         /// </summary>
         /// <param name="modification">Modification up to which to undo all modifications</param>
-        void UndoMultiple(Modification modification);
+        void UndoMultiple(IModification modification);
         
         /// <summary>
         /// Redo multiple actions for given
         /// </summary>
         /// <param name="modification">Modification up to which to redo all modifications</param>
-        void RedoMultiple(Modification modification);
+        void RedoMultiple(IModification modification);
 
         /// <summary>
         /// Removes both undo and redo history.

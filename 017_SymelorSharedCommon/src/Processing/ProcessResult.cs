@@ -9,7 +9,7 @@ namespace Symelor.Shared.Common.Processing
     public enum ProcessResult
     {
         [EnumMember]
-        Successful = 0,
+        Success = 0,
 
         [EnumMember]
         Error,
@@ -18,12 +18,30 @@ namespace Symelor.Shared.Common.Processing
         Timeout,
 
         [EnumMember]
-        Unknown,
+        Undefined,
 
         [EnumMember]
-        Cancelled,
+        Canceled,
 
         [EnumMember]
-        Aborted
+        Aborted,
+
+        [EnumMember]
+        DeviceError,
+
+        [EnumMember]
+        CommunicationError,
+
+        [EnumMember]
+        RedundanceStateError,
+
+        // Other names of the results above.
+        Ok = Success,
+        OK = Success,
+        Succeeded = Success,
+        Successfully = Success,
+        Processed = Success,
+        Done = Success,
+        Failed = Error
     }
 }

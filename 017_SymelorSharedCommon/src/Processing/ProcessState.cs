@@ -9,18 +9,18 @@ namespace Symelor.Shared.Common.Processing
     public enum ProcessState
     {
         [EnumMember]
-        NotStarted = 0,
+        Created = 0,
 
         [EnumMember]
-        Executing = 1,
+        Running = 1,
 
         [EnumMember]
-        Executed,
+        Finished,
 
         [EnumMember]
-        Aborting,
+        CancelAndFinishRunning,
 
         [EnumMember]
-        Cancelling
+        CancelRunning
     }
 }

@@ -167,7 +167,8 @@ namespace Symelor.Shared.Drivers.Usb.Ftdi
 
         protected override List<byte> ReadBuffer()
         {
-            // Returns null both when the port is not open and when nothing was read.
+            // Returns null when the port is not open or the driver reports an error, which ends
+            // the receive loop; an empty list when nothing was waiting.
             if ((Port != null) && (Port.IsOpen))
             {
                 var buffer = Port.ReadData();

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Symelor.Shared.Common.Processing;
+using Symelor.Shared.Communication.BatchProcessing;
+using Symelor.Shared.Communication.Connection;
+using Symelor.Shared.Communication.Framing;
+using Symelor.Shared.Drivers;
+using Xunit;
+
+namespace Symelor.Shared.Communication.Tests
+{
+    /// <summary>
+    /// A job with one command goes through Job, BatchProcessManager, DeviceConnection, a frame
+    /// handler that wraps frames in a length byte, and a DeviceBase/DriverBase pair whose device
+    /// model answers each request with its command byte and the data byte plus one.
+    /// </summary>
+    public class ConnectionTests
+    {
+        [Fact]
+        public void CommandIsAnsweredOverTheConnection()
+        {
+            var driver = new ModelDriver { Answers = true };
+            using (var connection = new LengthConnection(new ModelDevice(driver)))
+            {
+                Assert.True(connection.Connect());
+                Assert.Equal(ConnectionState.Connected, connection.State);
+
+                var command = new ByteCommand(0x21, 0x41);
+                var job = new Job(connection);
+                job.AddTask(command);
+                job.ExecuteSynchronized(TimeSpan.FromSeconds(10));
+
+                Assert.Equal(ProcessResult.Success, job.BatchResult);
+                Assert.Equal(ProcessResult.Success, command.BatchResult);
+                Assert.Equal(0x42, command.CommandResultValue);
+                Assert.Equal(new byte[] { 0x02, 0x21, 0x41 }, driver.Sent.Single());
+            }
+        }
+
+        [Fact]
+        public void SilentDeviceGivesRetriesThenTheCommandsTimeout()
+        {
+            var driver = new ModelDriver { Answers = false };
+            using (var connection = new LengthConnection(new ModelDevice(driver)))
+            {
+                Assert.True(connection.Connect());
+
+                var command = new ByteCommand(0x21, 0x41);
+                var job = new Job(connection);
+                job.AddTask(command);
+                job.ExecuteSynchronized(TimeSpan.FromSeconds(10));
+
+                // One send and two retries, then the frame's timeout ends the command itself,
+                // long before the job's own timeout or the connection's watchdog.
+                Assert.Equal(3, driver.Sent.Count);
+                Assert.Equal(ProcessResult.Error, command.BatchResult);
+                Assert.Equal(ProcessResult.Error, job.BatchResult);
+            }
+        }
+
+        private sealed class ModelDriver : DriverBase
+        {
+            private readonly Queue<byte> _replies = new Queue<byte>();
+
+            public bool Answers { get; set; }
+
+            public List<byte[]> Sent { get; } = new List<byte[]>();
+
+            protected override bool OpenInternal() => true;
+
+            protected override void CloseInternal()
+            {
+            }
+
+            protected override void SendDataInternal(List<byte> data)
+            {
+                lock (_replies)
+                {
+                    Sent.Add(data.ToArray());
+                    if (Answers)
+                    {
+                        foreach (var b in new byte[] { 0x02, data[1], (byte)(data[2] + 1) })
+                        {
+                            _replies.Enqueue(b);
+                        }
+                    }
+                }
+            }
+
+            protected override List<byte> ReadBuffer()
+            {
+                lock (_replies)
+                {
+                    var data = _replies.ToList();
+                    _replies.Clear();
+                    return data;
+                }
+            }
+        }
+
+        private sealed class ModelDevice : DeviceBase
+        {
+            public ModelDevice(IDriver driver) : base(driver)
+            {
+            }
+
+            public override string Name => "model";
+        }
+
+        /// <summary>
+        /// Frames go out as a length byte plus the payload; replies are cut at their length byte.
+        /// </summary>
+        private sealed class LengthFrameHandler : DeviceFrameHandler
+        {
+            public LengthFrameHandler(IDevice device) : base(device)
+            {
+            }
+
+            protected override IFrame WrapFrame(IFrame frame)
+            {
+                var data = new List<byte> { (byte)frame.FrameData.Count };
+                data.AddRange(frame.FrameData);
+                return new Frame(data) { ReceiveTimeout = frame.ReceiveTimeout, Retries = frame.Retries };
+            }
+
+            protected override IFrame UnwrapFrame(IFrame frame)
+            {
+                return new Frame(frame.FrameData.Skip(1).ToList());
+            }
+
+            protected override IList<IFrame> AnalyzeReceivedDataBuffer()
+            {
+                var frames = new List<IFrame>();
+                while (RxDataBuffer.Count > 0 && RxDataBuffer.Count > RxDataBuffer[0])
+                {
+                    var length = RxDataBuffer[0] + 1;
+                    frames.Add(new Frame(RxDataBuffer.Take(length).ToList()));
+                    RxDataBuffer.RemoveRange(0, length);
+                }
+                return frames;
+            }
+        }
+
+        private sealed class LengthConnection : DeviceConnection
+        {
+            public LengthConnection(IDevice device) : base(new LengthFrameHandler(device), TimeSpan.FromSeconds(30))
+            {
+            }
+        }
+
+        private sealed class ByteCommand : Command<byte>
+        {
+            private readonly byte _command;
+
+            public ByteCommand(byte command, byte data)
+            {
+                _command = command;
+                AddFrame(new Frame(new List<byte> { command, data }) { ReceiveTimeout = TimeSpan.FromMilliseconds(200), Retries = 2 });
+            }
+
+            protected override AnalyzeFeedback AnalyzeFrame(IFrame receivedFrame)
+            {
+                if (!IsFrameForThisCommand(receivedFrame))
+                {
+                    return AnalyzeFeedback.WaitNext;
+                }
+                CommandResultValue = receivedFrame.FrameData[1];
+                return AnalyzeFeedback.Finished;
+            }
+
+            protected override bool IsFrameForThisCommand(IFrame frame)
+            {
+                return frame.FrameData[0] == _command;
+            }
+        }
+    }
+}
