@@ -12,5 +12,8 @@ namespace Symelor.Garlenor.DTO.Actuator
         [PD1460Compatible] Oss = 3,
         [PD1460Compatible] WhitelistAndAccessOnCard = 4,
         [PD1460Compatible] NoAccessAuthorization = 5,
+        [PD1460Compatible] Controlled = 6,
+        [PD1460Compatible] Gateway = 7,
+        [PD1460Compatible] SeparateLoginOfProgrammingMaster = 8,
     }
 }

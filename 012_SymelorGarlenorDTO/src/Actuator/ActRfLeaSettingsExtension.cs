@@ -11,5 +11,7 @@ namespace Symelor.Garlenor.DTO.Actuator
     {
         [PD1460Compatible] AnyCidActive = 0x01,
         [PD1460Compatible] StampLengthCheckDisabled = 0x02,
+        [PD1460Compatible] None = 0x00,
+        [PD1460Compatible] CidModeEnabled = AnyCidActive,
     }
 }

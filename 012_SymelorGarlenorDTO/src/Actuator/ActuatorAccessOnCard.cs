@@ -1,6 +1,4 @@
 using System;
-using Symelor.Shared.Common.Diagnostics;
-using Symelor.Garlenor.Diagnostics;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

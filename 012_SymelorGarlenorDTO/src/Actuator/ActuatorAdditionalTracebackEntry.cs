@@ -4,7 +4,6 @@ using System.Text;
 using Symelor.Garlenor.DTO.Actuator;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.Common.Resources;
 using Symelor.Garlenor.DTO.Utility;
 
 namespace Symelor.Garlenor.DTO.Actuator

@@ -1,9 +1,7 @@
 using System;
-using Symelor.Shared.Common.Diagnostics;
 using Symelor.Shared.Common.Extensions;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.DTO.Utility;
-using Symelor.Garlenor.Diagnostics;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

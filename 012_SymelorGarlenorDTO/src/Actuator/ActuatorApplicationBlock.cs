@@ -1,10 +1,8 @@
 using System;
 using System.Text;
-using Symelor.Shared.Common.Diagnostics;
 using Symelor.Shared.Common.Extensions;
 using Symelor.Garlenor.DTO.Utility;
 using Symelor.Garlenor.DTO.Extensions;
-using Symelor.Garlenor.Diagnostics;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

@@ -1,7 +1,5 @@
 using System;
-using Symelor.Shared.Common.Diagnostics;
 using Symelor.Shared.Common.Timing;
-using Symelor.Garlenor.Diagnostics;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

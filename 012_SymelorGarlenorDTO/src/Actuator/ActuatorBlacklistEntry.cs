@@ -1,12 +1,8 @@
 using System;
 using System.Text;
-using Symelor.Garlenor.Common.Diagnostics;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.Diagnostics;
-using Symelor.Shared.Common.Diagnostics;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.DTO.Utility;
-using Guard = Symelor.Shared.Common.Diagnostics.Guard;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using Symelor.Garlenor.DTO.Enumerations;
-using Symelor.Shared.Common.Diagnostics;
-using Symelor.Garlenor.Diagnostics;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Symelor.Garlenor.Common.Diagnostics;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.Diagnostics;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Utility;
-using Guard = Symelor.Shared.Common.Diagnostics.Guard;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Symelor.Garlenor.Common.Resources;
 using Symelor.Garlenor.DTO.Actuator;
 using Symelor.Garlenor.DTO.Enumerations;
 

@@ -2,7 +2,6 @@ using System;
 
 using System.Text;
 using System.Collections.Generic;
-using Symelor.Garlenor.DTO.Cos;
 using Symelor.Garlenor.Common.Misc;
 using Symelor.Garlenor.DTO.Utility;
 

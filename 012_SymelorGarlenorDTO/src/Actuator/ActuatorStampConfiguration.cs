@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Symelor.Garlenor.DTO.Cos;
-using Symelor.Garlenor.DTO.Serialization;
 using Symelor.Garlenor.DTO.Enumerations;
 
 namespace Symelor.Garlenor.DTO.Actuator

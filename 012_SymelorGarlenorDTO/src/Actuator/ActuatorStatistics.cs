@@ -1,7 +1,5 @@
 using System;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.DTO.Cos;
-using Symelor.Garlenor.DTO.SupportTool;
 using Symelor.Garlenor.DTO.Utility;
 using Symelor.Shared.Common.Timing;
 

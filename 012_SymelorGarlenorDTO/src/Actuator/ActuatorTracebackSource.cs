@@ -23,6 +23,11 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// Values are fixed by the protocol, so new sources are appended with new numbers.
         /// </summary>
         UserMediaElostarWithoutSymelorCode  = 8,
-        WirelessAida                     = 9
+        WirelessAida                     = 9,
+        Transponder = UserMedia,
+        KEY = UserMediaWithCid,
+        UserMediaClassicWithoutEncryption = UserMediaElostarWithoutSymelorCode,
+        Extern = 10,
+        HardwareError = 11,
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.DTO.Cos;
 using Symelor.Garlenor.DTO.Utility;
 
 namespace Symelor.Garlenor.DTO.Actuator

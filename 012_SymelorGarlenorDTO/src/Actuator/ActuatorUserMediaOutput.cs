@@ -1,6 +1,5 @@
 using System;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.DTO.Cos;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

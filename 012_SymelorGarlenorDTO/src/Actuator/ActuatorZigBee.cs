@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Text;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.DTO.Serialization;
 
 namespace Symelor.Garlenor.DTO.Actuator
 {

@@ -18,5 +18,9 @@ namespace Symelor.Garlenor.DTO.Actuator
         ActuatorBatteryLow = 0x20,
         ClockError = 0x40,
         BoltOpen = 0x80,
+        PinRequired = WithPin,
+        ExternalDeviceBatteryLow = PinPadBatteryLow,
+        BatteryLow = ActuatorBatteryLow,
+        ADD_INFO_AND_SUB_EVENT_CODE = MultiOutputReaderEvent,
     }
 }

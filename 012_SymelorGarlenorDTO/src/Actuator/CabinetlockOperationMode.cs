@@ -8,6 +8,9 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// </summary>
         [PD1460Compatible] CloseWithAccess =   1,
         [PD1460Compatible] CloseEveryone   =   2,
-        [PD1460Compatible] FreeSelection   =   3
+        [PD1460Compatible] FreeSelection   =   3,
+        [PD1460Compatible] Open_Mode = CloseEveryone,
+        [PD1460Compatible] Closed_Mode = CloseWithAccess,
+        [PD1460Compatible] Smart_Mode = FreeSelection,
     }
 }

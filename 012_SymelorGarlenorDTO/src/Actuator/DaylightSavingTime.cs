@@ -17,5 +17,7 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// fields.
         /// </summary>
         [global::System.Runtime.Serialization.EnumMember] FromProgrammer = 3, // from programming device's timezone
+        [global::System.Runtime.Serialization.EnumMember] Disabled = None,
+        [global::System.Runtime.Serialization.EnumMember] Enabled = Rule,
     }
 }

@@ -10,5 +10,9 @@ namespace Symelor.Garlenor.DTO.Actuator
         FileAccessReadWrite = 0,
         [PD1364Compatible]
         FileAccessReadOnly = 1,
+        [PD1364Compatible]
+        NotProtected = FileAccessReadWrite,
+        [PD1364Compatible]
+        ProtectedByDigitalSignature = FileAccessReadOnly,
     }
 }

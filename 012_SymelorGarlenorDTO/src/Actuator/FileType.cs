@@ -45,5 +45,59 @@ namespace Symelor.Garlenor.DTO.Actuator
         ActBamDiagnostics = 19,
         [PD1460Compatible]
         ActBamCardLinkFeedback = 20,
+        [PD1364Compatible]
+        ActuatorConfigurationFile = ActEloConfig,
+        [PD1364Compatible]
+        Summary = ActEloSummary,
+        [PD1364Compatible]
+        Information = ActEloInfo,
+        [PD1364Compatible]
+        ExosVn = ActExosVnConfig,
+        [PD1364Compatible]
+        Partial = ActEstPartial,
+        [PD1364Compatible]
+        Traceback = ActEstTraceback,
+        [PD1460Compatible]
+        ActuatorConfiguration = ActBamConfig,
+        [PD1460Compatible]
+        ActuatorDefault = ActBamConfig,
+        [PD1460Compatible]
+        TracebackConfiguration = ActBamTraceback,
+        [PD1460Compatible]
+        Feedback = ActBamCardLinkFeedback,
+        [PD1460Compatible]
+        ActuatorFeedback = ActBamCardLinkFeedback,
+        [PD1364Compatible]
+        HardwareSpecific = 21,
+        [PD1364Compatible]
+        User = 22,
+        [PD1364Compatible]
+        MasterMediaCaring = 23,
+        [PD1460Compatible]
+        Index = 24,
+        [PD1460Compatible]
+        ActuatorCardLinkUpdate = 25,
+        [PD1460Compatible]
+        ActuatorCardUserUpdate = 26,
+        [PD1460Compatible]
+        ActuatorConfigurationUpdate = 27,
+        [PD1460Compatible]
+        ActuatorGeneralInfo = 28,
+        [PD1460Compatible]
+        ActuatorMaintenanceMediaUpdate = 29,
+        [PD1460Compatible]
+        ActuatorOpening = 30,
+        [PD1460Compatible]
+        ActuatorPairing = 31,
+        [PD1460Compatible]
+        ActuatorReset = 32,
+        [PD1460Compatible]
+        ActuatorServiceVersionUpdate = 33,
+        [PD1460Compatible]
+        ActuatorShift = 34,
+        [PD1460Compatible]
+        ActuatorSpecial = 35,
+        [PD1460Compatible]
+        ActuatorSynchronization = 36,
     }
 }

@@ -6,6 +6,8 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// Zero selects the site key.
         /// </summary>
         SiteKey = 0,
-        KCA = 1
+        KCA = 1,
+        NoKey = 0,
+        NoCheck = 1,
     }
 }

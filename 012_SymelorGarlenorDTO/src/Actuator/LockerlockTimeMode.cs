@@ -19,6 +19,7 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// Only the newest values may be appended; existing numbers are fixed on the device.
         /// </summary>
         [PD1364Compatible]
-        [PD1460Compatible]  MaxUsageDuration      = 5
+        [PD1460Compatible]  MaxUsageDuration      = 5,
+        [PD1364Compatible]  AlwaysActive          = 6,
     }
 }

@@ -9,6 +9,12 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// </summary>
         [PD1460Compatible] MasterA = 0,
         [PD1460Compatible] MasterB = 1,
-        Unknown = 0xff
+        Unknown = 0xff,
+        [PD1460Compatible] EkomiDongle = MasterA,
+        [PD1460Compatible] UsbDongle = MasterB,
+        [PD1364Compatible] MasterMediaCaring = 2,
+        None = Unknown,
+        NotSet = Unknown,
+        Invalid = Unknown
     }
 }

@@ -17,6 +17,10 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// V4 is the only version marked for the newer protocol.
         /// </summary>
         [PD1460Compatible]
-        [global::System.Runtime.Serialization.EnumMember] V4 = 4
+        [global::System.Runtime.Serialization.EnumMember] V4 = 4,
+        Unknown = Unkown,
+        B4 = V3,
+        GARLENOR_v1_11_3 = V3,
+        Current = V4
     }
 }

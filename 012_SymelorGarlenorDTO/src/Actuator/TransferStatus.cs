@@ -16,6 +16,9 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// Imported sits at 0x10, apart from the export codes.
         /// </summary>
         [PD1460Compatible]
-        [PD1364Compatible] Imported         = 0x10
+        [PD1364Compatible] Imported         = 0x10,
+        [PD1364Compatible] EloTransferStatusNew = New,
+        [PD1364Compatible] EloTransferStatusOk = Exported,
+        [PD1364Compatible] EloTransferStatusUploadOk = Imported
     };
 }

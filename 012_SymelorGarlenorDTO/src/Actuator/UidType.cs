@@ -19,5 +19,23 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// Value 10 accepts any site key.
         /// </summary>
         CidAnySiteKey = 10,
+        SerialNumber = 11,
+        CardNumberFormat1 = 12,
+        CardNumberFormat2 = 13,
+        LegicNumberFormat1 = 14,
+        LegicNumberFormat2 = 15,
+        LegicNumberFormat3 = 16,
+        LegicNumberFormat4 = 17,
+        LegicNumberFormat5 = 18,
+        LegicNumberFormat6 = 19,
+        LegicNumberFormat7 = 20,
+        KTNNumber = 21,
+        BluetoothUid = 22,
+        Unknown = 0xFE,
+        UidMediaUnknown = Unknown,
+        NotSet = 0xFF,
+        Uid = UidSymelorMedia,
+        UidProgrammingmedium = UidSymelorMedia,
+        UidUsermedium = UidForeignMedia,
     }
 }

@@ -10,6 +10,7 @@ namespace Symelor.Garlenor.DTO.Actuator
         /// </summary>
         Pd = 0xA0,
         [PD1364Compatible]
-        Actuator = 0xB0
+        Actuator = 0xB0,
+        Programmer = Pd
     }
 }

@@ -11,6 +11,10 @@ namespace Symelor.Garlenor.DTO.Configurations
         [MediaCompatible]
         DesfireBadgeConfiguration = 1,
         [MediaCompatible]
-        ClassicBadgeConfiguration = 2
+        ClassicBadgeConfiguration = 2,
+        [MediaCompatible]
+        DesFireConfiguration = DesfireBadgeConfiguration,
+        [MediaCompatible]
+        ClassicConfiguration = ClassicBadgeConfiguration,
     }
 }

@@ -18,5 +18,13 @@ namespace Symelor.Garlenor.DTO.Configurations
         ClassicKca               = 0x05,
         [MediaCompatible]
         ClassicFreeSelection     = 0x06,
+        [MediaCompatible]
+        Invalid = 0x00,
+        [MediaCompatible]
+        ClassicActuator = ClassicActuatorStatus,
+        [MediaCompatible]
+        ClassicCardLink = ClassicCardLinkData,
+        [MediaCompatible]
+        ClassicKCA = ClassicKca,
     }
 }

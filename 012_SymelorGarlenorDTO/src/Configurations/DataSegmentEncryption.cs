@@ -16,5 +16,15 @@ namespace Symelor.Garlenor.DTO.Configurations
         Aes128Encryption    = 0x4,
         [LegicMediaCompatible]
         Aes256Encryption    = 0x5,
+        [LegicMediaCompatible]
+        ModeA = 0x6,
+        [LegicMediaCompatible]
+        ModeB = 0x7,
+        [LegicMediaCompatible]
+        StartModeB = 0x8,
+        [LegicMediaCompatible]
+        ActiveModeB = 0x9,
+        [LegicMediaCompatible]
+        Encrypted = 0xA,
     }
 }

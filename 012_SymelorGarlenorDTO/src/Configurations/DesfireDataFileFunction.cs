@@ -22,5 +22,23 @@ namespace Symelor.Garlenor.DTO.Configurations
         DesfireBasicFile         = 0x07,
         [MediaCompatible]
         DesfireFreeSelection     = 0x08,
+        [MediaCompatible]
+        Invalid = 0x00,
+        [MediaCompatible]
+        DesFireIdentification = DesfireIdentification,
+        [MediaCompatible]
+        DesFireActuator = DesfireActuatorStatus,
+        [MediaCompatible]
+        DesFireLockerLock = DesfireLockerLock,
+        [MediaCompatible]
+        DesFireCardLink = DesfireCardLinkData,
+        [MediaCompatible]
+        DesFireBiometric = DesfireBiomertic,
+        [MediaCompatible]
+        DesFireTraceBack = DesfireTraceBack,
+        [MediaCompatible]
+        DesFireBasic = DesfireBasicFile,
+        [MediaCompatible]
+        DesFireFreeSelection = DesfireFreeSelection,
     }
 }

@@ -36,5 +36,35 @@ namespace Symelor.Garlenor.DTO.Configurations
         FreeSelectionSegment        = 0x0E,
         [LegicMediaCompatible]
         OssSegment                  = 0x0F,
+        [LegicMediaCompatible]
+        Data = DataSegment,
+        [LegicMediaCompatible]
+        Access = LegicAccessSegment,
+        [LegicMediaCompatible]
+        ActuatorStatus = ActuatorStatusSegment,
+        [LegicMediaCompatible]
+        AdvantID = AdvantidSegment,
+        [LegicMediaCompatible]
+        CardLink = CardlinkSegment,
+        [LegicMediaCompatible]
+        Ident = IdentificationSegment,
+        [LegicMediaCompatible]
+        KGH = KghSegment,
+        [LegicMediaCompatible]
+        SubDivided = SubDividedSegment,
+        [LegicMediaCompatible]
+        Traceback = TracebackSegment,
+        [LegicMediaCompatible]
+        LockerLock = LockerlockSegment,
+        [LegicMediaCompatible]
+        Biometric = BiometricSegment,
+        [LegicMediaCompatible]
+        CustomIdent = CustomIdentificationSegment,
+        [LegicMediaCompatible]
+        EDataIdent = EdataIdentificationSegment,
+        [LegicMediaCompatible]
+        FreeSelection = FreeSelectionSegment,
+        [LegicMediaCompatible]
+        OSS = OssSegment,
     }
 }

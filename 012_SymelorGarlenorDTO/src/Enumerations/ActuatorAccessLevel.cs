@@ -16,5 +16,6 @@ namespace Symelor.Garlenor.DTO.Enumerations
         /// Full access to the actuator
         /// </summary>
         Full = 2,
+        Programmer = Full,
     };
 }

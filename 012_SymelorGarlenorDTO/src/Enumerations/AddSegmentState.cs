@@ -20,5 +20,15 @@ namespace Symelor.Garlenor.DTO.Enumerations
         // additional segment errors since version > 36
         WrongSegmentType = 0x68,
         SegmentSpaceNotAvailable = 0x71,
+        OK = Ok,
+        Success = Ok,
+        Successfully = Ok,
+        NoError = Ok,
+        Added = Ok,
+        NewUserSegmentCreated = Ok,
+        NotEnoughSpace = SegmentSpaceNotAvailable,
+        NoIamPresent = 0x72,
+        NoRoomForCids = 0x73,
+        ErrorGeneral = 0xFF,
     }
 }

@@ -20,5 +20,7 @@ namespace Symelor.Garlenor.DTO.Enumerations
         /// </summary>
         [XmlEnum("KCA")] KCA = 8,
         [XmlEnum("AnySiteKeyIndex")] AnySiteKeyIndex = 14,
+        [XmlEnum("UserMediaKeyIndex0")] UserMediaKeyIndex0 = 15,
+        SiteKey3 = SiteKeyIndex3,
     }
 }

@@ -8,6 +8,8 @@ namespace Symelor.Garlenor.DTO.Enumerations
         /// <summary>Operation with media. Locking changes existing access rights.</summary>
         AuthorizedMedia = 0,
         /// <summary>Locking is possible by pressing the close switch.</summary>
-        Everyone = 1
+        Everyone = 1,
+        Allow_Open = Everyone,
+        Force_Closed = AuthorizedMedia,
     }
 }

@@ -13,6 +13,10 @@ namespace Symelor.Garlenor.DTO.Enumerations
         /// <summary>Activation according to Validation Type Field of CardLink Definition, no changes to the actual CardLink settings.</summary>
         AsDefined = 1,
         /// <summary>Deactivation of CardLink validation, no changes to the actual CardLink settings.</summary>
-        Devalidate = 2
+        Devalidate = 2,
+        NotValid = Devalidate,
+        UseValue = AsDefined,
+        ValidationIndex = 3,
+        UseBoltBoxTime = 4
     }
 }

@@ -26,6 +26,9 @@ namespace Symelor.Garlenor.DTO.Enumerations
         /// Bit-combination of other members, not a separate bit; it overlaps Iso14443A and
         /// Iso14443B.
         /// </summary>
-        ManualInputPersonal = 0x10C
+        ManualInputPersonal = 0x10C,
+        Legic65ByteTransponder = 0x00200,
+        Dual1kProtocolTransponder = 0x00400,
+        Legic4kAdvisTransponder = 0x00800
     }
 }

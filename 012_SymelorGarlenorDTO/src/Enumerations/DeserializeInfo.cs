@@ -10,6 +10,9 @@ namespace Symelor.Garlenor.DTO.Enumerations
         InvalidDataStructure,
         UnknownEnumValue,
         WrongCrc,
-        DateTimeOutOfRange
+        DateTimeOutOfRange,
+        Ok = OK,
+        Successfully = OK,
+        NotSupportedVersion = DateTimeOutOfRange + 1
     }
 }

@@ -45,5 +45,27 @@ namespace Symelor.Garlenor.DTO.Enumerations
         [EnumMember] [PD1364Compatible] 
         [PD1460Compatible]
         Error = 7,
+        Successful = Success,
+        Succeeded = Success,
+        Connected = Success,
+        Aborted = Canceled,
+        ExecutionCanceled = Canceled,
+        Unconnected = NotConnected,
+        NotPlugged = NotConnected,
+        ConnectionLost = CommunicationError,
+        AccessDenied = PermissionDenied,
+        MemoryError = SpecificError,
+        CommonFailure = Error,
+        ExecutionFailed = Error,
+        Failed = Error,
+        OtherError = Error,
+        [EnumMember] [PD1364Compatible]
+        ExecutionNotPossible = 8,
+        [EnumMember] [PD1460Compatible]
+        InvalidParameter = 9,
+        [EnumMember] [PD1460Compatible]
+        NonFatalError = 10,
+        [EnumMember] [PD1460Compatible]
+        WarningWithErrorMessage = 11,
     }
 }

@@ -1,4 +1,3 @@
-using Symelor.Garlenor.DTO.MediaData;
 
 namespace Symelor.Garlenor.DTO.Enumerations
 {

@@ -8,6 +8,14 @@ namespace Symelor.Garlenor.DTO.Enumerations
         StartedLaunching,                       // 00, Start des Launchings vom Programmer.
         SuccessfullyFinishedLaunching,          // 01, Launching erfolgreich beendet.
         UnsuccessfullyFinishedLaunching,        // 02, Launching unsuccessful beendet, Programmer muss aus- und wieder eingesteckt werden.
-        LaunchingMemoryFull                     // 03, für CE-Programmer reserviert
+        LaunchingMemoryFull,                     // 03, für CE-Programmer reserviert
+        NoLaunchData,
+        MasterTag,
+        StandardTag,
+        Start = StartedLaunching,
+        Ok = SuccessfullyFinishedLaunching,
+        SecurityError = UnsuccessfullyFinishedLaunching,
+        MemoryFull = LaunchingMemoryFull,
+        AdvantLaunchMemoryFull = LaunchingMemoryFull,
     }
 }

@@ -17,6 +17,14 @@ namespace Symelor.Garlenor.DTO.Enumerations
         ATCData_AFSData = 0x05,
         MIMAccess = 0x06,
         ATCAccess_AFSAccess = 0x07,
-        Unknown = 0x08
+        Unknown = 0x08,
+        Private = 0x09,
+        Public = 0x0A,
+        VehicleToTerminal = 0x0B,
+        AiM = 0x0C,
+        AppMaster = 0x0D,
+        AppStorageMain = 0x0E,
+        MemberApplication = 0x0F,
+        MemberApplicationMaster = 0x10
     }
 }

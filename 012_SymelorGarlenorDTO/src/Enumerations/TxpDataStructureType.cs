@@ -7,6 +7,8 @@ namespace Symelor.Garlenor.DTO.Enumerations
     {
         Segment,
         DesFireFile,
-        Classic
+        Classic,
+        DesFire = DesFireFile,
+        Legic = Segment
     }
 }

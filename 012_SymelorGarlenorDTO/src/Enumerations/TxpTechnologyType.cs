@@ -14,6 +14,14 @@ namespace Symelor.Garlenor.DTO.Enumerations
         MifareDesFire = 4,
         MifareClassic = 5,
         MifareUltraLight = 6,
-        MifarePlus = 7
+        MifarePlus = 7,
+        NotApplicable = Unknown,
+        LegicPrimeMid = LegicPrime,
+        LegicAdvantMid = LegicAdvant,
+        LegicMid = LegicCrossStandard,
+        MifareUltralight = MifareUltraLight,
+        MifarePlus_SL1 = MifarePlus,
+        MifarePlus_SL3 = 8,
+        VertificalMemory = 9
     }
 }

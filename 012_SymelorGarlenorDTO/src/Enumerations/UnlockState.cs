@@ -9,5 +9,9 @@ namespace Symelor.Garlenor.DTO.Enumerations
         UnlockedNoPassword,
         Unlocked,
         LockedAndPasswordSet,
+        SmLocked,
+        ProcessFailed,
+        Locked = LockedAndPasswordSet,
+        PIN_OK_Default = UnlockedNoPassword,
     }
 }

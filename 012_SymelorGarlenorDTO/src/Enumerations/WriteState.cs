@@ -10,6 +10,10 @@ namespace Symelor.Garlenor.DTO.Enumerations
         CommunicationLost = 0x40,
         UnknownSegmentType = 0x50,
         AccessDenied = 0x60,
-        WrongSegmentType = 0x68
+        WrongSegmentType = 0x68,
+        OK = Ok,
+        Success = Ok,
+        Successfully = Ok,
+        OkWriteSuccessful = Ok
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Symelor.Garlenor.Common.Misc;
 using Symelor.Garlenor.DTO.Utility;
-using Symelor.Shared.Common.Contracts;
 
 namespace Symelor.Garlenor.DTO.KeyPlan
 {

@@ -16,6 +16,14 @@ namespace Symelor.Garlenor.DTO.Timing
         [EnumMember]
         Rule = 1,
         [EnumMember]
-        Fixed = 2
+        Fixed = 2,
+        NoDaylightSavingTime = None,
+        NONE = None,
+        DynamicDaylightSavingTime = Rule,
+        RULE_BASED = Rule,
+        StaticDaylightSavingTime = Fixed,
+        FIXED = Fixed,
+        [EnumMember]
+        Custom = 3
     }
 }

@@ -9,6 +9,7 @@ namespace Symelor.Garlenor.DTO.Validation
     public enum ValidationSeverity
     {
         Info,
-        Error
+        Error,
+        Warning
     }
 }

@@ -317,27 +317,23 @@ namespace Symelor.Shared.Common.Extensions
         }
 
         /// <summary>
-        /// Pads to length with zero bytes in front, as for a big-endian number: { 0x0F, 0x1F }
-        /// padded to 4 gives { 0, 0, 0x0F, 0x1F }. A longer array is returned as a copy, unchanged.
+        /// The array followed by zero bytes up to length: { 0x0F, 0x1F } padded to 4 gives { 0x0F,
+        /// 0x1F, 0, 0 }. A longer array is returned as a copy, unchanged.
         /// </summary>
         public static byte[] ToByteArrayPadded(this byte[] value, int length)
         {
             var result = new byte[Math.Max(length, value.Length)];
-            Array.Copy(value, 0, result, result.Length - value.Length, value.Length);
+            Array.Copy(value, result, value.Length);
             return result;
         }
 
         /// <summary>
-        /// Writes the array padded in front with zeros to length bytes into destination at
-        /// startIndex and advances startIndex by length.
+        /// Writes the array into destination at startIndex, followed by zero bytes up to the next
+        /// multiple of alignment (5 bytes aligned to 2 take 6), and advances startIndex past them.
         /// </summary>
-        public static void ToByteArrayPadded(this byte[] value, byte[] destination, ref int startIndex, int length)
+        public static void ToByteArrayPadded(this byte[] value, byte[] destination, ref int startIndex, int alignment)
         {
-            if (value.Length > length)
-            {
-                throw new ArgumentOutOfRangeException("length", string.Format("{0} bytes do not fit into {1} bytes.", value.Length, length));
-            }
-
+            var length = value.Length + (alignment - value.Length % alignment) % alignment;
             ToByteArrayPadded(value, length).ToByteArray(destination, ref startIndex);
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles;
-using Symelor.Garlenor.DTO.Files;
 using Symelor.Garlenor.DTO.Configurations;
 using Symelor.Garlenor.DTO.Enumerations;
 

@@ -3,7 +3,6 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using System;
 using System.Xml.Serialization;
 using Symelor.Shared.Common.Timing;
-using Symelor.Garlenor.DTO.Mifare;
 
 /// <summary>
 /// Type that represents import station configuration object.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.DTO.Enumerations;
-using Symelor.Shared.Common.Contracts;
-using Symelor.Shared.Common.Types;
 using Symelor.Garlenor.DTO.Actuator;
 using Symelor.Garlenor.Common.Misc;
 

@@ -20,6 +20,17 @@ namespace Symelor.Garlenor.DTO.Programmer.Content
         [EnumMember]
         Feedback = 0X04,
         [EnumMember]
-        All = 0X07
+        All = 0X07,
+        ActuatorConfigurationFile = ActuatorConfiguration,
+        ConfigurationFile = ActuatorConfiguration,
+        Configuration = ActuatorConfiguration,
+        ActuatorTraceBack = TraceBack,
+        ActuatorTraceback = TraceBack,
+        ActuatorTracebackConfiguration = TraceBack,
+        TraceBackFile = TraceBack,
+        ActuatorFeedback = Feedback,
+        FeedbackFile = Feedback,
+        [EnumMember]
+        MachineData = 0X08
     }
 }

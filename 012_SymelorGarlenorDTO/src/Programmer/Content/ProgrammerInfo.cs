@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Symelor.Shared.Common.Contracts;
-using Symelor.Shared.Common.Types;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.DTO.Enumerations;
 

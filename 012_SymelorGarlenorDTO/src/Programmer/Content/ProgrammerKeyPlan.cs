@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using Symelor.Garlenor.DTO.Actuator;
-using Symelor.Shared.Common.Contracts;
 
 namespace Symelor.Garlenor.DTO.Programmer.Content
 {

@@ -15,6 +15,10 @@ namespace Symelor.Garlenor.DTO.Programmer.Content
         [EnumMember]
         CanceledByUser,
         [EnumMember]
-        Loaded
+        Loaded,
+        LoadedComplete = Loaded,
+        Normal = NotLoaded,
+        Undefined = NotLoaded,
+        Unknown = NotLoaded
     }
 }

@@ -15,5 +15,10 @@ namespace Symelor.Garlenor.DTO.Programmer.Content
 
         [EnumMember]
         Programmer1460 = 1,
+        Original = Programmer1364,
+        Pumori = Programmer1460,
+        PumoriProgrammer = Programmer1460,
+        [EnumMember]
+        Unkown = 2,
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using Symelor.Garlenor.DTO.Enumerations;
-using Symelor.Shared.Common.Contracts;
-using Symelor.Shared.Common.Types;
 using Symelor.Shared.Common.Timing;
 
 namespace Symelor.Garlenor.DTO.Programmer.Content

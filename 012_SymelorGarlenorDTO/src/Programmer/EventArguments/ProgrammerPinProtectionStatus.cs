@@ -7,6 +7,10 @@ namespace Symelor.Garlenor.DTO.Programmer.EventArguments
     {
         NotPinProtected,        // Metallkarte nicht vorhanden oder Programmer ist nicht pin-protected.
         PinProtectedLocked,     // Programmer pin-protected und aktuell gelockt.
-        PinProtectedUnlocked    // Programmer pin-protected und aktuell ge-pin-ted.
+        PinProtectedUnlocked,    // Programmer pin-protected und aktuell ge-pin-ted.
+        NotProtected = NotPinProtected,
+        ProtectedLocked = PinProtectedLocked,
+        ProtectedUnlocked = PinProtectedUnlocked,
+        EnteredCorrect = PinProtectedUnlocked
     }
 }

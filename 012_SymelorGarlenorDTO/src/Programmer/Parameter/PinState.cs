@@ -10,6 +10,7 @@ namespace Symelor.Garlenor.DTO.Programmer.Parameter
         PinEnterOk = 0x02,
         PinEnterWrong = 0x03,
         PinAlreadyEntered = 0x04,
-        PinEnterCanceled = 0x05
+        PinEnterCanceled = 0x05,
+        PinUndefined = 0xFF
     }
 }

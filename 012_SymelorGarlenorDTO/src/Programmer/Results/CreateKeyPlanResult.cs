@@ -25,6 +25,26 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         KeyPlanNameAlreadyExists = 0x05,
 
         [PD1460Compatible]
-        KeyPlanListNotLoaded = 0x06
+        KeyPlanListNotLoaded = 0x06,
+        [PD1364Compatible] [PD1460Compatible]
+        Completed = Successful,
+        [PD1364Compatible] [PD1460Compatible]
+        ExecutionFailed = GeneralError,
+        [PD1364Compatible] [PD1460Compatible]
+        ProgrammerNotAvailable = MemoryCardNotAvailable,
+        [PD1364Compatible] [PD1460Compatible]
+        InvalidMemoryCardInserted = MemoryCardNotFormatted,
+        [PD1364Compatible] [PD1460Compatible]
+        InvalidMemory = MemoryCardNotFormatted,
+        [PD1364Compatible] [PD1460Compatible]
+        KeyPlanExists = KeyPlanNameAlreadyExists,
+        [PD1364Compatible] [PD1460Compatible]
+        KeyPlanNotLoaded = KeyPlanListNotLoaded,
+        [PD1364Compatible] [PD1460Compatible]
+        KeyplanIsDefaultOrAlreadyCreated = 0x07,
+        [PD1364Compatible] [PD1460Compatible]
+        MemoryBusy = 0x08,
+        [PD1364Compatible] [PD1460Compatible]
+        MemoryRemovedDuringCreation = 0x09,
     }
 }

@@ -19,6 +19,10 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         MemoryCardNotAvailable = 0x03,
 
         [PD1364Compatible] [PD1460Compatible] 
-        MemoryCardNotFormatted = 0x04
+        MemoryCardNotFormatted = 0x04,
+        [PD1364Compatible] [PD1460Compatible]
+        MemoryRemoved = 0x05,
+        [PD1364Compatible] [PD1460Compatible]
+        NoMpcFileFound = 0x06,
     }
 }

@@ -19,6 +19,16 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         MemoryCardNotAvailable = 0x03,
 
         [PD1364Compatible] [PD1460Compatible] 
-        MemoryCardNotFormatted = 0x04
+        MemoryCardNotFormatted = 0x04,
+        [PD1364Compatible] [PD1460Compatible]
+        Completed = Successful,
+        [PD1364Compatible] [PD1460Compatible]
+        ExecutionFailed = GeneralError,
+        [PD1364Compatible] [PD1460Compatible]
+        ProgrammerNotAvailable = MemoryCardNotAvailable,
+        [PD1364Compatible] [PD1460Compatible]
+        InvalidMemoryCardInserted = MemoryCardNotFormatted,
+        [PD1364Compatible] [PD1460Compatible]
+        FilesToDeleteNotFound = 0x05,
     }
 }

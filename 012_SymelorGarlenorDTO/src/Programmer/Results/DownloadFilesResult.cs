@@ -31,6 +31,19 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         ValidationError = 0x07,
 
         [PD1460Compatible]
-        FileHandlingError = 0x08
+        FileHandlingError = 0x08,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        ProgrammerNotAvailable = ProgrammingMasterNotPresent,
+        MemoryCardNotFound = MemoryCardNotAvailable,
+        InvalidMemoryCardInserted = MemoryCardNotFormatted,
+        MemoryFormatError = MemoryCardNotFormatted,
+        MemoryMemoryFull = MemoryFull,
+        MemoryValidationError = ValidationError,
+        FileIsNotValid = ValidationError,
+        FileTransferError = FileHandlingError,
+        InvalidMemory = 0x09,
+        NoMpcFileFound = 0x0A,
+        FilesToDownloadNotFound = NoMpcFileFound
     }
 }

@@ -60,6 +60,66 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         WrongSystemLevel,
         [PD1460Compatible]
-        BluetoothLowEnergyNotLicenced
+        BluetoothLowEnergyNotLicenced,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorCommunicationError,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorInfoDataInvalid,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorNotAvailable,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExportFileFailed,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        Completed = Successful,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        FileExported = Successful,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExecutionFailed = GeneralError,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ProgrammerNotAvailable = ProgrammingMasterNotPresent,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorNotLoggedIn = NotLoggedIn,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorSpcInvalid = WrongSpc,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorWrongProgrammingMaster = WrongProgrammingMaster,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExportToActuatorFailedMastersDoesNotFit = WrongProgrammingMaster,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorWrongSystemLevel = WrongSystemLevel,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorNotEnoughMemory = NotEnoughMemory,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorFeedbackFileCounterError = WrongFileCounter,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorNotAccessable = RemoteLoginFailed,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ActuatorNotSupported = IncompatibleActuator,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExportToActuatorFailedElolegicNotAvailable = ElolegicNotAvailable,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExportToActuatorFailedElostarNotAvailable = ElostarNotAvailable,
+        [PD1364Compatible]
+        [PD1460Compatible]
+        ExportToActuatorFailedPartialStructuresNotSupported = PartialStructuresNotSuppported,
     }
 }

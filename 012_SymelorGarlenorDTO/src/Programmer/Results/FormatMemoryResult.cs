@@ -27,6 +27,11 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         InvalidMemoryCardInserted,
         [PD1364Compatible]
         [PD1460Compatible]
-        MemoryCardNotAvailable
+        MemoryCardNotAvailable,
+        MemoryRemovedDuringFormatting,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        ProgrammerNotAvailable = MemoryCardNotAvailable,
+        MemoryNotFormatable = InvalidMemoryCardInserted,
     }
 }

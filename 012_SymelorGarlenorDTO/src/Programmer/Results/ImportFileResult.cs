@@ -44,6 +44,18 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         /// The only member marked PD1460Compatible alone.
         /// </summary>
         [PD1460Compatible]
-        NotLoggedIn
+        NotLoggedIn,
+        ActuatorCommunicationError,
+        ActuatorConfigurationFileNotFound,
+        ActuatorTracebackNotFound,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        ProgrammerNotAvailable = ProgrammingMasterNotPresent,
+        MemoryCardNotFound = MemoryCardNotAvailable,
+        MemoryCardNotSupported = InvalidMemoryCardInserted,
+        ActuatorNotLoggedIn = NotLoggedIn,
+        ImportFromActuatorFailedElolegicNotAvailable = ElolegicNotAvailable,
+        ImportFromActuatorFailedElostarNotAvailable = ElostarNotAvailable,
+        ImportFromActuatorFailedPartialStructuresNotSupported = PartialStructuresNotSuppported,
     }
 }

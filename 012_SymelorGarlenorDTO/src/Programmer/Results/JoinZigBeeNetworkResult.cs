@@ -17,6 +17,7 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         UnspecifiedError,
         [PD1460Compatible]
-        NoNetworkFound
+        NoNetworkFound,
+        CouldNotConnect = NoNetworkFound,
     }
 }

@@ -14,6 +14,7 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         GeneralError,
         [PD1460Compatible]
-        UnspecifiedError
+        UnspecifiedError,
+        CommunicationError,
     }
 }

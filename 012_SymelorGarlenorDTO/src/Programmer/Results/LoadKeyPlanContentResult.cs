@@ -25,6 +25,13 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         MemoryCardNotAvailable,
         [PD1364Compatible]
         [PD1460Compatible]
-        MemoryCardNotFormatted
+        MemoryCardNotFormatted,
+        AccessDenied,
+        KeyplanNotFound,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        ProgrammerNotAvailable = MemoryCardNotAvailable,
+        InvalidMemoryCardInserted = MemoryCardNotFormatted,
+        NotFormatted = MemoryCardNotFormatted,
     }
 }

@@ -25,6 +25,11 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         MemoryCardNotAvailable,
         [PD1364Compatible]
         [PD1460Compatible]
-        MemoryCardNotFormatted
+        MemoryCardNotFormatted,
+        DatabaseNotFound,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        ProgrammerNotAvailable = MemoryCardNotAvailable,
+        InvalidMemoryCardInserted = MemoryCardNotFormatted,
     }
 }

@@ -25,6 +25,11 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         WrongSpc,
         [PD1460Compatible]
-        ClockNotRunning
+        ClockNotRunning,
+        ClockError,
+        ProgrammerClockNotDefined,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        LoadProgrammerClockOk = Successful,
     }
 }

@@ -18,6 +18,9 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         GeneralError,
         [PD1364Compatible]
         [PD1460Compatible]
-        UnspecifiedError
+        UnspecifiedError,
+        ProgrammerSettingsNotDefined,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
     }
 }

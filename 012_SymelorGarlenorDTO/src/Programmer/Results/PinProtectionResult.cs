@@ -25,6 +25,12 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         PinEnterWrong,
         [PD1460Compatible]
-        MemoryCardNotAvailable
+        MemoryCardNotAvailable,
+        PinEnterOk = Successful,
+        Incorrect = PinEnterWrong,
+        NoPinSet = NonePin,
+        PinProtectionUnlockedWithoutPin = NonePin,
+        PinEnterAlreadyEntered = PinAlreadyEntered,
+        PinProtectionNotActivated = MemoryCardNotAvailable,
     }
 }

@@ -18,6 +18,8 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         NotLoggedIn,
         [PD1460Compatible]
-        SpcInvalid
+        SpcInvalid,
+        MagnetmanActuatorNotLoggedIn = NotLoggedIn,
+        MagnetmanActuatorSpcInvalid = SpcInvalid
     }
 }

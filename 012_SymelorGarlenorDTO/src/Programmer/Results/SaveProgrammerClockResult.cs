@@ -20,6 +20,11 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         UnspecifiedError,
         [PD1460Compatible]
-        WrongSpc
+        WrongSpc,
+        ClockError,
+        ProgrammerClockNotDefined,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        SaveProgrammerClockOk = Successful
     }
 }

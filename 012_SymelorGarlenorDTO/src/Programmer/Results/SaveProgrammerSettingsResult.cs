@@ -18,6 +18,11 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         GeneralError,
         [PD1364Compatible]
         [PD1460Compatible]
-        UnspecifiedError
+        UnspecifiedError,
+        ProgrammerConfigurationError,
+        ProgrammerSettingsNotDefined,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        SaveProgrammerSettingsOk = Successful
     }
 }

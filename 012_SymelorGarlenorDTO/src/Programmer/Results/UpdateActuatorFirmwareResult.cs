@@ -25,6 +25,9 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         [PD1460Compatible]
         BadVersion,
         [PD1460Compatible]
-        CommunicationError
+        CommunicationError,
+        ActuatorFirmwareUpdateOk = Successful,
+        ActuatorBatteryLow = BatteryLow,
+        WrongFileVersion = BadVersion
     }
 }

@@ -29,6 +29,13 @@ namespace Symelor.Garlenor.DTO.Programmer.Results
         MemoryCardNotAvailable,
         [PD1364Compatible]
         [PD1460Compatible]
-        MemoryCardNotFormatted
+        MemoryCardNotFormatted,
+        FilesToUploadNotFound,
+        Completed = Successful,
+        ExecutionFailed = GeneralError,
+        FilesUploadOk = Successful,
+        ProgrammerNotAvailable = ProgrammingMasterNotPresent,
+        MemoryCardNotFound = MemoryCardNotAvailable,
+        InvalidMemoryCardInserted = MemoryCardNotFormatted
     }
 }

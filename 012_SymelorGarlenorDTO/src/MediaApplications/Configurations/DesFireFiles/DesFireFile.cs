@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Symelor.Garlenor.Common.Enums;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.CommonFiles;
 using System.Xml.Serialization;

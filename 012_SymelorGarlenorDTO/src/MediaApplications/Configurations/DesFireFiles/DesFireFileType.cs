@@ -10,5 +10,10 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles
         Value = 2,
         LinearRecord = 3,
         CyclicRecord = 4,
+        StandardFile = Data,
+        BackupDataFile = Backup,
+        ValueFile = Value,
+        LinearRecordFile = LinearRecord,
+        CyclicRecordFile = CyclicRecord,
     }
 }

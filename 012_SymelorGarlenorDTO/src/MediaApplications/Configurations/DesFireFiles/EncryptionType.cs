@@ -9,5 +9,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles
         Macing,
         Full3Des = 3,
         FullyEnciphered = Full3Des,
+        PlainAndMac = Macing,
+        Enciphered = Full3Des,
     }
 }

@@ -9,5 +9,6 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         NoMaster = 0x00, //	not used (IAM Light Authorization through DFAA area)	
         SAMPlus = 2, //	SAM Authorization for SAM, IAM, XAM
         IAMPlus = 3, //	IAM Authorization for GAM, MolD(Locker)
+        Single = NoMaster,
     }
 }

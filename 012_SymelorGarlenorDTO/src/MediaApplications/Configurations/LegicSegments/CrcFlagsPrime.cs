@@ -12,5 +12,6 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         StampOn = 1,
         WrpWrcRcOn = 2,
         AllOn = 3,
+        Crc16 = 4,
     }
 }

@@ -11,5 +11,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         NoCrcCheck = 0,
         Crc8Bit = 1,
         Crc16Bit = 2,
+        NoCrc = NoCrcCheck,
+        None = NoCrcCheck,
+        CCITT = Crc16Bit,
+        StoreFlag = 3,
+        Sum16Bit = 4,
+        UIDbased = 5,
     }
 }

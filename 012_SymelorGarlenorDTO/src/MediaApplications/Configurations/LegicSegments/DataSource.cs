@@ -11,5 +11,6 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         Data = 0,
         Stamp = 1,
         Manual = 2,
+        Evd = Data,
     }
 }

@@ -11,5 +11,9 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         AnyWrite = 0,
         OnlyDecrementally = 1,
         OnlyIncrementally = 2,
+        NoExtendedWritePermission = AnyWrite,
+        On = 3,
+        Part = 4,
+        OrganisationOrMasterKey = 5,
     }
 }

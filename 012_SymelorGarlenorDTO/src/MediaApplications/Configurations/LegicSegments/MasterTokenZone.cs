@@ -8,5 +8,6 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         ZoneA = 0,
         ZoneB = 574,
         ZoneC = 830,
+        NotActive = 0xFFFFFFFF,
     }
 }

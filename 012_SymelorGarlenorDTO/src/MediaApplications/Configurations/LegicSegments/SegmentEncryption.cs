@@ -14,5 +14,14 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments
         TripleDesEncryption = 3,
         AES128Encryption = 4,
         AES256Encryption = 5,
+        Disable = 0,
+        Aes = AES128Encryption,
+        StandardSecurity = LegicEncryption,
+        Enciphered = LegicEncryption,
+        ModeA = 6,
+        ModeB = 7,
+        StartModeB = 8,
+        ActiveModeB = 9,
+        Encrypted = 10,
     }
 }

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using Symelor.Garlenor.Common.Misc;
-using Symelor.Garlenor.DTO.Attributes;
 using Symelor.Garlenor.DTO.Configurations;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
@@ -123,7 +122,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 			{
 				try
 				{
-					CardId = new Symelor.Garlenor.DTO.MediaApplications.Configurations.CID(value); // set uses decimal !!!
+					CardId = new Symelor.Garlenor.DTO.CID(value); // set uses decimal !!!
 					// This sets Encoding on a temporary CID returned by the getter, so it has no
 					// lasting effect; parse errors are swallowed and leave the previous ID.
 					CardId.Encoding = CidEncoding.Hex;
@@ -153,7 +152,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 				try
 				{
 					byte[] bytes = value.ToHexByteArray();
-					CardId = new Symelor.Garlenor.DTO.MediaApplications.Configurations.CID(bytes, true); // set uses hex !!!
+					CardId = new Symelor.Garlenor.DTO.CID(bytes, true); // set uses hex !!!
 					CardId.Encoding = CidEncoding.Hex;
 				}
 				catch{}

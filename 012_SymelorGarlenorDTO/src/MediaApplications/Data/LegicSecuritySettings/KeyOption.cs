@@ -13,6 +13,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.LegicSecuritySettings
         Aes256 = 0x05,
         MifareCrypto1 = 0x06,
         FingerprintEnabled = 0x10,
-        KeyIsDerivedFromUid = 0x80
+        KeyIsDerivedFromUid = 0x80,
+        KeyNotDefined = 0x00,
     }
 }

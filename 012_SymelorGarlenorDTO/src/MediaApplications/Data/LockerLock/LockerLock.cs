@@ -98,9 +98,8 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.LockerLock
             }
             for (int i = 0; i < nrOfLocker; i++)
             {
-                byte[] lockerByteArray = this.LockerNumbers[i].Value;
-                // This reverses the array returned by Value directly, so whether the stored locker
-                // number changes depends on whether Value returns a copy.
+                // Reversed in a copy, so the locker number itself keeps its byte order.
+                byte[] lockerByteArray = (byte[])this.LockerNumbers[i].Value.Clone();
                 Array.Reverse(lockerByteArray);
                 Array.Copy(lockerByteArray, 0, byteArray, 2 + i * LOCKER_NUMBER_LENGTH, LOCKER_NUMBER_LENGTH);
             }
@@ -109,7 +108,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.LockerLock
             int index = (nrOfLocker * LOCKER_NUMBER_LENGTH) + 2;
             if (maintenanceInformation)
             {
-                byte[] maintenanceByteArray = this.Maintenance.Key.Value;
+                byte[] maintenanceByteArray = (byte[])this.Maintenance.Key.Value.Clone();
                 Array.Reverse(maintenanceByteArray);
                 Array.Copy(maintenanceByteArray, 0, byteArray, index, LOCKER_NUMBER_LENGTH);
                 byteArray[index + LOCKER_NUMBER_LENGTH] = (byte)this.Maintenance.Value;

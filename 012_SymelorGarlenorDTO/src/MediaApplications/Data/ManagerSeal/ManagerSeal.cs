@@ -1,10 +1,7 @@
 using System;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Shared.Common.Timing;
-using Symelor.Shared.Common.Types;
-using Symelor.Garlenor.DTO.MediaApplications.Data.ArtTransponder;
 using Symelor.Garlenor.Common;
-using Symelor.Shared.Common.Contracts;
 using Symelor.Garlenor.Common.Misc;
 using Symelor.Garlenor.DTO.Utility;
 

@@ -5,6 +5,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
     /// </summary>
     public enum OSSVersion : byte
     {
-        OSSVersion1 = 0x01
+        OSSVersion1 = 0x01,
+        Version1_1 = OSSVersion1
     }
 }

@@ -1,0 +1,10 @@
+namespace Symelor.Garlenor.Common.Enumerations
+{
+    /// <summary>
+    /// How a security card is authenticated.
+    /// </summary>
+    public enum SCAuthenticationMode
+    {
+        NoAuthentication
+    }
+}
