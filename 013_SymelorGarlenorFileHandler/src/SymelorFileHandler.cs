@@ -4,13 +4,13 @@ using System.Linq;
 using System.Reflection;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Actuator;
-using Symelor.Garlenor.DTO.Compatibility;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.DTO.Validation;
 using Symelor.Garlenor.FileHandler.Conversion;
 using Symelor.Garlenor.FileHandler.Validation;
 using Symelor.Shared.Diagnostics;
+using FileType = Symelor.Garlenor.DTO.Actuator.FileType;
 
 namespace Symelor.Garlenor.FileHandler
 {

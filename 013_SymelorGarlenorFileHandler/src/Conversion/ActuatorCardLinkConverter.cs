@@ -123,7 +123,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                                         // Without a time profile byte the group gets the maximum
                                         // byte value, the same value the writer uses for an unset
                                         // entry.
-                                        byte timeProfileIndex = ByteExtensions.Max;
+                                        byte timeProfileIndex = byte.MaxValue;
                                         if (bitFieldStart < numBytes)
                                         {
                                             timeProfileIndex = data[bitFieldStart];

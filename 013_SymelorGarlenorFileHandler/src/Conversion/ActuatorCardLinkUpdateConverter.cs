@@ -6,13 +6,11 @@ using Symelor.Shared.Diagnostics;
 using Symelor.Garlenor.DTO.Validation;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Actuator;
-using Symelor.Garlenor.FileHandler.Common;
 using System.Diagnostics.CodeAnalysis;
 using Symelor.Shared.Common.Extensions;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.FileHandler.Validation;
-using Symelor.Garlenor.Common.Extensions;
 using Symelor.Garlenor.Common.Misc;
 
 namespace Symelor.Garlenor.FileHandler.Conversion

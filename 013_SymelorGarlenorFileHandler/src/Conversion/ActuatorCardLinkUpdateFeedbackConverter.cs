@@ -4,8 +4,6 @@ using Symelor.Shared.Diagnostics;
 using Symelor.Garlenor.DTO.Validation;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Actuator;
-using Symelor.Garlenor.FileHandler.Common;
-using Symelor.Garlenor.Common.Extensions;
 using System.Diagnostics.CodeAnalysis;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Shared.Common.Extensions;

@@ -7,7 +7,6 @@ using Symelor.Shared.Diagnostics;
 using Symelor.Garlenor.DTO.Validation;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Actuator;
-using Symelor.Garlenor.FileHandler.Common;
 using System.Diagnostics.CodeAnalysis;
 using Symelor.Shared.Common.Extensions;
 using Symelor.Garlenor.DTO.Enumerations;

@@ -5,7 +5,6 @@ namespace Symelor.Garlenor.FileHandler.Conversion
     using System.Linq;
     using System.Reflection;
 
-    using Symelor.Garlenor.Common.Extensions;
     using Symelor.Garlenor.DTO.Actuator;
     using Symelor.Garlenor.DTO.Enumerations;
     using Symelor.Garlenor.DTO.Validation;

@@ -6,7 +6,6 @@ using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Actuator;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Validation;
-using Symelor.Garlenor.FileHandler.Common;
 using Symelor.Shared.Common.Extensions;
 using Symelor.Shared.Diagnostics;
 

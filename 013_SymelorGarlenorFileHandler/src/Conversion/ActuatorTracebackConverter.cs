@@ -150,7 +150,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                                                 // For key events the media technology nibble holds
                                                 // the key index applied.
                                                 tracebackEntry.Uid = new CID(uid.Value, true);
-                                                ((CID)tracebackEntry.Uid).UsedKeyIndex = (Enumerations.ApplyingKeyType)tracebackEntry.MediaTechnology;
+                                                ((CID)tracebackEntry.Uid).UsedKeyIndex = (DTO.Enumerations.ApplyingKeyType)tracebackEntry.MediaTechnology;
                                             }
                                             else
                                             {

@@ -443,6 +443,61 @@ namespace Symelor.Garlenor.FileHandler.Conversion
 
             return typeInfo;
         }
+
+        /// <summary>
+        /// The inverse of GetTypeInfoByte. Type byte 0x08 is a serial number when the 0x80 flag is
+        /// set and card number format 1 otherwise; 0x00 is a Bluetooth UID with the flag and card
+        /// number format 2 without it. Unknown type bytes return false.
+        /// </summary>
+        internal static bool TryGetTypeInfo(Byte typeInfo, bool flag, out UidType uidType)
+        {
+            switch (typeInfo)
+            {
+                case 0x08:
+                    uidType = flag ? UidType.SerialNumber : UidType.CardNumberFormat1;
+                    return true;
+
+                case 0x00:
+                    uidType = flag ? UidType.BluetoothUid : UidType.CardNumberFormat2;
+                    return true;
+
+                case 0x01:
+                    uidType = UidType.LegicNumberFormat1;
+                    return true;
+
+                case 0x02:
+                    uidType = UidType.LegicNumberFormat2;
+                    return true;
+
+                case 0x03:
+                    uidType = UidType.LegicNumberFormat3;
+                    return true;
+
+                case 0x04:
+                    uidType = UidType.LegicNumberFormat4;
+                    return true;
+
+                case 0x05:
+                    uidType = UidType.LegicNumberFormat5;
+                    return true;
+
+                case 0x06:
+                    uidType = UidType.LegicNumberFormat6;
+                    return true;
+
+                case 0x07:
+                    uidType = UidType.LegicNumberFormat7;
+                    return true;
+
+                case 0x0E:
+                    uidType = UidType.KTNNumber;
+                    return true;
+
+                default:
+                    uidType = UidType.Unknown;
+                    return false;
+            }
+        }
         #endregion  
     }
 }

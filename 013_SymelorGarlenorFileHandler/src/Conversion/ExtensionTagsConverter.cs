@@ -78,7 +78,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
       // ones, so tags sharing a prefix end up under the same parent.
       foreach (var extensionTag in extensionTags)
       {
-        var lastBlock = symelorFile;
+        Block lastBlock = symelorFile;
         var path = extensionTag.Path;
         for (Int32 index = 0; index < path.Length; index++)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Symelor.Garlenor.Common.Enumerations;
-using Symelor.Garlenor.Common.Serialization;
 using Symelor.Garlenor.DTO.Actuator;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.FileHandler.Converter.Json.BaseTypeConverter;

@@ -389,13 +389,13 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
 			switch (technology)
 			{
-				case TxpTechnologyType.MifareUltralight:
+				case TxpTechnologyType.LegicMid:
 					tech = "Segment";
 					break;
-				case TxpTechnologyType.MifarePlus_SL1:
+				case TxpTechnologyType.LegicPrimeMid:
 					tech = "Segment";
 					break;
-				case TxpTechnologyType.MifarePlus_SL3:
+				case TxpTechnologyType.LegicAdvantMid:
 					tech = "Segment";
 					break;
 				

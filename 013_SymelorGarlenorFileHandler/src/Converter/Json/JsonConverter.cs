@@ -11,6 +11,7 @@ using Symelor.Garlenor.FileHandler.Converter.Json.Domain.FeedbackFile;
 using Symelor.Garlenor.FileHandler.Converter.Json.Domain.MediaFile;
 using Symelor.Garlenor.FileHandler.Converter.Json.Domain.TraceBackFile;
 using Newtonsoft.Json;
+using FileType = Symelor.Garlenor.DTO.Actuator.FileType;
 
 namespace Symelor.Garlenor.FileHandler.Converter.Json
 {

@@ -1,4 +1,3 @@
-using Symelor.Garlenor.DTO.MobileAccess;
 using System;
 using System.Collections.Generic;
 

@@ -15,7 +15,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json.Domain.MediaFile
         /// The default structure type here is Legic, not a classic type; files without
         /// structureType read back as Legic.
         /// </summary>
-        private TxpDataStructureType _StrutureType = TxpDataStructureType.Legic;
+        private TxpDataStructureType _StrutureType = TxpDataStructureType.Classic;
         /// <summary>
         /// Starts as an empty list, so the getter is non-null until a null is assigned.
         /// </summary>
