@@ -32,7 +32,7 @@ namespace Symelor.Est.Configuration.Application
          try
          {
             // Resolved beside the executable, not the working directory.
-            string path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + @"\AppConfiguration.xml";
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppConfiguration.xml");
             if (File.Exists(path))
             {
                XmlDocument xmlDoc = new XmlDocument();

@@ -65,7 +65,7 @@ namespace Symelor.Garlenor.LegicAdvant2000
                 }
             }
 
-            return result.ToByteArrayBigEndian();
+            return ((ushort)result).ToByteArrayBigEndian();
         }
 
         public static IFrame Wrap(IFrame rawFrame)

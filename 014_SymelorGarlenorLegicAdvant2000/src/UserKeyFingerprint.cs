@@ -5,7 +5,7 @@ namespace Symelor.Garlenor.LegicAdvant2000
 {
     public class UserKeyFingerprint
     {
-        public LegicSecuritySettings.KeyOption KeyOption { get; set; }
+        public DTO.MediaApplications.Data.LegicSecuritySettings.KeyOption KeyOption { get; set; }
 
         public List<byte> Fingerprint { get; set; }
     }

@@ -111,9 +111,9 @@ namespace Symelor.Shared.Components.TaskPerformer
         {
             try
             {
-                // The file is looked up beside the main module of the process. When another
-                // program hosts this code, that is the host's folder.
-                string configFile = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + @"\AppConfiguration.xml";
+                // The file is looked up in the application's base folder, beside the program. When
+                // another program hosts this code, that is the host's folder.
+                string configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppConfiguration.xml");
 
                 // If the file is missing, or anything below throws, Tasks and TaskGroups stay
                 // empty and no error is reported.

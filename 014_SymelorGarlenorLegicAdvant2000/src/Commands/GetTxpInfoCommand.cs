@@ -7,7 +7,6 @@ using Enumerations = Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.Common.Timing;
 using Symelor.Garlenor.DTO;
-using Symelor.Garlenor.Common.ExtensionMethods;
 
 namespace Symelor.Garlenor.LegicAdvant2000.Commands
 {

@@ -5,13 +5,13 @@ using Symelor.Shared.Communication.BatchProcessing;
 
 namespace Symelor.Garlenor.LegicAdvant2000.Commands
 {
-    public sealed class SearchTxpCommand : LegicAdvant2000Command<List<Transponder>>
+    public sealed class SearchTxpCommand : LegicAdvant2000Command<List<SearchedTransponder>>
     {
         /// <summary>
         /// Shared across all instances and overwritten on every successful search, so the last
         /// search wins.
         /// </summary>
-        public static List<Transponder> LastSearchedTransponders { get; set; }
+        public static List<SearchedTransponder> LastSearchedTransponders { get; set; }
 
         public SearchTxpCommand()
         {
@@ -33,14 +33,14 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
             // A nonzero state byte keeps the command waiting instead of ending it.
             if (this.IsFrameForThisCommand(receivedFrame) && receivedFrame.FrameData[1] == 0)
             {
-                this.Result = new List<Transponder>();
+                this.Result = new List<SearchedTransponder>();
 
                 var numberTransponders = receivedFrame.FrameData[2];
                 var currentOffset = 3;
 
                 for (int txpCounter = 0; txpCounter < numberTransponders; txpCounter++)
                 {
-                    Transponder t = new Transponder();
+                    SearchedTransponder t = new SearchedTransponder();
 
                     // Each entry is RF standard, UID length, then the UID; with a 7-byte UID the
                     // next entry starts 9 bytes later.
@@ -71,7 +71,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
         {
             if (LastSearchedTransponders != null)
             {
-                Transponder t = LastSearchedTransponders.FirstOrDefault(txp => txp.UID.Equals(uid));
+                SearchedTransponder t = LastSearchedTransponders.FirstOrDefault(txp => txp.UID.Equals(uid));
                 if (t != null)
                 {
                     return t.TxpRfStandard;

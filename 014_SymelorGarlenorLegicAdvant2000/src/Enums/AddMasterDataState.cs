@@ -1,5 +1,3 @@
-using Symelor.Shared.ResourceManagement;
-
 namespace Symelor.Garlenor.LegicAdvant2000.Enums
 {
    /// <summary>
@@ -12,6 +10,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Enums
       MasterDataRecordAlreadyExisting = 0x02,
       CommunicationLost = 0x40,
       UnknownSegmentType = 0x50,
-      WrongSegmentType = 0x68
+      WrongSegmentType = 0x68,
+      OK = Ok,
+      MasterDataPresent = MasterDataRecordAlreadyExisting
    }
 }

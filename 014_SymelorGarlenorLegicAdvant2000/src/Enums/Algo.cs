@@ -1,5 +1,4 @@
 using System;
-using Symelor.Shared.ResourceManagement;
 
 namespace Symelor.Garlenor.LegicAdvant2000.Enums
 {

@@ -10,4 +10,5 @@ public enum Baudrate : byte
   Bps38400 = 0x02,
   Bps57600 = 0x03,
   Bps115200 = 0x04,
+  Baud115200 = Bps115200,
 }

@@ -11,4 +11,5 @@ public enum FileSystemVersion : byte
   MIM_IMS = 0x11,
   ATC = 0x20,
   ATC_AFS = 0x21,
+  Undefined = MIM_AM_IM,
 }

@@ -10,4 +10,6 @@ public enum GetParameterState : byte
   InvalidIndex = 0x01,
   InvalidObject = 0x02,
   ObjectReadonly = 0x03,
+  Okay = Ok,
+  OkReadable = Ok,
 }

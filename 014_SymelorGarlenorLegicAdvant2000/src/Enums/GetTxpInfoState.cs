@@ -7,4 +7,6 @@ public enum GetTxpInfoState : byte
 {
   Ok = 0x00,
   CommunicationLost = 0x40,
+  Okay = Ok,
+  KeylockActive = 0x01,
 }

@@ -8,4 +8,8 @@ public enum InfoType : byte
   TxpInfo = 0x01,
   FsInfo = 0x02,
   SInfo = 0x03,
+  FsInformation = FsInfo,
+  SegmentInfo = SInfo,
+  SegmentInformation = SInfo,
+  Basic_FD = SInfo,
 }

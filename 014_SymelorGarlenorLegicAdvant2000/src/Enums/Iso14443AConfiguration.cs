@@ -9,5 +9,6 @@ namespace Symelor.Garlenor.LegicAdvant2000.Enums;
 public enum Iso14443AConfiguration : byte
 {
   AntiCollisionOn = 0x20,
+  AmplitudeModulation28ppU = 0x10,
   Enable = 0x80,
 }

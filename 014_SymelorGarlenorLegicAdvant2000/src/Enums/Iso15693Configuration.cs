@@ -12,6 +12,7 @@ public enum Iso15693Configuration : byte
   SingleSubcarrier = 0x02,
   ModulationFull = 0x04,
   DataCodingMode256 = 0x08,
+  AmplitudeModulation28ppU = 0x10,
   AntiCollisionOn1 = 0x20,
   AntiCollisionOn2 = 0x40,
   Enable = 0x80,

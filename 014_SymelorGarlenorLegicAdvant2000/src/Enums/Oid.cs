@@ -26,4 +26,8 @@ public enum Oid : byte
   UserKeys = 0x41,
   RtcDateTime = 0x50,
   RtcAlarm = 0x51,
+  ParameterReader = SystemInfo,
+  Legic_OS_Version = SystemInfo,
+  SerialNumber = SystemInfo,
+  User = UserKeys,
 }

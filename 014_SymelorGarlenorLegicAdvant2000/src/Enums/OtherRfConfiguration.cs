@@ -8,5 +8,6 @@ namespace Symelor.Garlenor.LegicAdvant2000.Enums;
 [Flags]
 public enum OtherRfConfiguration : byte
 {
+  None = 0x00,
   Enable = 0x80,
 }

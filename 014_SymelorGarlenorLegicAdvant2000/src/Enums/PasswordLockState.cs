@@ -7,4 +7,6 @@ public enum PasswordLockState : byte
 {
   Locked = 0x00,
   NoPasswordSet = 0x01,
+  Disabled = Locked,
+  Enabled = NoPasswordSet,
 }

@@ -8,4 +8,7 @@ public enum PasswordState : byte
   PasswordRemoved = 0x00,
   PasswordSet = 0x01,
   PasswordAlreadySetNotOverwrite = 0x02,
+  Initialized = PasswordRemoved,
+  Uninitialized = PasswordSet,
+  Disabled = PasswordAlreadySetNotOverwrite,
 }

@@ -8,4 +8,7 @@ public enum PasswordUnlockState : byte
   Unlocked = 0x00,
   PasswordNotSet = 0x01,
   AlreadyUnlocked = 0x02,
+  ValidPassword = Unlocked,
+  InvalidPassword = PasswordNotSet,
+  TemporarilyBlocked = AlreadyUnlocked,
 }

@@ -15,4 +15,7 @@ public enum SegmentState : byte
   AuthorisationMissing = 0x61,
   WrongSegmentType = 0x68,
   SegmentNotFound = 0x70,
+  Okay = Ok,
+  OkReadEnabled = Ok,
+  Valid = Ok,
 }

@@ -8,4 +8,6 @@ public enum SelectUserKeyState : byte
   Ok = 0x00,
   InvalidUserKey = 0x01,
   WrongCommand = 0x23,
+  OK = Ok,
+  UserKeyAvailable = Ok,
 }

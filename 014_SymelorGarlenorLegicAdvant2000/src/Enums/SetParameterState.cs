@@ -11,4 +11,6 @@ public enum SetParameterState : byte
   InvalidObject = 0x03,
   WrongObject = 0x04,
   ObjectReadonly = 0x05,
+  OK = Ok,
+  Successfully = Ok,
 }

@@ -13,4 +13,6 @@ public enum SmState : byte
   AnswerFromReset = 0xF0,
   SysReceiveError = 0x13,
   SmLocked = 0x4B,
+  Ok = SysOk,
+  Idle = SysOk,
 }

@@ -7,4 +7,7 @@ public enum StorageMode : byte
 {
   PermanentTemporaryWrite = 0x00,
   TemporaryWrite = 0x01,
+  Eeprom = PermanentTemporaryWrite,
+  Fixed = PermanentTemporaryWrite,
+  Indexed = PermanentTemporaryWrite,
 }

@@ -12,4 +12,7 @@ public enum TxpState : byte
   ModeNotSupported = 0x04,
   UnknownSegmentType = 0x50,
   CorruptMedia = 0x51,
+  Okay = Ok,
+  Available = Ok,
+  SelectedTxpContactless = Ok,
 }

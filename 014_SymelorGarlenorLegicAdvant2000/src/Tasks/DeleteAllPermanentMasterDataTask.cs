@@ -27,7 +27,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                     return AnalyzeFeedback.TaskCompleted;
                 }
 
-                if (deleteMasterDataCommand.Result is MasterRecordNumber.Okay)
+                if (deleteMasterDataCommand.Result is Enums.DeleteMasterDataState.Ok)
                 {
                     // Only record 30 ends the task successfully; earlier records wait for the next
                     // queued delete.

@@ -110,7 +110,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                     return AnalyzeFeedback.StopWithFailure;
                 }
 
-                if (removeSegmentCommand.Result == FcState.Ok)
+                if (removeSegmentCommand.Result == SegmentState.Ok)
                 {
                     // After the last segment the outcome depends on whether any earlier segment
                     // failed.

@@ -16,7 +16,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 	{
 		private bool _CanFinish = false;
 		private bool _LaunchingStarted = false;
-		private List<Transponder> _Transponders;
+		private List<SearchedTransponder> _Transponders;
 		private int _TransponderIndex;
 
 		public event EventHandler<LaunchingEventArgs> Launching;

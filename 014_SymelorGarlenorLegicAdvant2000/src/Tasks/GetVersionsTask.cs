@@ -39,12 +39,12 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                         if (result.GetParameterState == GetParameterState.OkReadable ||
                             result.GetParameterState == GetParameterState.ObjectReadonly)
                         {
-                            TaskResultValue = new Enums.SystemVersions();
+                            TaskResultValue = new SystemVersions();
                             // Each version is four BCD bytes at fixed offsets 8, 12 and 17, so
                             // Data must hold at least 21 bytes or GetRange throws.
-                            TaskResultValue.SoftwareVersion = new DTO.BcdNumber(result.Data.GetRange(8, 4));
-                            TaskResultValue.HardwareVersion = new DTO.BcdNumber(result.Data.GetRange(12, 4));
-                            TaskResultValue.BootloaderVersion = new DTO.BcdNumber(result.Data.GetRange(17, 4));
+                            TaskResultValue.SoftwareVersion = new BcdNumber(result.Data.GetRange(8, 4));
+                            TaskResultValue.HardwareVersion = new BcdNumber(result.Data.GetRange(12, 4));
+                            TaskResultValue.BootloaderVersion = new BcdNumber(result.Data.GetRange(17, 4));
                             return AnalyzeFeedback.FinishedSuccessful;
                         }
                     }

@@ -16,6 +16,12 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
     /// </summary>
     public class ReadTask : Task<List<Byte>>
     {
+        /// <summary>
+        /// Stamp length (prime) that callers put into a segment search whose stamp length they do
+        /// not take from the search string.
+        /// </summary>
+        public const Int32 SearchSegmentLength = 0;
+
         public TxpRfStandard TxpRfStandard { get; private set; }
         public UID UID { get; private set; }
         public Int32 SearchNumber { get; private set; }
@@ -37,7 +43,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
         /// chunk. The cast to UInt16 wraps silently above 65535.
         /// </summary>
         private UInt16 CurrentAdrHighLowWithOffset => (UInt16)(AdrHighLow + CurrentAdrHighLow);
-        private UInt16 CurrentDataLengthWithoutOffset => (UInt16)((_TotalSegmentLength - AdrHighLow - CurrentAdrHighLowWithOffset) < 200 ? _TotalSegmentLength - AdrHighLow - CurrentAdrHighLowWithOffset : 200);
+        private UInt16 CurrentDataLengthWithoutOffset => (UInt16)((_TotalSegmentLength - CurrentAdrHighLowWithOffset) < 200 ? _TotalSegmentLength - CurrentAdrHighLowWithOffset : 200);
         /// <summary>
         /// _CurrentReadCommand is 1-based, so chunk 1 starts at 0, chunk 2 at 200 and chunk 3 at
         /// 400.
@@ -162,9 +168,9 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                     {
                         _TotalSegmentLength -= 1;
                     }
-                    // Number of 200-byte chunks, rounded up. For example, 450 bytes gives 2.25,
-                    // which becomes 3 reads of 200, 200 and 50 bytes.
-                    Double amountOfReadCommands = (double)_TotalSegmentLength / 200;
+                    // Number of 200-byte chunks after the offset, rounded up. For example, 450
+                    // bytes from offset 0 give 2.25, which becomes 3 reads of 200, 200 and 50 bytes.
+                    Double amountOfReadCommands = (double)(_TotalSegmentLength - AdrHighLow) / 200;
                     Int32 amountWhole = (Int32)amountOfReadCommands;
                     _AmountOfReadCommands = amountOfReadCommands > amountWhole ?
                         (Int32)(amountOfReadCommands + 1) :
@@ -196,7 +202,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                 {
                     return AnalyzeFeedback.Error;
                 }
-                else if (command.Result == Status.Ok)
+                else if (command.Result == SelectUserKeyState.Ok)
                 {
                     // Reading starts only when the key command returns Status.Ok. Any other result
                     // ends the task.

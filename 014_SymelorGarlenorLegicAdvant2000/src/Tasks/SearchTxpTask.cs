@@ -10,7 +10,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
     /// Searches for cards in the field and returns them with the first ISO 14443A card, if any,
     /// moved to the front.
     /// </summary>
-    public class SearchTxpTask : Task<List<Transponder>>
+    public class SearchTxpTask : Task<List<SearchedTransponder>>
     {
         public SearchTxpTask()
         {

@@ -465,7 +465,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 
                 // The segment search is queued only when the transponder reports state SReady. Any
                 // other state ends the task.
-                if (SelectTxpCommand.Result.TxpState == TxpStateType.SReady)
+                if (SelectTxpCommand.Result.TxpState == TxpState.Ok)
                 {
                     AddCommand(new SearchSegmentCommand(SearchNumber, SegmentType, StandardSegmentData));
                 }
@@ -513,7 +513,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 
                 // Writing starts only when the key selection returns NoError. Any error flag ends
                 // the task with nothing written.
-                if (SelectUserKeyCommand.Result == ErrorFlagsType.NoError)
+                if (SelectUserKeyCommand.Result == SelectUserKeyState.Ok)
                 {
                     AddWriteCommand();
                 }

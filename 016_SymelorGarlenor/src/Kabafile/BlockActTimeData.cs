@@ -193,7 +193,7 @@ namespace Symelor.Garlenor.Kabafile {
                 int dataIndex = 0;
 
                 // Block Start Tag
-                SystemLib.UShortToArray(data, ref dataIndex, _BlockStartTag);
+                SystemLib.UShortToArray(data, ref dataIndex, _BlockElementList.Tag);
                 // Block length
                 SystemLib.UShortToArray(data, ref dataIndex, (ushort)(blockLength));
 
@@ -210,7 +210,7 @@ namespace Symelor.Garlenor.Kabafile {
                 }
 
                 // Block End Tag
-                SystemLib.UShortToArray(data, ref dataIndex, _BlockStartTag);
+                SystemLib.UShortToArray(data, ref dataIndex, _BlockElementList.Tag);
 
 
                 // The hash is taken from the finished bytes, so it changes whenever any encoded

@@ -3,7 +3,7 @@
 using System;
 using Symelor.Shared.Common.Timing;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Media;
+using static Symelor.Garlenor.Kabafile.Domain.Media;
 using Symelor.Garlenor.SmartCom.Control;
 #endregion
 

@@ -1,6 +1,6 @@
 using System;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Security;
@@ -237,7 +237,7 @@ namespace Symelor.Garlenor.Kabafile
                 _Salt = ErZeQuattro.GenerateSalt();
             }
             this._BlockElementList.InsertUnique(new BlockElement((ushort)BlockTag.LIB_CARD_SALT_3, _Salt), 0);   //Tag am Anfang
-            ErZeQuattro ez = new ErZeQuattro(ErZeQuattro.GetKey(ErZeQuattro.GetDefaultPhrase(), this._Salt));
+            ErZeQuattro ez = new ErZeQuattro(ErZeQuattro.GetKey(ErZeQuattro.GetDefaultPhrase(), _Salt));
             byte[] crypted = ez.Crypt(this._LoginMaster.LoginMasterFileArray);
             this._BlockElementList.AddUnique(new BlockElement((ushort)BlockTag.LIB_CARD, crypted));
         }

@@ -184,7 +184,7 @@ namespace Symelor.Garlenor.Kabafile
                         {
                             b.GetVal(ref value);
                             this.Spc = this._Spc;
-                            ErZeQuattro ezq = new ErZeQuattro(ErZeQuattro.GetKey(ErZeQuattro.GetDefaultPhrase(), this._Salt));
+                            ErZeQuattro ezq = new ErZeQuattro(ErZeQuattro.GetKey(ErZeQuattro.GetDefaultPhrase(), _Salt));
                             byte[] decryptedData = ezq.Crypt(value);
                             count = 0;
                             this._Spc = SystemLib.ArrayToUInt(decryptedData, ref count);

@@ -1,6 +1,6 @@
 using System;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 namespace Symelor.Garlenor.Kabafile
 {

@@ -5,9 +5,11 @@ namespace Symelor.Garlenor.Kabafile
     using System.Reflection;
 
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.DTO;
     using Symelor.Garlenor.DTO.Actuator;
+    using FileStatus = Symelor.Garlenor.Kabafile.Domain.FileStatus;
+    using Media = Symelor.Garlenor.Kabafile.Domain.Media;
     using Symelor.Garlenor.SmartCom.Control;
 
     using Symelor.Shared.Diagnostics;
@@ -209,9 +211,9 @@ namespace Symelor.Garlenor.Kabafile
             {
                 // traceback type
                 case 0x10A: 
-                    // The new traceback block replaces the field but is not added to _Blocks, and
-                    // the block created in the constructor stays in that list.
+                    this._Blocks.Remove(this._TracebackSettings);
                     this._TracebackSettings = new BlockActTraceback(data, Media.MediaTechnology.None);
+                    this._Blocks.Add(this._TracebackSettings);
                     break;
 
                 // status

@@ -4,10 +4,11 @@ namespace Symelor.Garlenor.Kabafile
     using System.Collections.Generic;
 
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.SmartCom.Control;
     using Symelor.Garlenor.DTO;
     using Symelor.Garlenor.DTO.Actuator;
+    using Media = Symelor.Garlenor.Kabafile.Domain.Media;
 
     /// <summary>
     /// Shared base for the Elolegic and Elostar configs; derived constructors must create and

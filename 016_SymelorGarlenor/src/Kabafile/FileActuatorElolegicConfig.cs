@@ -3,11 +3,11 @@ namespace Symelor.Garlenor.Kabafile
     using System;
 
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.DTO.Actuator;
     using Symelor.Garlenor.SmartCom.Control;
 
-    [ActuatorFileMapping(FileType.ActuatorElolegicConfig)]
+    [ActuatorFileMapping(DTO.Actuator.FileType.ActEloConfig)]
     public sealed class FileActuatorElolegicConfig : FileActuatorEloConfig
     {
         /// <summary>

@@ -4,7 +4,7 @@ namespace Symelor.Garlenor.Kabafile
 
     using Symelor.Garlenor.Kabafile.Domain;
 
-    [ActuatorFileMapping(FileType.ActuatorElolegicTraceback)]
+    [ActuatorFileMapping(DTO.Actuator.FileType.ActEloTraceback)]
     public sealed class FileActuatorElolegicTraceback : FileActuatorTraceback
     {
         /// <summary>

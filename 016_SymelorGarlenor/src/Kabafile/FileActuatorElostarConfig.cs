@@ -1,11 +1,11 @@
 namespace Symelor.Garlenor.Kabafile
 {
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.DTO.Actuator;
     using Symelor.Garlenor.SmartCom.Control;
 
-    [ActuatorFileMapping(FileType.ActuatorElostarConfig)]
+    [ActuatorFileMapping(DTO.Actuator.FileType.ActEstConfig)]
     public sealed class FileActuatorElostarConfig : FileActuatorEloConfig
     {
         /// <summary>

@@ -1,7 +1,7 @@
 namespace Symelor.Garlenor.Kabafile
 {
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
     /// <summary>
     /// Elostar summary file; the type-taking constructor lets other summary file types reuse this

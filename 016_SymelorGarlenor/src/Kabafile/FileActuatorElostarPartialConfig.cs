@@ -11,11 +11,8 @@ namespace Symelor.Garlenor.Kabafile
         {
         }
 
-        /// <summary>
-        /// This Elostar class passes the same ELO_PARTIAL file type as the Elolegic partial config.
-        /// </summary>
         internal FileActuatorElostarPartialConfig(DeviceId deviceId, int version)
-            : base(deviceId, version, Domain.Definitions.enumFILETYPE.FT_FILETYPE_ACT_ELO_PARTIAL)
+            : base(deviceId, version, Domain.Definitions.enumFILETYPE.FT_FILETYPE_ACT_EST_PARTIAL)
         {
         } 
 

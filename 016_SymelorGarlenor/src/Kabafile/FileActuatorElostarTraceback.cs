@@ -2,9 +2,9 @@ namespace Symelor.Garlenor.Kabafile
 {
     using Symelor.Garlenor.DTO.Actuator;
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
-    [ActuatorFileMapping(FileType.ActuatorElostarTraceback)]
+    [ActuatorFileMapping(DTO.Actuator.FileType.ActEstTraceback)]
     public sealed class FileActuatorElostarTraceback : FileActuatorTraceback
     {
         /// <summary>

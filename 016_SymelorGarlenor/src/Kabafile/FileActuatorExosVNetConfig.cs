@@ -3,11 +3,11 @@ namespace Symelor.Garlenor.Kabafile
     using System;
 
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.DTO.Actuator;
     using Symelor.Garlenor.SmartCom.Control;
 
-    [ActuatorFileMapping(FileType.ActuatorExosVNetConfig)]
+    [ActuatorFileMapping(DTO.Actuator.FileType.ActExosVnConfig)]
     public sealed class FileActuatorExosVNetConfig : FileActuatorConfig
     {
         public enum ValidationModes

@@ -3,7 +3,7 @@ namespace Symelor.Garlenor.Kabafile
     using System;
 
     using Symelor.Garlenor.Kabafile.Domain;
-    using Symelor.Garlenor.Kabafile.Domain.Definitions;
+    using static Symelor.Garlenor.Kabafile.Domain.Definitions;
     using Symelor.Garlenor.SmartCom.Control;
 
     /// <summary>

@@ -1,6 +1,5 @@
-using Symelor.Garlenor.SmartCom.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 namespace Symelor.Garlenor.Kabafile
 {

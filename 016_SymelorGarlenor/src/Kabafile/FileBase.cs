@@ -5,7 +5,7 @@ using Symelor.Shared.Common.Extensions;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 namespace Symelor.Garlenor.Kabafile
 {
@@ -114,7 +114,7 @@ namespace Symelor.Garlenor.Kabafile
                 
                 foreach (byte salt in this._Header.Salt)
                 {
-                    saltString += salt.ToString("X");
+                    saltString += salt.ToString("X2");
                 }
                 return saltString; 
             }
@@ -179,7 +179,7 @@ namespace Symelor.Garlenor.Kabafile
             get { return this._Header.FileProtection; }
             set
             {
-                if (value == enumFILE_PROTECTION.FT_FILE_ACCESS_NONE)
+                if (value == enumFILE_PROTECTION.FT_FILE_ACCESS_RW)
                 {
                     this.VirtualMaster = enumVIRTUAL_MASTER.FT_VIRTUAL_MASTER_NONE; 
                 }

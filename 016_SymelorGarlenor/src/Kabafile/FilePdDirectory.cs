@@ -1,8 +1,7 @@
 using System;
 using System.IO;
 using Symelor.Garlenor.Kabafile;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
-using Symelor.Garlenor.Kabafile.Domain.PD;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.Kabafile.Domain;
 

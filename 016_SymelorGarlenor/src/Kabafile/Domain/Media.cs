@@ -331,6 +331,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             /// may not exist, reserved here for extension (implementation of emulating interface)
             /// </summary>
             Unkown  = 0x01,
+            Unknown = Unkown,
             /// <summary>
             /// code 1
             /// </summary>
@@ -371,6 +372,8 @@ namespace Symelor.Garlenor.Kabafile.Domain
             /// The unkown technology
             /// </summary>
             Unkown = 0x00,
+            Unknown = Unkown,
+            None = Unkown,
 
             /// <summary>
             /// Elostar Technology

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 namespace Symelor.Garlenor.Kabafile.Viewer
 {
@@ -371,7 +371,7 @@ namespace Symelor.Garlenor.Kabafile.Viewer
 
 			AddTitle("Time information");
 			AddSubTitle("Time Profiles");
-			foreach (var timeProfile in fileToInterpret.TimeProfileList)
+			foreach (TimeProfile timeProfile in fileToInterpret.TimeProfileList)
 			{
 				AddEntry("Index ", timeProfile.Index.ToString());
 				foreach (TimeWindow timeWindow in timeProfile.TimeWindowList)
@@ -718,14 +718,14 @@ namespace Symelor.Garlenor.Kabafile.Viewer
 			}
 
 			AddSubTitle(@"Validation Durations");
-			foreach (var validationDuration in fileToInterpret.ValidationDurations)
+			foreach (ValidationDuration validationDuration in fileToInterpret.ValidationDurations)
 			{
 				AddEntry(validationDuration.Index.ToString(), validationDuration.Duration.ToString());
 			}
 
 			AddSubTitle(" ");
 			AddTitle("Door Groups");
-			foreach (var doorGroup in fileToInterpret.DoorGroups)
+			foreach (DoorGroup doorGroup in fileToInterpret.DoorGroups)
 			{
 				// A door group without a time profile is shown as "always", with index 0.
 				if (doorGroup.TimeProfile != null)

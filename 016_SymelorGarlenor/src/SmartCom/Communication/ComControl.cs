@@ -93,7 +93,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
         /// Creates exactly two channels, 0 and 1, on first use. Any other index throws
         /// IndexOutOfRange. Creation is not locked.
         /// </summary>
-        internal static ComControl GetInstance(int instance)
+        internal static ComControl GetInstance(int instance = 0)
         {
             if (_This == null)
             {

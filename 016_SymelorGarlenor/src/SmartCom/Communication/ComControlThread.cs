@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Symelor.Garlenor.SmartCom.Control;
-using Symelor.Garlenor.SmartCom.Exception;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Jobs;
 

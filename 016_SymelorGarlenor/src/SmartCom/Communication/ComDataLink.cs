@@ -519,7 +519,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 		/// <param name="frame"></param>
 		private void HandleLayer2Frame(HighLevelFrame frame)
 		{
-			byte[] FrameData = frame.GetBinaryFrame();
+			byte[] FrameData = frame.GetUnescapedBinaryFrame(false);
 			int Index = HighLevelFrame.LengthOfHeader;
 			byte Command = SystemLib.ArrayToByte(FrameData, ref Index);
 
@@ -822,7 +822,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 				FireDataLinkEventReceived(Signal.GetSignalCommand(frame), frame.GetUnescapedBinaryFrame(false));
 			}
             // Response to information request
-            else if (frame._TypeField == (byte)HighLevelFrame.FrameType.Legic)
+            else if (frame._TypeField == (byte)HighLevelFrame.typeDescriptor.LegicCommand)
             {
                 FireLegicResponseReceived(frame);
             }

@@ -4,12 +4,6 @@ using Symelor.Garlenor.SmartCom.Control;
 namespace Symelor.Garlenor.SmartCom.Communication
 {
     /// <summary>
-    /// Handler signature for raw contactless reader responses passed on from the data link.
-    /// </summary>
-    delegate void LegicResponseReceivedDelegate(byte[] data);
-
-
-    /// <summary>
     /// Summary description for Legic.
     /// </summary>
     internal class ComLegic
@@ -46,7 +40,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
         /// <summary>
         /// Get a reference to the instance with the given number
         /// </summary>
-        internal static ComLegic GetInstance(int instance)
+        internal static ComLegic GetInstance(int instance = 0)
         {
             // Both instances are created together on first call; this check has no lock, so the
             // first call from two threads at once could build two arrays.

@@ -15,6 +15,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
         public enum SignalState : int
         {
             Unhandled = 0,
+            Waiting = Unhandled,
             Pending = 1,
             Executed = 2
         }
@@ -125,6 +126,24 @@ namespace Symelor.Garlenor.SmartCom.Communication
             ImportDbError = 0x2008,
             ImportUserAborted = 0x2009,
             ImportTracebackNotFound = 0x200A,
+            ImportOldElostarNotAvailable = 0x200B,
+            ImportPartialStructuresNotSupported = 0x200C,
+            ImportElolegicNotAvailable = 0x200D,
+
+            // Names of the import results as the import job reads them
+            StatusNoCfCardInserted = NoCfCard,
+            StatusWrongCfCardInserted = InvalidCfCard,
+            StatusBusy = ImportBusy,
+            StatusRemoteLoginFailed = ImportLoginFailed,
+            StatusIncompatibleHardware = ImportInvalidDeviceId,
+            StatusRemoteCommunicationError = ImportCommunicationError,
+            StatusRemoteFileIoError = ImportFileError,
+            StatusRemoteFileCorrupt = ImportDbError,
+            StatusCanceled = ImportUserAborted,
+            StatusRemoteDataNotFound = ImportTracebackNotFound,
+            StatusOldElostarNotAvailable = ImportOldElostarNotAvailable,
+            StatusPartialStructuresNotSupported = ImportPartialStructuresNotSupported,
+            StatusElolegicNotAvailable = ImportElolegicNotAvailable,
         }
         #endregion
 

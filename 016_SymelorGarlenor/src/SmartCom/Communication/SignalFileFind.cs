@@ -1,7 +1,7 @@
 using System;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Control;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.Kabafile.Domain;
 
 namespace Symelor.Garlenor.SmartCom.Communication

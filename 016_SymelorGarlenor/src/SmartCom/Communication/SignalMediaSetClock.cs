@@ -2,8 +2,6 @@ using System;
 using System.Security.Cryptography;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.SmartCom.Security;
-using Symelor.Shared.Diagnostics.Log;
-using Symelor.GARLENOR.Logging;
 
 namespace Symelor.Garlenor.SmartCom.Communication
 {

@@ -1,10 +1,5 @@
 using System;
 
-using Symelor.Shared.Drivers.SymelorModbusClient;
-using Symelor.Shared.Diagnostics.Log;
-using Symelor.Shared.Drivers.SymelorModbusClient;
-using Symelor.GARLENOR.Logging;
-using Symelor.Garlenor.SmartCom.Drivers.PCC;
 using Symelor.Garlenor.SmartCom.Control;
 
 namespace Symelor.Garlenor.SmartCom.Communication

@@ -7,7 +7,6 @@ using Symelor.Shared.Diagnostics;
 using System.Reflection;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Symelor.Shared.Drivers.SerialChannel;
 
 namespace Symelor.Garlenor.SmartCom.Control
 {

@@ -14,12 +14,14 @@ using Symelor.Garlenor.DTO.Validation;
 using Symelor.Garlenor.FileHandler;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Jobs;
 using Symelor.Shared.Diagnostics;
 using FileStatus = Symelor.Garlenor.DTO.Actuator.FileStatus;
 using FileType = Symelor.Garlenor.DTO.Actuator.FileType;
+using DaylightSavingTimeRule = Symelor.Garlenor.DTO.Timing.DaylightSavingTimeRule;
+using TimeZoneData = Symelor.Garlenor.DTO.Timing.TimeZoneData;
 
 namespace Symelor.Garlenor.SmartCom.Controller
 {
@@ -634,7 +636,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
             // The job addresses the actuator by key plan, file name and the programming master
             // (type, UID and file type) that has to log in. The UID is passed through its string
             // form.
-            return new Task(context, new JobRemoteExport(vProgrammerFile.KeyPlanName, new ActuatorName(vProgrammerFile.Name), new Media(vProgrammerFile.ProgrammingMasterType, new Uid(vProgrammerFile.ProgrammingMasterUid.ValueAsString), vProgrammerFile.FileType)), "Export");
+            return new Task(context, new JobRemoteExport(vProgrammerFile.KeyPlanName, new ActuatorName(vProgrammerFile.Name), new Kabafile.Domain.Media(vProgrammerFile.ProgrammingMasterType, new Uid(vProgrammerFile.ProgrammingMasterUid.ValueAsString), (enumFILETYPE)vProgrammerFile.FileType)), "Export");
         }
 
         /// <summary>
@@ -930,7 +932,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                 {
                     Name = vTimeZoneName == "" ? null : vTimeZoneName,
                     Id = vCurrentTimeZoneIndex,
-                    DaylightSavingTimeOffset = (int)vDstOffset,
+                    DaylightSavingTimeOffset = (short)vDstOffset,
                     DaylightSavingTimeType = vDstType,
                     DaylightSavingTimeRuleStart = vDstType == DaylightSavingTimeType.None ? null :
                         new DaylightSavingTimeRule
@@ -1526,7 +1528,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                             var vIndex = 0;
                             foreach (PdTracebackEntry vItem in vTracebackElostar.Traceback)
                             {
-                                if (vItem.CausingMedia.MediaType == Media.MediaTypes.UserWhithoutSymelorCode)
+                                if (vItem.CausingMedia.MediaType == Kabafile.Domain.Media.MediaTypes.UserWhithoutSymelorCode)
                                 {
                                     vTraceback.Entries[vIndex].Source = ActuatorTracebackSource.UserMediaClassicWithoutEncryption;
                                 }
@@ -2204,7 +2206,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                 FileKind = ProgrammerFileKind.ActuatorConfigurationFile,
                 FileType = (FileType)(byte)pdFileInfo.FileType,
                 Modified = pdFileInfo.Changed,
-                FileProtection = pdFileInfo.FileProtection == enumFILE_PROTECTION.FT_FILE_PROT_FALSE ? FileProtection.NotProtected : FileProtection.ProtectedByDigitalSignature,
+                FileProtection = pdFileInfo.FileProtection == enumFILE_PROTECTION.FT_FILE_ACCESS_RW ? FileProtection.NotProtected : FileProtection.ProtectedByDigitalSignature,
                 KeyPlanName = pdFileInfo.Keyplan,
                 ProgrammingMasterUid = new UID(pdFileInfo.LoginMaster.UidString),
                 ProgrammingMasterType = pdFileInfo.LoginMasterType,
@@ -2379,10 +2381,10 @@ namespace Symelor.Garlenor.SmartCom.Controller
         /// </summary>
         /// <param name="media">The media.</param>
         /// <returns></returns>
-        public static ActuatorLoginMaster ToActuatorLoginMaster(Media media)
+        public static ActuatorLoginMaster ToActuatorLoginMaster(Kabafile.Domain.Media media)
         {
             // A null media gives null. Otherwise the UID is rebuilt from its string form.
-            return media == null ? null : new ActuatorLoginMaster(media.MediaType, new UID(media.UidString), media.Technology);
+            return media == null ? null : new ActuatorLoginMaster((MediaTypeV3)media.MediaType, new UID(media.UidString), (MediaTechnologyV3)media.Technology);
         }
 
         #endregion

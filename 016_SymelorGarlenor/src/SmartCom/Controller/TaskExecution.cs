@@ -65,9 +65,9 @@ namespace Symelor.Garlenor.SmartCom.Controller
             new TaskExecution<TContext, TExecutedEventArgs, TExecutingEventArgs>(taskRunner, function, context, executedHandler, executingHandler, doRunAsync, doDisposeWhenFinished);
         }
         
-        public System.Threading.Tasks.Task CreateTask()
+        public Task CreateTask()
         {
-            System.Threading.Tasks.Task task = null;
+            Task task = null;
             TExecutedEventArgs executedEventArgs = default(TExecutedEventArgs);
 
             try
@@ -121,7 +121,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
             }
         }
 
-        public void InvokeExecutedHandler(System.Threading.Tasks.Task task)
+        public void InvokeExecutedHandler(Task task)
         {
             // No result arguments are built when nobody is listening for them.
             if (this._ExecutedHandler != null)

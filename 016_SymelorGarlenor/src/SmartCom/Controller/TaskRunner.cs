@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using Symelor.Shared.Diagnostics;
 using Symelor.Garlenor.SmartCom.Drivers;
-using Symelor.Garlenor.SmartCom.Exceptions;
 using Symelor.Garlenor.SmartCom.Jobs;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.DTO.Programmer.Content;

@@ -61,7 +61,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 
 				// if requested media is null, create a dummy media for backwards compatibility sake
 				if (media1 == null)
-					_RequestedMedia[0] = new Media((Media.MediaTypes)Defs.ST_ANY, new Uid(), Media.MediaTechnology.GEGE);
+					_RequestedMedia[0] = new Media((Media.MediaTypes)Defs.ST_ANY, new Uid(), Media.MediaTechnology.Unknown);
 			}
 
 			

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Symelor.Garlenor.BusinessLogic.GarlenorSegment;
 using Symelor.Garlenor.Common;
 using Symelor.Garlenor.SmartCom.Control;
 using System.Xml.Serialization;
@@ -12,7 +11,7 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 #endregion
 

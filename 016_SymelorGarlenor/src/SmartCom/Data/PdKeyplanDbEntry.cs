@@ -1,11 +1,10 @@
 #region Using defines
 using System;
 using System.IO;
-using Symelor.Garlenor.BusinessLogic.GarlenorSegment;
 using Symelor.Garlenor.Common;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Control;
 #endregion
 namespace Symelor.Garlenor.SmartCom.Data

@@ -17,6 +17,11 @@ namespace Symelor.Garlenor.SmartCom.Drivers
         /// </summary>
         internal const byte delimiter = 126;
         internal const int payloadStartIndex = 4;
+        /// <summary>
+        /// Index of the first payload byte (the layer 2 command) in GetUnescapedBinaryFrame.
+        /// </summary>
+        internal const int LengthOfHeader = payloadStartIndex;
+        internal const int Index_l2_CommandCode = payloadStartIndex;
         #endregion
 
         #region Members
@@ -50,6 +55,11 @@ namespace Symelor.Garlenor.SmartCom.Drivers
             TypeAcknowledgedDataFrameGARLENOR = 66,
             TypeNotAcknowledgedDataFrameGARLENOR = 98,
             TypeNotAcknowledgedEventFrameGARLENOR = 100,
+            LegicCommand = TypeLegicBinaryData,
+            Management = TypeExtendedControlFrame,
+            Signal = TypeAcknowledgedDataFrameGARLENOR,
+            DirectSignal = TypeNotAcknowledgedDataFrameGARLENOR,
+            Event = TypeNotAcknowledgedEventFrameGARLENOR,
         }
 
 
@@ -60,7 +70,10 @@ namespace Symelor.Garlenor.SmartCom.Drivers
             Setup = 0x02,
             Disconnect = 0x03,
             Null = 0x04,
-            NullCounter = 0x05
+            NullCounter = 0x05,
+            Ack = Acknowledge,
+            SmartComSetup = Setup,
+            NC = NullCounter
         }
 
         [Obfuscation(Exclude = true)]

@@ -11,6 +11,7 @@ namespace Symelor.Garlenor.SmartCom.Drivers
 		public enum DeviceType
 		{
             Pd1364,
+            PD1364 = Pd1364,
             BelreTix,
 			Unkown
 		};

@@ -24,7 +24,9 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         {
             Pending,
             Executed,
-            Aborted
+            Aborted,
+            Created = Pending,
+            JobInWork = Pending
         };
 
         /// <summary>
@@ -37,6 +39,9 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             /// The job is not aborted (but is not shure yes).
             /// </summary>
             JobNotAborted,
+            NoAbort = JobNotAborted,
+            NoError = JobNotAborted,
+            NoReason = JobNotAborted,
             /// <summary>
             /// The job was cancelled. When a job is cancelled, the current SubJob is executed and 
             /// the state of the parent job is set to Aborted. A job execution check is not necessary.

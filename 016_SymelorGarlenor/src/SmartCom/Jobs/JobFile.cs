@@ -3,11 +3,11 @@ using System.IO;
 using System.Text;
 using Symelor.Garlenor.SmartCom;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Data;
 
 namespace Symelor.Garlenor.SmartCom.Jobs

@@ -5,7 +5,7 @@ using System.Threading;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.SmartCom.Data;
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using Symelor.Garlenor.Kabafile.Domain;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.SmartCom.Data;
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Control;
 
 

@@ -1,5 +1,5 @@
 using System;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Communication;
 

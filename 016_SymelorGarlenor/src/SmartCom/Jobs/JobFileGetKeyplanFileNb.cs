@@ -1,7 +1,7 @@
 using System;
 using Symelor.Garlenor.SmartCom.Communication;
 using Symelor.Garlenor.SmartCom.Data;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.Kabafile.Domain.Definitions;
+using static Symelor.Garlenor.Kabafile.Domain.Definitions;
 using Symelor.Garlenor.SmartCom.Communication;
 using Symelor.Garlenor.SmartCom.Control;
 using Symelor.Garlenor.SmartCom.Data;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Symelor.Garlenor.Kabafile.Domain;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Shared.Diagnostics;
 

@@ -6,7 +6,7 @@ using Symelor.Garlenor.GarlenorSegment.SegmentData.OksTrbSegment;
 using Symelor.Garlenor.GarlenorSegment.SegmentData.ToggleSegment;
 using Symelor.Garlenor.GarlenorSegment.SegmentManager;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

@@ -1,6 +1,6 @@
 using System;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

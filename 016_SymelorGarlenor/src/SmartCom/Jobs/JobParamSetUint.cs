@@ -1,5 +1,5 @@
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

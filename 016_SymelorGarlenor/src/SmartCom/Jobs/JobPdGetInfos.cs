@@ -6,7 +6,7 @@ using Symelor.Shared.Diagnostics;
 
 using Symelor.Garlenor.SmartCom.Data;
 using Symelor.Garlenor.SmartCom.Communication;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

@@ -2,7 +2,7 @@ using System;
 
 using Symelor.Garlenor.SmartCom.Communication;
 using Symelor.Garlenor.SmartCom.Data;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 
 namespace Symelor.Garlenor.SmartCom.Jobs
 {

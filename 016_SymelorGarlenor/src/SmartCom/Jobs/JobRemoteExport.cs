@@ -5,7 +5,7 @@ using Symelor.Shared.Diagnostics;
 
 using Symelor.Garlenor.SmartCom.Communication;
 using Symelor.Garlenor.Kabafile.Domain;
-using Symelor.Garlenor.SmartCom.Communication.Signal;
+using static Symelor.Garlenor.SmartCom.Communication.Signal;
 using Symelor.Garlenor.SmartCom.Data;
 
 

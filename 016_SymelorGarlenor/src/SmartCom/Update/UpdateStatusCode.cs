@@ -40,7 +40,14 @@ namespace Symelor.Garlenor.SmartCom.Update
         /// <summary>
         /// Connected firmware is too old or too new for update
         /// </summary>
-        IncompatibleFirmware
+        IncompatibleFirmware,
+
+        /// <summary>
+        /// Names of the codes as the update plug-in reads them
+        /// </summary>
+        UpdateSuccessful = Ok,
+        CommunicationError = TimeOut,
+        WrongProgrammerFirmware = IncompatibleFirmware
     }
     #endregion
 }

@@ -1,9 +1,7 @@
 using System;
 using System.IO.Ports;
 using Symelor.Garlenor.Common;
-using Symelor.Garlenor.Common.Security;
 using Symelor.Garlenor.SmartCom;
-using Symelor.Garlenor.SmartCom.Drivers.PCC;
 using Symelor.Garlenor.DTO;
 
 namespace Symelor.Garlenor.SmartCom.Update

@@ -3,7 +3,7 @@ using Symelor.Garlenor.LegicAdvant2000.Enums;
 
 namespace Symelor.Garlenor.LegicAdvant2000
 {
-    public class Transponder
+    public class SearchedTransponder
     {
         public TxpRfStandard TxpRfStandard { get; set; }
 

@@ -1,0 +1,9 @@
+namespace Symelor.Garlenor.LegicAdvant2000
+{
+    /// <summary>
+    /// Marks the answers of the GetTxpInfo command (TxpInfo, FsInfo, SegmentInfo).
+    /// </summary>
+    public interface ITxpInfo
+    {
+    }
+}

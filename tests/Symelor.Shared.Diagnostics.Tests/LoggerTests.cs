@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+namespace Symelor.Shared.Diagnostics.Tests
+{
+    public class LoggerTests
+    {
+        /// <summary>
+        /// A configuration with a text file output and a Warning rule for this namespace: warnings
+        /// and errors (under any of their names) reach the file, infos and debug lines do not.
+        /// </summary>
+        [Fact]
+        public void LoggerWritesWhatItsConfigurationSays()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "LoggerTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var configuration = Path.Combine(folder, "LoggerConfiguration.xml");
+                File.WriteAllText(configuration,
+                    "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LoggerConfiguration>\n  <Settings isOn=\"True\" />\n" +
+                    "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
+                    "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
+
+                // The program reads the file beside its executable once; here it is pointed at
+                // this one and read again.
+                Logger.ConfigurationFullFileName = configuration;
+                var instance = typeof(Logger).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ((Logger)instance).ReloadConfigurationFile();
+                Assert.True(Logger.IsOn);
+
+                var method = MethodBase.GetCurrentMethod();
+                Logger.Log(method, LogLevel.Info, "info line");
+                Logger.Log(method, LogLevel.Trace, "trace line");
+                Logger.Log(method, LogLevel.Warn, "warn line");
+                Logger.Log(method, LogLevel.Critical, "critical line");
+                Logger.Terminate();
+
+                var lines = File.ReadAllLines(Logger.CurrentLogFullFileName);
+                Assert.StartsWith("Created: ", lines[0]);
+                Assert.Equal(new[] { "Warning\twarn line", "Error\tcritical line" },
+                    lines.Skip(1).Select(l => string.Join("\t", l.Split('\t').Skip(2).Take(2))).ToArray());
+            }
+            finally
+            {
+                Logger.Terminate();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
