@@ -1,5 +1,4 @@
 using Symelor.Shared.Globalization.Translation;
-using Symelor.Shared.Wpf.Wizard.Data;
 
 namespace Symelor.Est.Plugin.Bweb9108Update
 {

@@ -342,7 +342,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
             {
                 // Reads 12 bytes from the bootloader, so this answers only while the terminal is
                 // in bootloader mode.
-                if (modFunctionsWinUSB.fnWinusb_ControlOut(0x86, 0x00, 0x00, 0x00, resBuf))
+                if (modFunctionsWinUSB.fnWinusb_ControlIn(0x86, 0x00, 0x00, 12, ref resBuf))
                 {
                     string result = resBuf.ToAsciiString();
                     if (Logger.IsOn)

@@ -27,7 +27,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
         }
 
         public StepFinished()
-            : base(canFinish: false, canAbort: false, canBack: false, canNext: true)
+            : base(canFinish: true, canAbort: false, canBack: false, canNext: false)
         {
         }
 

@@ -12,6 +12,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Views
         public StepChooseFileView()
         {
             InitializeComponent();
+            overrideWarningCheckBox.Content = TranslationManager.Translate("WizardUpdateBWebChooseFileOverrideWarning");
         }
 
 
