@@ -13,14 +13,14 @@ namespace Symelor.Shared.Drivers
         /// <summary>
         /// States that upper parts test for; no driver here reports them.
         /// </summary>
-        Detected,
         Connected,
         Failed,
         Erroneous,
 
         /// <summary>
-        /// Other name of Open, as callers use it.
+        /// Other names of Open and Opening, as callers use them: a device being opened is detected.
         /// </summary>
-        Opened = Open
+        Opened = Open,
+        Detected = Opening
     }
 }

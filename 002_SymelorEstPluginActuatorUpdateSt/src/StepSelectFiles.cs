@@ -315,8 +315,7 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
         {
             Pd1460DeviceManager.Instance.ConnectionStateChanged -= OnProgrammerConnectionStateChanged;
 
-            ActuatorFirmwareData.DataChanged -= this.SetupStructurePc;
-            ActuatorFirmwareData.DataChanged -= this.SetupStructurePd;
+            ActuatorFirmwareData.DataChanged -= this.OnFirmwareDataChanged;
         }
 
         protected override IWizardStep OnNext()

@@ -7,6 +7,7 @@ using Symelor.Garlenor.PumoriController;
 using Symelor.Garlenor.PumoriController.EventArguments;
 using Symelor.Garlenor.PumoriController.Jobs;
 using Symelor.Garlenor.PumoriController.Misc;
+using Symelor.Garlenor.PumoriController.ResultCodes;
 using Symelor.Garlenor.PumoriController.Tasks.ActuatorFirmware;
 using Symelor.Garlenor.PumoriController.Tasks;
 using Symelor.Shared.Globalization.Translation;
@@ -103,7 +104,7 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
             // failure nothing is written, and the delete result is what StepFinished sees.
             DataContext.Result = args.Result;
 
-            if (args.Result == TaskResult.Success)
+            if (args.Result == CommandResult.Success)
             {
                 this.WriteFiles();
             }

@@ -10,7 +10,7 @@ namespace Symelor.Garlenor.PumoriController
     /// <summary>
     /// Converts all values received from some other interface to pumori's internal values.
     /// </summary>
-    class InterfaceConverter
+    static class InterfaceConverter
     {
         /// <summary>
         /// Converts the actuator's <seealso cref="DaylightSavingTimeRule"/> to <seealso cref="DaylightSavingTimeRule"/>.
@@ -20,7 +20,7 @@ namespace Symelor.Garlenor.PumoriController
         /// <param name="dayOfWeek"></param>
         /// <param name="hour"></param>
         /// <returns></returns>
-        internal static DaylightSavingTimeRule ToDaylightSavingTimeRule(byte month, byte week, byte dayOfWeek, byte hour)
+        internal static DaylightSavingTimeRule ToDaylightSavingTimeRule(this byte month, byte week, byte dayOfWeek, byte hour)
         {
             // Values 0 to 6 map in the same order as System.DayOfWeek, starting with Sunday.
             DayOfWeek dow;

@@ -10,8 +10,8 @@ namespace Symelor.Garlenor.DTO.Enumerations
         UnsuccessfullyFinishedLaunching,        // 02, Launching unsuccessful beendet, Programmer muss aus- und wieder eingesteckt werden.
         LaunchingMemoryFull,                     // 03, für CE-Programmer reserviert
         NoLaunchData,
-        MasterTag,
-        StandardTag,
+        MasterTag = SuccessfullyFinishedLaunching,
+        StandardTag = NoLaunchData,
         Start = StartedLaunching,
         Ok = SuccessfullyFinishedLaunching,
         SecurityError = UnsuccessfullyFinishedLaunching,

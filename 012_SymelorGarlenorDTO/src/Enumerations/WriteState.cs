@@ -14,6 +14,12 @@ namespace Symelor.Garlenor.DTO.Enumerations
         OK = Ok,
         Success = Ok,
         Successfully = Ok,
-        OkWriteSuccessful = Ok
+        OkWriteSuccessful = Ok,
+        NoSegmentWrite = Ok,
+        SegmentMismatch = 0x80,
+        NotEnoughSpace = 0x81,
+        ValidationOdd = 0x82,
+        ValidationPresent = 0x83,
+        ValidationRequired = 0x84
     }
 }

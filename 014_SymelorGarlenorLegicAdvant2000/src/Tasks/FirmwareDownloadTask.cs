@@ -58,14 +58,14 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 			{
 				byte[] data = null;
 
-				if (fileName.EndsWith(".zip"))
+				if (fileName.EndsWith(".zip", System.StringComparison.InvariantCultureIgnoreCase))
 				{
 					using (var zipArchive = new System.IO.Compression.ZipArchive(System.IO.File.OpenRead(fileName)))
 					{
 						foreach (var entry in zipArchive.Entries)
 						{
 							// If several .bin entries exist, the last one wins.
-							if (entry.Name.EndsWith(".bin", System.StringComparison.InvariantCulture) && entry.Length > 0)
+							if (entry.Name.EndsWith(".bin", System.StringComparison.InvariantCultureIgnoreCase) && entry.Length > 0)
 							{
 								data = new byte[entry.Length];
 								using (var entryStream = entry.Open())

@@ -82,17 +82,17 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 								value2
 							};
 							TaskResultValue.Uid = new DTO.UID(sortedUid);
-							TaskResultValue.Technology = MediaTechnology.Iso14443A_A;
+							TaskResultValue.Technology = MediaTechnology.Legic;
                         }
 						else if (selectCommandResponse.FileSystemVersion == FileSystemVersion.ATC_AFS || selectCommandResponse.FileSystemVersion == FileSystemVersion.ATC)
                         {
 							if (cmd.TxpRfStandard == TxpRfStandard.Iso14443A)
                             {
-								TaskResultValue.Technology = MediaTechnology.Iso14443A_4;
+								TaskResultValue.Technology = MediaTechnology.Legic4k;
 							}
                             else if (cmd.TxpRfStandard == TxpRfStandard.Iso15693)
                             {
-								TaskResultValue.Technology = MediaTechnology.Iso15693;
+								TaskResultValue.Technology = MediaTechnology.Legic4k;
 							}
                         }
 						// Only a successfully selected transponder gets a segment search; the

@@ -506,7 +506,7 @@ namespace Symelor.Garlenor.PumoriController.Communication
                     PingFrameExecuter.Terminate();
                     PingFrameExecuter.Aborted -= OnPingAborted;
                     PingFrameExecuter = null;
-                    PingRepetitionTimer.Close();
+                    PingRepetitionTimer.Stop();
                 }
             }
 
@@ -745,7 +745,7 @@ namespace Symelor.Garlenor.PumoriController.Communication
                     PingFrameExecuter.Terminate();
                     PingFrameExecuter.Aborted -= OnPingAborted;
                     PingFrameExecuter = null;
-                    PingRepetitionTimer.Close();
+                    PingRepetitionTimer.Stop();
                 }
             }
 
@@ -886,7 +886,7 @@ namespace Symelor.Garlenor.PumoriController.Communication
                     PingFrameExecuter.Terminate();
                     PingFrameExecuter.Aborted -= OnPingAborted;
                     PingFrameExecuter = null;
-                    PingRepetitionTimer.Close();
+                    PingRepetitionTimer.Stop();
                 }
             }
 

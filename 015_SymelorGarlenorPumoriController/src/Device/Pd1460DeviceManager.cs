@@ -2,7 +2,6 @@ using Symelor.Shared.Communication.Connection;
 using Symelor.Shared.Drivers;
 using Symelor.Shared.Drivers.Serial;
 using Symelor.Shared.Drivers.Usb.Ftdi;
-using Symelor.Shared.Drivers.Usb.FtdiUsbCom;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

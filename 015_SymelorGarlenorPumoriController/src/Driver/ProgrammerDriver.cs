@@ -7,7 +7,6 @@ using Symelor.Garlenor.PumoriController.EventArguments;
 using Symelor.Shared.Diagnostics;
 using Symelor.Shared.Drivers;
 using Symelor.Shared.Drivers.Serial;
-using Symelor.Shared.Drivers.Serial.Win32;
 using Symelor.Shared.Drivers.Usb.Ftdi;
 using ByteArrayExtensions = Symelor.Shared.Common.Extensions.ByteArrayExtensions;
 
@@ -115,14 +114,23 @@ namespace Symelor.Garlenor.PumoriController.Driver
 			object sender, 
 			DeviceDriverStateEventArgs e)
 		{
-			// Only the Erroneous state counts as a lost connection; other state changes are
-			// ignored.
-			if (e.DeviceDriverState == DeviceDriverState.Erroneous &&
+			// Erroneous counts as a lost connection, and so does an open port that closes without
+			// being closed (the driver's receive loop found the device gone); other state changes
+			// are ignored.
+			bool closedByItself = e.DeviceDriverState == DeviceDriverState.Closed &&
+			                      LastDeviceDriverState == DeviceDriverState.Open;
+			LastDeviceDriverState = e.DeviceDriverState;
+			if ((e.DeviceDriverState == DeviceDriverState.Erroneous || closedByItself) &&
 			    ConnectionLost != null)
 			{
 				ConnectionLost(this, new ConnectionLostEventArgs());
 			}
 		}
+
+		/// <summary>
+		/// The state last reported by the device.
+		/// </summary>
+		private DeviceDriverState LastDeviceDriverState { get; set; }
 
 		/// <summary>
 		/// 1. Den Inputbuffer nach Telegrammstart durchsuchen,

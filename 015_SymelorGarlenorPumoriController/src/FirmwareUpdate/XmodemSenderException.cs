@@ -5,7 +5,6 @@ using Symelor.Garlenor.PumoriController.Driver;
 using Symelor.Garlenor.PumoriController.EventArguments;
 using Symelor.Garlenor.PumoriController.Jobs;
 using Symelor.Garlenor.PumoriController.Misc;
-using Symelor.Garlenor.PumoriController.Requests.Trigger.Commands;
 using Symelor.Garlenor.PumoriController.ResultCodes;
 
 namespace Symelor.Garlenor.PumoriController.FirmwareUpdate

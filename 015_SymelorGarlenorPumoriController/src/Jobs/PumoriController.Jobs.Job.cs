@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Symelor.Garlenor.DTO.Programmer.Enumerations;
 using Symelor.Garlenor.PumoriController.Misc;
 using Symelor.Garlenor.PumoriController.ResultCodes;
 using Symelor.Garlenor.Common.Misc;
@@ -12,7 +11,6 @@ using Symelor.Garlenor.PumoriController.Tasks.Programmer;
 using Symelor.Shared.Common;
 using Symelor.Shared.Diagnostics;
 using Symelor.Shared.Drivers;
-using Symelor.Shared.Drivers.EventArguments;
 
 namespace Symelor.Garlenor.PumoriController.Jobs
 {

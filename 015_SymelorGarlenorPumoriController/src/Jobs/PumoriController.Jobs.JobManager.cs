@@ -41,6 +41,7 @@ namespace Symelor.Garlenor.PumoriController.Jobs
 		private Queue<Job> JobQueue { get; set; }
 		private Thread JobQueueThread { get; set; }
 		private bool IsShuttingDown { get; set; }
+		private Job StartedJob { get; set; }
 
 		private JobManager()
 		{
@@ -120,9 +121,12 @@ namespace Symelor.Garlenor.PumoriController.Jobs
 			{
 				lock (JobQueueLock)
 				{
-					if (JobQueue.Count > 0)
+					// A job already started stays at the head until it finishes; it is not started
+					// again when the loop wakes before that.
+					if (JobQueue.Count > 0 && JobQueue.Peek() != StartedJob)
 					{
 						currentJon = JobQueue.Peek();
+						StartedJob = currentJon;
 						// The reported count leaves out the job being started.
 						FireJobQueueChangedEvent(JobQueue.Count - 1, JobAction.Started);
 					}
@@ -143,9 +147,11 @@ namespace Symelor.Garlenor.PumoriController.Jobs
 
 				// The loop wakes when a job is added to an empty queue, when a job finishes, or
 				// when the application exits.
+				// The wait is bounded, so a pulse that came before it (a job added or finished
+				// while the loop was busy) is not lost.
 				lock (this)
 				{
-					Monitor.Wait(this);
+					Monitor.Wait(this, 100);
 				}
 			}
 		}

@@ -18,6 +18,11 @@ namespace Symelor.Garlenor.PumoriController.Misc
         /// <summary>
         /// Downloaded file is invalid.
         /// </summary>
-        Invalid
+        Invalid,
+
+        /// <summary>
+        /// File to be downloaded failed its validation.
+        /// </summary>
+        ValidationFailed
     }
 }

@@ -1,5 +1,3 @@
-using Symelor.Shared.Drivers.UsbDriver;
-
 namespace Symelor.Garlenor.PumoriController.Misc
 {
     static class SupportedFeatures
@@ -17,7 +15,7 @@ namespace Symelor.Garlenor.PumoriController.Misc
             }
             else
             {
-                if (programmerFirmwareVersion.MajorVersion == 1 && programmerFirmwareVersion.MinorVersion > 34)
+                if (programmerFirmwareVersion.MajorVersion > 1 || (programmerFirmwareVersion.MajorVersion == 1 && programmerFirmwareVersion.MinorVersion > 34))
                 {
                     return true;
                 }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Symelor.Garlenor.Common.Extensions;
 using Symelor.Shared.Communication.Connection;
-using Symelor.Shared.Drivers.Serialization;
 using Symelor.Garlenor.PumoriController.Communication;
 using Symelor.Garlenor.PumoriController.ResultCodes;
 

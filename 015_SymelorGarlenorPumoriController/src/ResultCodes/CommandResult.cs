@@ -11,6 +11,8 @@ namespace Symelor.Garlenor.PumoriController.ResultCodes
         /// Communication result codes.
         /// </summary>
         Successful = 0xE0000000,                        // 0x00, CommunicationResult
+        Success = Successful,
+        Ok_TransferFinished = Successful,
         UndefinedError = 0xE0000001,                    // 0x01,
         InvalidConfirmationStructure = 0xE0000002,      // 0x02,
         InvalidIndicationStructure = 0xE0000003,        // 0x03,
@@ -28,6 +30,7 @@ namespace Symelor.Garlenor.PumoriController.ResultCodes
         /// Starts a 0x04x sub-range for programmer dump tasks.
         /// </summary>
         TaskDumpProgrammerCreatingZipFileError = 0xFFFF0040,
+        Pd1460WriteFileError = TaskDumpProgrammerCreatingZipFileError,
 
         /// <summary>
         /// Communication result codes.
@@ -38,6 +41,7 @@ namespace Symelor.Garlenor.PumoriController.ResultCodes
         CommunicationInvalidValues = 0xF0000004,        // 0x04,
         CommunicationNotConnected = 0xF0000005,         // 0x05,
         CommunicationCanceledByUser = 0xF0000006,       // 0x06,
+        CommunicationConnectionLost = 0xF0000007,       // 0x07,
 
         /// <summary>
         /// File system result codes.

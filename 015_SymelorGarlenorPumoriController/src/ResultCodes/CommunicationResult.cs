@@ -11,6 +11,8 @@ namespace Symelor.Garlenor.PumoriController.ResultCodes
         TimeoutExceeded = 3,
         InvalidValues = 4,
         NotConnected = 5,
-        CanceledByUser = 6
+        CanceledByUser = 6,
+        UserCanceled = CanceledByUser,
+        ConnectionLost = 7
     }
 }

@@ -6,6 +6,7 @@ namespace Symelor.Garlenor.PumoriController.ResultCodes
     internal enum FileOverviewResult : byte
     {
         Successful = 0,
+        NoError = Successful,
         UnspecifiedError = 1,
         RequestedFrameNotAvailable = 2,
         /// <summary>

@@ -5,6 +5,7 @@ using Symelor.Garlenor.PumoriController.EventArguments;
 using Symelor.Garlenor.PumoriController.Communication;
 
 using Symelor.Garlenor.PumoriController.Misc;
+using Symelor.Shared.Common.Extensions;
 
 namespace Symelor.Garlenor.PumoriController.Services
 {

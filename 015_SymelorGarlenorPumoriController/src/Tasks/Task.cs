@@ -176,8 +176,10 @@ namespace Symelor.Garlenor.PumoriController.Tasks
             }
             else
             {// finish task
-                TaskExecuted(CommandResult.Successful);
-                FireExecutedEvent(CommandResult.Successful);
+                // An Abort called while the last command ran ends the task with its reason.
+                CommandResult finishResult = AbortReason != 0 ? AbortReason : CommandResult.Successful;
+                TaskExecuted(finishResult);
+                FireExecutedEvent(finishResult);
             }
         }
         #endregion

@@ -30,7 +30,7 @@ namespace Symelor.Garlenor.DTO.Programmer.Content
         TraceBackFile = TraceBack,
         ActuatorFeedback = Feedback,
         FeedbackFile = Feedback,
-        [EnumMember]
-        MachineData = 0X08
+        // The PD1460 stack's name for the actuator configuration files (.BMC) it keeps.
+        MachineData = ActuatorConfiguration
     }
 }

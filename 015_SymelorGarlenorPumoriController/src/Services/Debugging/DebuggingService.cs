@@ -68,7 +68,7 @@ namespace Symelor.Garlenor.PumoriController.Services.Debugging
         internal override void OnCommandFrameReceived(object sender, CommandFrameReceivedEventArgs args)
         {
             string debugInfoString = null;
-            if (args.Result == DebugInfoResult.NoError)
+            if (args.Result == ResultCodes.CommunicationResult.Successful)
             {
                 if(Logger.IsOn)
                 {

@@ -45,5 +45,37 @@ namespace Symelor.Garlenor.PumoriController.Services.Parameter
         /// 31 sits below Volume 32 and after a gap from 27 to 30.
         /// </summary>
         TimeZoneId = 31, // Page 31 on programming adapter. 
+
+        // Names the tasks use for the same parameters.
+        ActiveTimeZone = TimeZoneId,
+        ActiveTimeZoneBaseOffset = TimeZoneOffset,
+        BaseUtcOffset = TimeZoneOffset,
+        ActiveTimeZoneDaylightSavingTimeSupport = DaylightSavingTimeMode,
+        DaylightSavingTimeType = DaylightSavingTimeMode,
+        ActiveTimeZoneDaylightSavingTimeOffset = DaylightSavingTimeOffset,
+        ActiveTimeZoneDaylightSavingTimeRuleStart = DaylightSavingTimeRuleStartMonth,
+        DaylightSavingTimeStartMonth = DaylightSavingTimeRuleStartMonth,
+        ActiveTimeZoneDaylightSavingTimeRuleStartOccurrence = DaylightSavingTimeRuleStartWeek,
+        DaylightSavingTimeStartWeek = DaylightSavingTimeRuleStartWeek,
+        ActiveTimeZoneDaylightSavingTimeRuleStartDayOfWeek = DaylightSavingTimeRuleStartDay,
+        DaylightSavingTimeStartDayOfWeek = DaylightSavingTimeRuleStartDay,
+        ActiveTimeZoneDaylightSavingTimeRuleStartHour = DaylightSavingTimeRuleStartHour,
+        DaylightSavingTimeStartHour = DaylightSavingTimeRuleStartHour,
+        ActiveTimeZoneDaylightSavingTimeRuleEnd = DaylightSavingTimeRuleEndMonth,
+        DaylightSavingTimeEndMonth = DaylightSavingTimeRuleEndMonth,
+        ActiveTimeZoneDaylightSavingTimeRuleEndOccurrence = DaylightSavingTimeRuleEndWeek,
+        DaylightSavingTimeEndWeek = DaylightSavingTimeRuleEndWeek,
+        ActiveTimeZoneDaylightSavingTimeRuleEndDayOfWeek = DaylightSavingTimeRuleEndDay,
+        DaylightSavingTimeEndDayOfWeek = DaylightSavingTimeRuleEndDay,
+        ActiveTimeZoneDaylightSavingTimeRuleEndHour = DaylightSavingTimeRuleEndHour,
+        DaylightSavingTimeEndHour = DaylightSavingTimeRuleEndHour,
+        ActiveTimeZoneDaylightSavingTimeStart = DaylightSavingTimeFixStart,
+        DaylightSavingTimeStart = DaylightSavingTimeFixStart,
+        ActiveTimeZoneDaylightSavingTimeEnd = DaylightSavingTimeFixEnd,
+        DaylightSavingTimeEnd = DaylightSavingTimeFixEnd,
+        SpeakerVolume = Volume,
+        ActiveLanguage = CurrentLanguage,
+        AmountOfActiveLanguages = NumberOfLanguages,
+        PinEntryMode = Pin,
     }
 }

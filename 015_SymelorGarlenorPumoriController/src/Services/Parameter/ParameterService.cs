@@ -10,6 +10,24 @@ namespace Symelor.Garlenor.PumoriController.Services.Parameter
     {
         internal const byte SAPI = 25;
 
+        /// <summary>
+        /// Request opcodes.
+        /// </summary>
+        internal static class Command
+        {
+            internal const byte GetParameter = 0x00;
+            internal const byte SetParameter = 0x02;
+        }
+
+        /// <summary>
+        /// Answer opcodes: request value plus one.
+        /// </summary>
+        internal static class Answer
+        {
+            internal const byte ReadParameter = 0x01;
+            internal const byte WriteParameter = 0x03;
+        }
+
         private static ParameterService _Instance;
 
         internal static ParameterService Instance

@@ -22,5 +22,15 @@ namespace Symelor.Garlenor.PumoriController.Tasks.FileHandling
             ReceivedTextBytes = new byte[0];
             AddCommand(new ReadTextCommand(textId));
         }
+
+        protected override bool CommandExecuted(object executedCommand, CommandResult result)
+        {
+            var readTextCommand = executedCommand as ReadTextCommand;
+            if (result == CommandResult.Successful && readTextCommand != null)
+            {
+                TextList.AddRange(readTextCommand.TextList);
+            }
+            return base.CommandExecuted(executedCommand, result);
+        }
     }
 }

@@ -74,9 +74,9 @@ namespace Symelor.Garlenor.PumoriController.Tasks.RemoteActuator
 					return false;
 				}
 
-				// A ProgrammingMasterType of 0xFF skips the master check; otherwise the UIDs must
+				// A ProgrammingMasterType of Unknown (0xFF) skips the master check; otherwise the UIDs must
 				// compare equal.
-				if (FileToExport.ProgrammingMasterType != 0xFF &&
+				if (FileToExport.ProgrammingMasterType != ProgrammingMasterType.Unknown &&
 					((UID)ActuatorInfo.ProgrammingMasterUid).CompareTo(FileToExport.ProgrammingMasterUid) != 0)
 				{
 					args.Result = CommandResult.RemoteActuatorWrongProgrammingMaster;

@@ -1,4 +1,3 @@
-using Symelor.Garlenor.Common.Services;
 using Symelor.Garlenor.PumoriController.Services;
 using Symelor.Garlenor.PumoriController.Services.UserInterface.Commands;
 

@@ -8,6 +8,8 @@ namespace Symelor.Garlenor.PumoriController.Services.FileOverview.Commands
     [Flags]
     public enum FileListType : byte
     {
+        None            = 0x00,
+
         /// <summary>
         /// Flags can be combined. Configurations | Feedbacks is 0x05.
         /// </summary>

@@ -203,15 +203,15 @@ namespace Symelor.Garlenor.PumoriController.Services.FileOverview.Commands
                     switch (receivedPayload[index])
                     {
                         case (byte)ProgrammingMasterType.EkomiDongle:
-                            fileSummary.ProgrammingMasterType = Actuator.ProgrammingMasterType.EkomiDongle;
+                            fileSummary.ProgrammingMasterType = ProgrammingMasterType.EkomiDongle;
                             break;
                         case (byte)ProgrammingMasterType.UsbDongle:
-                            fileSummary.ProgrammingMasterType = Actuator.ProgrammingMasterType.UsbDongle;
+                            fileSummary.ProgrammingMasterType = ProgrammingMasterType.UsbDongle;
                             break;
                         case 0xFF:
                         default:
                             // Programming master type: Unknown
-                            fileSummary.ProgrammingMasterType = Actuator.ProgrammingMasterType.Unknown;
+                            fileSummary.ProgrammingMasterType = ProgrammingMasterType.Unknown;
                             break;
                     }
 

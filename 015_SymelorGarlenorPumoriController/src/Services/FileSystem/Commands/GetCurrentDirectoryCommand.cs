@@ -42,10 +42,10 @@ namespace Symelor.Garlenor.PumoriController.Services.FileSystem.Commands
                 { 
                     // Byte 1 holds the result code; anything other than NoError is passed on as a
                     // file system result.
-                    CommandResult result = (CommandResult)receivedFrame.Payload[1];
+                    FileSystemResult result = (FileSystemResult)receivedFrame.Payload[1];
                     switch (result)
                     {
-                        case CommandResult.NoError:
+                        case FileSystemResult.Successful:
                             // A successful confirmation with no text after the result byte means
                             // an empty directory name, not an error.
                             if(receivedFrame.Payload.Length > 2)

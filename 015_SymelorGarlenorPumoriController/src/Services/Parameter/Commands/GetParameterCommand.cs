@@ -74,7 +74,7 @@ namespace Symelor.Garlenor.PumoriController.Services.Parameter.Commands
 				// Byte 1 is the result code; without it no outcome can be reported.
 				if (receivedFrame.Payload.Length >= 2)
 				{
-					if (receivedFrame.Payload[1] == (byte)CommandResult.Ok)
+					if (receivedFrame.Payload[1] == (byte)ParameterResult.Successful)
 					{
 						// The value begins after the answer byte and the result byte.
 						var valueStartIndex = 2;

@@ -68,7 +68,7 @@ namespace Symelor.Garlenor.PumoriController.Services.RemoteActuator.Commands
 						// "01.0023".
 						zigBeeInfo.FirmwareVersion = $"{receivedFrame.Payload[arrayIndex - 1]:00}.{receivedFrame.Payload.ToUInt16BigEndian (ref arrayIndex):0000}";
 						arrayIndex++;
-						zigBeeInfo.SerialNumber = $"{receivedFrame.Payload.ToHexStringBigEndian (ref arrayIndex, 8)}";
+						zigBeeInfo.SerialNumber = $"{receivedFrame.Payload.ToByteArray (ref arrayIndex, 8).ToHexStringBigEndian ()}";
 						zigBeeInfo.JoinStatus = (ZigBeeNetworkStatus)receivedFrame.Payload[arrayIndex];
 						arrayIndex++;
 						zigBeeInfo.ZigBeeChannel = receivedFrame.Payload[arrayIndex];

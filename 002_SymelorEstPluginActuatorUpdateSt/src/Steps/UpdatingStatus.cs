@@ -1,0 +1,8 @@
+namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
+{
+    public enum UpdatingStatus
+    {
+        Deleting,
+        Writing
+    }
+}
