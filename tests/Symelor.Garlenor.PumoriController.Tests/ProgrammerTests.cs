@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Pd1460StandIn;
+using Symelor.Garlenor.DTO;
+using Symelor.Garlenor.DTO.Actuator;
+using Symelor.Garlenor.DTO.Enumerations;
+using Symelor.Garlenor.DTO.Programmer.Content;
+using Symelor.Garlenor.DTO.Programmer.EventArguments;
+using Symelor.Garlenor.DTO.Programmer.Parameter;
+using Symelor.Garlenor.DTO.Timing;
+using Symelor.Garlenor.PumoriController.Controller;
+using Symelor.Garlenor.PumoriController.Device;
+using Symelor.Garlenor.PumoriController.Driver;
+using Symelor.Garlenor.PumoriController.EventArguments;
+using Symelor.Garlenor.PumoriController.FirmwareUpdate;
+using Symelor.Garlenor.PumoriController.Jobs;
+using Symelor.Garlenor.PumoriController.Misc;
+using Symelor.Garlenor.PumoriController.ResultCodes;
+using Symelor.Garlenor.PumoriController.Tasks;
+using Symelor.Garlenor.PumoriController.Tasks.ActuatorFirmware;
+using Symelor.Garlenor.PumoriController.Tasks.Analyzing;
+using Symelor.Shared.Communication.Connection;
+using Symelor.Shared.Drivers;
+using Symelor.Shared.Drivers.Usb.Ftdi;
+using Xunit;
+
+namespace Symelor.Garlenor.PumoriController.Tests
+{
+    /// <summary>
+    /// Runs the programmer jobs as the plug-ins start them, over the FTD2XX.dll stand-in
+    /// (stubs/ftd2xx) to the PD1460 stand-in (stubs/pd1460). The controller, the device manager
+    /// and the communication are singletons, so all tests are in this one class.
+    /// </summary>
+    public class ProgrammerTests : IDisposable
+    {
+        private const int Timeout = 20000;
+        private readonly Pd1460Device Programmer = new Pd1460Device();
+        private readonly IDevice Device;
+
+        public ProgrammerTests()
+        {
+            Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES",
+                $"0403,D7FC,PD{Programmer.Port},Programmer 1460,{Programmer.Port}");
+            Device = new FtdiDeviceManager(Pd1460DeviceManager.VendorProductId, ProgrammerDriver.FtdiSettings).Lookup().Single();
+            Assert.Equal(ConnectionState.Connected, ConnectTo(Device));
+        }
+
+        public void Dispose()
+        {
+            if (Pd1460DeviceManager.Instance.IsProgrammerConnected)
+            {
+                WaitForState(ConnectionState.Disconnected, () => Pd1460DeviceManager.Instance.Disconnect());
+            }
+            Programmer.Dispose();
+            Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", null);
+        }
+
+        private static ConnectionState ConnectTo(IDevice device)
+        {
+            return WaitForState(ConnectionState.Connected, () => Pd1460DeviceManager.Instance.Connect(device));
+        }
+
+        /// <summary>
+        /// Runs the action and returns the state reached: the one awaited, or Disconnected.
+        /// </summary>
+        private static ConnectionState WaitForState(ConnectionState awaited, Action action)
+        {
+            var reached = ConnectionState.Connecting;
+            var done = new ManualResetEventSlim();
+            EventHandler<ConnectionStateEventArgs> handler = (s, e) =>
+            {
+                if (e.ConnectionState == awaited || e.ConnectionState == ConnectionState.Disconnected)
+                {
+                    reached = e.ConnectionState;
+                    done.Set();
+                }
+            };
+            Pd1460DeviceManager.Instance.ConnectionStateChanged += handler;
+            try
+            {
+                action();
+                Assert.True(done.Wait(Timeout), "no " + awaited);
+                return reached;
+            }
+            finally
+            {
+                Pd1460DeviceManager.Instance.ConnectionStateChanged -= handler;
+            }
+        }
+
+        private static T Run<T>(Action<EventHandler<T>> start) where T : EventArgs
+        {
+            T result = null;
+            var done = new ManualResetEventSlim();
+            start((s, e) => { result = e; done.Set(); });
+            Assert.True(done.Wait(Timeout), typeof(T).Name + " not raised");
+            return result;
+        }
+
+        private static CommandResult RunJob(Job job)
+        {
+            var result = Run<JobExecutedEventArgs>(handler =>
+            {
+                job.Executed += (s, e) => handler(s, e);
+                job.Execute();
+            });
+            return result.Result;
+        }
+
+        [Fact]
+        public void ConnectInitializesTheProgrammer()
+        {
+            Assert.True(Pd1460DeviceManager.Instance.IsProgrammerConnected);
+            Assert.Same(Device, Pd1460DeviceManager.Instance.ConnectedDevice);
+            // Initialization locks the programmer's user interface; disconnecting unlocks it.
+            Assert.True(Programmer.IsUserInterfaceLocked);
+            WaitForState(ConnectionState.Disconnected, () => Pd1460DeviceManager.Instance.Disconnect());
+            Assert.True(SpinWait.SpinUntil(() => !Programmer.IsUserInterfaceLocked, Timeout));
+
+            // The plug-ins let the manager find the one plugged programmer and connect to it.
+            try
+            {
+                Assert.Equal(ConnectionState.Connected, WaitForState(ConnectionState.Connected, () => Pd1460DeviceManager.Instance.AutoConnect = true));
+                Assert.Equal("PD" + Programmer.Port, ((FtdiDevice)Pd1460DeviceManager.Instance.ConnectedDevice).SerialNumber);
+            }
+            finally
+            {
+                Pd1460DeviceManager.Instance.AutoConnect = false;
+            }
+        }
+
+        [Fact]
+        public void ProgrammerInfoAndClockReadBackWhatWasSet()
+        {
+            Programmer.FileSystem.CreateFile("/KEYPLAN/NOTE.TXT", new byte[1000]);
+            var info = Run<ProgrammerInfoLoadedEventArgs>(h => PumoriProgrammerController.Instance.LoadProgrammerInfo(null, h));
+            Assert.Equal(ExecutionResult.Successful, info.GeneralResult);
+            Assert.Equal(Programmer.FirmwareVersion, info.Info.FirmwareVersion);
+            Assert.Equal(Programmer.FirmwareChecksum, info.Info.FirmwareChecksum);
+            Assert.Equal(1000ul, info.Info.UsedMemorySize);
+
+            var time = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
+            var saved = Run<ProgrammerClockSavedEventArgs>(h => PumoriProgrammerController.Instance.SaveProgrammerClock(new SaveClockContext { UtcDateTime = time }, h));
+            Assert.Equal(ExecutionResult.Successful, saved.GeneralResult);
+            var clock = Run<ProgrammerClockLoadedEventArgs>(h => PumoriProgrammerController.Instance.LoadProgrammerClock(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, clock.GeneralResult);
+            Assert.InRange((clock.CurrentUtcDateTime - time).TotalSeconds, 0, 5);
+        }
+
+        [Fact]
+        public void SettingsReadBackWhatWasSaved()
+        {
+            var settings = new ProgrammerSettings
+            {
+                ProgrammerName = "Site 3",
+                DisplayContrast = DisplayContrast.Level1,
+                Volume = Volume.Level5,
+                KeyClick = true,
+                PowerOffTimeout = 300,
+                TimeZone = new TimeZoneData
+                {
+                    Id = 7,
+                    BaseUtcOffset = 60,
+                    DaylightSavingTimeType = DaylightSavingTimeType.Rule,
+                    DaylightSavingTimeOffset = 60,
+                    DaylightSavingTimeRuleStart = new DaylightSavingTimeRule(3, 5, DayOfWeek.Sunday, 2),
+                    DaylightSavingTimeRuleEnd = new DaylightSavingTimeRule(10, 5, DayOfWeek.Sunday, 3)
+                }
+            };
+            var saved = Run<ProgrammerSettingsSavedEventArgs>(h => PumoriProgrammerController.Instance.SaveProgrammerSettings(new SaveProgrammerSettingsContext { Settings = settings }, h));
+            Assert.Equal(ExecutionResult.Successful, saved.GeneralResult);
+
+            var loaded = Run<ProgrammerSettingsLoadedEventArgs>(h => PumoriProgrammerController.Instance.LoadProgrammerSettings(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, loaded.GeneralResult);
+            var read = loaded.Settings;
+            Assert.Equal(new object[] { "Site 3", DisplayContrast.Level1, Volume.Level5, true, 300u },
+                new object[] { read.ProgrammerName, read.DisplayContrast, read.Volume, read.KeyClick, read.PowerOffTimeout });
+            Assert.Equal(new object[] { 7u, (short)60, DaylightSavingTimeType.Rule, (byte)10, (byte)5, DayOfWeek.Sunday, (byte)3 },
+                new object[] { read.TimeZone.Id, read.TimeZone.BaseUtcOffset, read.TimeZone.DaylightSavingTimeType, read.TimeZone.DaylightSavingTimeRuleEnd.Month,
+                    read.TimeZone.DaylightSavingTimeRuleEnd.Week, read.TimeZone.DaylightSavingTimeRuleEnd.DayOfWeek, read.TimeZone.DaylightSavingTimeRuleEnd.Hour });
+        }
+
+        [Fact]
+        public void FormatMemoryEmptiesTheDrive()
+        {
+            var formatted = Run<MemoryFormattedEventArgs>(h => PumoriProgrammerController.Instance.FormatMemory(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, formatted.GeneralResult);
+            Assert.Empty(Programmer.FileSystem.Root.Children);
+        }
+
+        [Fact]
+        public void KeyPlanCreatedIsListedAndDeleted()
+        {
+            var controller = PumoriProgrammerController.Instance;
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
+
+            var created = Run<KeyPlanCreatedEventArgs>(h => controller.CreateKeyPlan(new CreateKeyPlanContext { KeyPlanName = "Plan 42", Spc = 1234 }, h));
+            Assert.Equal(ExecutionResult.Successful, created.GeneralResult);
+            var listed = Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h));
+            var plan = listed.KeyPlans.Single(p => p.Name == "Plan 42");
+            Assert.Equal(1234u, plan.Spc);
+
+            var deleted = Run<KeyPlanDeletedEventArgs>(h => controller.DeleteKeyPlan(new DeleteKeyPlanContext { KeyPlan = plan }, h));
+            Assert.Equal(ExecutionResult.Successful, deleted.GeneralResult);
+            listed = Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h));
+            Assert.DoesNotContain(listed.KeyPlans, p => p.Name == "Plan 42");
+        }
+
+        [Fact]
+        public void FileDownloadedUploadsBackEqual()
+        {
+            var controller = PumoriProgrammerController.Instance;
+            // A programmer holds the default key plan 0000, which this job writes anew.
+            Assert.Equal(ExecutionResult.Successful, Run<AllKeyPlansDeletedEventArgs>(h => controller.DeleteAllKeyPlans(new ContextBase(), h)).GeneralResult);
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
+            var file = new ActuatorFile();
+            file.Header.Name = "Door 1";
+            file.Header.KeyPlanName = "Plan 7";
+            file.Header.Guid = new Guid("0F8FAD5B-D9CB-469F-A165-70867728950E");
+            file.Header.SerialNumber = 4711;
+            file.Header.Spc = 77;
+
+            var downloaded = Run<FilesDownloadedEventArgs>(h => controller.DownloadFiles(
+                new DownloadFilesContext { ProgrammerFiles = new List<ActuatorFile> { file }, Spc = 77 }, h));
+            Assert.Equal(ExecutionResult.Successful, downloaded.GeneralResult);
+            // The plug-ins upload what the key plan's content lists.
+            var content = Run<KeyPlanContentLoadedEventArgs>(h => controller.LoadKeyPlanContent(
+                new LoadKeyPlanContentContext { KeyPlan = downloaded.ParentProgrammerKeyPlan, FileKind = ProgrammerFileKind.ActuatorConfiguration }, h));
+            Assert.Equal(ExecutionResult.Successful, content.GeneralResult);
+            var header = content.LoadedFileHeaders.Single();
+            Assert.Equal(downloaded.DownloadedProgrammerFiles.Single().FileName, header.FileName);
+
+            var uploaded = Run<FilesUploadedEventArgs>(h => controller.UploadFiles(
+                new UploadFilesContext { ProgrammerFiles = new List<ProgrammerFileHeader> { header } }, h));
+            Assert.Equal(ExecutionResult.Successful, uploaded.GeneralResult);
+            var back = uploaded.UploadedFiles.Single().UploadedActuatorConfigurationFile;
+            Assert.Equal(FileHandler.SymelorFileHandler.Serialize(file), FileHandler.SymelorFileHandler.Serialize(back));
+            Assert.Equal("Door 1", back.Header.Name);
+        }
+
+        [Fact]
+        public void PinCheckUnlocksOnlyWithTheRightPin()
+        {
+            Programmer.Pin = "4711";
+            var controller = PumoriProgrammerController.Instance;
+            foreach (var typed in new[] { "1234", "4711" })
+            {
+                Programmer.PinTypedByUser = typed;
+                PinStateChangedEventArgs pinState = null;
+                var entered = new ManualResetEventSlim();
+                EventHandler<PinStateChangedEventArgs> handler = (s, e) => { pinState = e; entered.Set(); };
+                controller.PinStateChanged += handler;
+                var check = Run<ShowPinEnterDialogEventArgs>(h => controller.CheckPin(new CheckPinContext { ShowPinEnterDialogOnProgrammer = true }, h));
+                Assert.Equal(ExecutionResult.Successful, check.GeneralResult);
+                Assert.Equal(ProgrammerPinProtectionStatus.ProtectedLocked, check.ProgrammerPinProtectionState);
+                Assert.True(entered.Wait(Timeout));
+                controller.PinStateChanged -= handler;
+                Assert.Equal(typed == "4711", pinState.PinState == PinState.PinEnterOk);
+            }
+
+            var after = Run<ShowPinEnterDialogEventArgs>(h => controller.CheckPin(new CheckPinContext(), h));
+            Assert.Equal(ProgrammerPinProtectionStatus.ProtectedUnlocked, after.ProgrammerPinProtectionState);
+        }
+
+        [Fact]
+        public void MemoryDumpWritesTheProgrammersFilesIntoAZip()
+        {
+            Programmer.FileSystem.CreateDirectory("/KEYPLAN/0001");
+            var bmc = Enumerable.Range(0, 700).Select(i => (byte)(i * 7)).ToArray();
+            Programmer.FileSystem.CreateFile("/KEYPLAN/0001/0001.BMC", bmc);
+            Programmer.FileSystem.CreateFile("/FIRMWARE/A.BIN", new byte[] { 1, 2, 3 });
+            var zip = Path.Combine(Path.GetTempPath(), "pd1460-dump-" + Programmer.Port + ".zip");
+            try
+            {
+                Assert.Equal(CommandResult.Success, RunJob(new Job(new DumpMemoryTask(zip, false))));
+                using (var archive = ZipFile.OpenRead(zip))
+                {
+                    Assert.Equal(new[] { "KEYPLAN/0001/0001.BMC" }, archive.Entries.Select(e => e.FullName).ToArray());
+                    var content = new MemoryStream();
+                    archive.Entries[0].Open().CopyTo(content);
+                    Assert.Equal(bmc, content.ToArray());
+                }
+
+                // A zip that can't be written ends the job with the plug-in's write error.
+                Assert.Equal(CommandResult.Pd1460WriteFileError,
+                    RunJob(new Job(new DumpMemoryTask(Path.Combine(zip, "no", "such.zip"), true))));
+            }
+            finally
+            {
+                File.Delete(zip);
+            }
+        }
+
+        [Fact]
+        public void ActuatorFirmwareFilesAreWrittenIntoTheirDirectoriesAndDeleted()
+        {
+            var firmware = new ProgrammerFileInfo { FileName = "A1B2.HEX", FolderName = "A1B2", Data = new byte[600], DownloadOrder = 2 };
+            var link = new ProgrammerFileInfo { FileName = "A1B2.LNK", FolderName = "A1B2", Data = new byte[] { 1 }, DownloadOrder = 1 };
+            var ember = new ProgrammerFileInfo { FileName = "EMBER.EBL", FolderName = TaskHelper.EmberFirmwareDirectoryName, Data = new byte[] { 2, 3 } };
+            var setup = new ActuatorFirmwareInfo { ActuatorFirmwareFile = firmware, ActuatorFirmwareLinkFile = link, EmberFirmwareFile = ember };
+            Programmer.FileSystem.CreateDirectory("/EMBER");
+
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(new WriteActuatorFirmwareFilesTask(new List<ActuatorFirmwareInfo> { setup }))));
+            Assert.Equal(600, Programmer.FileSystem.Resolve("/FIRMWARE/A1B2/A1B2.HEX").Data.Length);
+            Assert.Equal(link.Data, Programmer.FileSystem.Resolve("/FIRMWARE/A1B2/A1B2.LNK").Data);
+            Assert.Equal(ember.Data, Programmer.FileSystem.Resolve("/EMBER/EMBER.EBL").Data);
+
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(new DeleteActuatorFirmwareFilesTask(new List<ActuatorFirmwareInfo>
+            {
+                new ActuatorFirmwareInfo { ActuatorFirmwareFile = firmware, ActuatorFirmwareLinkFile = link }
+            }))));
+            Assert.Empty(Programmer.FileSystem.Resolve("/FIRMWARE/A1B2").Children);
+            Assert.NotNull(Programmer.FileSystem.Resolve("/EMBER/EMBER.EBL"));
+        }
+
+        [Fact]
+        public void FirmwareUpdateTransfersTheFirmwareAndRunsToTheEnd()
+        {
+            var firmware = Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray();
+            var package = Path.Combine(Path.GetTempPath(), "pd1460-fw-" + Programmer.Port + ".zip");
+            using (var archive = ZipFile.Open(package, ZipArchiveMode.Create))
+            {
+                Add(archive, "PD1460.bin", firmware);
+                Add(archive, "images.g", Encoding.ASCII.GetBytes("{0x01,0x02,0x03,0x04}\r\n{0x05,0x06}\r\n"));
+                Add(archive, "texts.csv", Encoding.ASCII.GetBytes(";Language;English;German;\n;1;Yes;Ja;\n;2;No;Nein;\n"));
+            }
+            try
+            {
+                Assert.True(Updating.ProgrammerPackage.IsProgrammerFirmwareFile(package));
+                var updater = new ProgrammerUpdater();
+                var updated = Run<FirmwareUpdatedEventArgs>(h =>
+                {
+                    updater.FirmwareUpdated += h;
+                    updater.StartUpdate(package, Device);
+                });
+                Assert.Equal(CommandResult.Ok_TransferFinished, updated.Result);
+                // XMODEM pads the last block.
+                Assert.Equal(firmware, Programmer.ReceivedFirmware.Take(firmware.Length).ToArray());
+                Assert.Equal(2, Programmer.Images.Count);
+                Assert.Equal(1, Programmer.NumberOfResets);
+            }
+            finally
+            {
+                File.Delete(package);
+            }
+        }
+
+        private static void Add(ZipArchive archive, string name, byte[] data)
+        {
+            using (var stream = archive.CreateEntry(name).Open())
+            {
+                stream.Write(data, 0, data.Length);
+            }
+        }
+
+        [Fact]
+        public void VanishedProgrammerEndsTheJobWithTheConnectionError()
+        {
+            // Unplugged while the job's first command (firmware service) waits for its answer.
+            Programmer.VanishOnSapi = 0x26;
+            var result = WaitForState(ConnectionState.Disconnected,
+                () => Assert.Equal(CommandResult.CommunicationConnectionLost, RunJob(new Job(new Tasks.Programmer.GetProgrammerInfoTask()))));
+            Assert.Equal(ConnectionState.Disconnected, result);
+        }
+    }
+}
