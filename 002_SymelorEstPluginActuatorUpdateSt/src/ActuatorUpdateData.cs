@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Symelor.Est.Plugin.ActuatorUpdate.Logic.ActuatorFirmware;
+using Symelor.Garlenor.PumoriController.Misc;
 using Symelor.Garlenor.PumoriController.ResultCodes;
 
 namespace Symelor.Est.Plugin.ActuatorUpdate
@@ -33,5 +34,31 @@ namespace Symelor.Est.Plugin.ActuatorUpdate
         }
 
         public CommandResult Result { get; set; }
+
+        /// <summary>
+        /// Puts the packages read from the programmer into the programmer's list, in place of
+        /// those read before. The packages added to be written stay.
+        /// </summary>
+        public void SetFilesOnProgrammer(List<ActuatorFirmwareInfo> actuatorFirmwareInfos)
+        {
+            foreach (ActuatorFirmwareData data in FilesOnProgrammer.Where(data => data.Status != ActuatorFirmwareStatus.OnComputer).ToList())
+            {
+                FilesOnProgrammer.Remove(data);
+            }
+
+            foreach (ActuatorFirmwareInfo info in actuatorFirmwareInfos)
+            {
+                // A package is known by the name of its firmware file, and its group by the
+                // programmer folder.
+                FilesOnProgrammer.Add(new ActuatorFirmwareData(FilesOnProgrammer)
+                {
+                    FullFileName = info.ActuatorFirmwareFile.FileName,
+                    Group = info.ActuatorFirmwareFile.FolderName,
+                    Status = ActuatorFirmwareStatus.OnProgrammer,
+                    ActuatorFirmwareFileInfo = info.ActuatorFirmwareFile,
+                    ActuatorFirmwareLinkFile = info.ActuatorFirmwareLinkFile
+                });
+            }
+        }
     }
 }

@@ -2,12 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 using Symelor.Est.Plugin.ActuatorUpdate.Logic.ActuatorFirmware;
 using Symelor.Garlenor.PumoriController.Device;
+using Symelor.Garlenor.PumoriController.EventArguments;
+using Symelor.Garlenor.PumoriController.Jobs;
+using Symelor.Garlenor.PumoriController.ResultCodes;
+using Symelor.Garlenor.PumoriController.Tasks.ActuatorFirmware;
 using ActuatorFirmwareData = Symelor.Est.Plugin.ActuatorUpdate.Logic.ActuatorFirmware.ActuatorFirmwareData;
 using Symelor.Shared.Communication.Connection;
 using Symelor.Shared.Diagnostics;
@@ -124,6 +129,13 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
             if (!System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(new EventHandler<ConnectionStateEventArgs>(OnProgrammerConnectionStateChanged), sender, args);
+                return;
+            }
+
+            // A programmer connected while the step is shown has its firmware files read.
+            if (args.ConnectionState == ConnectionState.Connected)
+            {
+                this.LoadFirmwareFromProgrammer();
                 return;
             }
 
@@ -305,6 +317,11 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
                 this.LoadFirmwareFromFolder(DataContext.ActuatorFwFilesPath, true);
                 this.SetupStructurePd();
 
+                if (Pd1460DeviceManager.Instance.IsProgrammerConnected)
+                {
+                    this.LoadFirmwareFromProgrammer();
+                }
+
                 // This is a static event, so the subscription ties this step instance to
                 // ActuatorFirmwareData for as long as the subscription is kept.
                 ActuatorFirmwareData.DataChanged += this.OnFirmwareDataChanged;
@@ -390,6 +407,40 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
             // The path is stored even when it does not exist, so it becomes the default for the
             // next load.
             this.LocalFileDirectory = path;
+        }
+
+        /// <summary>
+        /// Reads the firmware files on the programmer as a device job. The programmer's list is
+        /// filled when the job has run.
+        /// </summary>
+        private void LoadFirmwareFromProgrammer()
+        {
+            Job job = new Job(new ReadActuatorFirmwareFilesTask());
+            job.Executed += this.OnReadActuatorFirmwareFilesTaskExecuted;
+
+            job.Execute();
+        }
+
+        private void OnReadActuatorFirmwareFilesTaskExecuted(object sender, JobExecutedEventArgs args)
+        {
+            // Job completion may arrive on a worker thread, and the lists are bound to the view.
+            if (!System.Windows.Application.Current.Dispatcher.CheckAccess())
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(new JobExecutedEventHandler(OnReadActuatorFirmwareFilesTaskExecuted), sender, args);
+                return;
+            }
+
+            if (args.Result != CommandResult.Successful)
+            {
+                Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Warning, "The firmware files on the programmer could not be read: " + args.Result);
+                return;
+            }
+
+            DataContext.SetFilesOnProgrammer(args.ExecutedJob.ExecutedTasks.OfType<ReadActuatorFirmwareFilesTask>().Single().ActuatorFirmwareInfos);
+
+            // As after adding: the programmer tree first, then the computer-side statuses.
+            this.SetupStructurePd();
+            this.SetupStructurePc();
         }
 
         public void AddFilesToProgrammer(List<ActuatorFirmwareData> actuatorFirmwareDatas)

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Security.Cryptography;
 using Symelor.Est.Plugin.ActuatorUpdate;
 using Symelor.Est.Plugin.ActuatorUpdate.Logic.ActuatorFirmware;
+using Symelor.Garlenor.PumoriController.Misc;
 using Xunit;
 
 namespace Symelor.Est.Plugin.ActuatorUpdate.Tests
@@ -108,6 +111,33 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Tests
             Assert.DoesNotContain(addedAndDropped, data.FilesOnProgrammer);
             Assert.Equal(3, data.FilesOnProgrammer.Count);
             Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void ProgrammerList_IsFilledWithTheFilesReadFromTheProgrammer()
+        {
+            var data = new ActuatorUpdateData { FilesOnProgrammer = new ActuatorFirmwareDataCollection("FilesOnProgrammer") };
+            ActuatorFirmwareData added = Add(data, "C", ActuatorFirmwareStatus.OnComputer);
+            Add(data, "Read before", ActuatorFirmwareStatus.OnProgrammer);
+            var link = new ProgrammerFileInfo { FileName = "ACT_0142.lnk", FolderName = "0001" };
+            var listed = new List<ActuatorFirmwareInfo>
+            {
+                new ActuatorFirmwareInfo { ActuatorFirmwareFile = new ProgrammerFileInfo { FileName = "ACT_0142.hex", FolderName = "0001" }, ActuatorFirmwareLinkFile = link },
+                new ActuatorFirmwareInfo { ActuatorFirmwareFile = new ProgrammerFileInfo { FileName = "ACT_0200.hex", FolderName = "0002" } }
+            };
+
+            data.SetFilesOnProgrammer(listed);
+
+            ActuatorFirmwareData onProgrammer = data.FilesOnProgrammer.Single(firmware => firmware.FileNameWithoutExtension == "ACT_0142");
+            Assert.Equal(new[] { "C", "ACT_0142", "ACT_0200" }, data.FilesOnProgrammer.Select(firmware => firmware.FileNameWithoutExtension));
+            Assert.Equal(ActuatorFirmwareStatus.OnProgrammer, onProgrammer.Status);
+            Assert.Equal("0001", onProgrammer.GroupFolderName);
+            Assert.Equal(new[] { added }, data.FilesToAdd);
+            Assert.Empty(data.FilesToDelete);
+
+            onProgrammer.Remove();
+
+            Assert.Same(link, Assert.Single(data.FilesToDelete).ActuatorFirmwareLinkFile);
         }
 
         private static ActuatorFirmwareData Add(ActuatorUpdateData data, string name, ActuatorFirmwareStatus status)

@@ -319,6 +319,32 @@ namespace Symelor.Garlenor.PumoriController.Tests
         }
 
         [Fact]
+        public void ActuatorFirmwareFilesWrittenAreListedBack()
+        {
+            var firmware = new ProgrammerFileInfo { FileName = "A1B2.HEX", FolderName = "A1B2", Data = new byte[600], DownloadOrder = 2 };
+            var link = new ProgrammerFileInfo { FileName = "A1B2.LNK", FolderName = "A1B2", Data = new byte[] { 1 }, DownloadOrder = 1 };
+            var ember = new ProgrammerFileInfo { FileName = "EMBER.EBL", FolderName = TaskHelper.EmberFirmwareDirectoryName, Data = new byte[] { 2 } };
+            var other = new ProgrammerFileInfo { FileName = "C3D4.HEX", FolderName = "C3D4", Data = new byte[] { 3, 4 }, DownloadOrder = 2 };
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(new WriteActuatorFirmwareFilesTask(new List<ActuatorFirmwareInfo>
+            {
+                new ActuatorFirmwareInfo { ActuatorFirmwareFile = firmware, ActuatorFirmwareLinkFile = link, EmberFirmwareFile = ember },
+                new ActuatorFirmwareInfo { ActuatorFirmwareFile = other }
+            }))));
+
+            var task = new ReadActuatorFirmwareFilesTask();
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(task)));
+            var listed = task.ActuatorFirmwareInfos.OrderBy(info => info.ActuatorFirmwareFile.FileName).ToList();
+            Assert.Equal(new[] { "A1B2/A1B2.HEX 600", "C3D4/C3D4.HEX 2" },
+                listed.Select(info => info.ActuatorFirmwareFile.FolderName + "/" + info.ActuatorFirmwareFile.FileName + " " + info.ActuatorFirmwareFile.FileSize));
+            Assert.Equal("A1B2/A1B2.LNK", listed[0].ActuatorFirmwareLinkFile.FolderName + "/" + listed[0].ActuatorFirmwareLinkFile.FileName);
+            Assert.Null(listed[1].ActuatorFirmwareLinkFile);
+
+            // What is listed is what the delete task takes.
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(new DeleteActuatorFirmwareFilesTask(listed.Take(1).ToList()))));
+            Assert.Empty(Programmer.FileSystem.Resolve("/FIRMWARE/A1B2").Children);
+        }
+
+        [Fact]
         public void FirmwareUpdateTransfersTheFirmwareAndRunsToTheEnd()
         {
             var firmware = Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray();
