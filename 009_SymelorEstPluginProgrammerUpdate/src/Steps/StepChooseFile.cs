@@ -198,7 +198,7 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
             {
                 Baudrate = 38400,
                 DataBits = 8,
-                StopBits = StopBits.None,
+                StopBits = StopBits.One,
                 Parity = Parity.None,
                 ReadTimeOut = 1000,
                 WriteTimeOut = 1000
@@ -225,14 +225,14 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
 
             //Create files from zip
             string tempPath = Path.GetTempPath();
-            // Reset so a stale language file from an earlier pass is not used. When several
-            // entries match, the last extracted one wins for both language and firmware.
+            // Reset so a stale language file from an earlier pass is not used. Only the language
+            // chosen in the list is extracted; when several ".bin" entries match, the last one wins.
             DataContext.LanguageUpdateFullFileName = null;
             using (var zipArchive = new ZipArchive(File.OpenRead(DataContext.ZipFullFileName)))
             {
                 foreach (ZipArchiveEntry entry in zipArchive.Entries)
                 {
-                    if (entry.Name.EndsWith(".lng", StringComparison.InvariantCulture) && entry.Length > 0)
+                    if (entry.Name.EndsWith(".lng", StringComparison.InvariantCulture) && entry.Length > 0 && entry.Name == SelectedLanguageFile)
                     {
                         string lngFilePath = Path.Combine(tempPath, entry.Name);
                         DataContext.LanguageUpdateFullFileName = lngFilePath;

@@ -96,7 +96,7 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
             {
                 Baudrate = 38400,
                 DataBits = 8,
-                StopBits = StopBits.None,
+                StopBits = StopBits.One,
                 Parity = Parity.None,
                 ReadTimeOut = 1000,
                 WriteTimeOut = 1000

@@ -588,6 +588,9 @@ namespace Symelor.Garlenor.SmartCom.Controller
                         }
                     }
 
+                    // The task starts before its first job; this makes the first job current.
+                    _Task.MoveToNextJob();
+
                     // Each pass runs exactly one job: wire its events, add it, execute, then wait
                     // until OnJobFinished pulses this monitor. Monitor.Wait releases the lock on
                     // this, which is what lets the job callbacks, which also lock this, run

@@ -164,10 +164,12 @@ namespace Symelor.Pd.Usb
 
         public void Close_USB_Device()
         {
-            if (_Handle != UIntPtr.Zero)
+            UIntPtr handle = _Handle;
+            if (handle != UIntPtr.Zero)
             {
-                FtdiDriverExtension.FtClose(_Handle);
+                // cleared first, so an open that follows the close at once keeps its new handle
                 _Handle = UIntPtr.Zero;
+                FtdiDriverExtension.FtClose(handle);
             }
         }
 

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Views
+{
+    public partial class StepFirmwareVersionsView : UserControl
+    {
+        public StepFirmwareVersionsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
