@@ -1,7 +1,6 @@
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
-using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.Enums;
 using Symelor.Shared.Communication.BatchProcessing;
 using Symelor.Garlenor.LegicAdvant2000.Tasks;
 using System.Collections.Generic;

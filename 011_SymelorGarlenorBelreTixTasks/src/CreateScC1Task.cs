@@ -6,8 +6,6 @@ using Symelor.Garlenor.FileHandler;
 using Symelor.Garlenor.LegicAdvant2000.Tasks;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;
-using Symelor.Shared.Diagnostics.Tracing;
-using Symelor.Shared.Drivers.Commands;
 using System.Collections.Generic;
 
 namespace Symelor.Garlenor.BelreTix.Tasks

@@ -6,7 +6,6 @@ using Symelor.Garlenor.DTO.MediaApplications.Data.LegicSecuritySettings;
 using Symelor.Garlenor.LegicAdvant2000.Tasks;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;
-using Symelor.Shared.Diagnostics.Tracing;
 using System.Collections.Generic;
 
 namespace Symelor.Garlenor.BelreTix.Tasks

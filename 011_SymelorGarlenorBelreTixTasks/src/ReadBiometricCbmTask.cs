@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
-using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.Enums;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Data.Biometrics;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;
@@ -42,7 +43,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 			if (_FoundSegment != null)
 			{
 				_UserKey = CardConfigurationLogic.Instance.GetUserKeyIndex(legicSecuritySettingsWithoutKeys, _FoundSegment.StampData);
-				if (media.Technology == Technology.MIM256)
+				if (media.Technology == MediaTechnology.MIM256)
 				{
 					// MIM256 cards carry one UID-based checksum per 32-byte block, 33 bytes apart;
 					// the first check covers the 32 bytes just before address 34, i.e. starting at

@@ -1,4 +1,6 @@
+using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
+using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.DTO.MediaApplications.Data.CardLink;
@@ -6,7 +8,6 @@ using Symelor.Garlenor.DTO.MediaApplications.Data.LegicSecuritySettings;
 using Symelor.Garlenor.LegicAdvant2000.Tasks;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;
-using Symelor.Shared.Diagnostics.Tracing;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -72,7 +73,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 
             // Only Legic media are searched for card link as a part of a subdivided segment. Other
             // technologies keep the plain lookup result.
-            if (media.Technology == Technology.Legic)
+            if (media.Technology == MediaTechnology.Legic)
             {
                 _FoundMigrationSegment = CardConfigurationLogic.Instance.FirstOrDefaultSegmentPartInSubDividedSegment<Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.CardLinkSegment>(legicCardConfiguration, stamp, offset);
 
@@ -104,6 +105,42 @@ namespace Symelor.Garlenor.BelreTix.Tasks
         #endregion
 
         #region methods
+
+        /// <summary>
+        /// After the existence check of the subdivided segment the read is queued; the read data
+        /// becomes the card link when it decodes as T, else the result stays null.
+        /// </summary>
+        protected override AnalyzeFeedback AnalyzeTaskData(ITask executedTask)
+        {
+            switch (executedTask)
+            {
+                case HasSegmentTask<Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.CardLinkSegment> hasSegmentTask:
+                {
+                    _HasSegment = hasSegmentTask.TaskResultValue;
+                    AddReadTask();
+                    return AnalyzeFeedback.Continue;
+                }
+                case ReadTask readTask:
+                {
+                    if (readTask.TaskResultValue == null)
+                    {
+                        return AnalyzeFeedback.Failed;
+                    }
+
+                    CardLink cardLink;
+                    if (CardLink.TryDeserialize(readTask.TaskResultValue.ToArray(), out cardLink) == DeserializeInfo.OK)
+                    {
+                        TaskResultValue = cardLink as T;
+                    }
+
+                    return AnalyzeFeedback.OK;
+                }
+                default:
+                {
+                    return base.AnalyzeTaskData(executedTask);
+                }
+            }
+        }
 
         private void AddReadTask()
         {

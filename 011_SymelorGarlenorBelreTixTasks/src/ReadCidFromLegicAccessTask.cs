@@ -41,7 +41,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
                 UInt16? userKey = CardConfigurationLogic.Instance.GetUserKeyIndex(legicSecuritySettingsWithoutKeys, _FoundSegment.StampData);
                 // The CRC address is passed twice. The stamp length sets the search string length,
                 // and the stamp prime length comes from ReadTask.SearchSegmentLength.
-                AddTask(new ReadTask(media.SelectedTransponder, LegicSegmentType.LegicAccess, new StandardSegmentData { SearchStringLength = _FoundSegment.StampData.Count, StampLengthPrime = (UInt32)ReadTask.SearchSegmentLength, SearchStringList = _FoundSegment.StampData }, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcType, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcFlagsPrime, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcAdress, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcAdress, null, userKey));
+                AddTask(new ReadTask(media.SelectedTransponder, LegicSegmentType.LegicAccess, new StandardSegmentData { SearchStringLength = _FoundSegment.StampData.Count, StampLengthPrime = ReadTask.SearchSegmentLength, SearchStringList = _FoundSegment.StampData }, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcType, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcFlagsPrime, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcAdress, ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcAdress, null, userKey));
             }
         }
         #endregion

@@ -1,4 +1,5 @@
 using Symelor.Garlenor.DTO;
+using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.DTO.MediaApplications.Data.EDataIdentification;

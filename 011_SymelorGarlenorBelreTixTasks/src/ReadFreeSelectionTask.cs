@@ -1,6 +1,6 @@
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
-using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.Enums;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;

@@ -1,3 +1,4 @@
+using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
-using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.Enums;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Data.Biometrics;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;
@@ -54,7 +55,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 			// Checksum addresses and checksum width depend on the card technology: 1-byte
 			// checksums every 33 bytes on MIM256, 2-byte checksums after each 173-byte block
 			// otherwise.
-			if (media.Technology == Technology.MIM256)
+			if (media.Technology == MediaTechnology.MIM256)
 			{
 				_CrcAddressList = new List<ushort>() { 34, 67, 100, 133, 166, 199, 232, 265, 298, 331, 364 };
 				_CrcLength = 1;
@@ -111,7 +112,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 				}
 				// The first checksum is queued straight after the write; _CrcCounter then points
 				// at the next address in _CrcAddressList.
-				if (_Media.Technology == Technology.MIM256)
+				if (_Media.Technology == MediaTechnology.MIM256)
 				{
 					// First MIM256 block starts at 2 + 0 * 32 = 2 and is 32 bytes long, ending
 					// just before address 34.
@@ -156,7 +157,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 				}
 				else
 				{
-					if (_Media.Technology == Technology.MIM256)
+					if (_Media.Technology == MediaTechnology.MIM256)
 					{
 						// Each further MIM256 block is the 32 bytes directly before its checksum
 						// address, e.g. 67 - 32 = 35.

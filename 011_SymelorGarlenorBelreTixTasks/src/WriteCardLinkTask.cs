@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
@@ -65,7 +66,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 
             // The search for a migration part inside a subdivided segment is done only for
             // Legic4096 media. All other technologies use the first found segment directly.
-            if (media.Technology == HardwareTechnology.Legic4096) //Check if we need to look for a migration segment
+            if (media.Technology == MediaTechnology.Legic4096) //Check if we need to look for a migration segment
             {
                 _FoundMigrationSegment = CardConfigurationLogic.Instance.FirstOrDefaultSegmentPartInSubDividedSegment<CardLinkSegment>(legicCardConfiguration, stamp, offset); //Search for a partition in a subdivided segment who has the migration bit set to true
                 if (_FoundMigrationSegment != null) //Found a migration seg

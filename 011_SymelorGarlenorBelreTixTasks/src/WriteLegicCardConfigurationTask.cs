@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
-using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments.Enums;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.FileHandler;
 using Symelor.Garlenor.MediaApplications.Logic;
 using Symelor.Shared.Communication.BatchProcessing;

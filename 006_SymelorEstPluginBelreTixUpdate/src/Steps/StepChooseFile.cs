@@ -111,7 +111,7 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
                 return;
             }
 
-            if (!this.IsFileAcceptable(this.FullFileName))
+            if (!FirmwarePackage.IsFileAcceptable(this.FullFileName))
             {
                 this.OverrideWarningBoxVisibility = Visibility.Visible;
                 this.CanNext = this.IsOverrideWarningActive;
@@ -120,47 +120,6 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
 
             this.OverrideWarningBoxVisibility = Visibility.Hidden;
             this.CanNext = true;
-        }
-
-        /// <summary>
-        /// Accepts only a .zip holding exactly one entry, which is a non-empty .bin file; e.g. a
-        /// zip with a .bin and a readme is rejected.
-        /// </summary>
-        private bool IsFileAcceptable(string fullFileName)
-        {
-            
-            if (!fullFileName.EndsWith(".zip", StringComparison.InvariantCultureIgnoreCase))
-            {
-                return false;
-            }
-            
-            if (File.Exists(fullFileName)) 
-            {
-                using (FileStream stream = File.OpenRead(fullFileName))
-                {
-                    // ZipArchive throws InvalidDataException for a file that is not a valid
-                    // archive, and nothing here catches it.
-                    using (ZipArchive archive = new ZipArchive(stream))
-                    {
-                        int numberOfEntries = 0;
-                        bool binFilefound = false;
-                        foreach (ZipArchiveEntry zipEntry in archive.Entries)
-                        {
-                            numberOfEntries++;
-                            if (zipEntry.Name.EndsWith(".bin", StringComparison.InvariantCultureIgnoreCase) && 
-                                zipEntry.Length > 0)
-                            {
-                                binFilefound = true;
-                            }
-                        }
-                        if (numberOfEntries == 1 && binFilefound)
-                        {
-                            return true;
-                        }
-                    }
-                    }
-                }
-            return false;
         }
 
         protected override void OnActivated()

@@ -58,7 +58,7 @@ namespace Symelor.Garlenor.BelreTix.Connection
 
         private static readonly VidPidPair _VidPidPairFor9108LEA = new VidPidPair(0x18D9, 0x1A0); //6361, 416
 
-        private static ConnectionMode _DefaultConnectionMode = ConnectionMode.Usb;
+        private static ConnectionMode _DefaultConnectionMode = ConnectionMode.AutoConnect;
 
         public static ConnectionMode DefaultConnectionMode
         {

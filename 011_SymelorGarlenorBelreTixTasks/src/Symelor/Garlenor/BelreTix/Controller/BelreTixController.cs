@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
+using WriteState = Symelor.Garlenor.DTO.Enumerations.WriteState;
 using Symelor.Garlenor.BelreTix.Connection;
 using Symelor.Garlenor.BelreTix.Tasks;
 using Symelor.Garlenor.Common.Enumerations;
@@ -477,7 +478,7 @@ namespace Symelor.Garlenor.BelreTix.Controller
                         // overrides any selection made by the caller.
                         if (media != null && media.Count > 1)
                         {
-                            Transponder legicTransponder = media.FirstOrDefault(txp => txp.Technology == TransponderTechnology.Legic1k);
+                            Transponder legicTransponder = media.FirstOrDefault(txp => txp.Technology == MediaTechnology.Legic1k);
 
                             if (legicTransponder != null)
                             {
@@ -628,9 +629,9 @@ namespace Symelor.Garlenor.BelreTix.Controller
         {
             // Each card technology is accepted only if its matching communication flag is set, for
             // example a Legic 4k card needs the Legic4kAdvisTransponder bit.
-            if ((media.Technology == TransponderTechnology.Legic65Byte && (LegicCommunicationTechnology & CommunicationTechnology.Legic65ByteTransponder) == CommunicationTechnology.Legic65ByteTransponder) ||
-                (media.Technology == TransponderTechnology.Legic1k && (LegicCommunicationTechnology & CommunicationTechnology.Dual1kProtocolTransponder) == CommunicationTechnology.Dual1kProtocolTransponder) ||
-                (media.Technology == TransponderTechnology.Legic4k && (LegicCommunicationTechnology & CommunicationTechnology.Legic4kAdvisTransponder) == CommunicationTechnology.Legic4kAdvisTransponder))
+            if ((media.Technology == MediaTechnology.Legic65Byte && (LegicCommunicationTechnology & CommunicationTechnology.Legic65ByteTransponder) == CommunicationTechnology.Legic65ByteTransponder) ||
+                (media.Technology == MediaTechnology.Legic1k && (LegicCommunicationTechnology & CommunicationTechnology.Dual1kProtocolTransponder) == CommunicationTechnology.Dual1kProtocolTransponder) ||
+                (media.Technology == MediaTechnology.Legic4k && (LegicCommunicationTechnology & CommunicationTechnology.Legic4kAdvisTransponder) == CommunicationTechnology.Legic4kAdvisTransponder))
             {
                 List<BaseSegmentType> allIdentificationTypeSegments = CardConfigurationLogic.Instance.GetAllIdentificationTypeSegments(LegicCardConfiguration);
 
@@ -1249,9 +1250,9 @@ namespace Symelor.Garlenor.BelreTix.Controller
 
             lock (CommunicationLock)
             {
-                if ((media.Technology == TransponderTechnology.Legic65Byte && (LegicCommunicationTechnology & CommunicationTechnology.Legic65ByteTransponder) == CommunicationTechnology.Legic65ByteTransponder) ||
-                    (media.Technology == TransponderTechnology.Legic1k && (LegicCommunicationTechnology & CommunicationTechnology.Dual1kProtocolTransponder) == CommunicationTechnology.Dual1kProtocolTransponder) ||
-                    (media.Technology == TransponderTechnology.Legic4k && (LegicCommunicationTechnology & CommunicationTechnology.Legic4kAdvisTransponder) == CommunicationTechnology.Legic4kAdvisTransponder) ||
+                if ((media.Technology == MediaTechnology.Legic65Byte && (LegicCommunicationTechnology & CommunicationTechnology.Legic65ByteTransponder) == CommunicationTechnology.Legic65ByteTransponder) ||
+                    (media.Technology == MediaTechnology.Legic1k && (LegicCommunicationTechnology & CommunicationTechnology.Dual1kProtocolTransponder) == CommunicationTechnology.Dual1kProtocolTransponder) ||
+                    (media.Technology == MediaTechnology.Legic4k && (LegicCommunicationTechnology & CommunicationTechnology.Legic4kAdvisTransponder) == CommunicationTechnology.Legic4kAdvisTransponder) ||
                     (context.CardLinkTemporaryMaster != null))
                 {
                     List<byte> stamp    = null;
@@ -2356,7 +2357,7 @@ namespace Symelor.Garlenor.BelreTix.Controller
                 {
                     if (media.Count > 1)
                     {
-                        Transponder selectedTransponder = media.FirstOrDefault(txp => txp.Technology == TransponderTechnology.Legic1k);
+                        Transponder selectedTransponder = media.FirstOrDefault(txp => txp.Technology == MediaTechnology.Legic1k);
 
                         if (selectedTransponder != null)
                         {
@@ -2415,7 +2416,7 @@ namespace Symelor.Garlenor.BelreTix.Controller
                 {
                     if (media.Count > 1)
                     {
-                        Transponder selectedTransponder = media.FirstOrDefault(txp => txp.Technology == TransponderTechnology.Legic1k);
+                        Transponder selectedTransponder = media.FirstOrDefault(txp => txp.Technology == MediaTechnology.Legic1k);
 
                         if (selectedTransponder != null)
                         {
