@@ -36,7 +36,7 @@ namespace Symelor.Stubs.CardReader
         public List<StubSegment> Segments { get; } = new List<StubSegment>();
     }
 
-    public sealed class DeskReaderStub : IDevice
+    public sealed partial class DeskReaderStub : IDevice
     {
         // Status frame byte 5 values (SmState) and the reply codes used below.
         private const byte SmSysOk = 0x00;
@@ -234,7 +234,7 @@ namespace Symelor.Stubs.CardReader
                     return new List<byte> { code, 0x00 };
 
                 case 0xB6: // get parameter: oid idx idb
-                    if (!Parameters.TryGetValue(Key(r[1], r[2]), out var value))
+                    if (!Parameters.TryGetValue(Key(r[1], r[2]), out var value) && !TryGetEmptyRecord(r[1], r[2], out value))
                     {
                         return new List<byte> { code, 0x01 };
                     }
@@ -271,6 +271,18 @@ namespace Symelor.Stubs.CardReader
                 case 0xC1:
                     return Write(r);
 
+                case 0xC3:
+                    return AddMasterData();
+
+                case 0xC4:
+                    return DeleteMasterData(r[1]);
+
+                case 0xC5:
+                    return AddSegment(r);
+
+                case 0xC6:
+                    return RemoveSegment(r[1]);
+
                 default: // unknown command
                     return Status(0x20, SmSysOk);
             }
@@ -286,7 +298,8 @@ namespace Symelor.Stubs.CardReader
             // The n-th segment (n = search number, 0 counts as 1) whose stamp starts with the
             // search string; an empty search string matches every segment.
             byte[] search = r[3] >= 2 ? r.Skip(6).Take(r[5]).ToArray() : new byte[0];
-            var matches = Card.Segments.Where(s => s.Stamp.Take(search.Length).SequenceEqual(search)).ToList();
+            // Only a search for any type (by number) also counts removed segments.
+            var matches = Card.Segments.Where(s => s.Stamp.Take(search.Length).SequenceEqual(search) && (IsAnyType(r[2]) || !IsDeleted(s))).ToList();
             int n = Math.Max((int)r[1], 1);
             if (n > matches.Count)
             {
@@ -296,7 +309,9 @@ namespace Symelor.Stubs.CardReader
 
             _segment = matches[n - 1];
             byte number = (byte)(Card.Segments.IndexOf(_segment) + 1);
-            return new List<byte> { 0xB2, 0x00, number, _segment.Type, _segment.FunctionLevel, (byte)_segment.Stamp.Length };
+            // The reply names the segment type that was searched for; a search for any or an
+            // undefined type gets the segment's own type.
+            return new List<byte> { 0xB2, 0x00, number, IsAnyType(r[2]) || r[2] == UndefinedSegment ? _segment.Type : r[2], _segment.FunctionLevel, (byte)_segment.Stamp.Length };
         }
 
         private List<byte> TxpInfo(byte infoType)
@@ -320,7 +335,7 @@ namespace Symelor.Stubs.CardReader
             {
                 int length = _segment.Stamp.Length + _segment.Data.Count;
                 bool last = Card.Segments.LastOrDefault() == _segment;
-                data.AddRange(new byte[] { (byte)(length >> 8), (byte)length, 0x01, (byte)(last ? 1 : 0), 0x00, _segment.Type, _segment.Encryption });
+                data.AddRange(new byte[] { (byte)(length >> 8), (byte)length, (byte)(IsDeleted(_segment) ? 0 : 1), (byte)(last ? 1 : 0), 0x00, _segment.Type, _segment.Encryption });
                 data.AddRange(new byte[] { 0x01, _segment.FunctionLevel, (byte)(_segment.Data.Count >> 8), (byte)_segment.Data.Count, 0, 0, 0, 0, (byte)_segment.Stamp.Length });
                 data.AddRange(_segment.Stamp);
             }

@@ -13,6 +13,7 @@ using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
 using Symelor.Garlenor.DTO.MediaApplications.Data.CardLink;
+using Symelor.Garlenor.LegicAdvant2000;
 using Symelor.Garlenor.LegicAdvant2000.Enums;
 using Symelor.Garlenor.LegicAdvant2000.Tasks;
 using Symelor.Shared.Common.Processing;
@@ -31,7 +32,6 @@ namespace Symelor.Garlenor.BelreTix.Tests
     /// </summary>
     public sealed class BelreTixReaderTests : IDisposable
     {
-        private static readonly byte[] Uid = { 0x11, 0x22, 0x33, 0x44 };
         private static int _Serial;
 
         private readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
@@ -44,8 +44,12 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
         public BelreTixReaderTests()
         {
-            Reader = new DeskReaderStub(new StubCard { RfStandard = (byte)TxpRfStandard.Iso14443A, Uid = Uid, FileSystemVersion = (byte)FileSystemVersion.ATC_AFS });
+            // Each test has a card of its own, so the controller never takes it for the card it cached.
+            Uid = new byte[] { 0x11, 0x22, 0x33, (byte)Interlocked.Increment(ref _Serial) };
+            Reader = new DeskReaderStub(new StubCard { RfStandard = (byte)TxpRfStandard.Iso14443A, Uid = Uid, FileSystemVersion = (byte)FileSystemVersion.ATC_AFS, ApplicationStorageSize = 4096 });
         }
+
+        private byte[] Uid { get; }
 
         private DeskReaderStub Reader { get; }
 
@@ -58,6 +62,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
         public void Dispose()
         {
+            Controller.LegicCardConfiguration = null;
             Manager.ReaderConnection?.Disconnect();
             Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", null);
             _Client?.Close();
@@ -128,6 +133,10 @@ namespace Symelor.Garlenor.BelreTix.Tests
             // ISO 14443A and ISO 15693, full power.
             Assert.True(SpinWait.SpinUntil(() => Reader.Requests.ToArray().Any(r => r[0] == 0xB5 && r[1] == (byte)Oid.RfidOptions), TimeSpan.FromSeconds(20)));
             Assert.Equal(new byte[] { 0x90, 0xB0, 0x80, 0x00, 0x00 }, Reader.Parameters[DeskReaderStub.Key((byte)Oid.RfidOptions, 1)]);
+
+            // Closed, the link reports Disconnected, so a later auto-connect opens it again.
+            connection.Disconnect();
+            Assert.True(SpinWait.SpinUntil(() => connection.State == ConnectionState.Disconnected, TimeSpan.FromSeconds(5)));
         }
 
         [Fact]
@@ -162,7 +171,6 @@ namespace Symelor.Garlenor.BelreTix.Tests
             Assert.Equal(0, Controller.WriteSerializedData(null, (byte)DataStructureType.CardLinkService, stamp, 0, cardLink, null, null));
 
             Assert.Equal(cardLink, Reader.Card.Segments[0].Data.Take(cardLink.Length));
-            Reader.Card.Segments[0].Type = (byte)LegicSegmentType.CommonData; // TEMP until the stand-in answers B2 with the searched type
             Assert.Equal(cardLink, Controller.ReadSerializedData(null, (byte)DataStructureType.CardLinkService, stamp, 0, null));
         }
 
@@ -213,6 +221,58 @@ namespace Symelor.Garlenor.BelreTix.Tests
             Assert.Equal(UnlockState.UnknownState, connection.UnlockState);
             Assert.Equal(UnlockState.ProcessFailed, connection.Unlock(new List<byte> { 0, 0, 0, 0 }));
             Assert.False(Manager.IsConnected);
+        }
+
+        [Fact]
+        public void Card_configuration_written_to_the_card_reads_back()
+        {
+            var stamp = new List<byte> { 0x06, 0xF0 };
+            Reader.Card.Segments.Add(new StubSegment { Type = (byte)LegicSegmentType.IAM, FunctionLevel = 1, Stamp = stamp.ToArray() });
+            Connect();
+            var configuration = LegicCardConfiguration.GetDefaultLegicCardConfiguration(stamp);
+            Media media = Controller.GetMedia();
+
+            Controller.WriteLegicCardConfiguration(media, configuration, stamp);
+            var read = Controller.ReadCardConfiguration(media);
+
+            Assert.Equal(new byte[] { 0x06, 0xF0, 0xF0 }, Reader.Card.Segments[1].Stamp);
+            Assert.Equal(configuration.Name, read.Name);
+            Assert.Equal(configuration.Segments.Select(x => x.GetType()), read.Segments.Select(x => x.GetType()));
+            Assert.Equal(configuration.Segments.Select(x => x.StampData), read.Segments.Select(x => x.StampData));
+        }
+
+        [Fact]
+        public void Master_data_added_from_a_card_is_found_and_deleted()
+        {
+            var stamp = new List<byte> { 0x06, 0xF0, 0x01 };
+            Reader.Card.Segments.Add(new StubSegment { Type = (byte)LegicSegmentType.Standard, FunctionLevel = 1, Stamp = stamp.ToArray(), Data = new byte[16].ToList() });
+            Connect();
+
+            Assert.True(Controller.AddMasterData(null, Controller.GetMedia()));
+            Assert.True(Controller.HasMasterData(stamp));
+            MasterDataAnswer stored = Assert.Single(Controller.GetMasterData(), answer => answer.IsMasterDataValid);
+            Assert.Equal(stamp, stored.MasterData);
+
+            Controller.DeleteMasterData(stored.Position);
+
+            Assert.False(Controller.HasMasterData(stamp));
+        }
+
+        [Fact]
+        public void Format_removes_every_segment()
+        {
+            foreach (byte last in new byte[] { 0x01, 0x02, 0x03 })
+            {
+                Reader.Card.Segments.Add(new StubSegment { Type = (byte)LegicSegmentType.Standard, FunctionLevel = 1, Stamp = new byte[] { 0x06, 0xF0, last }, Data = new byte[8].ToList() });
+            }
+            Connect();
+            Media media = Controller.GetMedia();
+            Assert.False(Controller.IsTransponderEmpty(media));
+
+            Controller.Format(media);
+
+            Assert.Empty(Reader.Card.Segments);
+            Assert.True(Controller.IsTransponderEmpty(media));
         }
     }
 }

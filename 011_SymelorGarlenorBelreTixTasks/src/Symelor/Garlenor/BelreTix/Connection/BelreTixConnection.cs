@@ -209,6 +209,10 @@ namespace Symelor.Garlenor.BelreTix.Connection
             {
                 State = ConnectionState.Closed;
             }
+            else if (e.DeviceDriverState == DeviceDriverState.Closed)
+            {
+                State = ConnectionState.Closed;
+            }
         }
 
         /// <summary>
