@@ -26,6 +26,14 @@ namespace Symelor.Garlenor.FileHandler
         private const string HeaderPropertyName = "Header";
         private const int MaxDepth = 8;
 
+        /// <summary>
+        /// Header fields that the older format names otherwise, looked up under either name.
+        /// </summary>
+        private static readonly Dictionary<string, string> OtherNames = new Dictionary<string, string>
+        {
+            { "Name", "FullFileName" }, { "FullFileName", "Name" }, { "KeyPlanName", "Keyplan" }, { "Keyplan", "KeyPlanName" }, { "Modified", "Changed" }, { "Changed", "Modified" }
+        };
+
         private readonly Dictionary<Type, Type[]> _MappedTypesByBaseType = new Dictionary<Type, Type[]>();
 
         /// <param name="source">The object to convert.</param>
@@ -208,11 +216,19 @@ namespace Symelor.Garlenor.FileHandler
                 return true;
             }
 
+            // A class made from the value alone, e.g. an actuator name of the older format from a string.
+            var valueConstructor = underlyingType.GetConstructor(new[] { valueType });
+            if (valueConstructor != null)
+            {
+                converted = valueConstructor.Invoke(new[] { value });
+                return true;
+            }
+
             if (underlyingType.IsPrimitive || underlyingType == typeof(decimal) || underlyingType == typeof(string))
             {
-                if (value is IConvertible)
+                if (value is IConvertible || (underlyingType == typeof(string) && valueType.GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(object)))
                 {
-                    converted = System.Convert.ChangeType(value is Enum ? System.Convert.ToInt64(value) : value, underlyingType);
+                    converted = value is IConvertible ? System.Convert.ChangeType(value is Enum ? System.Convert.ToInt64(value) : value, underlyingType) : value.ToString();
                     return true;
                 }
 
@@ -286,6 +302,11 @@ namespace Symelor.Garlenor.FileHandler
         private static PropertyInfo GetProperty(Type type, string name)
         {
             var property = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
+            if (property == null && OtherNames.TryGetValue(name, out var otherName))
+            {
+                property = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == otherName && p.GetIndexParameters().Length == 0);
+            }
+
             return property != null && property.CanRead && property.GetGetMethod() != null ? property : null;
         }
 
