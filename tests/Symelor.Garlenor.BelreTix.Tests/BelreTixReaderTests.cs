@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Symelor.Garlenor.BelreTix.Connection;
 using Symelor.Garlenor.BelreTix.Controller;
@@ -34,9 +32,6 @@ namespace Symelor.Garlenor.BelreTix.Tests
     {
         private static int _Serial;
 
-        private readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
-        private TcpClient _Client;
-
         static BelreTixReaderTests()
         {
             BelreTixConnectionManager.IsInAlternativeMode = true;
@@ -47,14 +42,14 @@ namespace Symelor.Garlenor.BelreTix.Tests
             // Each test has a card of its own, so the controller never takes it for the card it cached.
             Uid = new byte[] { 0x11, 0x22, 0x33, (byte)Interlocked.Increment(ref _Serial) };
             Reader = new DeskReaderStub(new StubCard { RfStandard = (byte)TxpRfStandard.Iso14443A, Uid = Uid, FileSystemVersion = (byte)FileSystemVersion.ATC_AFS, ApplicationStorageSize = 4096 });
+            Server = new DeskReaderServer(Reader);
         }
 
         private byte[] Uid { get; }
 
         private DeskReaderStub Reader { get; }
 
-        /// <summary>While set, the link carries nothing from the reader back to the host.</summary>
-        private bool IsSilent { get; set; }
+        private DeskReaderServer Server { get; }
 
         private static BelreTixConnectionManager Manager => BelreTixConnectionManager.Instance;
 
@@ -65,13 +60,12 @@ namespace Symelor.Garlenor.BelreTix.Tests
             Controller.LegicCardConfiguration = null;
             Manager.ReaderConnection?.Disconnect();
             Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", null);
-            _Client?.Close();
-            _Listener.Stop();
+            Server.Dispose();
         }
 
         /// <summary>
-        /// Names the reader in the FTDI stand-in's device list, carries its bytes to the desk reader
-        /// stand-in and connects it; returns once the connection reached Connected or gave up.
+        /// Names the reader, at the desk reader stand-in's port, in the FTDI stand-in's device list and
+        /// connects it; returns once the connection reached Connected or gave up.
         /// </summary>
         private BelreTixConnection Connect()
         {
@@ -80,10 +74,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
         private BelreTixConnection Connect(Func<BelreTixConnection, bool> isDone)
         {
-            _Listener.Start();
-            int port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
-            Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", $"18D9,01A0,BT{Interlocked.Increment(ref _Serial):D6},B-Net 91 07,{port}");
-            _Listener.BeginAcceptTcpClient(OnAccepted, null);
+            Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", $"18D9,01A0,BT{Interlocked.Increment(ref _Serial):D6},B-Net 91 07,{Server.Port}");
 
             IDevice device = Manager.AvailableUsbDevices.Single();
             Manager.ConnectUsbAlternative(device);
@@ -91,33 +82,6 @@ namespace Symelor.Garlenor.BelreTix.Tests
             var connection = Manager.ReaderConnection;
             SpinWait.SpinUntil(() => isDone(connection), TimeSpan.FromSeconds(20));
             return connection;
-        }
-
-        private void OnAccepted(IAsyncResult result)
-        {
-            _Client = _Listener.EndAcceptTcpClient(result);
-            NetworkStream stream = _Client.GetStream();
-            Reader.DataReceived += (s, e) =>
-            {
-                if (!IsSilent)
-                {
-                    stream.Write(e.Data.ToArray(), 0, e.Data.Count);
-                }
-            };
-            Reader.Open();
-
-            var buffer = new byte[256];
-            int count;
-            try
-            {
-                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
-                {
-                    Reader.SendData(buffer.Take(count).ToList());
-                }
-            }
-            catch (IOException)
-            {
-            }
         }
 
         [Fact]
@@ -214,7 +178,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
         [Fact]
         public void Silent_reader_is_never_connected_and_fails_to_unlock()
         {
-            IsSilent = true;
+            Server.IsSilent = true;
 
             var connection = Connect(c => Reader.Requests.Count > 0);
 
