@@ -44,7 +44,14 @@ namespace Symelor.Stubs.CardReader
             var client = _Client;
             if (!IsSilent && client != null)
             {
-                client.GetStream().Write(e.Data.ToArray(), 0, e.Data.Count);
+                try
+                {
+                    client.GetStream().Write(e.Data.ToArray(), 0, e.Data.Count);
+                }
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                {
+                    // The host closed the link: like the reader on an unplugged cable, the reply is lost.
+                }
             }
         }
 
