@@ -20,7 +20,7 @@ namespace Symelor.Stubs.CardReader
         private static bool IsDeleted(StubSegment segment) => segment.Type == AnySegment && segment.Stamp.Length == 0;
 
         /// <summary>
-        /// C5 segNo type len data: a GAM/SAM/IAM/XAM is (orgLevelEnabled FL stampLen stamp), a data
+        /// C5 segNo type len data: a GAM/IAM/XAM is (orgLevelEnabled FL stampLen stamp), a data
         /// segment (0 enc roLen(2) wholeRo keyLen dataLen(2) stampLen stamp count data); the new
         /// segment is appended, selected, and holds dataLen bytes (the rest of the data follows by C1).
         /// </summary>
@@ -36,8 +36,10 @@ namespace Symelor.Stubs.CardReader
             var segment = new StubSegment { Type = type };
             if (type <= 0x04)
             {
+                // A SAM has launchLen ewpLen ewpAdr(2) ewpAdrMim(2) shadow mode before its stampLen.
+                int stampLengthAt = type == 0x02 ? 10 : 2;
                 segment.FunctionLevel = d[1];
-                segment.Stamp = d.Skip(3).Take(d[2]).ToArray();
+                segment.Stamp = d.Skip(stampLengthAt + 1).Take(d[stampLengthAt]).ToArray();
             }
             else
             {

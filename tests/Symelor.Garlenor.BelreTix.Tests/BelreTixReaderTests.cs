@@ -51,7 +51,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
         private byte[] Uid { get; }
 
-        private DeskReaderStub Reader { get; }
+        internal DeskReaderStub Reader { get; }
 
         /// <summary>While set, the link carries nothing from the reader back to the host.</summary>
         private bool IsSilent { get; set; }
@@ -73,7 +73,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
         /// Names the reader in the FTDI stand-in's device list, carries its bytes to the desk reader
         /// stand-in and connects it; returns once the connection reached Connected or gave up.
         /// </summary>
-        private BelreTixConnection Connect()
+        internal BelreTixConnection Connect()
         {
             return Connect(connection => connection.State == ConnectionState.Connected);
         }

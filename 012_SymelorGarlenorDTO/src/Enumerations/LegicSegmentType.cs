@@ -32,8 +32,9 @@ namespace Symelor.Garlenor.DTO.Enumerations
         SegmentWithTransponderMappingAndCrc32 = 0x0D,
         UidSegment = 0x11,
         ReadOnlySegment = 0x12,
-        WriteOnlySegment = 0x13,
-        PrivateReadOrWriteSegment = 0x14,
+        // The segment classes ScanMediaTask tells cards by: the SAM and IAM segments 014 writes.
+        WriteOnlySegment = SAM,
+        PrivateReadOrWriteSegment = IAM,
         CardMasterSegment = 0x15,
         BlankTagSegment = 0x16,
         UndefinedSegment = 0x17,

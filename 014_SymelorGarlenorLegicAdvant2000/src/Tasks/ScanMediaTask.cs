@@ -137,7 +137,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				Segment segment = (executedCommand as SearchSegmentCommand).Result;
 				// Type was already set from an earlier segment, so this result is the follow-up
 				// search for the card master segment queued after the info request.
-				if (TaskResultValue.Type == MediaType.StandardCard || TaskResultValue.Type == MediaType.IntegrityCard)
+				if (TaskResultValue.Type == MediaType.ScC1 || TaskResultValue.Type == MediaType.ScC2)
 				{
 					if (segment.SegmentType == LegicSegmentType.CardMasterSegment)
 					{
@@ -207,12 +207,12 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				// master segment search.
 				if (segment.SegmentType == LegicSegmentType.PrivateReadOrWriteSegment && segment.FunctionLevel.Number == 1)
 				{
-					TaskResultValue.Type = MediaType.StandardCard;
+					TaskResultValue.Type = MediaType.ScC1;
 					AddCommand(new GetTxpInfoCommand(InfoType.Basic_FD));
 				}
 				else if (segment.SegmentType == LegicSegmentType.WriteOnlySegment && segment.FunctionLevel.Number == 63)
 				{
-					TaskResultValue.Type = MediaType.IntegrityCard;
+					TaskResultValue.Type = MediaType.ScC2;
 					AddCommand(new GetTxpInfoCommand(InfoType.Basic_FD));
 				}
 				else if (segment.SegmentType == LegicSegmentType.WriteOnlySegment && segment.FunctionLevel.Number == 1)
@@ -267,7 +267,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 								SearchStringList = searchString
 							}));
 						}
-						else if (TaskResultValue.Type == MediaType.StandardCard || TaskResultValue.Type == MediaType.IntegrityCard)
+						else if (TaskResultValue.Type == MediaType.ScC1 || TaskResultValue.Type == MediaType.ScC2)
 						{
 							List<byte> searchString2 = new List<byte>(segmentInfo.StampData);
 							searchString2.Add(240);

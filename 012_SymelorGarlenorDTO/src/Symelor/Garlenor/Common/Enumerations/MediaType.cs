@@ -15,11 +15,13 @@ namespace Symelor.Garlenor.Common.Enumerations
         SecurityMedia,
         ScC1,
         ScC2,
-        StandardCard,
         StandardTransponder,
-        IntegrityCard,
         MasterCard,
         ChallengeCard,
-        MobileKey
+        MobileKey,
+        // Other names of the system cards CreateScC1/CreateScC2 make (IAM or SAM segment with
+        // function level 1 or 63, and the stamp+F0 data segment).
+        StandardCard = ScC1,
+        IntegrityCard = ScC2
     }
 }
