@@ -47,7 +47,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
         private byte[] Uid { get; }
 
-        private DeskReaderStub Reader { get; }
+        internal DeskReaderStub Reader { get; }
 
         private DeskReaderServer Server { get; }
 
@@ -67,7 +67,7 @@ namespace Symelor.Garlenor.BelreTix.Tests
         /// Names the reader, at the desk reader stand-in's port, in the FTDI stand-in's device list and
         /// connects it; returns once the connection reached Connected or gave up.
         /// </summary>
-        private BelreTixConnection Connect()
+        internal BelreTixConnection Connect()
         {
             return Connect(connection => connection.State == ConnectionState.Connected);
         }
