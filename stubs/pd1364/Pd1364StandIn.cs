@@ -9,8 +9,11 @@
 //    also sends NULL keep-alives), NC and ACK, with a CRC-error ACK for a broken frame and a resend of
 //    its last frame on a CRC-error ACK;
 //  - the signals of a small memory card: key plans, files by key plan, type and name read and
-//    written through channels, parameters and clock, and the media on the reader, reported with the
-//    session key of the SETUP salt;
+//    written through channels and found by index (with the device id, version and login master of
+//    the file's header and a FAT name of the card), parameters by source, type and index (an
+//    unwritten pool parameter reads as zero or an empty string; the firmware source gives the
+//    version and the checksum that ATI0 and ATI1 answer) and clock, and the media on the reader,
+//    reported with the session key of the SETUP salt;
 //  - in boot loader mode an XMODEM-CRC receiver ('C', SOH/STX blocks, ACK/NAK, EOT) whose image
 //    becomes the firmware; its "KEF_" version string becomes the version ATI0 answers.
 // Other signals are answered with status NotSupported.
@@ -21,6 +24,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Symelor.Garlenor.Kabafile.Domain;
 using Symelor.Garlenor.SmartCom.Security;
 
 namespace Symelor.Stubs.Pd1364
@@ -59,10 +63,13 @@ namespace Symelor.Stubs.Pd1364
         private ErZeQuattro _SessionCrypto;
         private readonly Dictionary<string, string> _Keyplans = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _Files = new Dictionary<string, byte[]>();
+        private readonly Dictionary<string, string> _FatNames = new Dictionary<string, string>();
         private readonly Dictionary<ushort, OpenFile> _Channels = new Dictionary<ushort, OpenFile>();
         private ushort _NextChannel = 1;
         private uint _CardTimestamp = 1;
         private readonly Dictionary<string, byte[]> _Params = new Dictionary<string, byte[]>();
+        // size of an unwritten pool parameter by type: byte, ushort, uint, string (its NUL)
+        private static readonly Dictionary<byte, int> ErasedSizes = new Dictionary<byte, int> { { 0x00, 1 }, { 0x01, 2 }, { 0x02, 4 }, { 0x10, 1 } };
         private TimeSpan _ClockOffset = TimeSpan.Zero;
         private readonly List<byte[]> _Media = new List<byte[]>();
 
@@ -322,7 +329,7 @@ namespace Symelor.Stubs.Pd1364
             }
             else if (command == "ATI1")
             {
-                SendLine(Crc16X25(Firmware ?? Encoding.ASCII.GetBytes(FirmwareVersion), 0, Firmware == null ? FirmwareVersion.Length : Firmware.Length).ToString("X4"));
+                SendLine(FirmwareChecksum.ToString("X4"));
                 SendLine("OK");
             }
             else if (command == "AT**1")
@@ -335,6 +342,11 @@ namespace Symelor.Stubs.Pd1364
             {
                 SendLine("ERROR");
             }
+        }
+
+        private ushort FirmwareChecksum
+        {
+            get { return Crc16X25(Firmware ?? Encoding.ASCII.GetBytes(FirmwareVersion), 0, Firmware == null ? FirmwareVersion.Length : Firmware.Length); }
         }
 
         private static ushort Crc16X25(byte[] data, int offset, int count)
@@ -552,6 +564,38 @@ namespace Symelor.Stubs.Pd1364
             return keyplan.ToUpperInvariant() + "|" + fileType + "|" + name;
         }
 
+        /// <summary>
+        /// Device id(1), version(1) and login master (type(1) uid(4) technology(1), kept encrypted
+        /// with the file's salt) from the header block of a file; zeros where the file has none.
+        /// </summary>
+        private static byte[] HeaderInfo(byte[] file)
+        {
+            byte[] info = new byte[8];
+            byte[] salt = null;
+            if (file.Length < 4 || U16(file, 0) != Definitions.FT_HEADER)
+            {
+                return info;
+            }
+            int end = Math.Min(file.Length, 4 + U16(file, 2) * 2);
+            for (int i = 4; i + 4 <= end; i += 6 + U16(file, i + 2) * 2)
+            {
+                byte[] value = file.Skip(i + 4).Take(U16(file, i + 2) * 2).ToArray();
+                if (U16(file, i) == Definitions.FT_DEVICE_ID && value.Length >= 2)
+                {
+                    Array.Copy(value, 0, info, 0, 2);
+                }
+                else if (U16(file, i) == Definitions.FT_SALT)
+                {
+                    salt = value;
+                }
+                else if (U16(file, i) == Definitions.FT_LOGIN_MASTER && salt != null && value.Length >= 6)
+                {
+                    Array.Copy(new ErZeQuattro(ErZeQuattro.GetKey(ErZeQuattro.GetDefaultPhrase(), salt)).Crypt(value), 0, info, 2, 6);
+                }
+            }
+            return info;
+        }
+
         private void HandleSignal(byte frameType, byte[] payload)
         {
             if (payload.Length < 6)
@@ -638,6 +682,24 @@ namespace Symelor.Stubs.Pd1364
                     return _Keyplans.Remove(keyplan) ? StatusOk : StatusError;
                 }
 
+                case 0x0321: // FileFind: fileType(1) index(2) keyplan(13)
+                {
+                    string prefix = Text(data, 3, 13).ToUpperInvariant() + "|" + data[0] + "|";
+                    List<string> found = _Files.Keys.Where(k => k.StartsWith(prefix)).ToList();
+                    if (U16(data, 1) >= found.Count)
+                    {
+                        return StatusError;
+                    }
+                    string key = found[U16(data, 1)];
+                    Put(answer, (ushort)found.Count);
+                    answer.Add(data[0]);
+                    answer.AddRange(HeaderInfo(_Files[key]));
+                    Put(answer, (uint)_Files[key].Length);
+                    Put(answer, _FatNames[key], 13);
+                    Put(answer, key.Substring(prefix.Length), 33);
+                    return StatusOk;
+                }
+
                 case 0x0322: // FileOpen: access(1) fileType(1) name(33) keyplan(21)
                 {
                     string keyplan = Text(data, 35, 21);
@@ -651,6 +713,11 @@ namespace Symelor.Stubs.Pd1364
                     if (write && !_Keyplans.ContainsKey(keyplan))
                     {
                         _Keyplans[keyplan] = keyplan;
+                    }
+                    if (write && !_FatNames.ContainsKey(key))
+                    {
+                        bool actuator = data[1] == (byte)Definitions.enumFILETYPE.FT_FILETYPE_ACT_ELO_CONFIG || data[1] == (byte)Definitions.enumFILETYPE.FT_FILETYPE_ACT_ELO_PARTIAL;
+                        _FatNames[key] = (0x10000000 + _FatNames.Count).ToString("X") + (actuator ? ".ACT" : ".NIX");
                     }
                     ushort channel = _NextChannel++;
                     _Channels[channel] = new OpenFile { Key = key, Write = write, Data = write ? new List<byte>() : new List<byte>(_Files[key]) };
@@ -721,28 +788,40 @@ namespace Symelor.Stubs.Pd1364
                     _CardTimestamp++;
                     return _Files.Remove(FileKey(Text(data, 34, 21), data[0], Text(data, 1, 33))) ? StatusOk : StatusError;
 
-                case 0x0401: // ParamGet: source(1) type(1) index(2)
+                case 0x0401: // ParamGet: source(1) type(1) index(2); the reply starts with the type
                 {
                     byte[] value;
+                    int size;
+                    answer.Add(data[1]);
                     if (data[0] == 1)
                     {
                         DateTime now = DateTime.UtcNow + _ClockOffset;
-                        answer.Add(0x11);
                         answer.AddRange(new[] { (byte)now.Day, (byte)now.Month, (byte)now.Year, (byte)(now.Year >> 8), (byte)now.Hour, (byte)now.Minute, (byte)now.Second });
                         return StatusOk;
                     }
-                    if (data[0] == 2)
+                    if (data[0] == 2 && U16(data, 2) == 0 && (data[1] == 0x10 || data[1] == 0x01))
                     {
-                        answer.Add(0x10);
-                        Put(answer, FirmwareVersion, FirmwareVersion.Length + 1);
+                        if (data[1] == 0x10)
+                        {
+                            Put(answer, FirmwareVersion, FirmwareVersion.Length + 1);
+                        }
+                        else
+                        {
+                            Put(answer, FirmwareChecksum);
+                        }
                         return StatusOk;
                     }
-                    if (!_Params.TryGetValue(data[0] + "|" + U16(data, 2), out value))
+                    if (_Params.TryGetValue(data[0] + "|" + data[1] + "|" + U16(data, 2), out value))
                     {
-                        return StatusError;
+                        answer.AddRange(value);
+                        return StatusOk;
                     }
-                    answer.AddRange(value);
-                    return StatusOk;
+                    if (data[0] == 0 && ErasedSizes.TryGetValue(data[1], out size))
+                    {
+                        answer.AddRange(new byte[size]);
+                        return StatusOk;
+                    }
+                    return StatusError;
                 }
 
                 case 0x0402: // ParamSet: source(1) type(1) index(2) value
@@ -752,7 +831,7 @@ namespace Symelor.Stubs.Pd1364
                         _ClockOffset = set - DateTime.UtcNow;
                         return StatusOk;
                     }
-                    _Params[data[0] + "|" + U16(data, 2)] = data.Skip(1).Take(1).Concat(data.Skip(4)).ToArray();
+                    _Params[data[0] + "|" + data[1] + "|" + U16(data, 2)] = data.Skip(4).ToArray();
                     return StatusOk;
 
                 case 0x0501: // MediaGetInfo: encrypted count(2) and type(1) technology(1) uidLength(1) uid per medium

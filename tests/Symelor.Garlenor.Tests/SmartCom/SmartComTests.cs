@@ -6,7 +6,9 @@ using System.Threading;
 using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
 using ContextBase = Symelor.Garlenor.DTO.ContextBase;
+using UID = Symelor.Garlenor.DTO.UID;
 using Symelor.Garlenor.DTO.Enumerations;
+using Symelor.Garlenor.DTO.Programmer.Content;
 using Symelor.Garlenor.DTO.Programmer.EventArguments;
 using Symelor.Garlenor.DTO.Programmer.Parameter;
 using Symelor.Garlenor.SmartCom;
@@ -127,19 +129,17 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(Version, reply);
         }
 
-        [Fact]
-        public void DownloadedFile_UploadsBackEqual_AndKabafileReadsIt()
+        /// <summary>
+        /// Downloads an Elolegic configuration of device V3 to the programmer, its login master
+        /// (MasterA, LEGIC prime) lying on the programmer's reader.
+        /// </summary>
+        private FileActuatorElolegicConfig Download(string keyplan, string name, uint loginMaster, Action<FileActuatorElolegicConfig> fill)
         {
             FileActuatorElolegicConfig config = new FileActuatorElolegicConfig(DeviceId.BoxLock_ULine_V3, 3);
-            config.FullFileName = new ActuatorName("DOOR 1");
-            config.Keyplan = "KP1";
-            config.LoginMaster = new Media(Media.MediaTypes.MasterA, new Uid(0x11223344u), Media.MediaTechnology.LegicPrime);
-            config.UserAuthorisationList.Add(new KeyEntry(new Uid(0xA1B2C3D4u), 1, 2, true, false));
-            for (uint i = 0; i < 40; i++)
-            {
-                config.Masters.Add(new KeyEntry(new Uid(0x0BADF000u + i), 0, 0));
-            }
-            // the login master lies on the programmer's reader
+            config.FullFileName = new ActuatorName(name);
+            config.Keyplan = keyplan;
+            config.LoginMaster = new Media(Media.MediaTypes.MasterA, new Uid(loginMaster), Media.MediaTechnology.LegicPrime);
+            fill(config);
             _Pd.PutMedium((byte)Media.MediaTypes.MasterA, (byte)Media.MediaTechnology.LegicPrime, config.LoginMaster.UID.Value);
             Connect();
 
@@ -147,6 +147,20 @@ namespace Symelor.Garlenor.Tests
             download.Files.Add(config);
             download.MasterRequired += (args, sender) => { };
             Run(download);
+            return config;
+        }
+
+        [Fact]
+        public void DownloadedFile_UploadsBackEqual_AndKabafileReadsIt()
+        {
+            FileActuatorElolegicConfig config = Download("KP1", "DOOR 1", 0x11223344u, c =>
+            {
+                c.UserAuthorisationList.Add(new KeyEntry(new Uid(0xA1B2C3D4u), 1, 2, true, false));
+                for (uint i = 0; i < 40; i++)
+                {
+                    c.Masters.Add(new KeyEntry(new Uid(0x0BADF000u + i), 0, 0));
+                }
+            });
             byte[] stored = _Pd.GetFile("KP1", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "DOOR 1");
             Assert.NotNull(stored);
 
@@ -176,6 +190,68 @@ namespace Symelor.Garlenor.Tests
             Assert.True(created.GeneralResult == ExecutionResult.Success, created.GeneralResult + ": " + created.Message);
             Assert.Equal(new[] { "KEYPLAN", "SITE A" }, loaded.KeyPlans.Select(k => k.Name));
             Assert.NotEqual(ExecutionResult.Success, again.GeneralResult);
+        }
+
+        [Fact]
+        public void ProgrammerController_ListsKeyPlanContent()
+        {
+            FileActuatorElolegicConfig config = Download("KP2", "GATE 7", 0x55667788u, c => { });
+
+            KeyPlanContentLoadedEventArgs loaded = Call<KeyPlanContentLoadedEventArgs>(h => SmartComProgrammerController.Instance.LoadKeyPlanContent(
+                new LoadKeyPlanContentContext { KeyPlan = new ProgrammerKeyPlan { Name = "KP2" }, FileKind = ProgrammerFileKind.ActuatorConfigurationFile }, h));
+
+            ProgrammerFileHeader header = Assert.Single(loaded.LoadedFileHeaders);
+            Assert.Equal("GATE 7", header.Name);
+            Assert.Equal((ushort)DeviceId.BoxLock_ULine_V3, header.DeviceId);
+            Assert.Equal(3, header.ActuatorVersion);
+            Assert.Equal(new UID(config.LoginMaster.UidString), header.ProgrammingMasterUid);
+            Assert.Equal((ulong)_Pd.GetFile("KP2", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "GATE 7").Length, header.FileSize);
+        }
+
+        [Fact]
+        public void ProgrammerController_SavedSettingsReadBack()
+        {
+            SmartComProgrammerController controller = SmartComProgrammerController.Instance;
+            ProgrammerSettings settings = new ProgrammerSettings { ProgrammerName = "DESK 2", DisplayContrast = DisplayContrast.Level2 };
+            ProgrammerSettingsSavedEventArgs saved = Call<ProgrammerSettingsSavedEventArgs>(h => controller.SaveProgrammerSettings(new SaveProgrammerSettingsContext { Settings = settings }, h));
+            ProgrammerSettingsLoadedEventArgs loaded = Call<ProgrammerSettingsLoadedEventArgs>(h => controller.LoadProgrammerSettings(new ContextBase(), h));
+
+            Assert.Equal(ExecutionResult.Success, saved.GeneralResult);
+            Assert.Equal(ExecutionResult.Success, loaded.GeneralResult);
+            Assert.Equal("DESK 2", loaded.Settings.ProgrammerName);
+            Assert.Equal(DisplayContrast.Level2, loaded.Settings.DisplayContrast);
+        }
+
+        [Fact]
+        public void ProgrammerController_LoadsInfoWithFirmwareVersion()
+        {
+            ProgrammerInfoLoadedEventArgs loaded = Call<ProgrammerInfoLoadedEventArgs>(h => SmartComProgrammerController.Instance.LoadProgrammerInfo(new ContextBase(), h));
+
+            Assert.Equal(ExecutionResult.Success, loaded.GeneralResult);
+            Assert.Equal(Version, loaded.Info.FirmwareVersion);
+        }
+
+        /// <summary>
+        /// Each task dials, runs and hangs up; the second call must find the line and the data link free again.
+        /// </summary>
+        [Fact]
+        public void ProgrammerController_RunsTwoTasksOverModemLine()
+        {
+            Environment.SetEnvironmentVariable("TAPI_STUB_LINES", "Modem 1,127.0.0.1:" + _Pd.Port);
+            TaskRunner runner = SmartComProgrammerController.Instance.TaskRunner;
+            runner.Configuration = new ConfigPCC { ModemName = "Modem 1", PhoneNumber = "0123" };
+            try
+            {
+                KeyPlansLoadedEventArgs first = Call<KeyPlansLoadedEventArgs>(h => SmartComProgrammerController.Instance.LoadKeyPlans(new ContextBase(), h));
+                KeyPlansLoadedEventArgs second = Call<KeyPlansLoadedEventArgs>(h => SmartComProgrammerController.Instance.LoadKeyPlans(new ContextBase(), h));
+
+                Assert.Equal(ExecutionResult.Success, first.GeneralResult);
+                Assert.True(second.GeneralResult == ExecutionResult.Success, second.GeneralResult + ": " + second.Message);
+            }
+            finally
+            {
+                runner.Configuration = new ConfigUsb();
+            }
         }
 
         private static T Call<T>(Action<EventHandler<T>> call) where T : EventArgs

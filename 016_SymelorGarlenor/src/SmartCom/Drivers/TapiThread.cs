@@ -513,10 +513,8 @@ namespace Symelor.Garlenor.SmartCom.Drivers
                                 {
                                     Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Information, "TapiThread.Start() We got disconnected: " + reason.ToString());
                                 }
-                                // DisposeLibary runs on this same thread. It sets EndThreadEvent
-                                // and then waits up to 10 s for ThreadFinishedEvent. Nothing shown
-                                // sets ThreadFinishedEvent, so that wait runs its full time before
-                                // the loop sees EndThreadEvent and exits.
+                                // DisposeLibary runs on this same thread. It sets EndThreadEvent,
+                                // so the loop exits right after it.
                                 DisposeLibary();
                                 break;
 
@@ -602,8 +600,8 @@ namespace Symelor.Garlenor.SmartCom.Drivers
 
         #region DisposeLibary
         /// <summary>
-        /// Asks the worker loop to stop by setting EndThreadEvent, waits up to 10000 ms, then
-        /// reports Disconnected whether or not the wait succeeded.
+        /// Asks the worker loop to stop by setting EndThreadEvent, then reports Disconnected. It
+        /// runs on the worker itself, so the loop ends once this returns.
         /// </summary>
         private void DisposeLibary()
         {
@@ -615,21 +613,6 @@ namespace Symelor.Garlenor.SmartCom.Drivers
             if (_TapiThread != null)
             {
                 _TapiThread.EndThreadEvent.Set();
-
-                if (_TapiThread.ThreadFinishedEvent.WaitOne(10000, true))
-                {
-                    if (Logger.IsOn)
-                    {
-                        Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Information, "TapiThread.DisposeLibary() Thread finished");
-                    }
-                }
-                else
-                {
-                    if (Logger.IsOn)
-                    {
-                        Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Information, "TapiThread.DisposeLibary() Timeout while waiting for thread to end");
-                    }
-                }
 
                 if (ConnectionStateChanged != null)
                 {
