@@ -26,12 +26,18 @@ namespace Symelor.Garlenor.FileHandler
         private const string HeaderPropertyName = "Header";
         private const int MaxDepth = 8;
 
+        private const string LoginMasterPropertyName = "LoginMaster";
+
         /// <summary>
-        /// Header fields that the older format names otherwise, looked up under either name.
+        /// Fields that the older format names otherwise, looked up under either name. The master's
+        /// type is read from the older format under its other name; it is written with the login
+        /// master (see Convert).
         /// </summary>
         private static readonly Dictionary<string, string> OtherNames = new Dictionary<string, string>
         {
-            { "Name", "FullFileName" }, { "FullFileName", "Name" }, { "KeyPlanName", "Keyplan" }, { "Keyplan", "KeyPlanName" }, { "Modified", "Changed" }, { "Changed", "Modified" }
+            { "Name", "FullFileName" }, { "FullFileName", "Name" }, { "KeyPlanName", "Keyplan" }, { "Keyplan", "KeyPlanName" }, { "Modified", "Changed" }, { "Changed", "Modified" },
+            { "TimeProfiles", "TimeProfileList" }, { "TimeProfileList", "TimeProfiles" }, { "TimeWindows", "TimeWindowList" }, { "TimeWindowList", "TimeWindows" },
+            { "Weekdays", "Day" }, { "Day", "Weekdays" }, { "ProgrammingMasterType", "LoginMasterType" }
         };
 
         private readonly Dictionary<Type, Type[]> _MappedTypesByBaseType = new Dictionary<Type, Type[]>();
@@ -69,6 +75,21 @@ namespace Symelor.Garlenor.FileHandler
             if (mapping != null && mapping.FileTypes.Length == 1 && target is ActuatorFileBase actuatorFileBase && actuatorFileBase.Header != null)
             {
                 actuatorFileBase.Header.FileType = mapping.FileTypes[0];
+            }
+
+            // The older format keeps the programming master as one media, made from the master's
+            // type, its UID and the file type; both UIDs are taken through their text (most
+            // significant byte first), as the older format's UID stores its bytes the other way round.
+            var loginMaster = GetProperty(targetType, LoginMasterPropertyName);
+            if (source is ActuatorFileBase sourceFile && sourceFile.Header?.ProgrammingMasterUid != null && loginMaster != null)
+            {
+                var constructor = loginMaster.PropertyType.GetConstructors().First(c => c.GetParameters().FirstOrDefault()?.ParameterType == typeof(ProgrammingMasterType));
+                var uid = Activator.CreateInstance(constructor.GetParameters()[1].ParameterType, sourceFile.Header.ProgrammingMasterUid.ValueAsString);
+                loginMaster.SetValue(target, constructor.Invoke(new[] { sourceFile.Header.ProgrammingMasterType, uid, GetProperty(targetType, "FileType").GetValue(target, null) }), null);
+            }
+            else if (target is ActuatorFileBase targetFile && targetFile.Header != null && GetProperty(source.GetType(), LoginMasterPropertyName)?.GetValue(source, null) is object media)
+            {
+                targetFile.Header.ProgrammingMasterUid = new UID(GetProperty(media.GetType(), "UID").GetValue(media, null).ToString());
             }
 
             return (T)target;
@@ -119,7 +140,9 @@ namespace Symelor.Garlenor.FileHandler
         {
             var sourceHeader = GetProperty(source.GetType(), HeaderPropertyName)?.GetValue(source, null);
 
-            foreach (var targetProperty in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            // Objects and lists first: a value may be kept inside one of them (a time profile's version
+            // of the older format is its window list's).
+            foreach (var targetProperty in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).OrderBy(p => p.PropertyType.IsValueType || p.PropertyType == typeof(string)))
             {
                 if (!targetProperty.CanWrite || targetProperty.GetSetMethod() == null || targetProperty.GetIndexParameters().Length > 0 ||
                     !IsCompatible(targetProperty, compatibility))
@@ -199,7 +222,8 @@ namespace Symelor.Garlenor.FileHandler
                 if (value is Enum || value is IConvertible)
                 {
                     var number = System.Convert.ChangeType(value is Enum ? System.Convert.ToInt64(value) : value, Enum.GetUnderlyingType(underlyingType));
-                    if (Enum.IsDefined(underlyingType, number))
+                    // A set of flags (e.g. week days) is a number no single member names.
+                    if (Enum.IsDefined(underlyingType, number) || underlyingType.IsDefined(typeof(FlagsAttribute), false))
                     {
                         converted = Enum.ToObject(underlyingType, number);
                         return true;
@@ -242,9 +266,11 @@ namespace Symelor.Garlenor.FileHandler
 
             if (value is IEnumerable enumerable && !(value is string))
             {
+                // A collection class of the older format (e.g. of time profiles) is filled through its Add method.
+                var add = underlyingType.IsArray || underlyingType.IsGenericType ? null : underlyingType.GetMethods().FirstOrDefault(m => m.Name == "Add" && m.GetParameters().Length == 1);
                 var elementType = underlyingType.IsArray
                     ? underlyingType.GetElementType()
-                    : underlyingType.IsGenericType ? underlyingType.GetGenericArguments()[0] : null;
+                    : underlyingType.IsGenericType ? underlyingType.GetGenericArguments()[0] : add?.GetParameters()[0].ParameterType;
                 if (elementType == null)
                 {
                     return false;
@@ -257,6 +283,17 @@ namespace Symelor.Garlenor.FileHandler
                     {
                         list.Add(convertedItem);
                     }
+                }
+
+                if (add != null)
+                {
+                    converted = Activator.CreateInstance(underlyingType, true);
+                    foreach (var item in list)
+                    {
+                        add.Invoke(converted, new[] { item });
+                    }
+
+                    return true;
                 }
 
                 if (underlyingType.IsArray)

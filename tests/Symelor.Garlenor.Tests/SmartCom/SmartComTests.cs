@@ -28,7 +28,7 @@ namespace Symelor.Garlenor.Tests
     /// the device named in FTD2XX_STUB_DEVICES to the stand-in. One class, because SmartCom's
     /// interface, channels and update handler are process-wide singletons.
     /// </summary>
-    public class SmartComTests : IDisposable
+    public partial class SmartComTests : IDisposable
     {
         private const string Version = "KEF_01.25SA";
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
