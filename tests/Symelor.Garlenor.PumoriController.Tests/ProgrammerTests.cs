@@ -211,13 +211,24 @@ namespace Symelor.Garlenor.PumoriController.Tests
             Assert.DoesNotContain(listed.KeyPlans, p => p.Name == "Plan 42");
         }
 
+        /// <summary>
+        /// Downloads the file into the programmer's default key plan 0000, which the job writes anew.
+        /// </summary>
+        private static FilesDownloadedEventArgs DownloadIntoDefaultKeyPlan(ActuatorFile file)
+        {
+            var controller = PumoriProgrammerController.Instance;
+            Assert.Equal(ExecutionResult.Successful, Run<AllKeyPlansDeletedEventArgs>(h => controller.DeleteAllKeyPlans(new ContextBase(), h)).GeneralResult);
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
+            var downloaded = Run<FilesDownloadedEventArgs>(h => controller.DownloadFiles(
+                new DownloadFilesContext { ProgrammerFiles = new List<ActuatorFile> { file }, Spc = 77 }, h));
+            Assert.Equal(ExecutionResult.Successful, downloaded.GeneralResult);
+            return downloaded;
+        }
+
         [Fact]
         public void FileDownloadedUploadsBackEqual()
         {
             var controller = PumoriProgrammerController.Instance;
-            // A programmer holds the default key plan 0000, which this job writes anew.
-            Assert.Equal(ExecutionResult.Successful, Run<AllKeyPlansDeletedEventArgs>(h => controller.DeleteAllKeyPlans(new ContextBase(), h)).GeneralResult);
-            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
             var file = new ActuatorFile();
             file.Header.Name = "Door 1";
             file.Header.KeyPlanName = "Plan 7";
@@ -225,9 +236,7 @@ namespace Symelor.Garlenor.PumoriController.Tests
             file.Header.SerialNumber = 4711;
             file.Header.Spc = 77;
 
-            var downloaded = Run<FilesDownloadedEventArgs>(h => controller.DownloadFiles(
-                new DownloadFilesContext { ProgrammerFiles = new List<ActuatorFile> { file }, Spc = 77 }, h));
-            Assert.Equal(ExecutionResult.Successful, downloaded.GeneralResult);
+            var downloaded = DownloadIntoDefaultKeyPlan(file);
             // The plug-ins upload what the key plan's content lists.
             var content = Run<KeyPlanContentLoadedEventArgs>(h => controller.LoadKeyPlanContent(
                 new LoadKeyPlanContentContext { KeyPlan = downloaded.ParentProgrammerKeyPlan, FileKind = ProgrammerFileKind.ActuatorConfiguration }, h));
@@ -241,6 +250,66 @@ namespace Symelor.Garlenor.PumoriController.Tests
             var back = uploaded.UploadedFiles.Single().UploadedActuatorConfigurationFile;
             Assert.Equal(FileHandler.SymelorFileHandler.Serialize(file), FileHandler.SymelorFileHandler.Serialize(back));
             Assert.Equal("Door 1", back.Header.Name);
+        }
+
+        [Fact]
+        public void ActuatorInfoShowsTheClockSetFromTheProgrammer()
+        {
+            var controller = PumoriProgrammerController.Instance;
+            var before = Run<ActuatorInfoLoadedEventArgs>(h => controller.LoadActuatorInfo(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, before.GeneralResult);
+            Assert.Equal(new object[] { Programmer.Actuator.DeviceId, Programmer.Actuator.SerialNumber, Programmer.Actuator.FirmwareVersion, false },
+                new object[] { before.Info.DeviceId, before.Info.SerialNumber, before.Info.FirmwareVersion, before.Info.IsClockRunning });
+
+            Programmer.Clock = 800000000;
+            Assert.Equal(ExecutionResult.Successful, Run<ActuatorClockSavedEventArgs>(h => controller.SaveActuatorClock(new ContextBase(), h)).GeneralResult);
+            var after = Run<ActuatorInfoLoadedEventArgs>(h => controller.LoadActuatorInfo(new ContextBase(), h));
+            Assert.True(after.Info.IsClockRunning);
+            Assert.InRange(after.Info.CurrentActuatorClock.TotalSeconds, 800000000u, after.Info.CurrentProgrammerClock.TotalSeconds);
+        }
+
+        [Fact]
+        public void FileExportedToTheActuatorImportsBack()
+        {
+            var controller = PumoriProgrammerController.Instance;
+            var downloaded = DownloadIntoDefaultKeyPlan(new ActuatorFile { Header = { Name = "Door 2", KeyPlanName = "Plan 8",
+                DeviceId = Programmer.Actuator.DeviceId, ProgrammingMasterType = ProgrammingMasterType.Unknown } });
+            var header = downloaded.DownloadedProgrammerFiles.Single();
+            var exported = Run<FileExportedEventArgs>(h => controller.ExportFile(
+                new ExportFileContext { ProgrammerFile = header, KeyPlan = downloaded.ParentProgrammerKeyPlan }, h));
+            Assert.Equal(ExecutionResult.Successful, exported.GeneralResult);
+            var stored = Programmer.FileSystem.Resolve(string.Format("/KEYPLAN/{0:X4}/{1}", downloaded.ParentProgrammerKeyPlan.KeyPlanId, header.FileName));
+            var sent = stored.Data;
+            Assert.Equal(sent, Programmer.Actuator.Configuration);
+
+            // The programmer's copy is gone; the import brings the actuator's back.
+            stored.Parent.Children.Remove(stored);
+            var imported = Run<FileImportedEventArgs>(h => controller.ImportFile(new ImportFileContext { FileKind = ProgrammerFileKind.ActuatorConfiguration }, h));
+            Assert.Equal(ExecutionResult.Successful, imported.GeneralResult);
+            Assert.Equal(header.FileName, imported.FileHeader.FileName);
+            Assert.Equal(sent, Programmer.FileSystem.Resolve(stored.FullName).Data);
+        }
+
+        [Fact]
+        public void ActuatorJoinsAndLeavesTheZigBeeNetwork()
+        {
+            var controller = PumoriProgrammerController.Instance;
+            Assert.Equal(ExecutionResult.Successful, Run<ZigBeeNetworkJoinedEventArgs>(h => controller.JoinZigBeeNetwork(new ContextBase(), h)).GeneralResult);
+            var joined = Run<ZigBeeInfoLoadedEventArgs>(h => controller.LoadZigBeeInfo(new ContextBase(), h)).Info;
+            Assert.Equal(new object[] { ZigBeeNetworkStatus.CommissioningSuccessful, Programmer.Actuator.NetworkChannel },
+                new object[] { joined.JoinStatus, (byte?)joined.ZigBeeChannel });
+
+            Assert.Equal(ExecutionResult.Successful, Run<ZigBeeNetworkLeftEventArgs>(h => controller.LeaveZigBeeNetwork(new ContextBase(), h)).GeneralResult);
+            Assert.Equal(ZigBeeNetworkStatus.StandaloneMode, Run<ZigBeeInfoLoadedEventArgs>(h => controller.LoadZigBeeInfo(new ContextBase(), h)).Info.JoinStatus);
+        }
+
+        [Fact]
+        public void ActuatorFirmwareUpdateGivesTheActuatorTheVersion()
+        {
+            var updated = Run<ActuatorFirmwareUpdatedEventArgs>(h => PumoriProgrammerController.Instance.UpdateActuatorFirmware(
+                new UpdateActuatorFirmwareContext { FirmwareVersion = "ACT-01.30NAA", Line = ActuatorLine.NLine }, h));
+            Assert.Equal(ExecutionResult.Successful, updated.GeneralResult);
+            Assert.Equal("ACT-01.30NAA", Programmer.Actuator.FirmwareVersion);
         }
 
         [Fact]

@@ -3,7 +3,8 @@
 // answers the programmer protocol from its own state: 0x7E-delimited frames, escaped, with a
 // CRC-16 (as the host's Frame class builds them); link layer (ping, buffer size), user interface
 // lock, file system, text and image resources, parameters, reset, firmware (version, checksum,
-// battery, XMODEM receiver of a new firmware), clock and PIN security. No actuator is attached.
+// battery, XMODEM receiver of a new firmware), clock and PIN security. One actuator is within its
+// reach (StandInActuator.cs): the remote-actuator service and the actuator firmware transfer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -16,7 +17,7 @@ using System.Threading;
 
 namespace Pd1460StandIn
 {
-    public class Pd1460Device : IDisposable
+    public partial class Pd1460Device : IDisposable
     {
         private const byte Delimiter = 0x7E;
         private const byte EscapeChar = 0x7D;
@@ -363,6 +364,10 @@ namespace Pd1460StandIn
                         IsUserInterfaceLocked = request[1] != 0;
                         Send(client, sapi, 0x01, 0x00);
                     }
+                    else if (op == 0x12 && request.Length >= 14)
+                    {
+                        UpdateActuatorFirmware(client, request);
+                    }
                     break;
 
                 case 0x14:
@@ -461,6 +466,10 @@ namespace Pd1460StandIn
                         Parameters[8] = new byte[] { 0 };
                         Send(client, sapi, 0x06, 0x00);
                     }
+                    break;
+
+                case 0x2B:
+                    AnswerRemoteActuator(client, op, request);
                     break;
             }
         }
