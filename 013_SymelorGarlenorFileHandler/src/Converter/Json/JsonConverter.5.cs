@@ -33,50 +33,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                 var cardLinkApp = new JsonTxpCardLink() { ValidationOption = CardLinkValidationOption.UseBoltBoxTime.ToString() };
                 if (dataContext.CardLinkAccess != null)
                 {
-                    JsonCardLinkAccess jsonCardLinkAcces = new JsonCardLinkAccess()
-                    {
-                        CardLinkType = ConvertDataStructureToCardLinkType(dataContext.CardLinkAccess.DataStructure),
-                        AdministrationDomain = dataContext.CardLinkAccess.AdministrationDomain,
-                        ValidationIndex = (byte)dataContext.CardLinkAccess.ValidationType,
-                        ValidationStamp = new System.DateTime(dataContext.CardLinkAccess.ValidationStamp.Year, dataContext.CardLinkAccess.ValidationStamp.Month, dataContext.CardLinkAccess.ValidationStamp.Day, dataContext.CardLinkAccess.ValidationStamp.Hour, dataContext.CardLinkAccess.ValidationStamp.Minute, dataContext.CardLinkAccess.ValidationStamp.Second),
-                        MediaTraceBackEnabled = dataContext.CardLinkAccess.IsMediaTraceBackEnabled
-                    };
-
-                    // Group rights carry only the group number; time profile and mode flags exist
-                    // only on single and reservation rights.
-                    foreach (GroupRight groupRight in dataContext.CardLinkAccess.GroupRights)
-                    {
-                        jsonCardLinkAcces.GroupRights.Add(new JsonTxpCardLinkGroupRight()
-                        {
-                            GroupNumber = groupRight.GroupNumber
-                        });
-                    }
-
-                    foreach (SingleRight singleRight in dataContext.CardLinkAccess.SingleRights)
-                    {
-                        jsonCardLinkAcces.SingleRights.Add(new JsonTxpCardLinkSingleRight()
-                        {
-                            GroupOrDoorNumber = singleRight.GroupOrDoorNumber,
-                            TimeProfileNumber = singleRight.TimeProfileNumber,
-                            OfficeModeEnabled = singleRight.IsOfficeIndividualActive,
-                            PrivacyOverwriteEnabled = singleRight.IsPrivacyOverwriteActive
-                        });
-                    }
-
-                    foreach (ReservationRight reservationRight in dataContext.CardLinkAccess.ReservationRights)
-                    {
-                        jsonCardLinkAcces.ReservationRights.Add(new JsonTxpCardLinkReservationRight()
-                        {
-                            GroupOrDoorNumber = reservationRight.GroupOrDoorNumber,
-                            TimeProfileNumber = reservationRight.TimeProfileNumber,
-                            OfficeModeEnabled = reservationRight.IsOfficeIndividualActive,
-                            PrivacyOverwriteEnabled = reservationRight.IsPrivacyOverwriteActive,
-                            StartDateTime = new System.DateTime(reservationRight.FromDateTime.Year, reservationRight.FromDateTime.Month, reservationRight.FromDateTime.Day, reservationRight.FromDateTime.Hour, reservationRight.FromDateTime.Minute, 0),
-                            EndDateTime = new System.DateTime(reservationRight.ToDateTime.Year, reservationRight.ToDateTime.Month, reservationRight.ToDateTime.Day, reservationRight.ToDateTime.Hour, reservationRight.ToDateTime.Minute, 0)
-                        });
-                    }
-
-                    cardLinkApp.Data = jsonCardLinkAcces;
+                    cardLinkApp.Data = ToJsonCardLinkAccess(dataContext.CardLinkAccess);
                 }
 
                 applications.Add(cardLinkApp);

@@ -177,6 +177,8 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                 MediaTraceBackEnabled = cardLinkAccess.IsMediaTraceBackEnabled
             };
 
+            // Group rights carry only the group number; time profile and mode flags exist
+            // only on single and reservation rights.
             foreach (GroupRight groupRight in cardLinkAccess.GroupRights)
             {
                 jsonCardLinkAccess.GroupRights.Add(new JsonTxpCardLinkGroupRight
