@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Symelor.Garlenor.Common.Enumerations;
@@ -39,14 +40,18 @@ namespace Symelor.Garlenor.Tests
         [Fact]
         public void ProgrammerController_DownloadsActuatorFiles_AndUploadsThemBack()
         {
-            List<ActuatorFile> files = new List<ActuatorFile> { MakeActuatorFile("EINGANG OST", "11223344", 2, new Date(2030, 12, 24)), MakeActuatorFile("KELLER 2", "11223344", 3, new Date(2031, 4, 3)) };
-            // the files' master lies on the programmer's reader, which reports its UID least significant byte first
-            _Pd.PutMedium((byte)Media.MediaTypes.MasterA, (byte)Media.MediaTechnology.LegicPrime, new byte[] { 0x44, 0x33, 0x22, 0x11 });
+            List<ActuatorFile> files = new List<ActuatorFile> { MakeActuatorFile("EINGANG OST", "5A5A0101", 2, new Date(2030, 12, 24)), MakeActuatorFile("KELLER 2", "5A5A0202", 3, new Date(2031, 4, 3)) };
+            // each file's master is laid on the programmer's reader when the programmer asks for it; the reader reports a UID least significant byte first
+            EventHandler<FileTransferingEventArgs> layMaster = (sender, e) =>
+            {
+                ActuatorLoginMaster master = e.MasterPresentationRequired?.RequiredMaster;
+                if (master != null) _Pd.PutMedium((byte)master.MediaType, (byte)master.MediaTechnology, master.Uid.Value.Reverse().ToArray());
+            };
             SmartComProgrammerController controller = SmartComProgrammerController.Instance;
 
-            FilesDownloadedEventArgs downloaded = Call<FilesDownloadedEventArgs>(h => controller.DownloadFiles(new DownloadFilesContext { ProgrammerFiles = files }, h));
+            FilesDownloadedEventArgs downloaded = Call<FilesDownloadedEventArgs>(h => controller.DownloadFiles(new DownloadFilesContext { ProgrammerFiles = files }, h, layMaster));
             Assert.True(downloaded.GeneralResult == ExecutionResult.Success, downloaded.SpecificResult + ": " + downloaded.Message);
-            FilesUploadedEventArgs uploaded = Call<FilesUploadedEventArgs>(h => controller.UploadFiles(new UploadFilesContext { ProgrammerFiles = downloaded.DownloadedProgrammerFiles }, h));
+            FilesUploadedEventArgs uploaded = Call<FilesUploadedEventArgs>(h => controller.UploadFiles(new UploadFilesContext { ProgrammerFiles = downloaded.DownloadedProgrammerFiles }, h, layMaster));
             Assert.True(uploaded.GeneralResult == ExecutionResult.Success, uploaded.SpecificResult + ": " + uploaded.Message);
 
             foreach (ActuatorFile sent in files)

@@ -124,11 +124,12 @@ namespace Symelor.Stubs.Pd1364
             get { lock (_Lock) return _Stream != null; }
         }
 
-        /// <summary>Puts a medium on the reader: type, technology and UID as the PD reports them.</summary>
+        /// <summary>Puts a medium on the reader (type, technology and UID as the PD reports them) in place of the one of its technology.</summary>
         public void PutMedium(byte mediaType, byte technology, byte[] uid)
         {
             lock (_Lock)
             {
+                _Media.RemoveAll(m => m[1] == technology);
                 _Media.Add(new[] { mediaType, technology, (byte)uid.Length }.Concat(uid).ToArray());
             }
         }
