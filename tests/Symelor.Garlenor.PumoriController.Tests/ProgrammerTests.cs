@@ -242,7 +242,8 @@ namespace Symelor.Garlenor.PumoriController.Tests
                 new LoadKeyPlanContentContext { KeyPlan = downloaded.ParentProgrammerKeyPlan, FileKind = ProgrammerFileKind.ActuatorConfiguration }, h));
             Assert.Equal(ExecutionResult.Successful, content.GeneralResult);
             var header = content.LoadedFileHeaders.Single();
-            Assert.Equal(downloaded.DownloadedProgrammerFiles.Single().FileName, header.FileName);
+            Assert.Equal(new object[] { downloaded.DownloadedProgrammerFiles.Single().FileName, "Door 1", 4711u, file.Header.Guid },
+                new object[] { header.FileName, header.Name, header.SerialNumber, header.Guid });
 
             var uploaded = Run<FilesUploadedEventArgs>(h => controller.UploadFiles(
                 new UploadFilesContext { ProgrammerFiles = new List<ProgrammerFileHeader> { header } }, h));
@@ -281,6 +282,7 @@ namespace Symelor.Garlenor.PumoriController.Tests
             var stored = Programmer.FileSystem.Resolve(string.Format("/KEYPLAN/{0:X4}/{1}", downloaded.ParentProgrammerKeyPlan.KeyPlanId, header.FileName));
             var sent = stored.Data;
             Assert.Equal(sent, Programmer.Actuator.Configuration);
+            Assert.Equal("Door 2", Run<ActuatorInfoLoadedEventArgs>(h => controller.LoadActuatorInfo(new ContextBase(), h)).Info.Name);
 
             // The programmer's copy is gone; the import brings the actuator's back.
             stored.Parent.Children.Remove(stored);

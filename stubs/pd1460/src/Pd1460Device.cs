@@ -3,8 +3,9 @@
 // answers the programmer protocol from its own state: 0x7E-delimited frames, escaped, with a
 // CRC-16 (as the host's Frame class builds them); link layer (ping, buffer size), user interface
 // lock, file system, text and image resources, parameters, reset, firmware (version, checksum,
-// battery, XMODEM receiver of a new firmware), clock and PIN security. One actuator is within its
-// reach (StandInActuator.cs): the remote-actuator service and the actuator firmware transfer.
+// battery, XMODEM receiver of a new firmware), clock and PIN security. The file overview lists each
+// actuator file of a key plan with what its own header (013's file format) holds. One actuator is
+// within its reach (StandInActuator.cs): the remote-actuator service and the actuator firmware transfer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,6 +15,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Symelor.Garlenor.DTO.Actuator;
+using Symelor.Garlenor.FileHandler;
 
 namespace Pd1460StandIn
 {
@@ -628,8 +631,9 @@ namespace Pd1460StandIn
 
         /// <summary>
         /// File overview: the actuator files of a key plan directory (/KEYPLAN/XXXX) of one kind
-        /// (.BMC configurations, .BMT trace-backs, .BMF feedbacks); the summary holds what the
-        /// directory entry tells (file id from the name, time); the rest reads as not known.
+        /// (.BMC configurations, .BMT trace-backs, .BMF feedbacks); the summary holds the file id
+        /// from the name and what the file's own header holds (device id, serial, GUID, time,
+        /// configuration hash, name); what it lacks reads as not known.
         /// </summary>
         private void AnswerFileOverview(TcpClient client, byte op, byte[] request)
         {
@@ -653,14 +657,25 @@ namespace Pd1460StandIn
                 var file = _listing[index];
                 ushort fileId;
                 ushort.TryParse(Path.GetFileNameWithoutExtension(file.Name), System.Globalization.NumberStyles.HexNumber, null, out fileId);
+                var header = HeaderOf(file.Data);
                 // File id, device id, serial, GUID, time, hash, battery (3), status, info data, name.
-                Send(client, sapi, Concat(0x07, index, 0x00, fileId, (ushort)0, 0u, new byte[16], file.Modified, 0u,
-                    new byte[6], 0x00, 0u, file.Name));
+                Send(client, sapi, Concat(0x07, index, 0x00, fileId, header.DeviceId, header.SerialNumber ?? 0u, header.Guid?.ToByteArray() ?? new byte[16],
+                    header.Modified?.TotalSeconds ?? 0u, (uint)header.ConfigurationHash, new byte[6], 0x00, 0u, header.Name ?? string.Empty));
             }
             else if (op == 0x08)
             {
                 Send(client, sapi, 0x09, 0x00);
             }
+        }
+
+        /// <summary>
+        /// The header of a file in the project's format (013).
+        /// </summary>
+        private static ActuatorHeader HeaderOf(byte[] data)
+        {
+            ActuatorFile file;
+            SymelorFileHandler.TryDeserialize(data, out file);
+            return file.Header;
         }
 
         #region Firmware updater (XMODEM receiver)

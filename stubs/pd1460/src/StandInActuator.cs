@@ -1,7 +1,8 @@
 // Stand-in for an actuator (a lock) within the PD1460 programmer's reach, and for the programmer's
 // services that carry 015's actuator calls to it: the remote-actuator service (SAPI 0x2B: connect,
 // info, clock, export and import of its files, its ZigBee radio) and the actuator firmware transfer
-// (user interface service, opcode 0x12). The actuator answers from its own state. Numbers the 015
+// (user interface service, opcode 0x12). The actuator answers from its own state; a configuration
+// exported to it gives it that file header's name, key plan name, GUID and hash. Numbers the 015
 // code does not fix (device id, battery voltages, versions, ZigBee values, answers on failure) are
 // this stand-in's own choice.
 using System;
@@ -132,6 +133,11 @@ namespace Pd1460StandIn
                             break;
                         }
                         actuator.Configuration = (byte[])file.Data.Clone();
+                        var header = HeaderOf(file.Data);
+                        actuator.Name = header.Name ?? string.Empty;
+                        actuator.KeyPlanName = header.KeyPlanName ?? string.Empty;
+                        actuator.Guid = header.Guid ?? Guid.Empty;
+                        actuator.ConfigurationHash = header.ConfigurationHash;
                         actuator.KeyPlanId = keyPlanId;
                         actuator.ActuatorId = actuatorId;
                         Transfer(client, sapi, new byte[] { 0x09 }, answer);
