@@ -137,12 +137,13 @@ namespace Symelor.Garlenor.PumoriController.Tests
         [Fact]
         public void ProgrammerInfoAndClockReadBackWhatWasSet()
         {
+            ulong used = Programmer.FileSystem.UsedSize;
             Programmer.FileSystem.CreateFile("/KEYPLAN/NOTE.TXT", new byte[1000]);
             var info = Run<ProgrammerInfoLoadedEventArgs>(h => PumoriProgrammerController.Instance.LoadProgrammerInfo(null, h));
             Assert.Equal(ExecutionResult.Successful, info.GeneralResult);
             Assert.Equal(Programmer.FirmwareVersion, info.Info.FirmwareVersion);
             Assert.Equal(Programmer.FirmwareChecksum, info.Info.FirmwareChecksum);
-            Assert.Equal(1000ul, info.Info.UsedMemorySize);
+            Assert.Equal(used + 1000, info.Info.UsedMemorySize);
 
             var time = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
             var saved = Run<ProgrammerClockSavedEventArgs>(h => PumoriProgrammerController.Instance.SaveProgrammerClock(new SaveClockContext { UtcDateTime = time }, h));
@@ -188,9 +189,12 @@ namespace Symelor.Garlenor.PumoriController.Tests
         [Fact]
         public void FormatMemoryEmptiesTheDrive()
         {
+            Programmer.FileSystem.CreateFile("/KEYPLAN/0000/0001.BMC", new byte[10]);
             var formatted = Run<MemoryFormattedEventArgs>(h => PumoriProgrammerController.Instance.FormatMemory(new ContextBase(), h));
             Assert.Equal(ExecutionResult.Successful, formatted.GeneralResult);
-            Assert.Empty(Programmer.FileSystem.Root.Children);
+            // Only the default key plan is left.
+            Assert.Equal(new[] { "KEYPLAN" }, Programmer.FileSystem.Root.Children.Select(c => c.Name));
+            Assert.Equal(new[] { "STAT", "INFO.KPI" }, Programmer.FileSystem.Resolve("/KEYPLAN/0000").Children.Select(c => c.Name));
         }
 
         [Fact]
@@ -204,6 +208,10 @@ namespace Symelor.Garlenor.PumoriController.Tests
             var listed = Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h));
             var plan = listed.KeyPlans.Single(p => p.Name == "Plan 42");
             Assert.Equal(1234u, plan.Spc);
+            // The default key plan 0000 is the programmer's own, so the created one gets another id.
+            Assert.NotEqual(0, plan.KeyPlanId);
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlanContentLoadedEventArgs>(h => controller.LoadKeyPlanContent(
+                new LoadKeyPlanContentContext { KeyPlan = plan, FileKind = ProgrammerFileKind.ActuatorConfiguration }, h)).GeneralResult);
 
             var deleted = Run<KeyPlanDeletedEventArgs>(h => controller.DeleteKeyPlan(new DeleteKeyPlanContext { KeyPlan = plan }, h));
             Assert.Equal(ExecutionResult.Successful, deleted.GeneralResult);
@@ -273,9 +281,13 @@ namespace Symelor.Garlenor.PumoriController.Tests
         public void FileExportedToTheActuatorImportsBack()
         {
             var controller = PumoriProgrammerController.Instance;
+            Programmer.Actuator.ProgrammingMasterUid = new byte[] { 0, 0, 0, 0, 0, 0, 0x12, 0x34, 0x56, 0x78 };
             var downloaded = DownloadIntoDefaultKeyPlan(new ActuatorFile { Header = { Name = "Door 2", KeyPlanName = "Plan 8",
-                DeviceId = Programmer.Actuator.DeviceId, ProgrammingMasterType = ProgrammingMasterType.Unknown } });
-            var header = downloaded.DownloadedProgrammerFiles.Single();
+                DeviceId = Programmer.Actuator.DeviceId, ProgrammingMasterType = ProgrammingMasterType.UsbDongle,
+                ProgrammingMasterUid = new UID(Programmer.Actuator.ProgrammingMasterUid) } });
+            // The plug-ins export what the key plan's content lists; its master is the actuator's.
+            var header = Run<KeyPlanContentLoadedEventArgs>(h => controller.LoadKeyPlanContent(
+                new LoadKeyPlanContentContext { KeyPlan = downloaded.ParentProgrammerKeyPlan, FileKind = ProgrammerFileKind.ActuatorConfiguration }, h)).LoadedFileHeaders.Single();
             var exported = Run<FileExportedEventArgs>(h => controller.ExportFile(
                 new ExportFileContext { ProgrammerFile = header, KeyPlan = downloaded.ParentProgrammerKeyPlan }, h));
             Assert.Equal(ExecutionResult.Successful, exported.GeneralResult);
@@ -351,9 +363,9 @@ namespace Symelor.Garlenor.PumoriController.Tests
                 Assert.Equal(CommandResult.Success, RunJob(new Job(new DumpMemoryTask(zip, false))));
                 using (var archive = ZipFile.OpenRead(zip))
                 {
-                    Assert.Equal(new[] { "KEYPLAN/0001/0001.BMC" }, archive.Entries.Select(e => e.FullName).ToArray());
+                    Assert.Equal(new[] { "KEYPLAN/0000/INFO.KPI", "KEYPLAN/0001/0001.BMC" }, archive.Entries.Select(e => e.FullName).ToArray());
                     var content = new MemoryStream();
-                    archive.Entries[0].Open().CopyTo(content);
+                    archive.Entries[1].Open().CopyTo(content);
                     Assert.Equal(bmc, content.ToArray());
                 }
 

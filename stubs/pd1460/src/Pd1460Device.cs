@@ -3,9 +3,11 @@
 // answers the programmer protocol from its own state: 0x7E-delimited frames, escaped, with a
 // CRC-16 (as the host's Frame class builds them); link layer (ping, buffer size), user interface
 // lock, file system, text and image resources, parameters, reset, firmware (version, checksum,
-// battery, XMODEM receiver of a new firmware), clock and PIN security. The file overview lists each
-// actuator file of a key plan with what its own header (013's file format) holds. One actuator is
-// within its reach (StandInActuator.cs): the remote-actuator service and the actuator firmware transfer.
+// battery, XMODEM receiver of a new firmware), clock and PIN security. The drive holds the default
+// key plan 0000 from the start and after a format. The file overview lists each actuator file of a
+// key plan with what its own header (013's file format) holds, its programming master included.
+// One actuator is within its reach (StandInActuator.cs): the remote-actuator service and the
+// actuator firmware transfer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -16,6 +18,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Symelor.Garlenor.DTO.Actuator;
+using Symelor.Garlenor.DTO.KeyPlan;
 using Symelor.Garlenor.FileHandler;
 
 namespace Pd1460StandIn
@@ -85,7 +88,7 @@ namespace Pd1460StandIn
         public Pd1460Device()
         {
             FileSystem.Clock = () => Clock;
-            FileSystem.CreateDirectory("/KEYPLAN");
+            CreateDefaultKeyPlan();
             FileSystem.CreateDirectory("/FIRMWARE");
 
             foreach (ushort id in new ushort[] { 0, 1, 4, 5, 6, 7, 11, 13, 14, 15, 16, 17, 18, 20, 21, 22, 23, 24, 25, 32 })
@@ -624,16 +627,28 @@ namespace Pd1460StandIn
                     break;
                 case 0x1A:
                     fs.Format();
+                    CreateDefaultKeyPlan();
                     Send(client, sapi, 0x1B, 0x00);
                     break;
             }
         }
 
         /// <summary>
+        /// The default key plan 0000 that the programmer always holds, as DeleteAllKeyPlans leaves it.
+        /// </summary>
+        private void CreateDefaultKeyPlan()
+        {
+            FileSystem.CreateDirectory("/KEYPLAN");
+            FileSystem.CreateDirectory("/KEYPLAN/0000");
+            FileSystem.CreateDirectory("/KEYPLAN/0000/STAT");
+            FileSystem.CreateFile("/KEYPLAN/0000/INFO.KPI", SymelorFileHandler.Serialize(new KeyPlanFile("", 0)));
+        }
+
+        /// <summary>
         /// File overview: the actuator files of a key plan directory (/KEYPLAN/XXXX) of one kind
         /// (.BMC configurations, .BMT trace-backs, .BMF feedbacks); the summary holds the file id
         /// from the name and what the file's own header holds (device id, serial, GUID, time,
-        /// configuration hash, name); what it lacks reads as not known.
+        /// configuration hash, name, programming master); what it lacks reads as not known.
         /// </summary>
         private void AnswerFileOverview(TcpClient client, byte op, byte[] request)
         {
@@ -658,9 +673,11 @@ namespace Pd1460StandIn
                 ushort fileId;
                 ushort.TryParse(Path.GetFileNameWithoutExtension(file.Name), System.Globalization.NumberStyles.HexNumber, null, out fileId);
                 var header = HeaderOf(file.Data);
-                // File id, device id, serial, GUID, time, hash, battery (3), status, info data, name.
+                // File id, device id, serial, GUID, time, hash, battery (3), status, info data, name (up to
+                // offset 79), programming master (UID, type, SPC, SPC mode, file counter).
                 Send(client, sapi, Concat(0x07, index, 0x00, fileId, header.DeviceId, header.SerialNumber ?? 0u, header.Guid?.ToByteArray() ?? new byte[16],
-                    header.Modified?.TotalSeconds ?? 0u, (uint)header.ConfigurationHash, new byte[6], 0x00, 0u, header.Name ?? string.Empty));
+                    header.Modified?.TotalSeconds ?? 0u, (uint)header.ConfigurationHash, new byte[6], 0x00, 0u, Fixed(header.Name ?? string.Empty, 32),
+                    header.ProgrammingMasterUid?.Serialize() ?? new byte[10], (byte)header.ProgrammingMasterType, header.Spc, (byte)header.SpcMode, header.FileCounter));
             }
             else if (op == 0x08)
             {
