@@ -182,14 +182,17 @@ namespace Symelor.Shared.Drivers
             bool ret = false;
             if (device != null)
             {
-                // This scan takes no lock, so it can run at the same time as a merge changing the
-                // list.
-                foreach (var useCase in _deviceList)
+                // This scan takes the list lock, so it does not run at the same time as a merge
+                // changing the list.
+                lock (_lookupListLock)
                 {
-                    if (device.Equals(useCase))
+                    foreach (var useCase in _deviceList)
                     {
-                        ret = true;
-                        break;
+                        if (device.Equals(useCase))
+                        {
+                            ret = true;
+                            break;
+                        }
                     }
                 }
             }
