@@ -98,8 +98,8 @@ namespace Symelor.Shared.Drivers
                     if (OpenInternal())
                     {
                         DeviceDriverState = DeviceDriverState.Open;
-                        // Only one receive thread is started; Close clears it so a later Open can
-                        // start a new one.
+                        // Only one receive thread is started; Close, or the receive loop when the
+                        // port is lost, clears it so a later Open can start a new one.
                         if (_receivingThread == null)
                         {
                             _receivingThread = new Thread(Receiving) { IsBackground = true, Name = "Driver Receiving thread", Priority = ThreadPriority.AboveNormal };
@@ -215,6 +215,7 @@ namespace Symelor.Shared.Drivers
                                 {
                                     // A null read means the port is gone; the state moves to
                                     // Closed and the thread ends.
+                                    if (_receivingThread == Thread.CurrentThread) _receivingThread = null;
                                     DeviceDriverState = DeviceDriverState.Closed;
                                     return;
                                 }
