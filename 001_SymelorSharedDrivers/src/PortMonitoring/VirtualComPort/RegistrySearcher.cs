@@ -98,9 +98,9 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
                         string[] vidPidSection = vidPidUsb.GetSubKeyNames();
                         if (vidPidSection != null && vidPidSection.Length > 0)
                         {
-                            // Only the first matching VID/PID subkey is used. Substring matching
+                            // Every matching VID/PID subkey is used. Substring matching
                             // means an id such as "VID_12" can pick the key of a different device.
-                            string vidPidKey = vidPidSection.FirstOrDefault(p => p.ToUpper().Contains("VID_" + vid.ToUpper()) && p.ToUpper().Contains("PID_" + pid.ToUpper()));
+                            foreach (string vidPidKey in vidPidSection.Where(p => p.ToUpper().Contains("VID_" + vid.ToUpper()) && p.ToUpper().Contains("PID_" + pid.ToUpper())))
 
                             if (vidPidKey != null && !vidPidKey.Equals(string.Empty))
                             {
