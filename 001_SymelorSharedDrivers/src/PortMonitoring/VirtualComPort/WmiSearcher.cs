@@ -37,8 +37,8 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
                 productId = searchString.Substring(index2 + 4, 4);
             }
             
-            // A null vendorId or productId reaches the string overload, where calling ToUpper on
-            // it throws.
+            // A null vendorId or productId reaches the string overload, which then matches on the
+            // other id only.
             return GetVirtualComPorts(vendorId, productId);
         }
 
@@ -126,8 +126,8 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
                     // The match is a plain substring test, so "VID_" plus a shorter id also
                     // matches longer ids that begin with it. The ids must therefore be given as
                     // four hex digits.
-                    if (objPortName["InstanceName"].ToString().ToUpper().Contains("VID_" + vid.ToUpper()) 
-                        && objPortName["InstanceName"].ToString().ToUpper().Contains("PID_" + pid.ToUpper()))
+                    if ((vid == null || objPortName["InstanceName"].ToString().ToUpper().Contains("VID_" + vid.ToUpper())) 
+                        && (pid == null || objPortName["InstanceName"].ToString().ToUpper().Contains("PID_" + pid.ToUpper())))
                     {
                         comPorts.Add(objPortName["PortName"].ToString());
                     }
