@@ -103,7 +103,7 @@ namespace Symelor.Shared.Drivers.Serial
             {
                 if (Logger.IsOn) Logger.LogCatch(MethodBase.GetCurrentMethod(), ex);
 
-                Port = null;
+                CloseInternal();
 
                 FireErrorOccuredEvent(ErrorType.DriverClosed);
             }
@@ -123,7 +123,8 @@ namespace Symelor.Shared.Drivers.Serial
                     if (bytesToRead > 0)
                     {
                         var data = new byte[bytesToRead];
-                        Port.Read(data, 0, bytesToRead);
+                        var count = Port.Read(data, 0, bytesToRead);
+                        Array.Resize(ref data, count);
                         return new List<byte>(data);
                     }
                     return new List<byte>();
@@ -134,7 +135,7 @@ namespace Symelor.Shared.Drivers.Serial
             {
                 if (Logger.IsOn) Logger.LogCatch(MethodBase.GetCurrentMethod(), ex);
                 // After a failure every later read returns null until the driver is reopened.
-                Port = null;
+                CloseInternal();
             }
             return null;
         }
