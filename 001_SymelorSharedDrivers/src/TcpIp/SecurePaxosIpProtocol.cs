@@ -298,6 +298,8 @@ namespace Symelor.Shared.Drivers.TcpIp
             // The copy is capped at MaxCipherBuffer (160 bytes). Longer input is cut off without
             // an error.
             var num = (ushort) Math.Min(buffer.Length, MaxCipherBuffer);
+            if (_cipherToDataRecord == IntPtr.Zero)
+                _cipherToDataRecord = Marshal.AllocHGlobal(MaxCipherBuffer);
             Marshal.Copy(buffer, 0, _cipherToDataRecord, num);
             return ReturnType.SslpSuccess;
         }
