@@ -163,8 +163,8 @@ namespace Symelor.Shared.Communication.BatchProcessing
                 {
                     if (EventQueue == null)
                     {
-                        // The queue is created lazily, so events are queued only once the process
-                        // has started.
+                        // The queue is created lazily, so progress events are queued only once the
+                        // process has started.
                         EventQueue = new EventQueue($"Batch Process ({GetType().Name}) | Created: {DateTime.Now}");
                     }
 
@@ -294,6 +294,11 @@ namespace Symelor.Shared.Communication.BatchProcessing
 
                     if (Executed != null)
                     {
+                        if (EventQueue == null)
+                        {
+                            EventQueue = new EventQueue($"Batch Process ({GetType().Name}) | Created: {DateTime.Now}");
+                        }
+
                         EventQueue.Enqueue(Executed, this, new EventArgs<ProcessResult>(result), true);
                     }
                 }
