@@ -70,9 +70,12 @@ namespace Symelor.Shared.Communication.BatchProcessing
         {
             _IsBatchProcessWatcherRunning = false;
 
-            if (BatchProcessQueue != null)
+            lock (_queueLock)
             {
-                BatchProcessQueue.Clear();
+                if (BatchProcessQueue != null)
+                {
+                    BatchProcessQueue.Clear();
+                }
             }
 
             if (CurrentBatchProcess != null)
@@ -120,7 +123,7 @@ namespace Symelor.Shared.Communication.BatchProcessing
                 // Check Queue
                 lock (_queueLock)
                 {
-                    if (IsPoolFreeForNextBatchProcess && BatchProcessQueue.Count > 0)
+                    if (_IsBatchProcessWatcherRunning && IsPoolFreeForNextBatchProcess && BatchProcessQueue.Count > 0)
                     {
                         CurrentBatchProcess = BatchProcessQueue.Dequeue();
 
