@@ -144,12 +144,12 @@ namespace Symelor.Shared.Communication.BatchProcessing
         }
 
         /// <summary>
-        /// True for any non-empty frame list, even after all frames were sent; ExecuteInternal then
-        /// sends nothing and the command waits for replies.
+        /// True while frames remain unsent; once all frames were sent the finish check decides
+        /// whether the command waits for replies.
         /// </summary>
         protected override bool HasItemsToExecute()
         {
-            return FrameList.Count > 0;
+            return NextFrameListIndex < FrameList.Count;
         }
 
         /// <summary>
