@@ -112,7 +112,7 @@ namespace Symelor.Shared.Communication.BatchProcessing
         }
 
         /// <summary>
-        /// Unlike MultiTask, the connection is set only in AddTask, and the next child always waits
+        /// The connection is passed to each child again when it starts, and the next child always waits
         /// for the current child's Executed event.
         /// </summary>
         protected override void ExecuteInternal()
@@ -126,6 +126,7 @@ namespace Symelor.Shared.Communication.BatchProcessing
                     CurrentTask.Executing += OnTaskExecuting;
                     CurrentTask.Executed += OnTaskExecuted;
 
+                    CurrentTask.DeviceConnection = DeviceConnection;
                     CurrentTask.StartExecute();
                 }
             }
