@@ -221,7 +221,10 @@ namespace Symelor.Shared.Communication.Connection
                 this.FrameHandler.ErrorOccured += this.OnFrameHandlerErrorOccured;
             }
 
-            this.Device.DeviceDriverStateChanged += this.OnDeviceDriverStateChanged;
+            if (this.Device != null)
+            {
+                this.Device.DeviceDriverStateChanged += this.OnDeviceDriverStateChanged;
+            }
         }
 
         #endregion
