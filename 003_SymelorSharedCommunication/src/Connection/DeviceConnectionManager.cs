@@ -127,6 +127,10 @@ namespace Symelor.Shared.Communication.Connection
                         }
                     }
                 }
+                else
+                {
+                    this._ConnectionMode = value;
+                }
             }
         }
 
@@ -570,23 +574,29 @@ namespace Symelor.Shared.Communication.Connection
                             }
                         }
 
-                        this.DeviceConnections[device] = Activator.CreateInstance(typeof(TC), device) as TC;
-                        this.DeviceConnections[device].Mode = connectionMode;
+                        lock (this.DeviceConnectionsLock)
+                        {
+                            this.DeviceConnections[device] = Activator.CreateInstance(typeof(TC), device) as TC;
+                            this.DeviceConnections[device].Mode = connectionMode;
+                        }
 
                         try
                         {
                             var deviceConnections = new Dictionary<IDevice, TC>();
                             deviceConnections.Add(device, this.DeviceConnections[device]);
 
-                            foreach (var deviceConnection in this.DeviceConnections)
+                            lock (this.DeviceConnectionsLock)
                             {
-                                if (!deviceConnections.ContainsKey(deviceConnection.Key))
+                                foreach (var deviceConnection in this.DeviceConnections)
                                 {
-                                    deviceConnections.Add(deviceConnection.Key, deviceConnection.Value);
+                                    if (!deviceConnections.ContainsKey(deviceConnection.Key))
+                                    {
+                                        deviceConnections.Add(deviceConnection.Key, deviceConnection.Value);
+                                    }
                                 }
-                            }
 
-                            this._DeviceConnections = deviceConnections;
+                                this._DeviceConnections = deviceConnections;
+                            }
                         }
                         catch (Exception ex)
                         {
