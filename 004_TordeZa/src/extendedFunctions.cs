@@ -148,8 +148,8 @@ namespace TordeZa
 			
 			{
 				var withBlock = Buffer;
-				// An all-0xFF block is what the device is asked to compare with. This fill happens
-				// only once, before the loop, and the status read below then overwrites Buffer[0].
+				// An all-0xFF block is what the device is asked to compare with. The fill is
+				// repeated for every block because the status read below overwrites Buffer[0].
 				for (int jj = 0; jj <= 63; jj++) {
 					withBlock[jj] = 255;
 				}
@@ -158,6 +158,9 @@ namespace TordeZa
 			// 1984 blocks: 0x1000 + 1983*64 = 0x1FFC0, so the last block ends at 0x1FFFF.
 			for (int CntW = 0; CntW <= 1983; CntW++) {
 				short iNumBytesTX;
+				for (int jj = 0; jj <= 63; jj++) {
+					Buffer[jj] = 255;
+				}
 				iDir_3FFF = 4096 + CntW * 64;
 				if (iDir_3FFF >= 65536) {
 					// Bit 16 of the address travels in wValue as 256. Addresses only increase, so
@@ -179,7 +182,7 @@ namespace TordeZa
 					iDir_3FFF = System.Convert.ToInt32(System.Math.Round(Microsoft.VisualBasic.Conversion.Val("&H" + FinLow_Prog) * 256 + Microsoft.VisualBasic.Conversion.Val("&H" + Finalhigh_Prog)));
 					iNumBytesTX = 64;
 					if (modFunctionsWinUSB.fnWinusb_ControlOut(System.Convert.ToByte(usDataNVMAddress_Prog), System.Convert.ToUInt16(usDataServerAddress_Prog), System.Convert.ToUInt16(iDir_3FFF), System.Convert.ToUInt16(iNumBytesTX), Buffer)) {
-						for (; i < 1 & !bJM128Done; i++) {
+						for (i = 0; i < 1 & !bJM128Done; i++) {
 							TestVerificacion = modFunctionsWinUSB.fnWinusb_ControlIn(143, 0, 0, 1, ref Buffer);
 							if (modFunctionsWinUSB.bDebugMode) {
 								Buffer[0] = 1;
@@ -270,14 +273,14 @@ namespace TordeZa
 				while (!DoneLate & iTries < 3) {
 					auxresp = "S:" + Microsoft.VisualBasic.Conversion.Str(usCurrentDataIndex_Late) + "  Dir ini: " + Microsoft.VisualBasic.Conversion.Hex(i) + "  Dir Fin: " + Microsoft.VisualBasic.Conversion.Hex(iDir_ok);
 
-					string DireccionFin_Prog_Hx = Microsoft.VisualBasic.Strings.Right("0000" + Microsoft.VisualBasic.Conversion.Hex(i & 65535), 4);
+					string DireccionFin_Prog_Hx = Microsoft.VisualBasic.Strings.Right("0000" + Microsoft.VisualBasic.Conversion.Hex(usNumberOfBatchesInFile_Late & 65535), 4);
 					string FinLow_Prog = Microsoft.VisualBasic.Strings.Mid(DireccionFin_Prog_Hx, 3, 2);
 					string Finalhigh_Prog = Microsoft.VisualBasic.Strings.Mid(DireccionFin_Prog_Hx, 1, 2);
 					DireccionFin_Prog_Hx = FinLow_Prog + Finalhigh_Prog;
 					i =  System.Convert.ToInt64(System.Math.Round(Microsoft.VisualBasic.Conversion.Val("&H" + DireccionFin_Prog_Hx)));
 					
 					if (modFunctionsWinUSB.fnWinusb_ControlOut(Newcommand, forDataNVMAdress_Late, System.Convert.ToUInt16(i), 0, Buffer)) {
-						for (; k < 3 & !DoneLate; k++) {
+						for (k = 0; k < 3 & !DoneLate; k++) {
 							TestVerificacion = modFunctionsWinUSB.fnWinusb_ControlIn(forCommandNVM_Late, 0, 0, 1, ref Buffer);
 							if (modFunctionsWinUSB.bDebugMode) {
 								Buffer[0] = 1;
@@ -350,6 +353,7 @@ namespace TordeZa
 			ushort usDataNVNAdress_Late;
 			int iCntRead_Late = 0;
 			bool bListo = false;
+			bool bAllDone_Late = true;
 
 			iTimeOutSend3 = 0;
 			iTries = 0;
@@ -401,6 +405,7 @@ namespace TordeZa
 						TestVerificacion = true;
 					}
 
+					iDir = ConvertHexToLong(Microsoft.VisualBasic.Strings.Mid(sEditLine_Late, 3, 8));
 					usDataNVNAdress_Late = 0;
 					// Bit 16 goes into wValue as 256, and the low 16 bits are byte-swapped into
 					// wIndex. Example: 0x11234 is sent as value 256 and index 0x3412.
@@ -415,7 +420,7 @@ namespace TordeZa
 					int iNumBytesTX_Late = 0;
 					iNumBytesTX_Late = usBytesInBuffer_Late - 5;
 					if (modFunctionsWinUSB.fnWinusb_ControlOut(System.Convert.ToByte(intCommand), usDataNVNAdress_Late, System.Convert.ToUInt16(iDir), System.Convert.ToUInt16(iNumBytesTX_Late), Buffer)) {
-						for (; iCntRead_Late < 3 & !bJM128Done; iCntRead_Late++) {
+						for (iCntRead_Late = 0; iCntRead_Late < 3 & !bJM128Done; iCntRead_Late++) {
 							System.Threading.Thread.Sleep(1);
 							TestVerificacion = modFunctionsWinUSB.fnWinusb_ControlIn(forCommandNVM_Late,
 							0, 0, 1, ref Buffer);
@@ -440,6 +445,9 @@ namespace TordeZa
 					}
 				}
 				
+				if (!bJM128Done) {
+					bAllDone_Late = false;
+				}
 				if (iTries < 3) {
 					iTimeOutSend3 = iTimeOutSend3 + 1;
 					if (modFunctionsWinUSB.bDebugMode) {
@@ -453,7 +461,7 @@ namespace TordeZa
 				}
 			}
 
-			bListo = true;
+			bListo = bAllDone_Late;
 			return bListo;
 		}
 
