@@ -104,7 +104,7 @@ namespace TordeZa
 
 			bWrite_Good = false;
 			
-			gobjmyDevice.usb_WritePipe(sWinusb_ep2.PipeId, ref Buffer, BufferLength, ref nBytesWriten);
+			gobjmyDevice.usb_WritePipe(sWinusb_ep1.PipeId, ref Buffer, BufferLength, ref nBytesWriten);
 
 			if (nBytesWriten == BufferLength) {
 				functionReturnValue = true;
@@ -148,7 +148,7 @@ namespace TordeZa
 
 			bWrite_Good = false;
 			
-			gobjmyDevice.usb_WritePipe(sWinusb_ep2.PipeId, ref Buffer, BufferLength, ref nBytesWriten);
+			gobjmyDevice.usb_WritePipe(sWinusb_ep3.PipeId, ref Buffer, BufferLength, ref nBytesWriten);
 
 			if (nBytesWriten == BufferLength) {
 				functionReturnValue = true;
