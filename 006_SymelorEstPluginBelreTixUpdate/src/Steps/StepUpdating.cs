@@ -15,7 +15,7 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
 {
     /// <summary>
     /// Runs the firmware download; Back, Next, Finish and Cancel are all disabled, so the only way
-    /// out is the completion handler or the no-device branch.
+    /// out is the completion handler, the no-device branch or the error branch.
     /// </summary>
     public class StepUpdating : WizardStepBase<BelreTixUpdateData>
     {
@@ -96,8 +96,10 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
                     this.WizardContext.CancelWizard();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, TranslationManager.Translate("MainWindowApplicationName"), MessageBoxButton.OK, MessageBoxImage.Error);
+                this.WizardContext.CancelWizard();
             }
         }
 
