@@ -39,8 +39,10 @@ namespace Symelor.Est.Plugin.Bweb9108Update
         /// </summary>
         private static List<byte> _RecievedData;
 
-        private static bool _Stop = false;
+        private static volatile bool _Stop = false;
         private static bool _UsbAlive = false;
+        private static readonly object _PollLock = new object();
+        private static Thread _PollThread;
 
         private static string _S19FilePath;
         private static bool _IsUpdating = false;
@@ -167,8 +169,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
             {
                 // Polls for up to 5000 ms; each Waiting call also tries to open the bootloader
                 // device.
-                Thread workerThread = new Thread(CheckUSB) { IsBackground = true };
-                workerThread.Start();
+                StartCheckUsb();
                 DateTime startedTime = DateTime.Now;
                 DateTime position = startedTime;
                 while (!UsbAlive && (position - startedTime).TotalMilliseconds < 5000)
@@ -430,6 +431,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
                     {
                         Logger.LogCatch(MethodBase.GetCurrentMethod(), exception);
                     }
+                    FireFirmwareUpdatingEvent(UpdateStatus.Failed);
                 }
                 finally
                 {
@@ -498,8 +500,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
 
             if (!IsInStandardMode)
             {
-                Thread workerThread = new Thread(CheckUSB) { IsBackground = true };
-                workerThread.Start();
+                StartCheckUsb();
             }
 
             // Each Waiting call retries the open every 10 ms.
@@ -518,19 +519,32 @@ namespace Symelor.Est.Plugin.Bweb9108Update
                 _Stop = true;
                 // Once the device opens, the old polling thread is told to stop and a new one
                 // starts watching the connection.
-                Thread workerThread = new Thread(CheckUSB) { IsBackground = true };
-                workerThread.Start();
+                StartCheckUsb();
             }
         }
 
         private static void CheckUSB()
         {
-            _Stop = false;
             while (!_Stop)
             {
                 // Busy loop without sleep; it ends only when _Stop is set from outside or by
                 // UsbAlive turning true.
                 UsbAlive = modFunctionsWinUSB.fnWinusbAlive();
+            }
+        }
+
+        private static void StartCheckUsb()
+        {
+            lock (_PollLock)
+            {
+                _Stop = true;
+                if (_PollThread != null)
+                {
+                    _PollThread.Join();
+                }
+                _Stop = false;
+                _PollThread = new Thread(CheckUSB) { IsBackground = true };
+                _PollThread.Start();
             }
         }
 
@@ -736,6 +750,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
                 {
                     Logger.LogCatch(MethodBase.GetCurrentMethod(), exception);
                 }
+                throw;
             }
         }
 

@@ -1,7 +1,8 @@
 namespace Symelor.Est.Plugin.Bweb9108Update
 {
     /// <summary>
-    /// Stages reported while flashing, listed in the order the updating step names them.
+    /// Stages reported while flashing, listed in the order the updating step names them; Failed
+    /// ends an update that threw instead of Finished.
     /// </summary>
     public enum UpdateStatus
     {
@@ -10,6 +11,7 @@ namespace Symelor.Est.Plugin.Bweb9108Update
         ProgramMCU,
         VerifyDevice,
         SwitchToStandardMode,
-        Finished
+        Finished,
+        Failed
     }
 }

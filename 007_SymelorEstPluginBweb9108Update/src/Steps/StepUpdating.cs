@@ -133,6 +133,10 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
                     status = TranslationManager.Translate("WizardUpdateBWebUpdatingProgressStepFinished");
                     WizardContext.SetCurrentStep(WizardContext.GetStep<StepFinished>());
                     break;
+                case UpdateStatus.Failed:
+                    MessageBox.Show(TranslationManager.Translate("WizardPdFwFinishedErrorAnyTitle"), TranslationManager.Translate("MainWindowApplicationName"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    WizardContext.CancelWizard();
+                    break;
             }
 
             // Progress comes first, e.g. 40 and "Program MCU" gives "40% (Program MCU)". For an
