@@ -74,8 +74,11 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
                     WizardContext.CancelWizard();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Bweb9108UpdateHelper.UsbConnectionChanged -= OnUsbConnectionChanged;
+                MessageBox.Show(ex.Message, TranslationManager.Translate("MainWindowApplicationName"), MessageBoxButton.OK, MessageBoxImage.Error);
+                WizardContext.CancelWizard();
             }
         }
 
