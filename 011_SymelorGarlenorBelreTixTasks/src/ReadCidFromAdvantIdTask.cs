@@ -47,9 +47,8 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
             if (executedTask is ReadTask) {
                 var resultData = (executedTask as ReadTask).TaskResultValue;
 
-                // Only null is rejected here. Data shorter than 6 bytes makes GetRange throw an
-                // ArgumentException instead of restarting.
-                if (resultData != null) {
+                // Null data and data shorter than 6 bytes are rejected here and lead to a restart.
+                if (resultData != null && resultData.Count >= 6) {
                     //skip first byte
                     CID value = new CID(resultData.GetRange(1, 5).ToArray(), false);
                     value.Encoding = CidEncoding.KSW_9x12_Clear;
