@@ -199,7 +199,7 @@ namespace Symelor.Garlenor.BelreTix.Connection
             else
             {
                 // In alternative mode this FtdiDeviceManager serves only AvailableUsbDevices; in
-                // normal mode it is never assigned, so AvailableUsbDevices fails there.
+                // normal mode it is never assigned, so AvailableUsbDevices returns an empty list there.
                 this.FtdiDeviceManager = new FtdiDeviceManager(VidPidPairFor9107, BelreTixFtdiSettings);
             }
         }
@@ -214,7 +214,7 @@ namespace Symelor.Garlenor.BelreTix.Connection
 
         private FtdiDeviceManager FtdiDeviceManager { get; set; }
 
-        public ReadOnlyCollection<IDevice> AvailableUsbDevices => FtdiDeviceManager.Lookup();
+        public ReadOnlyCollection<IDevice> AvailableUsbDevices => FtdiDeviceManager?.Lookup() ?? new ReadOnlyCollection<IDevice>(new List<IDevice>());
 
         public static bool IsInAlternativeMode { get; set; } = false;
 
