@@ -416,9 +416,14 @@ namespace Symelor.Garlenor.BelreTix.Controller
                                         if (_GetMediaReadCID)
                                         {
                                             // media.CID is a single property, so the value from
-                                            // the last transponder in the loop is the one that
-                                            // remains.
-                                            media.CID = ReadCID(media);
+                                            // the last transponder in the loop that yields a card
+                                            // ID is the one that remains.
+                                            CID transponderCid = ReadCID(media);
+
+                                            if (transponderCid != null)
+                                            {
+                                                media.CID = transponderCid;
+                                            }
                                         }
                                     }
                                     media.SelectedTransponder = selectedTransponder;
