@@ -190,10 +190,10 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 
                     ushort? userKeyIndex = CardConfigurationLogic.Instance.GetUserKeyIndex(_LegicSecuritySettings, _FoundMigrationSegment.StampData);
 
-                    // The serialized length is the part's Length minus its Offset, and the write
-                    // starts at that Offset. Example: Length 64 and Offset 16 give 48 bytes
+                    // The serialized length is the part's full Length, and the write
+                    // starts at that Offset. Example: Length 64 and Offset 16 give 64 bytes
                     // written from byte 16.
-                    AddTask(new WriteTask(_Media.SelectedTransponder, _FoundMigrationSegment.StampData, new List<byte>(_CardLink.Serialize((int)(segPart.Length - segPart.Offset))), segPart.Offset, ((_FoundSegment as DataAndLegicAccessBaseSegmentType)).CrcType, ((_FoundSegment as DataAndLegicAccessBaseSegmentType)).CrcAdress, userKeyIndex));
+                    AddTask(new WriteTask(_Media.SelectedTransponder, _FoundMigrationSegment.StampData, new List<byte>(_CardLink.Serialize((int)segPart.Length)), segPart.Offset, ((_FoundSegment as DataAndLegicAccessBaseSegmentType)).CrcType, ((_FoundSegment as DataAndLegicAccessBaseSegmentType)).CrcAdress, userKeyIndex));
                 }
             }
             else if (_HasFirstFoundSegment && _FirstFoundSegment is CardLinkSegment) //Found cardlink standard segment
