@@ -75,7 +75,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
                     // Slot count is (SegmentDataLength - 4) / 8. For example, a 36-byte segment
                     // gives (36 - 4) / 8 = 4 slots.
                     uint numberOfItems = (uint)((_FoundSegment as TracebackSegment).SegmentDataLength - 4) / 8;
-                    uint numberOfEmptyItemsRemaining = numberOfItems - (uint) _TracebackItems.Count;
+                    uint numberOfEmptyItemsRemaining = numberOfItems > (uint) _TracebackItems.Count ? numberOfItems - (uint) _TracebackItems.Count : 0;
 
                     List<byte> data = new List<byte>();
 
@@ -117,7 +117,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 
                     // The slot count header[1] is taken from the card, not from the configuration,
                     // so the padding matches what the card holds.
-                    uint numberOfEmptyItemsRemaining = header[1] - (uint)_TracebackItems.Count;
+                    uint numberOfEmptyItemsRemaining = header[1] > (uint)_TracebackItems.Count ? header[1] - (uint)_TracebackItems.Count : 0;
 
                     foreach (TracebackItem item in _TracebackItems)
                         data.AddRange(item.BinaryData);
