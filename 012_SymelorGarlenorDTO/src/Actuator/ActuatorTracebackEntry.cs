@@ -106,7 +106,7 @@ namespace Symelor.Garlenor.DTO.Actuator
             }
         }
         /// <summary>
-        /// The flag properties have no setters and take their values from AdditionalEventInfo,
+        /// The flag properties have no public setters and take their values from AdditionalEventInfo,
         /// which must be assigned to change them.
         /// </summary>
         [PD1460Compatible]
@@ -117,6 +117,10 @@ namespace Symelor.Garlenor.DTO.Actuator
             {
                 return _IsBatteryLow;
             }
+            private set
+            {
+                _IsBatteryLow = value;
+            }
         }
         [PD1460Compatible]
         [DataMember]
@@ -125,6 +129,10 @@ namespace Symelor.Garlenor.DTO.Actuator
             get
             {
                 return _IsPinPadBatteryLow;
+            }
+            private set
+            {
+                _IsPinPadBatteryLow = value;
             }
         }
         [PD1460Compatible]
@@ -135,6 +143,10 @@ namespace Symelor.Garlenor.DTO.Actuator
             {
                 return _IsWithPin;
             }
+            private set
+            {
+                _IsWithPin = value;
+            }
         }
         [PD1460Compatible]
         [DataMember]
@@ -143,6 +155,10 @@ namespace Symelor.Garlenor.DTO.Actuator
             get
             {
                 return _HasClockError;
+            }
+            private set
+            {
+                _HasClockError = value;
             }
         }
 
