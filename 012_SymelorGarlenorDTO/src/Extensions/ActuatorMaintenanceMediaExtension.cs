@@ -27,7 +27,7 @@ namespace Symelor.Garlenor.DTO.Extensions
         private class ActuatorMaintenanceMediaComparer : IComparer<ActuatorMaintenanceMedia>
         {
             /// <summary>
-            /// Orders the media in descending order: UidType first, then Uid. When x has NotSet or
+            /// Orders the media in descending order: UidType first, then Uid. When x or y has NotSet or
             /// UidForeignMedia, the type step is skipped and only Uid decides.
             /// </summary>
             public int Compare(ActuatorMaintenanceMedia x, ActuatorMaintenanceMedia y)
@@ -35,9 +35,9 @@ namespace Symelor.Garlenor.DTO.Extensions
                 // 1) default comparison
                 int compareValue = 0;
 
-                // The type comparison depends only on x's type, so the comparer is not symmetric
-                // when one side is NotSet or foreign.
-                if (x.UidType != UidType.NotSet && x.UidType != UidType.UidForeignMedia)
+                // The type comparison is used only when neither side is NotSet or foreign.
+                if (x.UidType != UidType.NotSet && x.UidType != UidType.UidForeignMedia
+                    && y.UidType != UidType.NotSet && y.UidType != UidType.UidForeignMedia)
                 {
                     compareValue = x.UidType.CompareTo(y.UidType);
                 }
