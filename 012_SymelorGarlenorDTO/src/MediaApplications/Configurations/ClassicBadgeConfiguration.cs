@@ -18,8 +18,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations
         #region Files + ForeignApplications on Card
 
         /// <summary>
-        /// Not serialized and null after the parameterless constructor, so the public getters and
-        /// Add/Delete throw on an instance built that way.
+        /// Not serialized and empty after the parameterless constructor.
         /// </summary>
         private List<ClassicFile> ClassicFilesInternal { get; set; }
 
@@ -50,6 +49,8 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations
         /// </summary>
         public ClassicBadgeConfiguration()
         {
+            this.ClassicFilesInternal = new List<ClassicFile>();
+            this.ClassicForeignApplicationsInternal = new List<ClassicForeignApplication>();
         }
 
         /// <summary>
