@@ -70,13 +70,14 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.ClassicFiles
         }
 
         /// <summary>
-        /// The new block shares the source's data list rather than copying it. The block type is
-        /// not copied and stays at its default.
+        /// The new block gets its own copy of the source's data list. The block type is
+        /// copied as well.
         /// </summary>
         public ClassicBlock(ClassicBlock source)
         {
             _BlockNumber = source.BlockNumber;
-            _BlockData = source.BlockData;
+            _BlockType = source.ClassicBlockType;
+            _BlockData = new List<byte>(source.BlockData);
         }
     }
 }
