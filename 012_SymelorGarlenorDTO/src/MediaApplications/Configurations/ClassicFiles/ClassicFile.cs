@@ -128,9 +128,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.ClassicFiles
         internal abstract ClassicFile CreateCopy();
 
         /// <summary>
-        /// Compares arrays element by element, driven by this object's length. If the other array
-        /// is shorter, an IndexOutOfRangeException is thrown. If it is longer, the extra bytes are
-        /// ignored.
+        /// Compares arrays element by element. Arrays of different lengths are not equal.
         /// </summary>
         public bool Equals(ClassicFile classicFile)
         {
@@ -140,7 +138,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.ClassicFiles
             }
             if (MADlessBitfield != null)
             {
-                if (classicFile.MADlessBitfield != null)
+                if (classicFile.MADlessBitfield != null && classicFile.MADlessBitfield.Length == MADlessBitfield.Length)
                 {
                     for (int i = 0; i < MADlessBitfield.Length; i++)
                     {
@@ -161,7 +159,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.ClassicFiles
             }
             if (MaintenanceKey != null)
             {
-                if (classicFile.MaintenanceKey != null)
+                if (classicFile.MaintenanceKey != null && classicFile.MaintenanceKey.Length == MaintenanceKey.Length)
                 {
                     for (int i = 0; i < MaintenanceKey.Length; i++)
                     {
@@ -182,7 +180,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.ClassicFiles
             }
             if (SiteKeyPriority != null)
             {
-                if (classicFile.SiteKeyPriority != null)
+                if (classicFile.SiteKeyPriority != null && classicFile.SiteKeyPriority.Length == SiteKeyPriority.Length)
                 {
                     for (int i = 0; i < SiteKeyPriority.Length; i++)
                     {
