@@ -50,6 +50,8 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations
         /// </summary>
         public DesFireBadgeConfiguration()
         {
+            this.DesFireFilesInternal = new List<DesFireFile>();
+            this.DesFireForeignApplicationsInternal = new List<DesFireForeignApplication>();
         }
 
         /// <summary>
