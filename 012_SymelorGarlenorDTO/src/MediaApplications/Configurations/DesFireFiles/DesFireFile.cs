@@ -244,10 +244,16 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles
 		/// <param name="source">A <see cref="DesFireFile"/> object to copy the data from.</param>
 		protected DesFireFile(DesFireFile source)
 		{
-			// Only ApplicationId, ApplicationIndex and the plain properties are copied; FileType,
-			// Encryption, the key indexes and CreateDeleteFilesWithoutAuthentication are not, so a
-			// copy returns to the specification defaults for those.
+			// The explicitly set values of FileType, Encryption, the key indexes and
+			// CreateDeleteFilesWithoutAuthentication are copied, so unset ones keep the defaults.
 			this.ApplicationId = source.ApplicationId;
+			this._ReadAccessKeyIndex = source._ReadAccessKeyIndex;
+			this._WriteAccessKeyIndex = source._WriteAccessKeyIndex;
+			this._ReadWriteAccessKeyIndex = source._ReadWriteAccessKeyIndex;
+			this._ChangeAccessRightsKeyIndex = source._ChangeAccessRightsKeyIndex;
+			this._FileType = source._FileType;
+			this._Encryption = source._Encryption;
+			this._CreateDeleteFilesWithoutAuthentication = source._CreateDeleteFilesWithoutAuthentication;
 			// This goes through the virtual setter, so an override without a stored value, as in
 			// DesFireDealerCodeFile, has no effect here.
 			this.ApplicationIndex = source.ApplicationIndex;
