@@ -47,8 +47,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles
 		/// </summary>
 		public override int NumberOfRecords { get { return _NumberOfRecords; } set { _NumberOfRecords = value; } }
 		/// <summary>
-		/// The parameterless constructor leaves this at 0, which is below MinNumberOfRecords, and
-		/// DefaultNumberOfRecords is not applied.
+		/// The parameterless constructor sets this to DefaultNumberOfRecords.
 		/// </summary>
 		private int _NumberOfRecords;
 
@@ -59,7 +58,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles
 		/// <summary>
 		/// Initializes a new instance of the <see cref="DesFireTraceBackFile"/> class.
 		/// </summary>
-        public DesFireTraceBackFile() {}
+        public DesFireTraceBackFile() { _NumberOfRecords = DefaultNumberOfRecords; }
 	    /// <summary>
 	    /// The base copy constructor does not copy NumberOfRecords, so it is copied here.
 	    /// </summary>
