@@ -45,7 +45,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.Mas
         }
 
         /// <summary>
-        /// Copy constructor. It leaves _Size at 128 instead of copying the source size.
+        /// Copy constructor. The source size is copied by the base copy constructor through Size.
         /// </summary>
         private DesFireManagerSealFile(DesFireManagerSealFile source) : base(source)
         {
