@@ -20,9 +20,8 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.Mas
         }
 
         /// <summary>
-        /// Takes any DesFireMasterTFile as its source. CreateCopy is not overridden here, so
-        /// copying an instance of this type goes through the base class and produces a
-        /// DesFireMasterTFile.
+        /// Takes any DesFireMasterTFile as its source. CreateCopy is overridden here, so
+        /// copying an instance of this type produces a DesFireMasterT1File.
         /// </summary>
         private DesFireMasterT1File(DesFireMasterTFile source) : base(source)
         {
@@ -34,6 +33,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.Mas
         public DesFireMasterT1File(SymelorApplication applicationType) : base(applicationType)
         {
             ApplyingSiteKey = Enumerations.ApplyingKeyType.KCA;
+        }
+
+        internal override DesFireFile CreateCopy()
+        {
+            return new DesFireMasterT1File(this);
         }
     }
 
@@ -73,6 +77,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.Mas
         public DesFireMasterT2File(SymelorApplication applicationType, Enumerations.ApplyingKeyType index) : base(applicationType)
         {
             ApplyingSiteKey = index;
+        }
+
+        internal override DesFireFile CreateCopy()
+        {
+            return new DesFireMasterT2File(this);
         }
     }
 
@@ -141,7 +150,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Configurations.DesFireFiles.Mas
         }
 
         /// <summary>
-        /// Always creates the base type, so a copy of a T1 or T2 file does not keep its subtype.
+        /// Creates the base type; the T1 and T2 files override this to keep their subtype.
         /// </summary>
         internal override DesFireFile CreateCopy()
         {
