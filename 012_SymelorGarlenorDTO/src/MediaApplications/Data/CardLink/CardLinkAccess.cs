@@ -525,8 +525,13 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
             returnValue.AdministrationDomain = byteArray[1];
             // Only the lowest three bits carry the validation type; bit 7 is the trace back flag.
             returnValue.ValidationType = (ValidationType)((byte)(byteArray[2] & 7)); // of the 3 right bits
-            // This setter throws for V1.0 when the bit is set, so V1.0 data with bit 7 set raises
-            // an exception instead of returning an error code.
+            // This setter throws for V1.0 when the bit is set, so V1.0 data with bit 7 set is
+            // reported as an invalid data structure before the setter is reached.
+            if (byteArray[0] == (byte)DataStructureType.CardLinkElolegicV1 && (byteArray[2] & 0x80) != 0)
+            {
+                return DeserializeInfo.InvalidDataStructure;
+            }
+
             returnValue.IsMediaTraceBackEnabled = (byteArray[2] & 0x80) != 0;
             CardLinkDateTime validationDate;
             
