@@ -186,11 +186,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
 
             const int defaultLength = 3;
             const int mfrLength = 4;
-            const int maxMediaUidLength = 28;
+            const int maxMediaUidLength = 10;
             var blockLengthWithoutUid = dataStructureType == DataStructureType.CardLinkServiceART ? mfrLength : defaultLength;
-            // The block must contain at least one UID byte and at most 28, and its length byte
-            // must equal the array length. The upper bound is looser than the constructor's limit
-            // of 10, so an 11 to 28 byte UID passes this check and then throws in the constructor.
+            // The block must contain at least one UID byte and at most 10, and its length byte
+            // must equal the array length. The upper bound matches the constructor's limit
+            // of 10.
             if (byteArray.Length < blockLengthWithoutUid + 1 ||
                 byteArray.Length > blockLengthWithoutUid + maxMediaUidLength ||
                 byteArray[0] != byteArray.Length)
