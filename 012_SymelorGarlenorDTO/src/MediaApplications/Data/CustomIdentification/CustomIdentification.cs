@@ -219,9 +219,14 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CustomIdentification
 
             if (segment.PinIndexes != null && segment.PinIndexes.Count > 0)
             {
-                // Unlike the CID and customer number, the PIN has no fallback, so with no PIN
-                // snippets the digit indexes run on an empty string and throw.
+                // The same stamp-then-data fallback as for the CID applies when no PIN snippets
+                // are set.
                 List<byte> pinList = new List<byte>();
+                if (segment.PinData.Count == 0)
+                {
+                    pinList.AddRange(stamp);
+                    pinList.AddRange(byteArray);
+                }
                 foreach (CustomIdentificationSnippet snippet in segment.PinData)
                 {
                     if (snippet.DataSource == Garlenor.DTO.MediaApplications.Configurations.LegicSegments.DataSource.Evd)
@@ -348,7 +353,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CustomIdentification
             decimal value = 0;
             for (int i = 0; i < bytes.Length; i++)
             {
-                value = value + bytes[i] * (decimal)Math.Pow(2, ((bytes.Length - i - 1) * 8));
+                value = value * 256 + bytes[i];
             }
             return value.ToString();
         }
