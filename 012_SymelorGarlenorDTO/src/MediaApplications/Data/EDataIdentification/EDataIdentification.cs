@@ -184,7 +184,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.EDataIdentification
             decimal value = 0;
             for (int i = 0; i < bytes.Length; i++)
             {
-                value = value + bytes[i] * (decimal)Math.Pow(2,((bytes.Length-i-1) * 8));
+                value = value * 256 + bytes[i];
             }
             return value.ToString();
         }
