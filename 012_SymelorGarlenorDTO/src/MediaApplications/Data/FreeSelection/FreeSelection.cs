@@ -135,7 +135,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection
 
         /// <summary>
         /// Reads NoOfLocks blocks that start at offset 8, so the array must hold (NoOfLocks + 1) *
-        /// 8 bytes or Array.Copy throws.
+        /// 8 bytes or InvalidDataStructure is returned.
         /// </summary>
         public static DeserializeInfo TryDeserialize(byte[] byteArray, out FreeSelection freeSelection)
         {
@@ -154,6 +154,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection
             if (byteArray[1] < 1 || byteArray[1] > 4)
             {
                 return DeserializeInfo.UnknownEnumValue;
+            }
+
+            if (byteArray.Length < (byteArray[1] + 1) * LOCKER_BLOCK_LENGTH)
+            {
+                return DeserializeInfo.InvalidDataStructure;
             }
 
             
