@@ -150,12 +150,16 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 			}
 			rawData = new byte[byteArray.Length - crcBytes.Length];
 			Array.Copy(byteArray, rawData, rawData.Length);
-			// The stored CRC is split off here but never compared with the PIN bytes, so a block
-			// with a bad PIN CRC still returns OK.
+			// The stored CRC is split off here and compared with the CRC of the PIN bytes below.
 			Array.Copy(byteArray, rawData.Length, crcBytes, 0, crcBytes.Length);
 			cardPin.SetPinSettings(byteArray[0]);
 			//Assign Pin
 			Array.Copy(byteArray, 1, extractedPin, 0, extractedPin.Length);
+			byte[] calculatedCrc = Crc.CalculateChecksum(new List<byte>(extractedPin), 0xffff).ToArray();
+			if ((calculatedCrc.Length != crcBytes.Length) || (calculatedCrc[0] != crcBytes[0]) || (calculatedCrc[1] != crcBytes[1]))
+			{
+				return DeserializeInfo.InvalidDataStructure;
+			}
 			cardPin.SetPin(extractedPin);
 
 			return DeserializeInfo.OK;

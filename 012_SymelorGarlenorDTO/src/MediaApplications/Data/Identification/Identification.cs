@@ -378,6 +378,9 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 			// The PIN block always starts at byte 11, whatever CIDLength says.
 			Array.Copy(byteArray, 11, pinBytes, 0, pinBytes.Length);
 			returnValue = CardPin.TryDeserialize(pinBytes, out identificationFile._CardPin);
+			// A PIN block not flagged valid is written as zeros, so only a valid PIN's CRC counts.
+			if (!identificationFile._Infofield.PinValid)
+				returnValue = DeserializeInfo.OK;
 			if (returnValue != DeserializeInfo.OK)
 			{
 				return returnValue;
