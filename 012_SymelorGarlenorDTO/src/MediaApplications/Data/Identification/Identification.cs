@@ -275,6 +275,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 				totalLength += customerBytes;
 			if (_AdditionalUID != null)
 				totalLength += additionalUIDBytes;
+			int dataLength = totalLength;
 			// A requested length only pads with trailing zeros; it never truncates.
 			if (length > totalLength)
 				totalLength = length;
@@ -308,9 +309,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 
             if (AppendOverallCRC)
             {
-                // The CRC is computed over the whole array, including any padding, and appended
-                // after it, so the result is two bytes longer than totalLength.
-                idBytes = Crc.AppendChecksum(new List<byte>(idBytes), 0xFFFF).ToArray();
+                // The CRC is computed over the data fields only and placed right after them, ahead
+                // of any padding, so the result is two bytes longer than totalLength.
+                byte[] crcBytes = Crc.AppendChecksum(new List<byte>(idBytes.Take(dataLength)), 0xFFFF).ToArray();
+                idBytes = new byte[idBytes.Length + 2];
+                Array.Copy(crcBytes, idBytes, crcBytes.Length);
             }
 
 			return idBytes;
@@ -424,9 +427,12 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.Identification
 
             if (identificationFile._Infofield.CRCPresent)
             {
-                // This check does not require the two CRC bytes themselves, so an array that ends
-                // exactly at offset makes the copy below throw.
-                if (byteArray.Length >= offset)
+                // The two CRC bytes must follow the parsed fields.
+                if (byteArray.Length < offset + 2)
+                {
+                    return DeserializeInfo.InvalidDataStructure;
+                }
+                else
                 {
                     identificationFile.AppendOverallCRC = true;
 
