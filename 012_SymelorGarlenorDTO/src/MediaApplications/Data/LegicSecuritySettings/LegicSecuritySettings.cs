@@ -192,11 +192,12 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.LegicSecuritySettings
                 key.Value.KeyOption = (KeyOption)byteArray[offset + 13];
 
                 int userKeyLength = 0;
-                // The user key length is chosen from the KeyOption bits: 16 bytes, or 32 when the
-                // Aes256 bit is clear.
-                if ((key.Value.KeyOption & KeyOption.Aes128) == 0 || (key.Value.KeyOption & KeyOption.TripleDes) == 0 || (key.Value.KeyOption & KeyOption.MifareCrypto1) == 0)
+                // The user key length is chosen from the KeyOption type code, without the two flags:
+                // 16 bytes, or 32 for Aes256.
+                KeyOption keyType = key.Value.KeyOption & ~(KeyOption.FingerprintEnabled | KeyOption.KeyIsDerivedFromUid);
+                if (keyType == KeyOption.Aes128 || keyType == KeyOption.TripleDes || keyType == KeyOption.MifareCrypto1)
                     userKeyLength = 16;
-                if ((key.Value.KeyOption & KeyOption.Aes256) == 0)
+                if (keyType == KeyOption.Aes256)
                     userKeyLength = 32;
 
                 if (offset + 14 + userKeyLength > byteArray.Length)
