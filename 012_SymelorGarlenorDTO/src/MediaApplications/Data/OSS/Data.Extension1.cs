@@ -73,13 +73,13 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
 				return DeserializeInfo.InvalidDataStructure;
 			}
 
-			// This reads the number low byte first and takes the time profile from the low nibble
-			// of byte 2, and every flag is set to true regardless of the bytes.
-			int tempGroupOrDoorNumber = byteArray[0] + (byteArray[1] * 256);
-			int tempTimeProfileNumber = byteArray[2] & 0x0F;
-			bool tempIsDoorSelected = true;
-			bool tempIsToggleFunctionActive = true;
-			bool tempIsExtendedUnlockTime = true;
+			// The number is big-endian in bytes 0-1; byte 2 holds the time profile in its high nibble
+			// and the flags in bits 3, 2 and 1.
+			int tempGroupOrDoorNumber = byteArray[0] * 256 + byteArray[1];
+			int tempTimeProfileNumber = (byteArray[2] & 0xF0) >> 4;
+			bool tempIsDoorSelected = (byteArray[2] & 0x08) > 0;
+			bool tempIsToggleFunctionActive = (byteArray[2] & 0x04) > 0;
+			bool tempIsExtendedUnlockTime = (byteArray[2] & 0x02) > 0;
 
 			result = new DoorRight(tempGroupOrDoorNumber, tempTimeProfileNumber, tempIsDoorSelected, tempIsToggleFunctionActive, tempIsExtendedUnlockTime);
 			return DeserializeInfo.OK;
