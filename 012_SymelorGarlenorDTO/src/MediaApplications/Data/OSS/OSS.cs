@@ -396,6 +396,10 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
             tempArray = new byte[lengthEvent];
             Array.Copy(byteArray, lengthInfo + lengthData, tempArray, 0, lengthEvent);
             deserializeInfo = OSSEvent.TryDeserialize(tempArray, ref oSS);
+            if (deserializeInfo != DeserializeInfo.OK && lengthEvent > 0)
+            {
+                return deserializeInfo;
+            }
 
 
             // OSS blacklist
@@ -403,6 +407,10 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
             tempArray = new byte[lengthBlacklist];
             Array.Copy(byteArray, startIndex, tempArray, 0, lengthBlacklist);
             deserializeInfo = OSSBlacklist.TryDeserialize(tempArray, ref oSS);
+            if (deserializeInfo != DeserializeInfo.OK && lengthBlacklist > 0)
+            {
+                return deserializeInfo;
+            }
 
             // OSS customer extensions 
             if (customerExtension)
@@ -411,6 +419,10 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
                 tempArray = new byte[lengthCustExtension];
                 Array.Copy(byteArray,  startIndex,  tempArray,  0,  lengthCustExtension);
                 deserializeInfo = OSSCustExt.TryDeserialize(tempArray, ref oSS);
+                if (deserializeInfo != DeserializeInfo.OK && lengthCustExtension > 0)
+                {
+                    return deserializeInfo;
+                }
             }
 
             return DeserializeInfo.OK;
