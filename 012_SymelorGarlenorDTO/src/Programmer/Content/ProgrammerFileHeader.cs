@@ -509,9 +509,9 @@ namespace Symelor.Garlenor.DTO.Programmer.Content
         /// </summary>
         public static int CompareName(ProgrammerFileHeader x, ProgrammerFileHeader y)
         {
-            // Throws NullReferenceException when x.Name is null. A null y.Name sorts x after it,
-            // because string.CompareTo ranks null lowest.
-            return x.Name.CompareTo(y.Name);
+            // A null Name sorts before any non-null Name, and two null Names compare equal,
+            // because string.Compare ranks null lowest.
+            return string.Compare(x.Name, y.Name);
         }
 
         /// <summary>
