@@ -88,7 +88,6 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                             // This tag has no field in the packed layout, so it does not set
                             // foundValidConfiguration.
                             actuatorFile.BluetoothConfiguration.RssiSelection = (BluetoothRssiSelection)subBlock.Data[0];
-                            foundValidConfiguration = true;
                             break;
                         default:
                             ExtensionTagsConverter.Convert(subBlock, actuatorFile, ref validationResult);
@@ -107,9 +106,10 @@ namespace Symelor.Garlenor.FileHandler.Conversion
             }
 
             // The packed block is used only when no individual tag was read. In that case it
-            // replaces the empty object, including any RSSI selection read earlier.
+            // replaces the empty object and keeps the RSSI selection read from its own tag.
             if (!(foundValidConfiguration) && deserializedConfiguration is not null)
             {
+                deserializedConfiguration.RssiSelection = actuatorFile.BluetoothConfiguration.RssiSelection;
                 actuatorFile.BluetoothConfiguration = deserializedConfiguration;
             }
         }
