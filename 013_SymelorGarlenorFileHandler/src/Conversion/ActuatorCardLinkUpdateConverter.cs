@@ -234,9 +234,8 @@ namespace Symelor.Garlenor.FileHandler.Conversion
 
                     Block entryBlock = new Block(TagInfo.InstanceActuator, "ADD_MODIFY_ENTRY", data);
 
-                    // If one entry alone exceeds the page limit, it never fits, and the loop keeps
-                    // adding empty pages forever.
-                    if (currentLength + (2 * entryBlock.TotalLength) < 131072u)
+                    // An entry that alone exceeds the page limit is placed on a page of its own.
+                    if (pageBlocks.Count == 0 || currentLength + (2 * entryBlock.TotalLength) < 131072u)
                     {
                         currentLength += 2 * entryBlock.TotalLength;
                         pageBlocks.Add(entryBlock);
