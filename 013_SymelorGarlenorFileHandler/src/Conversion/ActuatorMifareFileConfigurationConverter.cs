@@ -310,8 +310,8 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                                 var cidModeByteValue = ActRfLeaSettingsExtension.CidModeEnabled;
                                 // This sets the same flag that DeserializeLcdbData writes through
                                 // its out parameter. Which tag assigns it last depends on
-                                // sub-block order, and IsAnyCidModeEnabled is copied from it only
-                                // in the legacy branch at the end.
+                                // sub-block order, and IsAnyCidModeEnabled is copied from it at
+                                // the end.
                                 isAnyCidModeAvailable = extension.HasFlag(cidModeByteValue);
                                 hasLegicAdvantSettings = true;
                                 break;
@@ -383,9 +383,9 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                                     }
                                     else
                                     {
-                                        // startIndex is only advanced for non-empty slots. A zero
-                                        // slot followed by a filled one is therefore read from the
-                                        // wrong offset, since this index does not match i * 22.
+                                        // startIndex is set to the slot start, since empty slots
+                                        // are skipped without advancing it.
+                                        startIndex = i * 22;
                                         var fidConfiguration = new ActuatorFormattedIdConfiguration { RawDataStartOffset = data.ToUInt16LittleEndian(ref startIndex) };
                                         // Byte 2 is skipped. The slot layout is 0-1 offset, 2
                                         // unused, 3 raw length, then 6 sections of 3 bytes (4 + 18
@@ -446,6 +446,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                                                            ActivatedTechnologies = activatedTechnologies,
                                                            TechnologyPriority = technologyPriority
                                                        };
+                actuatorFile.IsAnyCidModeEnabled = isAnyCidModeAvailable;
             }
             else if (actuatorLegicAdvantSettingsFromLcdb != null)
             {
