@@ -258,8 +258,8 @@ namespace Symelor.Garlenor.FileHandler.Conversion
         }
 
         /// <summary>
-        /// Writes nothing when there are no entries. Only main entries are written, 17 bytes each;
-        /// additional entries are not serialized.
+        /// Writes nothing when there are no entries. Entries are written 17 bytes each, and an
+        /// entry flagged with additional info is followed by its 17-byte additional entry.
         /// </summary>
         public void ToBlock(ActuatorTraceback actuatorTraceback, Block block)
         {
@@ -269,7 +269,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                 Block tracebackBlock = new Block(TagInfo.InstanceActuator, TagIdentifier);
                 symelorFile.AddSubBlock(tracebackBlock);
 
-                int entryCount = actuatorTraceback.Entries.Count * EntryDataLength;
+                int entryCount = (actuatorTraceback.Entries.Count + actuatorTraceback.Entries.Count(e => e.HasAdditionalEntry && e.AdditionalTracebackEntry != null)) * EntryDataLength;
                 // Pads an odd total to an even length, e.g. 3 entries give 51 bytes, written as
                 // 52.
                 entryCount = (entryCount % 2 == 1 ? entryCount + 1 : entryCount);
@@ -280,13 +280,38 @@ namespace Symelor.Garlenor.FileHandler.Conversion
                     traceBackArray[index++] = Convert.ToByte(tracebackEntry.EventCode);
                     traceBackArray[index++] = Convert.ToByte(tracebackEntry.AdditionalEventInfo);
                     traceBackArray[index++] = Convert.ToByte((Convert.ToByte(tracebackEntry.Source) & 0xF) | tracebackEntry.MediaTechnology << 4);
-                    // Uid must be set; a null Uid here throws.
-                    tracebackEntry.Uid.Serialize(traceBackArray, ref index);
+                    // A null Uid is written as an empty (all zero) field.
+                    if (tracebackEntry.Uid != null)
+                    {
+                        tracebackEntry.Uid.Serialize(traceBackArray, ref index);
+                    }
+                    else
+                    {
+                        index += 10;
+                    }
                     Convert.ToUInt32(tracebackEntry.DateTime.TotalSeconds).ToByteArrayLittleEndian(traceBackArray, ref index);
+
+                    if (tracebackEntry.HasAdditionalEntry && tracebackEntry.AdditionalTracebackEntry != null)
+                    {
+                        ActuatorAdditionalTracebackEntry additionalEntry = tracebackEntry.AdditionalTracebackEntry;
+                        traceBackArray[index++] = Convert.ToByte(additionalEntry.EventCode);
+                        traceBackArray[index++] = Convert.ToByte(additionalEntry.SubEventCode);
+                        WriteField(additionalEntry.OutputBits, traceBackArray, ref index, 7);
+                        WriteField(additionalEntry.RFU, traceBackArray, ref index, 8);
+                    }
                 }
 
                 tracebackBlock.AddSubBlock(new Block(TagInfo.InstanceActuator, "ACT_TRCB_DATA", traceBackArray));
             }
+        }
+
+        private static void WriteField(byte[] source, byte[] target, ref int index, int length)
+        {
+            if (source != null)
+            {
+                Array.Copy(source, 0, target, index, Math.Min(source.Length, length));
+            }
+            index += length;
         }
 
         #endregion
