@@ -87,9 +87,8 @@ namespace Symelor.Garlenor.FileHandler.Conversion
           if (Logger.IsOn)
             Logger.LogCatch(MethodBase.GetCurrentMethod(), ex);
 
-          // The first malformed line stops parsing, so tags before it are returned and everything
-          // after it is lost.
-          break;
+          // A malformed line is skipped and parsing continues with the next line.
+          continue;
         }
       }
 
