@@ -51,13 +51,18 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
                 switch (subBlock.TagIdentifier)
                 {
                     case "BADGE_CONFIGURATION_NAME":
-                        // A new badge starts at each NAME tag; the REFERENCE tags that follow
-                        // belong to it until the next NAME tag.
+                        // A new badge starts at each NAME tag; the REFERENCE tag that follows
+                        // belongs to it. A badge without a name starts at its REFERENCE tag.
                         badgeConfig = new LegicBadgeConfiguration();
                         cardConfig.BadgeConfigurations.Add(badgeConfig);
                         badgeConfig.Name = data == null ? null : data.ToUnicodeStringBigEndian();
                         break;
                     case "BADGE_CONFIGURATION_REFERENCE":
+                        if (badgeConfig == null || badgeConfig.Segments != null)
+                        {
+                            badgeConfig = new LegicBadgeConfiguration();
+                            cardConfig.BadgeConfigurations.Add(badgeConfig);
+                        }
                         // The order is reset for each REFERENCE block; an ID tag uses the ORDER
                         // read before it, or 0 if there was none.
                         uint order = 0;
