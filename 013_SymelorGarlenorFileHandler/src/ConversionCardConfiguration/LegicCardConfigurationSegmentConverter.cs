@@ -568,10 +568,13 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
 
                                 if (customIdent.ManualData != null)
                                 {
-                                    userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
-                                    userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_CID_DATA_MANUAL"].TagValue;
-                                    userBlock.Data = customIdent.Length.ToByteArrayBigEndian();
-                                    subBlock.AddSubBlock(userBlock);
+                                    foreach (var manualByte in customIdent.ManualData)
+                                    {
+                                        userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
+                                        userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_CID_DATA_MANUAL"].TagValue;
+                                        userBlock.Data = new byte[] { 0x00, manualByte };
+                                        subBlock.AddSubBlock(userBlock);
+                                    }
                                 }
 
                                 userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
@@ -626,10 +629,13 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
 
                                 if (customIdent.ManualData != null)
                                 {
-                                    userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
-                                    userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_CN_DATA_MANUAL"].TagValue;
-                                    userBlock.Data = customIdent.Length.ToByteArrayBigEndian();
-                                    subBlock.AddSubBlock(userBlock);
+                                    foreach (var manualByte in customIdent.ManualData)
+                                    {
+                                        userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
+                                        userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_CN_DATA_MANUAL"].TagValue;
+                                        userBlock.Data = new byte[] { 0x00, manualByte };
+                                        subBlock.AddSubBlock(userBlock);
+                                    }
                                 }
                                 userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
                                 userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_CN_DATA_SOURCE"].TagValue;
@@ -681,10 +687,13 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
 
                                 if (customIdent.ManualData != null)
                                 {
-                                    userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
-                                    userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_PIN_DATA_MANUAL"].TagValue;
-                                    userBlock.Data = customIdent.Length.ToByteArrayBigEndian();
-                                    subBlock.AddSubBlock(userBlock);
+                                    foreach (var manualByte in customIdent.ManualData)
+                                    {
+                                        userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
+                                        userBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["CUSTOM_IDENT_SEGMENT_PIN_DATA_MANUAL"].TagValue;
+                                        userBlock.Data = new byte[] { 0x00, manualByte };
+                                        subBlock.AddSubBlock(userBlock);
+                                    }
                                 }
 
                                 userBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
@@ -786,7 +795,7 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
                         subBlock.Data = new byte[] { 0x00, legicAccessSegment.Tmpf };
                         segmentBlock.AddSubBlock(subBlock);
                     }
-                    else if (segment is DataAndLegicAccessBaseSegmentType dataAndAccessSegmentType)
+                    if (segment is DataAndLegicAccessBaseSegmentType dataAndAccessSegmentType)
                     {
                         subBlock = new Block(TagInfo.InstanceLegicCardConfiguration);
                         subBlock.TagValue = TagInfo.InstanceLegicCardConfiguration["DATA_AND_ACCESS_SEGMENT_CRC_TYPE"].TagValue;
