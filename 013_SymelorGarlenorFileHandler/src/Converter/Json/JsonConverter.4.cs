@@ -90,7 +90,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 									JsonCardLinkService cardLinkService = JsonConvert.DeserializeObject<JsonCardLinkService>(applicationData.Data.ToString());
 
 									dataContext.CardLinkAccess = null;
-									dataContext.CardLinkService = new CardLinkService(DataStructureType.Service_1_1);
+									dataContext.CardLinkService = new CardLinkService(DataStructureType.Service_1_0);
 									dataContext.CardLinkTemporaryMaster = null;
 
 									MapCardLinkServiceData(dataContext.CardLinkService, cardLinkService);
@@ -210,14 +210,14 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 					// applications
 					foreach (JsonTxpContainerApplication applicationData in container.Data)
 					{
-						if (applicationData.ApplicationType == "identification")
+						if (applicationData.ApplicationType == "identification" && applicationData.Data != null)
 						{
 							// identification
 							dataContext.Identification = new Identification();
 							Symelor.Garlenor.DTO.CID cid = new CID((JsonConvert.DeserializeObject<JsonIdentification>(applicationData.Data.ToString()).CardId).ToArray(), true);
 							dataContext.Identification.CardId = cid;
 						}
-						else if (applicationData.ApplicationType == "cardLink")
+						else if (applicationData.ApplicationType == "cardLink" && applicationData.Data != null)
 						{
 							// This placeholder access link stays in place when no card-link type
 							// below matches.
