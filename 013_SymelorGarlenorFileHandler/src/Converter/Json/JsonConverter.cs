@@ -79,9 +79,9 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorFile ReadJsonFile(string fullFileName)
         {
-            // FileMode.Open throws if the file does not exist. File.Open with only a mode opens
-            // for read and write with no sharing, so the file stays locked until the read ends.
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            // FileMode.Open throws if the file does not exist. The file is opened for reading
+            // only and other processes may keep reading or writing it while the read runs.
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
