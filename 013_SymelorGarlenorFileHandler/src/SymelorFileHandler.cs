@@ -84,8 +84,8 @@ namespace Symelor.Garlenor.FileHandler
             if (Logger.IsOn)
                 Logger.Log(MethodInfo.GetCurrentMethod());
 
-            // Every generic deserialize uses the actuator tag table, whatever T is.
-            var file = SymelorFileParser.ToBlock(TagInfo.InstanceActuator, byteArray);
+            // The tag table is the one Serialize uses for T.
+            var file = SymelorFileParser.ToBlock(TagInfo.GetTagInfo<T>(), byteArray);
 
             ValidationResult result = null;
             dto = SymelorFileInterpreter<T>.ToObject(file, ref result);
@@ -228,9 +228,8 @@ namespace Symelor.Garlenor.FileHandler
                             var cfgSegment = cfgFile.Segments.FirstOrDefault(segment => segment.Id == badgeSegment.Id);
                             if (cfgSegment != null)
                             {
-                                // Segments with no matching Id are dropped, so a later insert
-                                // index can exceed Count and throw.
-                                badgeConfig.Segments.Insert(cfgSegments.IndexOf(badgeSegment), cfgSegment);
+                                // Segments with no matching Id are dropped; the others keep their order.
+                                badgeConfig.Segments.Add(cfgSegment);
                             }
                         }
                     }
