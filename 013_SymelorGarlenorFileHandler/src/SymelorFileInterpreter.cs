@@ -13,14 +13,15 @@ namespace Symelor.Garlenor.FileHandler
     /// </summary>
     internal static class SymelorFileInterpreter<T> where T : new()
     {
-        private static Dictionary<string, IConverter<T>> _ConvertersByTagIdentifier;
-        private static List<IConverter<T>> _Converters;
+        private static volatile Dictionary<string, IConverter<T>> _ConvertersByTagIdentifier;
+        private static volatile List<IConverter<T>> _Converters;
+        private static readonly object _SyncRoot = new object();
 
         /// <summary>
         /// On first use, every concrete, non-generic class in this assembly with a parameterless
         /// constructor is instantiated, and those implementing IConverter&lt;T&gt; are kept. Two
-        /// converters with the same TagIdentifier make Dictionary.Add throw. The lazy setup has no
-        /// locking.
+        /// converters with the same TagIdentifier make Dictionary.Add throw. The lazy setup runs
+        /// once under a lock.
         /// </summary>
         private static Dictionary<string, IConverter<T>> ConvertersByTagIdentifier
         {
@@ -28,27 +29,35 @@ namespace Symelor.Garlenor.FileHandler
             {
                 if (_ConvertersByTagIdentifier == null)
                 {
-                    _ConvertersByTagIdentifier = new Dictionary<string, IConverter<T>>();
-                    _Converters = new List<IConverter<T>>();
-                    var assembly = Assembly.GetExecutingAssembly();
-
-                    foreach (var type in assembly.GetTypes())
+                    lock (_SyncRoot)
                     {
-                        if (type.IsClass && !type.IsGenericType && !type.IsAbstract &&
-                            type.GetConstructor(Type.EmptyTypes) != null)
+                        if (_ConvertersByTagIdentifier == null)
                         {
-                            var converter = Activator.CreateInstance(type) as IConverter<T>;
-                            if (converter != null)
+                            var convertersByTagIdentifier = new Dictionary<string, IConverter<T>>();
+                            var converters = new List<IConverter<T>>();
+                            var assembly = Assembly.GetExecutingAssembly();
+
+                            foreach (var type in assembly.GetTypes())
                             {
-                                _ConvertersByTagIdentifier.Add(converter.TagIdentifier, converter);
-                                _Converters.Add(converter);
+                                if (type.IsClass && !type.IsGenericType && !type.IsAbstract &&
+                                    type.GetConstructor(Type.EmptyTypes) != null)
+                                {
+                                    var converter = Activator.CreateInstance(type) as IConverter<T>;
+                                    if (converter != null)
+                                    {
+                                        convertersByTagIdentifier.Add(converter.TagIdentifier, converter);
+                                        converters.Add(converter);
+                                    }
+                                }
                             }
+
+                            // Converters are sorted so ToBlock appends blocks in the order the comparer
+                            // defines.
+                            converters.Sort(new ConverterComparer<T>());
+                            _Converters = converters;
+                            _ConvertersByTagIdentifier = convertersByTagIdentifier;
                         }
                     }
-
-                    // Converters are sorted so ToBlock appends blocks in the order the comparer
-                    // defines.
-                    _Converters.Sort(new ConverterComparer<T>());
                 }
 
                 return _ConvertersByTagIdentifier;
