@@ -19,8 +19,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 
 		protected override bool IsFrameForThisCommand(IFrame frame)
 		{
-			// Only three bytes are guaranteed, but ten are read below; a shorter reply makes
-			// GetRange throw.
+			// Only three bytes are guaranteed; the random number is read below only when
+			// ten are present.
 			return frame.FrameData.Count > 2 && frame.FrameData[0] == 0xD0;
 		}
 
@@ -33,7 +33,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 				Result = new AuthAAnswer();
 				Result.AuthState = (AuthState)receivedFrame.FrameData[1];
 				// Eight bytes are taken from offset 2 and converted to a 32-bit value.
-				Result.RandomNumber = receivedFrame.FrameData.GetRange(2, 8).ToArray().ToUInt32BigEndian();
+				if (receivedFrame.FrameData.Count >= 10)
+					Result.RandomNumber = receivedFrame.FrameData.GetRange(2, 8).ToArray().ToUInt32BigEndian();
 
 				return AnalyzeFeedback.FrameAnalyzed;
 			}
