@@ -48,8 +48,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 
 		protected override bool IsFrameForThisCommand(IFrame frame)
 		{
-			// Only four bytes are guaranteed, but eighteen are read below; a shorter reply makes
-			// GetRange throw.
+			// Only four bytes are guaranteed; the numbers below are read only when eighteen
+			// bytes are present.
 			return frame.FrameData.Count > 3 && frame.FrameData[0] == 0xD1;
 		}
 
@@ -63,8 +63,11 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 				Result.AuthState = (AuthState)receivedFrame.FrameData[1];
 				// Bytes 2 to 9 hold the reader number and bytes 10 to 17 the host number, each
 				// converted to 32 bits.
-				Result.RandomLegicNumber = receivedFrame.FrameData.GetRange(2, 8).ToArray().ToUInt32BigEndian();
-				Result.RandomHostNumber = receivedFrame.FrameData.GetRange(10, 8).ToArray().ToUInt32BigEndian();
+				if (receivedFrame.FrameData.Count >= 18)
+				{
+					Result.RandomLegicNumber = receivedFrame.FrameData.GetRange(2, 8).ToArray().ToUInt32BigEndian();
+					Result.RandomHostNumber = receivedFrame.FrameData.GetRange(10, 8).ToArray().ToUInt32BigEndian();
+				}
 
 				return AnalyzeFeedback.FrameAnalyzed;
 			}
