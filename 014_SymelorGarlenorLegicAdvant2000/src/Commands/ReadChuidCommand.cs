@@ -19,8 +19,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 
 		protected override bool IsFrameForThisCommand(IFrame frame)
 		{
-			// The request is sent with code 0xB3 but the reply is matched on code 0xC0.
-			return frame.FrameData.Count > 3 && frame.FrameData[0] == 0xC0;
+			// The request is sent with code 0xB3 and the reply is matched on code 0xB3.
+			return frame.FrameData.Count > 3 && frame.FrameData[0] == 0xB3;
 		}
 
 		protected override AnalyzeFeedback AnalyzeFrame(IFrame receivedFrame)
