@@ -27,8 +27,8 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 
 		protected override bool IsFrameForThisCommand(IFrame frame)
 		{
-			// Only two bytes are guaranteed, but offsets up to 26 are read below; a shorter reply
-			// makes the reads throw.
+			// Only two bytes are guaranteed; the fields up to offset 26 are read below only
+			// when the reply is long enough.
 			return frame.FrameData.Count > 1 && frame.FrameData[0] == 0xBD;
 		}
 
@@ -40,6 +40,10 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 			{
 				Result = new StartSwdlAnswer();
 				Result.StartSwdlState = (StartSwdlState)receivedFrame.FrameData[1];
+				if (receivedFrame.FrameData.Count < 27)
+				{
+					return AnalyzeFeedback.FrameAnalyzed;
+				}
 				Result.Baudrate = (Baudrate)receivedFrame.FrameData[2];
 				Result.BootloaderVersion = new BcdNumber(receivedFrame.FrameData.GetRange(3, 4));
 				Result.LicensePartnerCode = receivedFrame.FrameData[7];
