@@ -90,19 +90,19 @@ namespace Symelor.Garlenor.LegicAdvant2000
                             {
                                 if (LegicAdvant2000Framing.UseCrc)
                                 {
-                                    if (rxFrameList.Count <= i + rxFrameList.Count - 2)
+                                    if (rxFrameList.Count < 2)
                                     {
                                         continue;
                                     }
 
-                                    byte[] crc = LegicAdvant2000Framing.DoCrc(rxFrameList.GetRange(i, rxFrameList.Count - 2));
+                                    byte[] crc = LegicAdvant2000Framing.DoCrc(rxFrameList.GetRange(0, rxFrameList.Count - 2));
 
-                                    if (!rxFrameList.Last().Equals(crc))
+                                    if (!rxFrameList.Skip(rxFrameList.Count - crc.Length).SequenceEqual(crc))
                                     {
                                         continue;
                                     }
 
-                                    RxDataBuffer.RemoveRange(0, expectedFrameLength);
+                                    RxDataBuffer.RemoveRange(0, i + expectedFrameLength);
 
                                     return new Frame()
                                     {
@@ -111,12 +111,12 @@ namespace Symelor.Garlenor.LegicAdvant2000
                                 }
                                 else
                                 {
-                                    if (rxFrameList.Count <= i + rxFrameList.Count - 1)
+                                    if (rxFrameList.Count < 2)
                                     {
                                         continue;
                                     }
 
-                                    byte lrc = LegicAdvant2000Framing.DoLrc(rxFrameList.GetRange(i, rxFrameList.Count - 1));
+                                    byte lrc = LegicAdvant2000Framing.DoLrc(rxFrameList.GetRange(0, rxFrameList.Count - 1));
 
                                     // The frame is accepted only when its last byte equals the XOR
                                     // of everything before it.
@@ -124,7 +124,7 @@ namespace Symelor.Garlenor.LegicAdvant2000
                                     {
                                         // Bytes are removed from the buffer start, so nothing
                                         // already consumed is parsed again.
-                                        RxDataBuffer.RemoveRange(0, expectedFrameLength);
+                                        RxDataBuffer.RemoveRange(0, i + expectedFrameLength);
 
                                         return new Frame()
                                         {
