@@ -56,11 +56,11 @@ namespace Symelor.Garlenor.LegicAdvant2000
                 {
                     if ((result & 1) == 1)
                     {
-                        result = (short)((result >> 1) ^ 0x8408);
+                        result = (ushort)((result >> 1) ^ 0x8408);
                     }
                     else
                     {
-                        result = (short)(result >> 1);
+                        result = (ushort)(result >> 1);
                     }
                 }
             }
