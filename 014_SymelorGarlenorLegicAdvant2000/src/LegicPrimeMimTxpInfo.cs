@@ -53,7 +53,7 @@ namespace Symelor.Garlenor.LegicAdvant2000
             // The value needs at least 3 bytes. Only the first 3 are used.
             set
             {
-                if (UID != null)
+                if (UID != null && UID.Value.Length >= 4)
                 {
                     byte Manufacturer = UID.Value[0];
                     UID.Value[0] = Manufacturer;
@@ -63,8 +63,9 @@ namespace Symelor.Garlenor.LegicAdvant2000
                 }
                 else
                 {
-                    // A new UID gets manufacturer code 0 until ManufacturerCode is set.
-                    UID = new UID( new byte[] { 0, value[0], value[1], value[2] });
+                    // A missing or short UID is rebuilt with four bytes, keeping the manufacturer code
+                    // (0 when there was no UID).
+                    UID = new UID( new byte[] { ManufacturerCode, value[0], value[1], value[2] });
                 }
             }
         }
