@@ -85,7 +85,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				}
 				else
 				{
-					using (var reader = new System.IO.BinaryReader(System.IO.File.Open(fileName, System.IO.FileMode.Open)))
+					using (var reader = new System.IO.BinaryReader(System.IO.File.OpenRead(fileName)))
 					{
 						data = reader.ReadBytes((int)(new System.IO.FileInfo(fileName).Length));
 					}
