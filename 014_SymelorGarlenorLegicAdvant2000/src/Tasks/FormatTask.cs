@@ -159,11 +159,16 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                 }
                 else
                 {
-                    // A segment that cannot be found is skipped and marked as an error, and the
-                    // search moves on to the next number.
-                    _SegmentNumber++;
-                    _ErrorOccured = true;
-                    AddCommand(new SearchSegmentCommand(_SegmentNumber, LegicSegmentType.Unkown, new StandardSegmentData()));
+                    // A segment that cannot be found means there is nothing further to remove, so
+                    // the outcome depends on whether any earlier segment failed; any other failed
+                    // search fails the task.
+                    if (_ErrorOccured || searchSegmentCommand.Result == null || searchSegmentCommand.Result.SegmentState != SegmentState.SegmentNotFound)
+                    {
+                        return AnalyzeFeedback.StopWithFailure;
+                    }
+
+                    TaskResultValue = true;
+                    return AnalyzeFeedback.StopWithResult;
                 }
             }
 
