@@ -36,7 +36,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                 Parameter parameter = (executedCommand as GetParameterCommand).Result;
 
                 // Parameter is used without a null check here, unlike the serial number task.
-                if (parameter.GetParameterState is GetParameterState.Okay or GetParameterState.ObjectReadonly)
+                if (parameter.GetParameterState is GetParameterState.Ok or GetParameterState.ObjectReadonly)
                 {
                     TaskResultValue = new MasterDataAnswer();
                     TaskResultValue.Position = Index;
