@@ -49,6 +49,10 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				}
 
 				TxpSelectionAnswer selectCommandResponse = cmd.Result;
+				if (selectCommandResponse == null)
+				{
+					return AnalyzeFeedback.TaskFinished;
+				}
 				SelectTxpCommandEventState = selectCommandResponse.EventState;
 				TaskResultValue = new Transponder();
 				TaskResultValue.Type = MediaType.UndefinedTransponder;
