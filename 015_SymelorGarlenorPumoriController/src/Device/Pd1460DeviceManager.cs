@@ -35,7 +35,7 @@ namespace Symelor.Garlenor.PumoriController.Device
 
         /// <summary>
         /// This is static but set only in the instance constructor. The static AvailableUsbDevices
-        /// therefore needs Instance to have been created first.
+        /// therefore creates Instance first.
         /// </summary>
         private static FtdiDeviceManager FtdiDeviceManager { get; set; }
 
@@ -65,6 +65,7 @@ namespace Symelor.Garlenor.PumoriController.Device
         {
             get
             {
+                Pd1460DeviceManager instance = Instance;
                 return FtdiDeviceManager.Lookup();
             }
         }
