@@ -266,7 +266,7 @@ namespace Symelor.Garlenor.PumoriController.FirmwareUpdate
 
                 // Subscribes before Connect, so a CommunicationActive raised during Connect is not
                 // missed. The handler unsubscribes itself on the first Active or Disconnected
-                // event. A Disconnected event stops the sequence without raising FirmwareUpdated.
+                // event. A Disconnected event ends the run with a connection error.
                 CommunicationManager.Instance.ConnectionStateChanged += OnConnectionChangedAfterFwUpdate;
                 CommunicationManager.Instance.Connect(Device);
             }
@@ -296,6 +296,9 @@ namespace Symelor.Garlenor.PumoriController.FirmwareUpdate
 
                 case ConnectionState.Disconnected:
                     CommunicationManager.Instance.ConnectionStateChanged -= OnConnectionChangedAfterFwUpdate;
+                    CommunicationManager.Instance.IsInFirmwareUpdateProcess = false;
+                    Pd1460DeviceManager.Instance.AutoConnect = AutoConnected;
+                    FireFirmwareUpdatedEvent(FirmwareUpdateResult.ConnectionError, ResultCodes.CommandResult.CommunicationNotConnected);
                     break;
             }
         }
@@ -453,14 +456,13 @@ namespace Symelor.Garlenor.PumoriController.FirmwareUpdate
                                ProgressPart[UpdateStatus.Restarting];
                     break;
 
-                // Images come after Languages, so the Languages share is part of the offset. This
-                // lookup throws KeyNotFoundException if an Images event is raised while
-                // ProgressPart has no Languages entry. StartUpdate builds an ImagesOnly table
-                // without one.
+                // Images come after Languages, so the Languages share is part of the offset. When
+                // ProgressPart has no Languages entry, as in the ImagesOnly table built by
+                // StartUpdate, that share counts as 0.
                 case UpdateStatus.Images:
                     percent += ProgressPart[UpdateStatus.Preparation] +
                                ProgressPart[UpdateStatus.Firmware] +
-                               ProgressPart[UpdateStatus.Languages] +
+                               (ProgressPart.ContainsKey(UpdateStatus.Languages) ? ProgressPart[UpdateStatus.Languages] : 0) +
                                ProgressPart[UpdateStatus.Restarting];
                     break;
                 default:
