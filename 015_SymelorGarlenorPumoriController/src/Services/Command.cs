@@ -181,6 +181,7 @@ namespace Symelor.Garlenor.PumoriController.Services
                                 }
                                 Executed.Invoke(this, new CommandExecutedEventArgs(this, notification.Result));
                             }
+                            Application.ApplicationExit -= new EventHandler(OnApplicationExit);
                             return;
                     }
                 }
