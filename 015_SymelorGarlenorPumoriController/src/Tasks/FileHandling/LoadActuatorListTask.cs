@@ -108,7 +108,7 @@ namespace Symelor.Garlenor.PumoriController.Tasks.FileHandling
         {
             base.TaskExecuted(result);
 
-            ProgrammerKeyPlanInternal keyPlanInternal = VirtualProgrammer.Instance.GetExistingKeyPlan(ParentKeyPlan.Name);
+            ProgrammerKeyPlanInternal keyPlanInternal = VirtualProgrammer.Instance.GetExistingKeyPlan(ParentKeyPlan.IsDefaultKeyPlan ? string.Empty : ParentKeyPlan.Name);
             if (keyPlanInternal == null)
             {
                 return;
