@@ -127,8 +127,8 @@ namespace Symelor.Garlenor.PumoriController.Tasks.Programmer
 						break;
 					case 4:
 						// The daylight saving offset is only stored when the mode read in case 3
-						// is no daylight saving; for either daylight saving mode it stays unset.
-						if (TimeZone.DaylightSavingTimeType == DaylightSavingTimeType.NoDaylightSavingTime)
+						// is a daylight saving mode; for no daylight saving it stays unset.
+						if (TimeZone.DaylightSavingTimeType != DaylightSavingTimeType.NoDaylightSavingTime)
 						{
 							var getParameterCommand4 = executedCommand as GetParameterCommand;
 							TimeZone.DaylightSavingTimeOffset = (short)getParameterCommand4.ParameterValue;
