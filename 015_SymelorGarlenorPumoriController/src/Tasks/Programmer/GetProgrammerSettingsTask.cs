@@ -130,8 +130,8 @@ namespace Symelor.Garlenor.PumoriController.Tasks.Programmer
 						}
 						break;
 					case 8:
-						// The offset is only stored when the zone has no daylight saving.
-						if (ProgrammerSettings.TimeZone.DaylightSavingTimeType == DaylightSavingTimeType.NoDaylightSavingTime)
+						// The offset is only stored when the zone has daylight saving.
+						if (ProgrammerSettings.TimeZone.DaylightSavingTimeType != DaylightSavingTimeType.NoDaylightSavingTime)
 						{
 							var getParameterCommand8 = executedCommand as GetParameterCommand;
 							ProgrammerSettings.TimeZone.DaylightSavingTimeOffset = (short)getParameterCommand8.ParameterValue;
