@@ -161,7 +161,7 @@ namespace Symelor.Garlenor.PumoriController.Tasks
 
             // A failed result whose overrides returned true does not abort; it falls through and
             // the task continues as if the command had succeeded.
-            if (args.Result != CommandResult.Successful && !fireExecutedEvent)
+            if (!fireExecutedEvent)
             { // abort   
                 TaskExecuted(args.Result);
                 FireExecutedEvent(args.Result);
