@@ -19,8 +19,8 @@ namespace Symelor.Garlenor.Kabafile
 		{
 			get
 			{
-				// Nothing is added while the mode is Inactive; elements already in the list, for
-				// example from parsed data, are still written by the base class.
+				// While the mode is Inactive nothing is written; mode, action and delay elements, for
+				// example from parsed data, are removed.
 				if (_Module.Mode != ExternModule.ExternModuleMode.Inactive)
 				{
 					_BlockElementList.AddUnique(new BlockElement((ushort)2561, (ushort)_Module.Mode));
@@ -34,6 +34,12 @@ namespace Symelor.Garlenor.Kabafile
 					{
 						_BlockElementList.AddUnique(new BlockElement((ushort)2563, (ushort)_Module.DelayTime.Value.TotalSeconds));
 					}
+				}
+				else
+				{
+					_BlockElementList.Remove((ushort)2561);
+					_BlockElementList.Remove((ushort)2562);
+					_BlockElementList.Remove((ushort)2563);
 				}
 
 				return base.BinaryData;
@@ -326,8 +332,9 @@ namespace Symelor.Garlenor.Kabafile
 		}
 		public BlockActMisc(byte[] data) : base((ushort)269, data)
 		{
-			// This constructor does not initialise the twin-time state, so unless the data holds
-			// tag 3334 it keeps the enum default rather than DoNotChange.
+			// The twin-time state starts as DoNotChange and changes only if the data holds
+			// tag 3334.
+			this._TwinTimeTerminalEnabled = State.DoNotChange;
 			this._ModeModuleSet = false;
 			this._ModeModuleUid = new Uid(0);
 			this._AccessBuzzerState = State.NotSet;
