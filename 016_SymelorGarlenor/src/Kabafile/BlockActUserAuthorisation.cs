@@ -159,13 +159,13 @@ namespace Symelor.Garlenor.Kabafile
             _AuthList = new PrimeKeyCollection();
             KeyEntry Entry;
             byte[] data = null;
-            // The index i is shared across all elements and never reset, so a second auth element
-            // would start reading at the offset where the previous one ended.
+            // The index i is shared across all elements and is reset at the start of each one.
             int i = 0;
             ushort _CurrentUserNbPartStructureUSHORT = 0;
 
             foreach (BlockElement e in _BlockElementList)
             {
+                i = 0;
                 switch (e.Tag)
                 {
                     case (ushort)Tags.TAG_AUTH:
