@@ -63,7 +63,7 @@ namespace Symelor.Garlenor.Kabafile
         {
             get
             {
-                if (this._AvcDataSet || this._SpcDataSet)
+                if (this._AvcDataSet || this._SpcDataSet || this._DataConsistencySet)
                 {
                     if (this._AvcEnabled && this._AvcDataSet)
                     {
@@ -75,7 +75,7 @@ namespace Symelor.Garlenor.Kabafile
                         this._BlockElementList.AddUnique(new BlockElement((ushort)BlockTag.AVC_1, encryptedData));
                         this._BlockElementList.AddUnique(new BlockElement((ushort)BlockTag.AVC_ENABLED_1, (ushort)0x0001));
                     }
-                    else
+                    else if (this._AvcDataSet || this._SpcDataSet)
                     {
                         this._BlockElementList.AddUnique(new BlockElement((ushort)BlockTag.AVC_ENABLED_1, (ushort)0x0000));
                     }
