@@ -56,9 +56,9 @@ namespace Symelor.Garlenor.Kabafile.Domain
                 if (sEntry.ExpirationDate.HasValue)
                 {
                     // Entries without an expiry date (null) are never removed here. ExpirationDate
-                    // holds the date only (time 00:00), so an entry expiring today counts as
-                    // expired from the start of today.
-                    if (sEntry.ExpirationDate.Value.CompareTo(DateTime.Now) < 0)
+                    // holds the date only (time 00:00), so an entry expiring today stays
+                    // blacklisted until the end of today.
+                    if (sEntry.ExpirationDate.Value.Date.CompareTo(DateTime.Today) < 0)
                     {
                         removeItems.Add(sEntry);
                     }
