@@ -130,7 +130,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             //find and remove blocks with same tag:
             int i = 0;
             BlockElementList b;
-            for (i = 0; i < InnerList.Count; i++)
+            for (i = InnerList.Count - 1; i >= 0; i--)
             {
                 b = this.InnerList[i] as BlockElementList;
                 if (b.Tag == p.Tag)
