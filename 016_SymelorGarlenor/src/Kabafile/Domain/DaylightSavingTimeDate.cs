@@ -44,7 +44,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             set
             {
                 // Only 1..6 is stored; 0 and larger values are ignored without error. A stored
-                // Week of 0 is treated as 1 by TurnDayByYear.
+                // Week of 0 is treated as the last week by TurnDayByYear.
                 if (value > 0 && value < 7)
                 {
                     _Week = value;
@@ -206,7 +206,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             int nWeek = Week;
             if (Week == 0)
             {
-                nWeek = 1;
+                nWeek = dayList.Count;
             }
 
             // A Week larger than the number of matching weekdays picks the last one. Example:
