@@ -91,7 +91,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             End = dstRule.End;
             // HandleDST is set after Start and End and so overrides nothing taken from the zone;
             // only Start and End are taken over.
-            HandleDST = handleDst;
+            HandleDST = handleDst && dstRule.Start != null && dstRule.End != null;
             _DataSet = true;
         }
 
@@ -149,7 +149,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
             else
             {
                 // Southern Hemisphere
-                if (date < start && date > end)
+                if (date > start || date < end)
                 {
                     return true;
                 }
