@@ -409,7 +409,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
         /// <param name="obj">compare object</param>
         /// <returns>
         /// The return value is a number indicating the sort order of the current instance compared to the object.
-        /// -1 if obj is null or no media, 2 if Techno does not match, 3 if types do not match, otherwise result of Uid.CompareTo
+        /// -1 if obj is null or no media, 2 or -2 if Techno does not match, 3 or -3 if types do not match, otherwise result of Uid.CompareTo
         /// </returns>
         public int CompareTo(object obj)
         {
@@ -419,16 +419,16 @@ namespace Symelor.Garlenor.Kabafile.Domain
                 return -1;
             }
 
-            // Mismatches in technology or type return fixed values, 2 and 3, that do not depend on
-            // argument order, so this is not a symmetric sort order.
+            // Mismatches in technology or type return 2 or 3, signed by the ordering of the
+            // argument's value against this one.
             if (m._Technology != (MediaTechnology)Technology)
             {
-                return 2;
+                return m._Technology > _Technology ? 2 : -2;
             }
 
             if (m.MediaType != (MediaTypes)MediaType)
             {
-                return 3;
+                return m.MediaType > MediaType ? 3 : -3;
             }
 
             // The comparison is made from the argument's UID against this one, so the order is
