@@ -90,7 +90,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
         protected override void OnValidate(object value)
         {
             // CollectionBase calls OnValidate, OnInsert and OnSet only for changes made through
-            // its IList interface. Add, the indexer and Remove in this class work on InnerList and
+            // its IList interface. Add and Remove in this class work on InnerList and
             // bypass all three hooks.
             if (value != null)
             {
@@ -203,9 +203,9 @@ namespace Symelor.Garlenor.Kabafile.Domain
             }
             set
             {
-                // Writes straight to InnerList, so neither OnValidate nor the version check in
-                // OnSet runs for this setter.
-                InnerList[index] = value;
+                // Writes through List, so OnValidate and the version check in
+                // OnSet run for this setter.
+                List[index] = value;
             }
         }
 
