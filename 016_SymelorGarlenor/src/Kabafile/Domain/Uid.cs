@@ -204,7 +204,15 @@ namespace Symelor.Garlenor.Kabafile.Domain
 		{
 			Uid uid2 = obj2 as Uid;
 			Uid uid1 = obj1 as Uid;
-			return uid2.StringValue.CompareTo(uid1.StringValue);
+			if (uid1 == null)
+			{
+				return (uid2 == null) ? 0 : -1;
+			}
+			if (uid2 == null)
+			{
+				return 1;
+			}
+			return uid1.StringValue.CompareTo(uid2.StringValue);
 		}
 
 		public int CompareTo(object obj)
