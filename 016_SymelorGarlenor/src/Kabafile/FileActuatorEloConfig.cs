@@ -68,11 +68,11 @@ namespace Symelor.Garlenor.Kabafile
 
             set
             {
-                // A null value clears the list, but execution carries on to value.Count below and
-                // throws.
+                // A null value clears the list.
                 if (value == null)
                 {
-                    this.UserAuthorisationList = null;
+                    this._ActUserAuthorisation.AuthList = new PrimeKeyCollection();
+                    return;
                 }
 
                 PrimeKeyCollection list = new PrimeKeyCollection(value.Count);
