@@ -33,6 +33,8 @@ namespace Symelor.Garlenor.Kabafile
 
         private BlockExosVNet _BlockExosVNet;
 
+        private bool _ExosVNetLoadFailed;
+
         public byte[] SegmentSearchString
         {
             get 
@@ -275,7 +277,8 @@ namespace Symelor.Garlenor.Kabafile
 
         internal override bool Load(string fileName)
         {
-            if (base.Load(fileName))
+            this._ExosVNetLoadFailed = false;
+            if (base.Load(fileName) && !this._ExosVNetLoadFailed)
             {
                 try
                 {
@@ -296,7 +299,8 @@ namespace Symelor.Garlenor.Kabafile
 
         internal override bool Load(byte[] data)
         {
-            if (base.Load(data))
+            this._ExosVNetLoadFailed = false;
+            if (base.Load(data) && !this._ExosVNetLoadFailed)
             {
                 try
                 {
@@ -320,8 +324,9 @@ namespace Symelor.Garlenor.Kabafile
                 switch (tag)
                 {
                     case 0x1009:
+                        BlockExosVNet block = new BlockExosVNet(data);
                         this._Blocks.Remove(this._BlockExosVNet);
-                        this._BlockExosVNet = new BlockExosVNet(data);
+                        this._BlockExosVNet = block;
                         this._Blocks.Add(this._BlockExosVNet);
                         break;
 
@@ -333,6 +338,10 @@ namespace Symelor.Garlenor.Kabafile
             catch (Exception ex)
             {
                 SystemDebugLog.WriteLine("Error: " + ex.Message + " Source: " + ex.Source + "\n" + ex.StackTrace);
+                if (tag == 0x1009)
+                {
+                    this._ExosVNetLoadFailed = true;
+                }
             }
         }
 
