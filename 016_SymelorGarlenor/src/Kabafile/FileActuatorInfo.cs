@@ -124,12 +124,19 @@ namespace Symelor.Garlenor.Kabafile
                 {
                     // actuator time data
                     case 0x1005:
+                        var loadedTimeData = new BlockActTimeData(this._Header.Version, data);
                            this._Blocks.Remove(this._ActTimeData);
                         // Merges into the existing block rather than replacing it, keeping values
                         // set before loading, such as the default time-zone index, that the loaded
                         // data does not supply.
-                        this._ActTimeData.Merge(new BlockActTimeData(this._Header.Version, data));
-                        this._Blocks.Add(this._ActTimeData);
+                        try
+                        {
+                            this._ActTimeData.Merge(loadedTimeData);
+                        }
+                        finally
+                        {
+                            this._Blocks.Add(this._ActTimeData);
+                        }
                         break;
                     
                     default:
