@@ -251,6 +251,11 @@ namespace Symelor.Garlenor.SmartCom.Communication
 			_VersionConflict = false;
 
 
+			_Driver.FrameReceived          -= _Driver_FrameReceived;
+			_Driver.TextReceived		   -= _Driver_TextReceived;
+			_Driver.OpenPhysicalResult     -= _Driver_OpenPhysicalResult;
+			_Driver.CarrierNotAvailable    -= _Driver_CarrierNotAvailable;
+
 			_Driver.FrameReceived          += _Driver_FrameReceived;
 			_Driver.TextReceived		   += _Driver_TextReceived;
 			_Driver.OpenPhysicalResult     += _Driver_OpenPhysicalResult;
