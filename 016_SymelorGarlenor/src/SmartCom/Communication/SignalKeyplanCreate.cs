@@ -89,17 +89,17 @@ namespace Symelor.Garlenor.SmartCom.Communication
 			{
 				_Keyplan = _Keyplan.Substring(0,12);
 			}
-			// An empty designation is replaced by the keyplan name, so after the first build
-			// Designation reads back as that name.
-			if (_Designation.Length == 0)
+			// An empty designation is replaced by the keyplan name in the built signal.
+			string designation = _Designation;
+			if (designation.Length == 0)
 			{
-				_Designation = _Keyplan;
+				designation = _Keyplan;
 			}
 			SystemLib.StringToArray(_Data, ref i,_Keyplan);
 			// The designation always starts at offset 13, after the 12-byte keyplan field and its
 			// terminator, whatever the keyplan's length.
 			i=13;
-			SystemLib.StringToArray(_Data, ref i, _Designation);
+			SystemLib.StringToArray(_Data, ref i, designation);
 		}
 	}
 }
