@@ -64,7 +64,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 
     public override string ToString()
     {
-      return _SignalDescription + " FileType:" + _FileType.ToString("X") + " Keyplan:" + _Keyplan + " File:" + _FileName.ToString();
+      return _SignalDescription + " FileType:" + _FileType.ToString("X") + " Keyplan:" + _Keyplan + " File:" + _FileName;
     }
 
     /// <summary>
