@@ -149,7 +149,7 @@ namespace Symelor.Garlenor.SmartCom.Control
 
     internal static void HexStringToArray(byte[] array, ref int index, string val)
     {
-      if (val.Length <= 4)
+      if (val.Length <= 2)
       {
         ByteToArray(array, ref index, Convert.ToByte(val, 16));
       }
