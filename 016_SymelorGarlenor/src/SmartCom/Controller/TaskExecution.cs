@@ -39,7 +39,10 @@ namespace Symelor.Garlenor.SmartCom.Controller
                     // Synchronous callers block here until InvokeExecutedHandler pulses the lock.
                     // The pulse happens in its finally block, so a throwing handler still releases
                     // the caller.
-                    Monitor.Wait(_ExecutionLock);
+                    while (!_IsExecuted)
+                    {
+                        Monitor.Wait(_ExecutionLock);
+                    }
                 }
             }
         }
@@ -123,8 +126,9 @@ namespace Symelor.Garlenor.SmartCom.Controller
 
         public void InvokeExecutedHandler(Task task)
         {
-            // No result arguments are built when nobody is listening for them.
-            if (this._ExecutedHandler != null)
+            // No result arguments are built when nobody is listening for them and no
+            // synchronous caller is waiting to be released.
+            if (this._ExecutedHandler != null || !this._DoRunAsync)
             {
                 TExecutedEventArgs eventArgs = TaskConverter.CreateExecutedEventArgs<TExecutedEventArgs>(task);
 
@@ -153,6 +157,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                 {
                     lock (this._ExecutionLock)
                     {
+                        this._IsExecuted = true;
                         Monitor.Pulse(this._ExecutionLock);
                     }
                 }
@@ -194,6 +199,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
         private EventHandler<TExecutingEventArgs> _ExecutingHandler;
         private bool _DoRunAsync;
         private object _ExecutionLock = new object();
+        private bool _IsExecuted;
         private bool _DoDisposeWhenFinished;
     }
 }
