@@ -97,9 +97,9 @@ namespace Symelor.Garlenor.SmartCom.Data
         public FileProgressEventArgs(PDFileInfo fileInfo, int currentFileNb, int totalFileNb, int progress)
             : this(fileInfo, currentFileNb, totalFileNb, progress, null)
         {
-            // These assignments repeat what the chained constructor already did, so a null
-            // fileInfo is set back to null here and CurrentFileName then throws.
-            _FileInfo = fileInfo;
+            // These assignments repeat what the chained constructor already did; a null
+            // fileInfo keeps the placeholder set there.
+            _FileInfo = fileInfo ?? _FileInfo;
             _CurrentFileNb = currentFileNb;
             _TotalFileNb = totalFileNb;
             _Progress = progress;
