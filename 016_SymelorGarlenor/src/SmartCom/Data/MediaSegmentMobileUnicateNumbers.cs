@@ -42,7 +42,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 				if ((_Data[30] & 0x08) > 0)
 				{
 					int minute = _Data[MediaPasswordDurationStart] & 0x3F;
-					int hour = (((_Data[MediaPasswordDurationStart] & 0xCF) >> 6) + _Data[TimeStampPasswordStart]) & 0x07;
+					int hour = ((_Data[MediaPasswordDurationStart] & 0xCF) >> 6) | ((_Data[TimeStampPasswordStart] & 0x07) << 2);
 					int day = (_Data[TimeStampPasswordStart]&0xF8) >> 3 ;
 					int month = _Data[29]&0x0F;
 					int year = ((_Data[29]&0xF0) >> 4)+ _Data[30] & 0x07;
