@@ -173,7 +173,20 @@ namespace Symelor.Garlenor.SmartCom.Data
 		/// </summary>
 		public void Sort()
 		{
-			InnerList.Sort();
+			InnerList.Sort(new KeyplanComparer());
+		}
+
+		/// <summary>
+		/// Orders PDKeyplanInfo objects by their keyplan name.
+		/// </summary>
+		private class KeyplanComparer : IComparer
+		{
+			public int Compare(object x, object y)
+			{
+				PDKeyplanInfo a = x as PDKeyplanInfo;
+				PDKeyplanInfo b = y as PDKeyplanInfo;
+				return string.Compare(a == null ? null : a.Keyplan, b == null ? null : b.Keyplan, StringComparison.Ordinal);
+			}
 		}
 
 		/// <summary>
