@@ -245,6 +245,7 @@ namespace Symelor.Garlenor.SmartCom.Data
             catch (Exception e)
             {
                 SystemDebugLog.WriteLine(e.Message);
+                throw;
             }
             finally
             {
