@@ -43,9 +43,9 @@ namespace Symelor.Garlenor.SmartCom.Data
 			}
 			set
 			{
-				// The setter ignores its value and always sets true, so this flag cannot be
-				// cleared through the property.
-				_SortingValid = true;
+				// The setter stores its value, so this flag can be set or cleared through the
+				// property.
+				_SortingValid = value;
 			}
 		}
 
