@@ -72,9 +72,10 @@ namespace Symelor.Garlenor.SmartCom.Data
 		/// <returns></returns>
 		static public PdKeyplanDb CreateNewDb(string path)
 		{
-			// The default constructor gives an empty index and leaves _Path empty; the file is
-			// written to the explicit path.
+			// The default constructor gives an empty index; _Path is then set to the given folder
+			// and the file is written to the explicit path.
 			PdKeyplanDb db = new PdKeyplanDb();
+			db._Path = path;
 			// Save it to the file
 			db.Save(Path.Combine(path, _DbName));
 
