@@ -126,20 +126,19 @@ namespace Symelor.Garlenor.SmartCom.Drivers
                         // log
                         _Log.Write("OpenPhysicalResult: " + false.ToString());
 
-                        // A hang-up that this side requested is reported with no reason on
-                        // instance 0, and a remote drop as RemoteDisconnected on instance 1. These
-                        // are fixed instances, not this driver's channel.
+                        // A hang-up that this side requested is reported with no reason, and a
+                        // remote drop as RemoteDisconnected, both on this driver's channel.
                         if (SignalHangUP)
                         {
                             // fire event from physical modem controller
                             // only to data link layer service of this channel
                             // this is saver, faster and, best of all, does not
                             // affect any other channel usage.
-                            ComDataLink.GetInstance(0).FireDisconnectedEvent(ConnectionEventArgs.EventReason.NoReason);
+                            ComDataLink.GetInstance(_Channel).FireDisconnectedEvent(ConnectionEventArgs.EventReason.NoReason);
                         }
                         else
                         {
-                            ComDataLink.GetInstance(1).FireDisconnectedEvent(ConnectionEventArgs.EventReason.RemoteDisconnected);
+                            ComDataLink.GetInstance(_Channel).FireDisconnectedEvent(ConnectionEventArgs.EventReason.RemoteDisconnected);
                         }
 
                         // release communication data link layer service
@@ -361,9 +360,8 @@ namespace Symelor.Garlenor.SmartCom.Drivers
         /// </summary>
         internal override void PurgeBuffers()
         {
-            // Sets a new empty frame rather than null, so bytes before the next delimiter are
-            // still appended to it.
-            _ReceivedFrame = new HighLevelFrame();
+            // Clears the frame, so bytes before the next delimiter are discarded.
+            _ReceivedFrame = null;
             _ReceivedText = "";
         }
         internal override void RemoteBaudRateChanged(BaudRate remoteRate)
