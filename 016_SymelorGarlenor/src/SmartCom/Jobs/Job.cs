@@ -387,6 +387,8 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             _ActualSignal = null;
             _JobState    = JobState.Pending;
             _Progress    = 0;
+            _ProgressMax = 0;
+            _ClientInformedAboutJobEnd = false;
             _Steps       = 1;
             _StartTime   = DateTime.Now;
             _CancelTimerElapsed = false;
@@ -502,9 +504,12 @@ namespace Symelor.Garlenor.SmartCom.Jobs
          private void CancelTimer(object state)
          {
             _CancelTimerElapsed = true;
-            _CancelTimer.Change(Timeout.Infinite,Timeout.Infinite);
-            _CancelTimer.Dispose();
-            _CancelTimer = null;
+            Timer timer = Interlocked.Exchange(ref _CancelTimer, null);
+            if (timer != null)
+            {
+               timer.Change(Timeout.Infinite,Timeout.Infinite);
+               timer.Dispose();
+            }
 
             if (_Log != null)
             {
@@ -599,7 +604,10 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             // Must come before the state change: ShotProgressIndicationEvent reports only while
             // the job is Pending, so the final 100 % would be dropped afterwards.
             ShotProgressIndicationEvent(100);
-            _JobState = Job.JobState.Executed;
+            if (_JobState == Job.JobState.Pending || _AbortReason == JobAbortReason.JobNotAborted)
+            {
+               _JobState = Job.JobState.Executed;
+            }
             if (!_ClientInformedAboutJobEnd)
             {
                if(RemoteFinished != null)
@@ -668,6 +676,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                {
                   _Log.WriteException(x);
                }
+               Abort(JobAbortReason.UndefinedFailure);
             }
             
         }
@@ -705,6 +714,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                 {
                     _Log.WriteException(x);
                 }
+                Abort(JobAbortReason.UndefinedFailure);
             }
         }
 
