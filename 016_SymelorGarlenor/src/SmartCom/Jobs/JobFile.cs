@@ -307,6 +307,10 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                 }
                 catch
                 {
+                    if (File.Exists(System.IO.Path.Combine(_LocalPath, FileKeyplanDB)))
+                    {
+                        throw;
+                    }
                     PdKeyplanDb keyplanDB = PdKeyplanDb.CreateNewDb(_LocalPath);
                     keyplanDB.AddKeyplan(new PDKeyplanInfo(_Keyplan, designation, keyplanName));
                     keyplanDB.Save();
@@ -677,10 +681,12 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             if (_FilesToDelete == null)
             {
                 Abort(JobAbortReason.ParameterError);
+                return;
             }
             else if (_FilesToDelete.Count == 0)
             {
                 Abort(JobAbortReason.ParameterError);
+                return;
             }
 
 
