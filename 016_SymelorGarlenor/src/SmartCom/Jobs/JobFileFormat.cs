@@ -95,7 +95,18 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 
 			DirectoryInfo di = new DirectoryInfo(_LocalPath);
 
-            DirectoryInfo[] dirs = di.GetDirectories("*.*");
+            DirectoryInfo[] dirs;
+            try
+            {
+                dirs = di.GetDirectories("*.*");
+            }
+            catch (Exception ex)
+            {
+                SystemDebugLog.WriteLine("Failed to read " + _LocalPath + ": " + ex.Message);
+                _Log.WriteError("Failed to read " + _LocalPath + ": " + ex.Message);
+                _KeepJobAlive = false;
+                return;
+            }
             int totalDirs = dirs.Length;
             int countDirs = 0;
             foreach (DirectoryInfo dir in dirs)
@@ -116,7 +127,18 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             }
 
 
-            FileInfo[] files = di.GetFiles("*.*");
+            FileInfo[] files;
+            try
+            {
+                files = di.GetFiles("*.*");
+            }
+            catch (Exception ex)
+            {
+                SystemDebugLog.WriteLine("Failed to read " + _LocalPath + ": " + ex.Message);
+                _Log.WriteError("Failed to read " + _LocalPath + ": " + ex.Message);
+                _KeepJobAlive = false;
+                return;
+            }
 			int totalFiles = files.Length;
 			int countFiles = 0;
 			foreach(FileInfo file in files)
