@@ -381,7 +381,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 			catch (Exception e)
 			{
 				// open file does not exist or any other rase condition
-				_Log.WriteError("Error while creating File (" + FileBase.GetFileInfo(_FileData).FileType + "): " + e.Message);
+				_Log.WriteError("Error while creating File (" + _FileType + "): " + e.Message);
 
 				Abort(JobAbortReason.FileError);
 			}
