@@ -229,9 +229,9 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             {
                 AddSubJob(newUpload);
                _FilesUploaded++;
-               // Integer arithmetic. With 3 files, after the first increment this gives 100*1/3 +
-               // 100/3 = 33 + 33 = 66. ShotProgressIndicationEvent caps anything above 100.
-               _PercentsDone = 100 * _FilesUploaded / _FilesToUpload + 100 / _FilesToUpload;
+               // Integer arithmetic. With 3 files, the first file gives 100*1/3 = 33 and the last
+               // one 100.
+               _PercentsDone = 100 * _FilesUploaded / _FilesToUpload;
                ShotProgressIndicationEvent(_PercentsDone);
                if (FileTransferProgress != null)
                {
@@ -273,9 +273,9 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                  // Remembers the master so later files with the same login master do not ask for
                  // it again.
                  _MasterCollection.Add(newUpload.File.LoginMaster);
+                 _UploadedFiles.Add(newUpload.File);
               }
               _Log.Write("Upload of " + newUpload.File.FullFileName + " finished");
-              _FilesUploaded++;
             }
             _KeepJobAlive = false;
         }
