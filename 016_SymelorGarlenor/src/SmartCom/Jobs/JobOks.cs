@@ -34,6 +34,11 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         Timer _OksTimeoutTimer;
 
         /// <summary>
+        /// Guards the timeout timer and the signal lists against the timer callback thread
+        /// </summary>
+        private readonly object _TimerLock = new object();
+
+        /// <summary>
         /// The OKS frames containing all information about the Offline update of Legic
         /// </summary>
         SegmentBaseFrame[] _OksFrames;
@@ -229,6 +234,8 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         /// </summary>
         internal override bool HandleReceivedSignal(CommandCode command, byte[] frame)
         {
+            lock (this._TimerLock)
+            {
             if (command == CommandCode.CommandEnableLegicData)
             {
                 if (this._Startup)
@@ -367,6 +374,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             // restart timeout timer
             SetTimeoutTimer();
             return true;
+            }
         }
 
         /// <summary>
@@ -376,7 +384,10 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         internal override void Abort(JobAbortReason reason)
         {
             // Stopping Timeout timer
-            StoppTimeoutTimer();
+            lock (this._TimerLock)
+            {
+                StoppTimeoutTimer();
+            }
             
             // Calls JobBase because only the server can respond
             base.Abort(reason);
@@ -436,16 +447,22 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         /// <param name="state"></param>
         private void OksTimeoutTimer(Object state)
         {
-            // The timer is nulled so that a later stop or restart creates a new one.
-            this._OksTimeoutTimer.Change(-1, -1);
-            this._OksTimeoutTimer.Dispose();
-            this._OksTimeoutTimer = null;
-            _Log.Write("OKS Timeout timer shot, shutting down the job");
-            // Pending data commands are dropped so that only the disable request goes out;
-            // clearing the startup flag makes the disable answer go to the shutdown branch.
-            this._SignalListOut.Clear();
-            this._Startup = false;
-            this.SendShutDownRequest();
+            lock (this._TimerLock)
+            {
+                // The timer was already stopped by the receive handler or an abort.
+                if (this._OksTimeoutTimer == null)
+                    return;
+                // The timer is nulled so that a later stop or restart creates a new one.
+                this._OksTimeoutTimer.Change(-1, -1);
+                this._OksTimeoutTimer.Dispose();
+                this._OksTimeoutTimer = null;
+                _Log.Write("OKS Timeout timer shot, shutting down the job");
+                // Pending data commands are dropped so that only the disable request goes out;
+                // clearing the startup flag makes the disable answer go to the shutdown branch.
+                this._SignalListOut.Clear();
+                this._Startup = false;
+                this.SendShutDownRequest();
+            }
         }
 
         /// <summary>
