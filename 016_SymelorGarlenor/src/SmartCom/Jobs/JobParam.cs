@@ -311,7 +311,14 @@ namespace Symelor.Garlenor.SmartCom.Jobs
             int readSecond = SystemLib.ArrayToByte(recieveData, ref byteArrayCounter);
 
             // normal day and time
-            _PdDateTimeUtc = new DateTime(readYear, readMonth, readDay, readHour, readMinute, readSecond, DateTimeKind.Utc);
+            try
+            {
+                _PdDateTimeUtc = new DateTime(readYear, readMonth, readDay, readHour, readMinute, readSecond, DateTimeKind.Utc);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // an unset or invalid device clock keeps the previous value
+            }
 
             // stuff done in super class (state change to Executed)
             base.HandleReceivedSignal(command, frame);
