@@ -117,6 +117,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                     _FileCategory = FileCategoryType.Traceback;
                 }
                 else throw new ArgumentException("Invalid file type in " + this.ToString());
+                _FileType = value;
             }
         }
         /// <summary>
