@@ -199,6 +199,10 @@ namespace Symelor.Garlenor.SmartCom {
 						hashtable["SmartComLogArchiveDuration"] = "10";
 					}
 					sTemp = System.Configuration.ConfigurationManager.AppSettings["SmartComLogArchiveDuration"];
+					if (!string.IsNullOrEmpty(sTemp))
+					{
+						hashtable["SmartComLogArchiveDuration"] = sTemp;
+					}
 				}
 			}
 
