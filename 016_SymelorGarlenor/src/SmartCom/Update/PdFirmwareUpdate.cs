@@ -413,6 +413,9 @@ namespace Symelor.Garlenor.SmartCom.Update
 				UpdateFinished (cause);
 				SystemDebugLog.WriteLine ("UpdateFinished Event handled", _c_RegistryKey);
 			}
+			else if (FirmwareVersionRead != null) {
+				new EventThread (FirmwareVersionRead, new object[] { null });
+			}
 
 			ChangeState (PdFirmwareUpdateState.Idle);
 
@@ -447,6 +450,9 @@ namespace Symelor.Garlenor.SmartCom.Update
 		private void UpdateStartDelay (Object state)
 		{
 			SystemDebugLog.WriteLine ("Starting the update", _c_RegistryKey);
+			if (_UpdateState != PdFirmwareUpdateState.Reconnecting) {
+				return;
+			}
 			if (m_TimeOutTimer != null) {
 				m_TimeOutTimer.Change (m_TimeOutTime, Timeout.Infinite);
 			}
@@ -500,6 +506,8 @@ namespace Symelor.Garlenor.SmartCom.Update
 					m_TimeOutTimer.Dispose ();
 					m_TimeOutTimer = null;
 				}
+				m_Driver.ClosePhysical (true);
+				ChangeState (PdFirmwareUpdateState.Idle);
 			}
 
 
