@@ -28,38 +28,42 @@ namespace Symelor.Shared.Common.Extensions
 
         public static char GetUnicodeCharacter(byte asciiCode, StringEncoding encoding)
         {
-            // Only the check-and-load runs under the lock; the dictionary reads below it are not
-            // locked.
+            // Only the check-and-load and the table lookup run under the lock; reads of the loaded
+            // table below it are not locked.
+            Dictionary<byte, char> table;
             lock (lockObject)
             {
                 if (!AsciiTables.ContainsKey(encoding))
                 {
                     LoadTable(encoding);
                 }
+                table = AsciiTables[encoding];
             }
 
             // Bytes with no entry in the table decode to '?'.
-            if (AsciiTables[encoding].ContainsKey(asciiCode))
+            if (table.ContainsKey(asciiCode))
             {
-                return AsciiTables[encoding][asciiCode];
+                return table[asciiCode];
             }
             return '?';
         }
 
         public static byte GetAsciiCharacter(char unicodeCharacter, StringEncoding encoding)
         {
+            Dictionary<char, byte> table;
             lock (lockObject)
             {
                 if (!UnicodeTables.ContainsKey(encoding))
                 {
                     LoadTable(encoding);
                 }
+                table = UnicodeTables[encoding];
             }
 
             // Characters with no entry in the table encode to 0x3F, the byte for '?'.
-            if (UnicodeTables[encoding].ContainsKey(unicodeCharacter))
+            if (table.ContainsKey(unicodeCharacter))
             {
-                return UnicodeTables[encoding][unicodeCharacter];
+                return table[unicodeCharacter];
             }
             return 0x3f;
         }
