@@ -327,7 +327,7 @@ namespace Symelor.Shared.Common.Extensions
         /// </summary>
         public static unsafe int GetHashCode32Bit(this string s)
         {
-            fixed (char* str = s.ToCharArray())
+            fixed (char* str = (s + "\0").ToCharArray())
             {
                 char* chPtr = str;
                 int hash1 = (5381 << 16) + 5381;
