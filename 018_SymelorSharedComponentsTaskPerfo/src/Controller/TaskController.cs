@@ -374,7 +374,7 @@ namespace Symelor.Shared.Components.TaskPerformer.Controller
                         // Moves the plugin task to its position in the configuration. IndexOf
                         // returns the first match, so a key listed twice reuses the first
                         // position.
-                        this.TasksInternal.Insert(taskRaws.IndexOf(taskRaw), existingTask);
+                        this.TasksInternal.Insert(Math.Min(taskRaws.IndexOf(taskRaw), this.TasksInternal.Count), existingTask);
                         existingTask.IsVisible = taskRaw.IsVisible;
 
                         // Empty configuration values keep the plugin's own value. Only non-empty
