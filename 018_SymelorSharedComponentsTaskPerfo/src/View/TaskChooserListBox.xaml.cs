@@ -29,7 +29,7 @@ namespace Symelor.Shared.Components.TaskPerformer.View
 
             // The view is refreshed instead of rebuilt so that group headers run through
             // TaskGroupValueConverter again and pick up the new language.
-            TranslationManager.LanguageChanged += delegate { TaskListView.Refresh(); };
+            TranslationManager.LanguageChanged += delegate { if (TaskListView != null) TaskListView.Refresh(); };
             TaskController.Instance.PropertyChanged += OnPropertyChanged;
 
             // Without automatic initialisation the list stays empty until LoadTasks is called or
