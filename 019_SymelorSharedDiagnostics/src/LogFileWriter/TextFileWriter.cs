@@ -139,6 +139,8 @@ namespace Symelor.Shared.Diagnostics.LogFileWriter
 		/// <returns>Current log information.</returns>
 		public LogInfo GetCurrentLogInfo()
 		{
+			lock (StreamWriterLockObject)
+			{
 			var info = new LogInfo
 			           	{
 			           		FullLogFilePath = FullFileName,
@@ -153,13 +155,13 @@ namespace Symelor.Shared.Diagnostics.LogFileWriter
 				info.LogEntries.Add(logEntry);
 			}
 			return info;
+			}
 		}
 
 		private static byte[] EncryptStringToBytes(string plainText, byte[] Key, byte[] IV)
 		{
-			// An empty line throws here, so an item with a blank line makes Write throw while
-			// encryption is on.
-			if (plainText == null || plainText.Length <= 0)
+			// An empty line is encrypted to a single padding block; only null throws here.
+			if (plainText == null)
 			{
 				throw new ArgumentNullException("plainText");
 			}
