@@ -109,7 +109,14 @@ namespace Symelor.Shared.Diagnostics
 			{
 				return _configurationFullFileName;
 			}
-            set { _configurationFullFileName = value; }
+            set
+            {
+                _configurationFullFileName = value;
+                if (Instance != null)
+                {
+                    Instance.ReloadConfigurationFile();
+                }
+            }
 		}
 
 		/// <summary>
