@@ -41,6 +41,7 @@ namespace Symelor.Shared.Wpf.Threading
             worker.RunWorkerCompleted += ( s, e ) =>
               {
                 var res = (TaskResult)e.Result;
+                modalBlock.Continue = false;
                 // An exception from call is rethrown here, on the calling thread.
                 if( res.Exception != null ) throw res.Exception;;
                 result = (T)res.Result;
