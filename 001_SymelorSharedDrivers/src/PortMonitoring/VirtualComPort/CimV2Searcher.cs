@@ -20,8 +20,8 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
             string productId = null;
 
             // Takes the four characters after "VID_", matched case-insensitively. If the marker is
-            // missing, the id stays null and the later ToUpper call throws. If fewer than four
-            // characters follow it, Substring throws.
+            // missing, the id stays null and the lookup matches on the other id only. If fewer than
+            // four characters follow it, Substring throws.
             int index = searchString.ToUpper().IndexOf("VID_");
             if (index >= 0)
             {
@@ -125,7 +125,7 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
                     // Both ids are compared as upper-case substrings, so "VID_" plus a shorter id
                     // also matches any longer id that starts with it. A device whose PNPDeviceID
                     // is null throws here, and that exception is not a ManagementException.
-                    if (queryObj["PNPDeviceID"].ToString().ToUpper().Contains("VID_" + vid.ToUpper()) && queryObj["PNPDeviceID"].ToString().ToUpper().Contains("PID_" + pid.ToUpper()))
+                    if ((vid == null || queryObj["PNPDeviceID"].ToString().ToUpper().Contains("VID_" + vid.ToUpper())) && (pid == null || queryObj["PNPDeviceID"].ToString().ToUpper().Contains("PID_" + pid.ToUpper())))
                     {
                         // For Win32_SerialPort, DeviceID holds the port name that goes into the
                         // result.
