@@ -21,8 +21,7 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
             string productId = null;
 
             // The id must start right after the marker and be four characters long. A missing
-            // marker leaves the id null, and the lookup then throws inside the try block, where
-            // the error is logged and rethrown.
+            // marker leaves the id null, and the lookup then matches on the other id only.
             int index = searchString.ToUpper().IndexOf("VID_");
             if (index >= 0)
             {
@@ -100,7 +99,7 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
                         {
                             // Every matching VID/PID subkey is used. Substring matching
                             // means an id such as "VID_12" can pick the key of a different device.
-                            foreach (string vidPidKey in vidPidSection.Where(p => p.ToUpper().Contains("VID_" + vid.ToUpper()) && p.ToUpper().Contains("PID_" + pid.ToUpper())))
+                            foreach (string vidPidKey in vidPidSection.Where(p => (vid == null || p.ToUpper().Contains("VID_" + vid.ToUpper())) && (pid == null || p.ToUpper().Contains("PID_" + pid.ToUpper()))))
 
                             if (vidPidKey != null && !vidPidKey.Equals(string.Empty))
                             {
