@@ -168,7 +168,7 @@ namespace Symelor.Shared.Drivers.Usb.Ftdi
         protected override List<byte> ReadBuffer()
         {
             // Returns null when the port is not open or the driver reports an error, which ends
-            // the receive loop; an empty list when nothing was waiting.
+            // the receive loop; an error closes the port. An empty list when nothing was waiting.
             if ((Port != null) && (Port.IsOpen))
             {
                 var buffer = Port.ReadData();
@@ -176,6 +176,7 @@ namespace Symelor.Shared.Drivers.Usb.Ftdi
                 {
                     return new List<byte>(buffer);
                 }
+                CloseInternal();
             }
             return null;
         }
