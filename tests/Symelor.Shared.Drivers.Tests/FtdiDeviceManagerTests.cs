@@ -72,6 +72,43 @@ namespace Symelor.Shared.Drivers.Tests
         }
 
         [Fact]
+        public void OpenAgainAfterTheDeviceWasLostReceivesData()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES",
+                $"0403,D7FC,PD000001,Programmer 1460,{((IPEndPoint)listener.LocalEndpoint).Port}");
+            try
+            {
+                using (var device = new FtdiDeviceManager(0x0403, 0xD7FC, Settings).Lookup().Single())
+                {
+                    var closed = new ManualResetEventSlim();
+                    var received = new ManualResetEventSlim();
+                    device.DeviceDriverStateChanged += (s, e) => { if (e.DeviceDriverState == DeviceDriverState.Closed) closed.Set(); };
+                    device.DataReceived += (s, e) => received.Set();
+
+                    Assert.True(device.Open());
+                    // The device drops its connection: the driver reads it as gone and closes.
+                    listener.AcceptTcpClient().Close();
+                    Assert.True(closed.Wait(5000));
+
+                    // Opened again without Close, it receives what the device sends.
+                    Assert.True(device.Open());
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        client.GetStream().Write(new byte[] { 0x06 }, 0, 1);
+                        Assert.True(received.Wait(5000));
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", null);
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void LookupFindsNoneWhenNoDeviceIsNamed()
         {
             Environment.SetEnvironmentVariable("FTD2XX_STUB_DEVICES", null);
