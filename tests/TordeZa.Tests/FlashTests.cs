@@ -30,6 +30,7 @@ namespace TordeZa.Tests
 			Assert.True(modFunctionsWinUSB.fnWinusb_ControlOut(0x85, 0x00, 0x00, 0x00, new byte[12]));
 			Assert.False(modFunctionsWinUSB.fnWinusbAlive());
 			Assert.False(extendedFunctions.EraseMemory());
+			Assert.False(extendedFunctions.ProgramDevice());
 			modFunctionsWinUSB.bJM128_Working = false;
 			File.Delete(path);
 		}
@@ -60,6 +61,11 @@ namespace TordeZa.Tests
 			string path = WriteS19(0x5A);
 			extendedFunctions.s19FilePath = path;
 			Assert.True(extendedFunctions.ProgramDevice());
+			Assert.False(extendedFunctions.VerifyBlankCheck());
+
+			// Erased, then one byte programmed past the first block.
+			Assert.True(extendedFunctions.EraseMemory());
+			Assert.True(modFunctionsWinUSB.fnWinusb_ControlOut(0x81, 0, 0x4010, 1, new byte[] { 0 }));
 			Assert.False(extendedFunctions.VerifyBlankCheck());
 			File.Delete(path);
 		}
