@@ -25,11 +25,9 @@ namespace Symelor.Shared.Diagnostics.Tests
                     "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
                     "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
 
-                // The program reads the file beside its executable once; here it is pointed at
-                // this one and read again.
+                // The program reads the file beside its executable first; pointed at this one,
+                // the logger reads it.
                 Logger.ConfigurationFullFileName = configuration;
-                var instance = typeof(Logger).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                ((Logger)instance).ReloadConfigurationFile();
                 Assert.True(Logger.IsOn);
 
                 var method = MethodBase.GetCurrentMethod();
