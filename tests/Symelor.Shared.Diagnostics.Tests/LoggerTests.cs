@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 namespace Symelor.Shared.Diagnostics.Tests
@@ -41,6 +43,50 @@ namespace Symelor.Shared.Diagnostics.Tests
                 Assert.StartsWith("Created: ", lines[0]);
                 Assert.Equal(new[] { "Warning\twarn line", "Error\tcritical line" },
                     lines.Skip(1).Select(l => string.Join("\t", l.Split('\t').Skip(2).Take(2))).ToArray());
+            }
+            finally
+            {
+                Logger.Terminate();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// With encryption on, each line of an entry is written as its own Base64 cipher text, a
+        /// blank line too.
+        /// </summary>
+        [Fact]
+        public void EncryptedLogWritesEveryLineOfAnEntry()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "LoggerTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var configuration = Path.Combine(folder, "LoggerConfiguration.xml");
+                File.WriteAllText(configuration,
+                    "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LoggerConfiguration>\n  <Settings isOn=\"True\" />\n" +
+                    "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
+                    "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
+                Logger.ConfigurationFullFileName = configuration;
+                var key = new byte[32];
+                var iv = new byte[16];
+                Logger.EnableAesEncryption(Convert.ToBase64String(key), Convert.ToBase64String(iv), 256);
+
+                Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Warning, "first\n\nthird");
+                Logger.Terminate();
+
+                var lines = File.ReadAllLines(Logger.CurrentLogFullFileName).Skip(1).Select(l =>
+                {
+                    using (var aes = new RijndaelManaged { Key = key, IV = iv })
+                    {
+                        var cipher = Convert.FromBase64String(l);
+                        return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
+                    }
+                }).ToArray();
+                Assert.Equal(3, lines.Length);
+                Assert.EndsWith("\tfirst", lines[0]);
+                Assert.Equal("", lines[1]);
+                Assert.StartsWith("third\t", lines[2]);
             }
             finally
             {
