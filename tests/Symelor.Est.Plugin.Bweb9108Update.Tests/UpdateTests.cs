@@ -53,6 +53,40 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Tests
         }
 
         /// <summary>
+        /// An s19 file that can no longer be read when programming starts ends the update with
+        /// Failed; the terminal stays in its bootloader.
+        /// </summary>
+        [Fact]
+        public void UpdateThatCannotReadTheS19EndsFailed()
+        {
+            string s19 = WriteS19() + ".s19";
+            File.Move(s19.Substring(0, s19.Length - 4), s19);
+            List<UpdateStatus> statuses = new List<UpdateStatus>();
+            EventHandler<FirmwareUpdatingEventArgs> onUpdating = (sender, e) =>
+            {
+                statuses.Add(e.Status);
+                if (e.Status == UpdateStatus.ProgramMCU)
+                {
+                    File.Delete(s19);
+                }
+            };
+
+            Assert.True(Bweb9108UpdateHelper.IsInBootloaderMode);
+            Bweb9108UpdateHelper.FirmwareUpdating += onUpdating;
+            try
+            {
+                Bweb9108UpdateHelper.Update(s19);
+            }
+            finally
+            {
+                Bweb9108UpdateHelper.FirmwareUpdating -= onUpdating;
+            }
+
+            Assert.Equal(new[] { UpdateStatus.EreaseMemory, UpdateStatus.BlankCheck, UpdateStatus.ProgramMCU, UpdateStatus.Failed }, statuses.ToArray());
+            Assert.True(modFunctionsWinUSB.fnWinusbAlive());
+        }
+
+        /// <summary>
         /// From a zip the helper takes the non-empty .s19 entry, in any letter case and folder; other
         /// entries and empty .s19 files are passed over.
         /// </summary>
