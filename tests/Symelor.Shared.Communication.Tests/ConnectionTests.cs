@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Symelor.Shared.Common.Processing;
 using Symelor.Shared.Communication.BatchProcessing;
 using Symelor.Shared.Communication.Connection;
@@ -56,6 +57,66 @@ namespace Symelor.Shared.Communication.Tests
                 Assert.Equal(3, driver.Sent.Count);
                 Assert.Equal(ProcessResult.Error, command.BatchResult);
                 Assert.Equal(ProcessResult.Error, job.BatchResult);
+            }
+        }
+
+        /// <summary>
+        /// A job built without a connection runs its tasks on the one given to Execute.
+        /// </summary>
+        [Fact]
+        public void JobRunsItsTasksOnTheConnectionGivenToExecute()
+        {
+            using (var connection = new LengthConnection(new ModelDevice(new ModelDriver { Answers = true })))
+            {
+                Assert.True(connection.Connect());
+
+                var command = new ByteCommand(0x21, 0x41);
+                var job = new Job();
+                job.AddTask(command);
+                job.ExecuteSynchronized(connection, TimeSpan.FromSeconds(10));
+
+                Assert.Equal(ProcessResult.Success, job.BatchResult);
+                Assert.Equal(0x42, command.CommandResultValue);
+            }
+        }
+
+        /// <summary>
+        /// A fire-and-forget command whose frame goes out uncontrolled finishes once it is sent.
+        /// </summary>
+        [Fact]
+        public void FireAndForgetCommandFinishesOnceSent()
+        {
+            var driver = new ModelDriver { Answers = false };
+            using (var connection = new LengthConnection(new ModelDevice(driver), FrameControlling.SendUnControlled))
+            {
+                Assert.True(connection.Connect());
+
+                var command = new ByteCommand(0x21, 0x41) { ProcessType = ProcessType.ProcessAndForget };
+                var job = new Job(connection);
+                job.AddTask(command);
+                job.ExecuteSynchronized(TimeSpan.FromSeconds(5));
+
+                Assert.Equal(ProcessResult.Success, command.BatchResult);
+                Assert.Equal(ProcessResult.Success, job.BatchResult);
+                Assert.Single(driver.Sent);
+            }
+        }
+
+        /// <summary>
+        /// A command cancelled before it was started still reports Executed to its listener.
+        /// </summary>
+        [Fact]
+        public void CommandCancelledBeforeItStartsReportsExecuted()
+        {
+            var command = new ByteCommand(0x21, 0x41);
+            var result = ProcessResult.Undefined;
+            using (var executed = new ManualResetEvent(false))
+            {
+                command.Executed += (sender, e) => { result = e.Data; executed.Set(); };
+                command.Cancel();
+
+                Assert.True(executed.WaitOne(TimeSpan.FromSeconds(5)));
+                Assert.Equal(ProcessResult.Aborted, result);
             }
         }
 
@@ -144,7 +205,8 @@ namespace Symelor.Shared.Communication.Tests
 
         private sealed class LengthConnection : DeviceConnection
         {
-            public LengthConnection(IDevice device) : base(new LengthFrameHandler(device), TimeSpan.FromSeconds(30))
+            public LengthConnection(IDevice device, FrameControlling frameControlling = FrameControlling.SendControlled)
+                : base(new LengthFrameHandler(device) { FrameControlling = frameControlling }, TimeSpan.FromSeconds(30))
             {
             }
         }
