@@ -181,9 +181,15 @@ namespace Symelor.Garlenor.PumoriController.Tests
             var read = loaded.Settings;
             Assert.Equal(new object[] { "Site 3", DisplayContrast.Level1, Volume.Level5, true, 300u },
                 new object[] { read.ProgrammerName, read.DisplayContrast, read.Volume, read.KeyClick, read.PowerOffTimeout });
-            Assert.Equal(new object[] { 7u, (short)60, DaylightSavingTimeType.Rule, (byte)10, (byte)5, DayOfWeek.Sunday, (byte)3 },
-                new object[] { read.TimeZone.Id, read.TimeZone.BaseUtcOffset, read.TimeZone.DaylightSavingTimeType, read.TimeZone.DaylightSavingTimeRuleEnd.Month,
+            Assert.Equal(new object[] { 7u, (short)60, DaylightSavingTimeType.Rule, (short)60, (byte)10, (byte)5, DayOfWeek.Sunday, (byte)3 },
+                new object[] { read.TimeZone.Id, read.TimeZone.BaseUtcOffset, read.TimeZone.DaylightSavingTimeType, read.TimeZone.DaylightSavingTimeOffset, read.TimeZone.DaylightSavingTimeRuleEnd.Month,
                     read.TimeZone.DaylightSavingTimeRuleEnd.Week, read.TimeZone.DaylightSavingTimeRuleEnd.DayOfWeek, read.TimeZone.DaylightSavingTimeRuleEnd.Hour });
+
+            // The clock task reads the active zone, daylight saving offset included.
+            var clockTask = new Tasks.Programmer.GetProgrammerClockTask();
+            Assert.Equal(CommandResult.Successful, RunJob(new Job(clockTask)));
+            Assert.Equal(new object[] { DaylightSavingTimeType.Rule, (short)60 },
+                new object[] { clockTask.TimeZone.DaylightSavingTimeType, clockTask.TimeZone.DaylightSavingTimeOffset });
         }
 
         [Fact]
