@@ -465,6 +465,24 @@ namespace Symelor.Garlenor.PumoriController.Tests
             }
         }
 
+        [Fact]
+        public void FirmwareUpdateWithImagesOnlyReportsTheImagesProgress()
+        {
+            var firmware = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            var updater = new ProgrammerUpdater();
+            var statuses = new System.Collections.Concurrent.ConcurrentQueue<UpdateStatus>();
+            updater.FirmwareUpdating += (s, e) => statuses.Enqueue(e.Status);
+            var updated = Run<FirmwareUpdatedEventArgs>(h =>
+            {
+                updater.FirmwareUpdated += h;
+                updater.StartUpdate(new MemoryStream(firmware), null, new List<byte[]> { new byte[] { 1, 2, 3, 4 } }, null, Device);
+            });
+            Assert.Equal(CommandResult.Ok_TransferFinished, updated.Result);
+            Assert.Equal(1, Programmer.Images.Count);
+            // The image writing reports its progress.
+            Assert.True(SpinWait.SpinUntil(() => statuses.Contains(UpdateStatus.Images), 5000));
+        }
+
         private static void Add(ZipArchive archive, string name, byte[] data)
         {
             using (var stream = archive.CreateEntry(name).Open())
