@@ -10,6 +10,7 @@ using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Configurations;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.DTO.MediaApplications.Data.CardLink;
 using Symelor.Garlenor.LegicAdvant2000;
 using Symelor.Garlenor.LegicAdvant2000.Enums;
@@ -136,6 +137,30 @@ namespace Symelor.Garlenor.BelreTix.Tests
 
             Assert.Equal(cardLink, Reader.Card.Segments[0].Data.Take(cardLink.Length));
             Assert.Equal(cardLink, Controller.ReadSerializedData(null, (byte)DataStructureType.CardLinkService, stamp, 0, null));
+        }
+
+        [Fact]
+        public void Card_with_a_short_AdvantID_segment_is_reported_without_a_card_ID_before_the_timeout()
+        {
+            var stamp = new List<byte> { 0x06, 0xF0, 0x05 };
+            Reader.Card.Segments.Add(new StubSegment { Type = (byte)LegicSegmentType.Standard, FunctionLevel = 1, Stamp = stamp.ToArray(), Data = new byte[3].ToList() });
+            Connect();
+            Controller.LegicCardConfiguration = new LegicCardConfiguration { Segments = new List<BaseSegmentType> { new AdvantIDSegment { StampData = stamp, CrcType = CrcType.NoCrcCheck } } };
+            Controller.LegicCommunicationTechnology = CommunicationTechnology.Legic4kAdvisTransponder;
+            try
+            {
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                Media media = Controller.GetMedia();
+
+                // The short read ends the card-ID lookup at once, not at the job's timeout.
+                Assert.True(watch.Elapsed < BelreTixConnection.Timeout);
+                Assert.Equal(Uid.Reverse(), media.Uid.Value);
+                Assert.Null(media.CID);
+            }
+            finally
+            {
+                Controller.LegicCommunicationTechnology = 0;
+            }
         }
 
         [Fact]
