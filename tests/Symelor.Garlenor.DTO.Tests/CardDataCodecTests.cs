@@ -4,6 +4,7 @@ using System.Linq;
 using Symelor.Garlenor.Common.Enumerations;
 using Symelor.Garlenor.DTO;
 using Symelor.Garlenor.DTO.Enumerations;
+using Symelor.Garlenor.DTO.MediaApplications.Configurations.LegicSegments;
 using Symelor.Garlenor.DTO.MediaApplications.Data.ActuatorStatus;
 using Symelor.Garlenor.DTO.MediaApplications.Data.Biometrics;
 using Symelor.Garlenor.DTO.MediaApplications.Data.CardLink;
@@ -15,6 +16,7 @@ using Symelor.Garlenor.DTO.MediaApplications.Data.OSS;
 using Symelor.Garlenor.DTO.Timing;
 using Symelor.Shared.Common.Timing;
 using Xunit;
+using CustomIdentificationData = Symelor.Garlenor.DTO.MediaApplications.Data.CustomIdentification.CustomIdentification;
 using FreeSelectionData = Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection.FreeSelection;
 using FreeSelectionLockerNumber = Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection.LockerNumber;
 using LockerLockData = Symelor.Garlenor.DTO.MediaApplications.Data.LockerLock.LockerLock;
@@ -107,6 +109,18 @@ namespace Symelor.Garlenor.DTO.Tests
         }
 
         [Fact]
+        public void OssDoorRight_DecodesAGroupRightFromItsThreeBytes()
+        {
+            Assert.Equal(DeserializeInfo.OK, DoorRight.TryDeserialize(new DoorRight(513, 4, false, true, false).Serialize(), out DoorRight right));
+
+            Assert.Equal(513, right.GroupOrDoorNumber);
+            Assert.Equal(4, right.TimeProfileNumber);
+            Assert.False(right.IsDoorSelected);
+            Assert.True(right.IsToggleFunctionActive);
+            Assert.False(right.IsExtendedUnlockTime);
+        }
+
+        [Fact]
         public void Identification_DecodesToTheSameCardIdAndRejectsAChangedByte()
         {
             var identification = new Identification { CardId = new CID(123456789012m), AppendOverallCRC = true };
@@ -118,6 +132,20 @@ namespace Symelor.Garlenor.DTO.Tests
 
             data[5] ^= 0x01;
             Assert.Equal(DeserializeInfo.WrongCrc, Identification.TryDeserialize(data, out result));
+        }
+
+        [Fact]
+        public void CustomIdentification_TakesThePinFromStampAndDataWithoutPinSnippets()
+        {
+            var segment = new CustomIdentificationSegment
+            {
+                PinData = new List<CustomIdentificationSnippet>(),
+                PinIndexes = new List<CustomIdentificationSnippetBase> { new CustomIdentificationSnippetBase { Start = 2, Length = 4 } },
+            };
+
+            Assert.Equal(DeserializeInfo.OK, CustomIdentificationData.TryDeserialize(new byte[] { 0x56, 0x78 }, out CustomIdentificationData result, segment, new List<byte> { 0x12, 0x34 }));
+
+            Assert.Equal(new byte[] { 0x34, 0x56 }, result.Pin.Value);
         }
 
         [Fact]
@@ -227,6 +255,25 @@ namespace Symelor.Garlenor.DTO.Tests
             Assert.Equal(new byte[] { 0x10, 0x20, 0x30 }, key.Value.Stamp);
             Assert.Equal(KeyOption.Aes128, key.Value.KeyOption);
             Assert.Equal(settings.Keys[3].UserKey, key.Value.UserKey);
+        }
+
+        [Theory]
+        [InlineData(KeyOption.Aes256, 32)]
+        [InlineData(KeyOption.MifareCrypto1, 16)]
+        [InlineData(KeyOption.Aes128 | KeyOption.KeyIsDerivedFromUid, 16)]
+        public void LegicSecuritySettings_KeepsTheUserKeyOfEachKeyType(KeyOption keyOption, int keyLength)
+        {
+            var userKey = Enumerable.Range(1, keyLength).Select(i => (byte)i).ToList();
+            var settings = new LegicSecuritySettings
+            {
+                Version = 2,
+                Keys = new SortedDictionary<ushort, KeyContainer> { [5] = new KeyContainer { Version = 1, Stamp = new List<byte> { 0x10 }, KeyOption = keyOption, UserKey = userKey } },
+            };
+
+            Assert.Equal(DeserializeInfo.OK, LegicSecuritySettings.TryDeserialize(settings.Serialize(), out LegicSecuritySettings result));
+
+            Assert.Equal(keyOption, result.Keys[5].KeyOption);
+            Assert.Equal(userKey, result.Keys[5].UserKey);
         }
     }
 }
