@@ -94,7 +94,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorTraceback ReadJsonTraceBackFile(string fullFileName)
         {
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
@@ -107,7 +107,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorFeedback ReadJsonFeedbackFile(string fullFileName)
         {
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
@@ -123,7 +123,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
             // If the file deserializes to null, for example when it is empty, this default
             // MediaFile is returned instead of an exception being thrown.
             var result = new MediaFile();
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
