@@ -131,6 +131,29 @@ namespace Symelor.Garlenor.FileHandler.Tests
         }
 
         [Fact]
+        public void TracebackKeepsAdditionalEntriesAndEntriesWithoutUid()
+        {
+            var traceback = new ActuatorTraceback();
+            traceback.Header.Name = "Door 1";
+            traceback.Entries.Add(new ActuatorTracebackEntry
+            {
+                EventCode = 0x20, AdditionalEventInfo = AdditionalEventInfo.ADD_INFO_AND_SUB_EVENT_CODE, HasAdditionalEntry = true, Uid = CardUid, DateTime = new TimeStamp(5000u),
+                AdditionalTracebackEntry = new ActuatorAdditionalTracebackEntry { EventCode = 0xB1, SubEventCode = 0x05, OutputBits = new byte[] { 1, 2, 3, 4, 5, 6, 7 }, RFU = new byte[8] }
+            });
+            // An entry whose UID was empty when it was read has no Uid.
+            traceback.Entries.Add(new ActuatorTracebackEntry { EventCode = 0x21, Source = ActuatorTracebackSource.UserMedia, DateTime = new TimeStamp(6000u) });
+
+            SymelorFileHandler.TryDeserialize(SymelorFileHandler.Serialize(traceback), out ActuatorTraceback read);
+
+            Assert.Equal(new byte[] { 0x20, 0x21 }, read.Entries.Select(entry => entry.EventCode));
+            var additional = read.Entries[0].AdditionalTracebackEntry;
+            Assert.Equal(0x05, additional.SubEventCode);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, additional.OutputBits);
+            Assert.Null(read.Entries[1].Uid);
+            Assert.Equal(6000u, read.Entries[1].DateTime.TotalSeconds);
+        }
+
+        [Fact]
         public void FeedbackIsWrittenAndReadBack()
         {
             var feedback = new ActuatorFeedback();
