@@ -190,6 +190,31 @@ namespace Symelor.Garlenor.FileHandler.Tests
         }
 
         [Fact]
+        public void LegicCardConfigurationKeepsManualDataCrcAndUnnamedBadge()
+        {
+            var configuration = LegicCardConfiguration.GetDefaultLegicCardConfiguration(new List<byte> { 0x12, 0x34, 0x56 });
+            var customIdent = new CustomIdentificationSegment { StampData = new List<byte> { 0x12, 0x34, 0x56, 0x40 } };
+            customIdent.CidData = new List<CustomIdentificationSnippet> { new CustomIdentificationSnippet { Start = 0, Length = 2, ManualData = new List<byte> { 0xAB, 0xCD } } };
+            var access = new LegicAccessSegment { StampData = new List<byte> { 0x12, 0x34, 0x56, 0x41 }, IdNumber = new List<byte> { 1, 2 }, CrcType = CrcType.Crc16Bit, CrcFlagsPrime = CrcFlagsPrime.AllOn, CrcAdress = 0x0102 };
+            configuration.Segments.Add(customIdent);
+            configuration.Segments.Add(access);
+            // A badge without a name is written with its segment references only.
+            var badge = Assert.Single(configuration.BadgeConfigurations);
+            badge.Name = null;
+            badge.Segments.Add(access);
+
+            var read = SymelorFileHandler.DeserializeLegicCardConfiguration(SymelorFileHandler.Serialize(configuration));
+
+            var readCustomIdent = read.Segments.OfType<CustomIdentificationSegment>().Single();
+            Assert.Equal(new byte[] { 0xAB, 0xCD }, Assert.Single(readCustomIdent.CidData).ManualData);
+            var readAccess = read.Segments.OfType<LegicAccessSegment>().Single();
+            Assert.Equal(CrcType.Crc16Bit, readAccess.CrcType);
+            Assert.Equal(CrcFlagsPrime.AllOn, readAccess.CrcFlagsPrime);
+            Assert.Equal(0x0102, readAccess.CrcAdress);
+            Assert.Same(readAccess, Assert.Single(read.BadgeConfigurations).Segments.Last());
+        }
+
+        [Fact]
         public void MifareCardConfigurationIsWrittenAndReadBack()
         {
             var configuration = new MifareCardConfiguration { Name = "MIFARE", IncludeBadgeConfigurationBySerializing = true };
