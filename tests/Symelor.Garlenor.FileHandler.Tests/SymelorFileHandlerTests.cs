@@ -86,6 +86,29 @@ namespace Symelor.Garlenor.FileHandler.Tests
         }
 
         [Fact]
+        public void FormattedIdAfterAnEmptySlotIsReadBack()
+        {
+            var actuatorFile = CreateActuatorFile();
+            var section = new ActuatorFormattedIdSection { StartPositionWithinRawData = 1, FormattedIdSectionLength = 4, Encoding = FormattedIdEncoding.BCD, BigEndian = true };
+            actuatorFile.FormattedIdConfiguration = new List<ActuatorFormattedIdConfiguration>
+            {
+                null,
+                new ActuatorFormattedIdConfiguration { RawDataStartOffset = 0x0102, RawDataLength = 8, FormattedIdSections = new List<ActuatorFormattedIdSection> { section } }
+            };
+
+            SymelorFileHandler.TryDeserialize(SymelorFileHandler.Serialize(actuatorFile), out ActuatorFile read);
+
+            Assert.Null(read.FormattedIdConfiguration[0]);
+            var configuration = read.FormattedIdConfiguration[1];
+            Assert.Equal(0x0102, configuration.RawDataStartOffset);
+            Assert.Equal(8, configuration.RawDataLength);
+            var readSection = configuration.FormattedIdSections[0];
+            Assert.Equal(4, readSection.FormattedIdSectionLength);
+            Assert.Equal(FormattedIdEncoding.BCD, readSection.Encoding);
+            Assert.True(readSection.BigEndian);
+        }
+
+        [Fact]
         public void UnknownTagsOfAnActuatorFileAreKeptAndWrittenBack()
         {
             var bytes = SymelorFileHandler.Serialize(CreateActuatorFile());
