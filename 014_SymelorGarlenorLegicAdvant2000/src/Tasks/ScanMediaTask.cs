@@ -139,6 +139,10 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				}
 
 				Segment segment = (executedCommand as SearchSegmentCommand).Result;
+				if (segment == null)
+				{
+					return AnalyzeFeedback.TaskFinished;
+				}
 				// Type was already set from an earlier segment, so this result is the follow-up
 				// search for the card master segment queued after the info request.
 				if (TaskResultValue.Type == MediaType.ScC1 || TaskResultValue.Type == MediaType.ScC2)
