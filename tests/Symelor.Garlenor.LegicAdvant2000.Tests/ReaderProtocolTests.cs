@@ -75,6 +75,32 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tests
             Assert.Equal(frame.FrameData, LegicAdvant2000Framing.Unwrap(wrapped).FrameData);
         }
 
+        private sealed class BufferedFrames : LegicAdvant2000FrameHandler
+        {
+            public BufferedFrames() : base(new DeskReaderStub(new StubCard()))
+            {
+            }
+
+            public IList<IFrame> Receive(params byte[] data)
+            {
+                RxDataBuffer.AddRange(data);
+                return AnalyzeReceivedDataBuffer();
+            }
+
+            public int Left => RxDataBuffer.Count;
+        }
+
+        [Fact]
+        public void Frame_after_a_stray_byte_is_found_and_the_stray_byte_dropped()
+        {
+            var handler = new BufferedFrames();
+
+            var frames = handler.Receive(0x00, 0x03, 0x14, 0x00, 0x17);
+
+            Assert.Equal(new byte[] { 0x03, 0x14, 0x00, 0x17 }, Assert.Single(frames).FrameData);
+            Assert.Equal(0, handler.Left);
+        }
+
         [Fact]
         public void GetStatus_reads_the_status_frame()
         {
@@ -183,6 +209,17 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tests
             Assert.Equal(ProcessResult.Success, task.BatchResult);
             Assert.Equal(WriteState.Ok, task.TaskResultValue);
             Assert.Equal(data, reader.Card.Segments[0].Data);
+        }
+
+        [Fact]
+        public void Format_of_a_card_without_segments_succeeds()
+        {
+            var task = new FormatTask(TxpRfStandard.Iso14443A, new UID(Uid));
+
+            Run(Reader(), task);
+
+            Assert.Equal(ProcessResult.Success, task.BatchResult);
+            Assert.True(task.TaskResultValue);
         }
 
         [Fact]
