@@ -146,6 +146,22 @@ namespace Symelor.Garlenor.Tests
         }
 
         [Fact]
+        public void LoadedFile_ChangedAndSavedAgain_KeepsTheChanges()
+        {
+            FileActuatorElolegicConfig loaded = Reload<FileActuatorElolegicConfig>(MakeBoxLockConfig());
+            loaded.ExternModule = null;
+            loaded.UserMedias = null;
+
+            FileActuatorElolegicConfig again = Reload<FileActuatorElolegicConfig>(loaded);
+            Assert.Null(again.ExternModule);
+            Assert.Empty(again.UserAuthorisationList);
+
+            FileActuatorElostarConfig config = new FileActuatorElostarConfig(DeviceId.Cylinder_Elostar_NT);
+            config.DataConsistency = true;
+            Assert.Equal((bool?)true, Reload<FileActuatorElostarConfig>(config).DataConsistency);
+        }
+
+        [Fact]
         public void ElostarConfig_LoadsBackWithEqualValues()
         {
             FileActuatorElostarConfig config = new FileActuatorElostarConfig(DeviceId.Cylinder_Elostar_NT);
@@ -233,6 +249,20 @@ namespace Symelor.Garlenor.Tests
             KeyEntry user = loaded.UserAuthorisationList.Cast<KeyEntry>().Single();
             Assert.Equal(0x01020304u, user.UID.PrimeValue);
             Assert.Equal(5, user.TimeIndex);
+        }
+
+        [Fact]
+        public void PartialConfig_HandMadeWithOnlineAndOfflineUsers_LoadsBoth()
+        {
+            byte[] online = BitConverter.GetBytes(0x11111111u).Concat(new byte[] { 1, 0 }).ToArray();
+            byte[] offline = BitConverter.GetBytes(0x22222222u).Concat(new byte[] { 2, 0 }).ToArray();
+            byte[] data = Kef(Header(FileType.FT_FILETYPE_ACT_ELO_PARTIAL, "ROOM 3"),
+                El(Definitions.FT_ACT_USER, El(Definitions.FT_PRIME_USER, online), El(Definitions.FT_PRIME_PART_USER, offline)));
+
+            FileActuatorElolegicPartialConfig partial = new FileActuatorElolegicPartialConfig();
+            Assert.True(partial.Load(data));
+
+            Assert.Equal(new[] { 0x11111111u, 0x22222222u }, partial.UserAuthorisationList.Cast<KeyEntry>().Select(k => k.UID.PrimeValue).OrderBy(v => v));
         }
 
         [Fact]
@@ -358,6 +388,10 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(TimeSpan.FromHours(1), zone.GmtDeviation);
             Assert.Equal(new DateTime(2030, 7, 1, 13, 0, 0), zone.LocalDateTime(new DateTime(2030, 7, 1, 11, 0, 0)));
             Assert.Equal(new DateTime(2030, 1, 1, 12, 0, 0), zone.LocalDateTime(new DateTime(2030, 1, 1, 11, 0, 0)));
+
+            WorldTimeZone sydney = WorldTimeZone.GetWorldTimeZone(51);
+            Assert.Equal(new DateTime(2030, 1, 1, 22, 0, 0), sydney.LocalDateTime(new DateTime(2030, 1, 1, 11, 0, 0)));
+            Assert.Equal(new DateTime(2030, 7, 1, 21, 0, 0), sydney.LocalDateTime(new DateTime(2030, 7, 1, 11, 0, 0)));
         }
     }
 }
