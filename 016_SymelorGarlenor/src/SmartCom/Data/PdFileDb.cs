@@ -53,6 +53,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 		static public PdFileDb CreateNewDb(string path, enumFILETYPE type)
 		{
 			PdFileDb db = new PdFileDb(type);
+			db._KeplanPath = path;
 			db.Save( Path.Combine(path, GetFileName(type)));
 			return db;
 		}
