@@ -179,6 +179,32 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(config.Masters.Cast<KeyEntry>().Select(k => k.UID.PrimeValue), uploaded.Masters.Cast<KeyEntry>().Select(k => k.UID.PrimeValue));
         }
 
+        /// <summary>
+        /// Uploading a file the programmer does not hold ends the job Aborted, and a second run of
+        /// the same job reports its end again.
+        /// </summary>
+        [Fact]
+        public void UploadOfMissingFile_EndsAborted_AlsoWhenRunAgain()
+        {
+            Connect();
+            JobFileUpload upload = new JobFileUpload();
+            upload.Keyplan = "KEYPLAN";
+            upload.LogicalName = new ActuatorName("NO DOOR");
+            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
+            ManualResetEvent finished = new ManualResetEvent(false);
+            upload.Finished += (channel, j) => finished.Set();
+
+            for (int run = 1; run <= 2; run++)
+            {
+                finished.Reset();
+                _SmartCom.AddJob(upload);
+                _SmartCom.ExecuteJobs();
+                Assert.True(finished.WaitOne(Wait), "run " + run + " did not finish");
+                Assert.Equal(Job.JobState.Aborted, upload.State);
+                Assert.Equal(Job.JobAbortReason.RemoteDataNotFound, upload.AbortReason);
+            }
+        }
+
         [Fact]
         public void ProgrammerController_CreatesAndListsKeyPlans()
         {
