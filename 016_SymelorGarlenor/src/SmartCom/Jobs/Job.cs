@@ -417,11 +417,11 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         {
            if(!controlled)
            {
-              if(_CancelTimer != null)
+              Timer timer = Interlocked.Exchange(ref _CancelTimer, null);
+              if(timer != null)
               {
-                 _CancelTimer.Change (Timeout.Infinite,Timeout.Infinite);
-                 _CancelTimer.Dispose();
-                 _CancelTimer = null;
+                 timer.Change (Timeout.Infinite,Timeout.Infinite);
+                 timer.Dispose();
                  if (_Log != null)
                  {
                     _Log.Write("Cancel Timer terminated");
