@@ -86,6 +86,29 @@ namespace Symelor.Garlenor.FileHandler.Tests
         }
 
         [Fact]
+        public void FormattedIdAfterAnEmptySlotIsReadBack()
+        {
+            var actuatorFile = CreateActuatorFile();
+            var section = new ActuatorFormattedIdSection { StartPositionWithinRawData = 1, FormattedIdSectionLength = 4, Encoding = FormattedIdEncoding.BCD, BigEndian = true };
+            actuatorFile.FormattedIdConfiguration = new List<ActuatorFormattedIdConfiguration>
+            {
+                null,
+                new ActuatorFormattedIdConfiguration { RawDataStartOffset = 0x0102, RawDataLength = 8, FormattedIdSections = new List<ActuatorFormattedIdSection> { section } }
+            };
+
+            SymelorFileHandler.TryDeserialize(SymelorFileHandler.Serialize(actuatorFile), out ActuatorFile read);
+
+            Assert.Null(read.FormattedIdConfiguration[0]);
+            var configuration = read.FormattedIdConfiguration[1];
+            Assert.Equal(0x0102, configuration.RawDataStartOffset);
+            Assert.Equal(8, configuration.RawDataLength);
+            var readSection = configuration.FormattedIdSections[0];
+            Assert.Equal(4, readSection.FormattedIdSectionLength);
+            Assert.Equal(FormattedIdEncoding.BCD, readSection.Encoding);
+            Assert.True(readSection.BigEndian);
+        }
+
+        [Fact]
         public void UnknownTagsOfAnActuatorFileAreKeptAndWrittenBack()
         {
             var bytes = SymelorFileHandler.Serialize(CreateActuatorFile());
@@ -131,6 +154,29 @@ namespace Symelor.Garlenor.FileHandler.Tests
         }
 
         [Fact]
+        public void TracebackKeepsAdditionalEntriesAndEntriesWithoutUid()
+        {
+            var traceback = new ActuatorTraceback();
+            traceback.Header.Name = "Door 1";
+            traceback.Entries.Add(new ActuatorTracebackEntry
+            {
+                EventCode = 0x20, AdditionalEventInfo = AdditionalEventInfo.ADD_INFO_AND_SUB_EVENT_CODE, HasAdditionalEntry = true, Uid = CardUid, DateTime = new TimeStamp(5000u),
+                AdditionalTracebackEntry = new ActuatorAdditionalTracebackEntry { EventCode = 0xB1, SubEventCode = 0x05, OutputBits = new byte[] { 1, 2, 3, 4, 5, 6, 7 }, RFU = new byte[8] }
+            });
+            // An entry whose UID was empty when it was read has no Uid.
+            traceback.Entries.Add(new ActuatorTracebackEntry { EventCode = 0x21, Source = ActuatorTracebackSource.UserMedia, DateTime = new TimeStamp(6000u) });
+
+            SymelorFileHandler.TryDeserialize(SymelorFileHandler.Serialize(traceback), out ActuatorTraceback read);
+
+            Assert.Equal(new byte[] { 0x20, 0x21 }, read.Entries.Select(entry => entry.EventCode));
+            var additional = read.Entries[0].AdditionalTracebackEntry;
+            Assert.Equal(0x05, additional.SubEventCode);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, additional.OutputBits);
+            Assert.Null(read.Entries[1].Uid);
+            Assert.Equal(6000u, read.Entries[1].DateTime.TotalSeconds);
+        }
+
+        [Fact]
         public void FeedbackIsWrittenAndReadBack()
         {
             var feedback = new ActuatorFeedback();
@@ -164,6 +210,31 @@ namespace Symelor.Garlenor.FileHandler.Tests
             Assert.Equal(configuration.Segments.Select(segment => string.Join(",", segment.StampData)), read.Segments.Select(segment => string.Join(",", segment.StampData)));
             // The badge's segments are read as ids and replaced by the file's segments.
             Assert.Equal(configuration.Segments.Select(segment => segment.GetType()), Assert.Single(read.BadgeConfigurations).Segments.Select(segment => segment.GetType()));
+        }
+
+        [Fact]
+        public void LegicCardConfigurationKeepsManualDataCrcAndUnnamedBadge()
+        {
+            var configuration = LegicCardConfiguration.GetDefaultLegicCardConfiguration(new List<byte> { 0x12, 0x34, 0x56 });
+            var customIdent = new CustomIdentificationSegment { StampData = new List<byte> { 0x12, 0x34, 0x56, 0x40 } };
+            customIdent.CidData = new List<CustomIdentificationSnippet> { new CustomIdentificationSnippet { Start = 0, Length = 2, ManualData = new List<byte> { 0xAB, 0xCD } } };
+            var access = new LegicAccessSegment { StampData = new List<byte> { 0x12, 0x34, 0x56, 0x41 }, IdNumber = new List<byte> { 1, 2 }, CrcType = CrcType.Crc16Bit, CrcFlagsPrime = CrcFlagsPrime.AllOn, CrcAdress = 0x0102 };
+            configuration.Segments.Add(customIdent);
+            configuration.Segments.Add(access);
+            // A badge without a name is written with its segment references only.
+            var badge = Assert.Single(configuration.BadgeConfigurations);
+            badge.Name = null;
+            badge.Segments.Add(access);
+
+            var read = SymelorFileHandler.DeserializeLegicCardConfiguration(SymelorFileHandler.Serialize(configuration));
+
+            var readCustomIdent = read.Segments.OfType<CustomIdentificationSegment>().Single();
+            Assert.Equal(new byte[] { 0xAB, 0xCD }, Assert.Single(readCustomIdent.CidData).ManualData);
+            var readAccess = read.Segments.OfType<LegicAccessSegment>().Single();
+            Assert.Equal(CrcType.Crc16Bit, readAccess.CrcType);
+            Assert.Equal(CrcFlagsPrime.AllOn, readAccess.CrcFlagsPrime);
+            Assert.Equal(0x0102, readAccess.CrcAdress);
+            Assert.Same(readAccess, Assert.Single(read.BadgeConfigurations).Segments.Last());
         }
 
         [Fact]

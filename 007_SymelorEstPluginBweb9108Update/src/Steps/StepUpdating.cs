@@ -74,8 +74,11 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
                     WizardContext.CancelWizard();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Bweb9108UpdateHelper.UsbConnectionChanged -= OnUsbConnectionChanged;
+                MessageBox.Show(ex.Message, TranslationManager.Translate("MainWindowApplicationName"), MessageBoxButton.OK, MessageBoxImage.Error);
+                WizardContext.CancelWizard();
             }
         }
 
@@ -132,6 +135,10 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
                     Thread.Sleep(2000);
                     status = TranslationManager.Translate("WizardUpdateBWebUpdatingProgressStepFinished");
                     WizardContext.SetCurrentStep(WizardContext.GetStep<StepFinished>());
+                    break;
+                case UpdateStatus.Failed:
+                    MessageBox.Show(TranslationManager.Translate("WizardPdFwFinishedErrorAnyTitle"), TranslationManager.Translate("MainWindowApplicationName"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    WizardContext.CancelWizard();
                     break;
             }
 

@@ -79,9 +79,9 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorFile ReadJsonFile(string fullFileName)
         {
-            // FileMode.Open throws if the file does not exist. File.Open with only a mode opens
-            // for read and write with no sharing, so the file stays locked until the read ends.
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            // FileMode.Open throws if the file does not exist. The file is opened for reading
+            // only and other processes may keep reading or writing it while the read runs.
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
@@ -94,7 +94,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorTraceback ReadJsonTraceBackFile(string fullFileName)
         {
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
@@ -107,7 +107,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
         public static ActuatorFeedback ReadJsonFeedbackFile(string fullFileName)
         {
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
@@ -123,7 +123,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
             // If the file deserializes to null, for example when it is empty, this default
             // MediaFile is returned instead of an exception being thrown.
             var result = new MediaFile();
-            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fileStream))
                 using (JsonTextReader reader = new JsonTextReader(sr))
