@@ -247,22 +247,22 @@ namespace Symelor.Shared.Common.Extensions
         {
             fixed (char* textPtr = value)
             {
-                int num1 = 5381;
-                int num2 = num1;
+                int hash1 = 5381;
+                int hash2 = hash1;
                 char* chPtr = textPtr;
                 int ch;
                 while ((ch = *chPtr) != 0)
                 {
-                    num1 = ((num1 << 5) + num1 ^ ch);
+                    hash1 = ((hash1 << 5) + hash1 ^ ch);
                     ch = chPtr[1];
                     if (ch == 0)
                     {
                         break;
                     }
-                    num2 = ((num2 << 5) + num2 ^ ch);
+                    hash2 = ((hash2 << 5) + hash2 ^ ch);
                     chPtr += 2;
                 }
-                return (num1 + (num2 * 1566083941));
+                return (hash1 + (hash2 * 1566083941));
             }
         }
 

@@ -117,8 +117,8 @@ namespace Symelor.Shared.Common.Threading
 			{
 				// WaitOne returns false on timeout; the worker only stops then if nothing is
 				// queued.
-				bool timedOut = _Semaphore.WaitOne(TimeOut);
-				if (!timedOut)
+				bool signaled = _Semaphore.WaitOne(TimeOut);
+				if (!signaled)
 				{
 				    lock (_queueLock)
 				    {
