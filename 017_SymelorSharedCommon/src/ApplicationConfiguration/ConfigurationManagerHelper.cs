@@ -93,8 +93,7 @@ namespace Symelor.Shared.Common.ApplicationConfiguration
         {
             try
             {
-                var value = new Version(ConfigurationManager.AppSettings[key]);
-                return value;
+                return new Version(ConfigurationManager.AppSettings[key]);
             }
             catch (Exception e)
             {

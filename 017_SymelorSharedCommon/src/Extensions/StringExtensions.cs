@@ -37,7 +37,7 @@ namespace Symelor.Shared.Common.Extensions
             for (var i = 0; i < (value.Length / 2); i++)
             {
                 var byteValue = value.Substring(i * 2, 2);
-                arrResult[i] = Convert.ToByte(byteValue.ToString(), 16);
+                arrResult[i] = Convert.ToByte(byteValue, 16);
             }
 
             return arrResult;
