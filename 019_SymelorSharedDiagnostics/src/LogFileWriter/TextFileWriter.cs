@@ -151,8 +151,7 @@ namespace Symelor.Shared.Diagnostics.LogFileWriter
 			           	};
 			foreach (LogItem logItem in LastLogEntries)
 			{
-				var logEntry = Logger.GetFormattedString(logItem);
-				info.LogEntries.Add(logEntry);
+				info.LogEntries.Add(Logger.GetFormattedString(logItem));
 			}
 			return info;
 			}
@@ -206,8 +205,7 @@ namespace Symelor.Shared.Diagnostics.LogFileWriter
 			{
 				// Each line becomes a separate Base64 cipher text under the same key and IV, so it
 				// can be decrypted on its own.
-				string encLine = Convert.ToBase64String(EncryptStringToBytes(line, _rijndaelManaged.Key, _rijndaelManaged.IV));
-				FileWriter.WriteLine(encLine);
+				FileWriter.WriteLine(Convert.ToBase64String(EncryptStringToBytes(line, _rijndaelManaged.Key, _rijndaelManaged.IV)));
 			}
 			else
 			{
