@@ -186,9 +186,9 @@ namespace Symelor.Shared.Drivers
                 // changing the list.
                 lock (_lookupListLock)
                 {
-                    foreach (var useCase in _deviceList)
+                    foreach (var listedDevice in _deviceList)
                     {
-                        if (device.Equals(useCase))
+                        if (device.Equals(listedDevice))
                         {
                             ret = true;
                             break;
@@ -288,7 +288,7 @@ namespace Symelor.Shared.Drivers
             lock (_lookupListLock)
             {
                 var discardedTmpDevices = new List<IDevice>();
-                bool doLock;
+                bool found;
                 // A null result counts as "nothing found" and clears the whole list.
                 if (lookupDevices == null)
                 {
@@ -300,42 +300,42 @@ namespace Symelor.Shared.Drivers
                 }
                 else
                 {
-                    doLock = false;
+                    found = false;
                     foreach (var device in _deviceList)
                     {
                         foreach (var lookupDevice in lookupDevices)
                         {
                             if (device.Equals(lookupDevice))
                             {
-                                doLock = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!doLock)
+                        if (!found)
                         {
                             // Removals are collected first because the list cannot change while it
                             // is being iterated.
                             discardedTmpDevices.Add(device);
                         }
-                        doLock = false;
+                        found = false;
                     }
                     foreach (var device in lookupDevices)
                     {
-                        foreach (var deviceManagementUseCase in _deviceList)
+                        foreach (var listedDevice in _deviceList)
                         {
-                            if (deviceManagementUseCase.Equals(device))
+                            if (listedDevice.Equals(device))
                             {
-                                doLock = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!doLock)
+                        if (!found)
                         {
                             // Adds happen before removals, so DeviceAdded fires before
                             // DeviceRemoved within one merge.
                             AddDevice(device);
                         }
-                        doLock = false;
+                        found = false;
                     }
                     foreach (var discardedTmpDevice in discardedTmpDevices)
                     {

@@ -297,10 +297,10 @@ namespace Symelor.Shared.Drivers.TcpIp
             var buffer = cipher.ToArray();
             // The copy is capped at MaxCipherBuffer (160 bytes). Longer input is cut off without
             // an error.
-            var num = (ushort) Math.Min(buffer.Length, MaxCipherBuffer);
+            var copyLength = (ushort) Math.Min(buffer.Length, MaxCipherBuffer);
             if (_cipherToDataRecord == IntPtr.Zero)
                 _cipherToDataRecord = Marshal.AllocHGlobal(MaxCipherBuffer);
-            Marshal.Copy(buffer, 0, _cipherToDataRecord, num);
+            Marshal.Copy(buffer, 0, _cipherToDataRecord, copyLength);
             return ReturnType.SslpSuccess;
         }
 

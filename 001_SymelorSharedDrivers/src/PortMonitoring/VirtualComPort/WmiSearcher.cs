@@ -23,18 +23,18 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
             string vendorId = null;
             string productId = null;
 
-            int index = searchString.ToUpper().IndexOf("VID_");
+            int vendorIdIndex = searchString.ToUpper().IndexOf("VID_");
 
-            if (index >= 0)
+            if (vendorIdIndex >= 0)
             {
-                vendorId = searchString.Substring(index + 4, 4);
+                vendorId = searchString.Substring(vendorIdIndex + 4, 4);
             }
 
-            int index2 = searchString.ToUpper().IndexOf("PID_");
+            int productIdIndex = searchString.ToUpper().IndexOf("PID_");
 
-            if (index2 >= 0)
+            if (productIdIndex >= 0)
             {
-                productId = searchString.Substring(index2 + 4, 4);
+                productId = searchString.Substring(productIdIndex + 4, 4);
             }
             
             // A null vendorId or productId reaches the string overload, which then matches on the
@@ -65,18 +65,18 @@ namespace Symelor.Shared.Drivers.PortMonitoring.VirtualComPort
 
             foreach (VidPidPair item in vendorIdProductIdPairs)
             {
-                var g = GetVirtualComPorts((item.VendorId.ToByteArrayBigEndian()).ToHexStringBigEndian(), (item.ProductId.ToByteArrayBigEndian()).ToHexStringBigEndian());
-                if (g != null)
+                var ports = GetVirtualComPorts((item.VendorId.ToByteArrayBigEndian()).ToHexStringBigEndian(), (item.ProductId.ToByteArrayBigEndian()).ToHexStringBigEndian());
+                if (ports != null)
                 {
                     if (result == null)
                     {
                         // The first list is reused as the result and later matches are appended to
                         // it. Ports already present are skipped, so each port appears once.
-                        result = g;
+                        result = ports;
                     }
                     else
                     {
-                        foreach (string port in g)
+                        foreach (string port in ports)
                         {
                             if (!result.Contains(port))
                             {

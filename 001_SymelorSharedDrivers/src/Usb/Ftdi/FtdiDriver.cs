@@ -89,17 +89,17 @@ namespace Symelor.Shared.Drivers.Usb.Ftdi
                         if (Port.CyclePort())
                         {
                             Port.Close();
-                            var loop = 0;
+                            var retries = 0;
                             // The device reappears only after the reset, so reopening is retried
                             // every 500 ms; after the first try and 20 retries, about 10 seconds,
                             // the open fails.
                             while (Port.Open(SerialNumber, LocationId) == false)
                             {
-                                if (loop >= 20)
+                                if (retries >= 20)
                                 {
                                     return false;
                                 }
-                                loop++;
+                                retries++;
                                 if (Logger.IsOn)
                                 {
                                     Logger.Log(MethodInfo.GetCurrentMethod(), LogLevel.Message, $"Trying to open the FTDI Port.");
