@@ -199,8 +199,7 @@ namespace Symelor.Shared.Drivers.TcpIp
         /// </summary>
         internal string GetFrameReseiveState()
         {
-            var name = Enum.GetName(typeof (FrameReseiveState), FrameReseiveState);
-            return (name);
+            return Enum.GetName(typeof (FrameReseiveState), FrameReseiveState);
         }
 
         /// <summary>
@@ -233,14 +232,12 @@ namespace Symelor.Shared.Drivers.TcpIp
 
         internal string GetServerKeyFlag()
         {
-            var name = Enum.GetName(typeof (ServerFlag), SrvrKFlag);
-            return (name);
+            return Enum.GetName(typeof (ServerFlag), SrvrKFlag);
         }
 
         internal string GetToken()
         {
-            var name = Enum.GetName(typeof (Token), Token);
-            return (name);
+            return Enum.GetName(typeof (Token), Token);
         }
 
         #endregion
@@ -324,8 +321,7 @@ namespace Symelor.Shared.Drivers.TcpIp
         // Convert the return value to a string that can be read and compared
         internal static string GetSslpReturnType(ReturnType returnType)
         {
-            var name = Enum.GetName(typeof (ReturnType), returnType);
-            return (name);
+            return Enum.GetName(typeof (ReturnType), returnType);
         }
 
         /// <summary>
