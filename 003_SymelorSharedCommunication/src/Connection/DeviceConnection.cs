@@ -199,13 +199,13 @@ namespace Symelor.Shared.Communication.Connection
         /// <param name="maxTimeout">The maximum timeout.</param>
         protected DeviceConnection(IFrameHandler frameHandler, TimeSpan maxTimeout)
         {
-            var device_connection_event_queue_name = "Device Connection";
+            var eventQueueName = "Device Connection";
             if (frameHandler != null)
             {
-                device_connection_event_queue_name += " with Framehandler: '" + frameHandler.GetType().Name + "'";
+                eventQueueName += " with Framehandler: '" + frameHandler.GetType().Name + "'";
             }
 
-            this.EventQueue = new EventQueue(device_connection_event_queue_name);
+            this.EventQueue = new EventQueue(eventQueueName);
 
             this.MaxTimeout = maxTimeout;
             this._State = ConnectionState.Disconnected;

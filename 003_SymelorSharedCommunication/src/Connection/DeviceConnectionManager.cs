@@ -512,30 +512,30 @@ namespace Symelor.Shared.Communication.Connection
         {
             lock (this._InstanceLock)
             {
-                IEnumerable<IDevice> deviceDeviceList = null;
+                IEnumerable<IDevice> devicesToCheck = null;
                 if (addedDevice == null && removedDevice == null)
                 {
                     if (this.DeviceManager is FtdiSerialDeviceManager && !string.IsNullOrEmpty(this.PortName))
                     {
-                        deviceDeviceList = this.DeviceManager.DeviceList.Where(n => (n is FtdiSerialDevice) && ((n as FtdiSerialDevice).PortName.Equals(this.PortName)));
+                        devicesToCheck = this.DeviceManager.DeviceList.Where(n => (n is FtdiSerialDevice) && ((n as FtdiSerialDevice).PortName.Equals(this.PortName)));
                     }
                     else if (this.DeviceManager is SerialDeviceManager && !string.IsNullOrEmpty(this.PortName))
                     {
-                        deviceDeviceList = this.DeviceManager.DeviceList.Where(n => (n is SerialDevice) && ((n as SerialDevice).PortName.Equals(this.PortName)));
+                        devicesToCheck = this.DeviceManager.DeviceList.Where(n => (n is SerialDevice) && ((n as SerialDevice).PortName.Equals(this.PortName)));
                     }
                     else if (this.DeviceManager.DeviceList.Count >= 1)
                     {
-                        deviceDeviceList = this.DeviceManager.DeviceList;
+                        devicesToCheck = this.DeviceManager.DeviceList;
                     }
                     else if (this.DeviceManager.DeviceList.Count == 0)
                     {
-                        deviceDeviceList = null;
+                        devicesToCheck = null;
                     }
                 }
 
                 if (addedDevice != null)
                 {
-                    deviceDeviceList = new List<IDevice> { addedDevice };
+                    devicesToCheck = new List<IDevice> { addedDevice };
                 }
 
                 if ((removedDevice != null) && this.DeviceConnections.ContainsKey(removedDevice)
@@ -548,9 +548,9 @@ namespace Symelor.Shared.Communication.Connection
                     }
                 }
 
-                if (deviceDeviceList != null)
+                if (devicesToCheck != null)
                 {
-                    foreach (var device in deviceDeviceList)
+                    foreach (var device in devicesToCheck)
                     {
                         var connectionMode = this._ConnectionMode;
 

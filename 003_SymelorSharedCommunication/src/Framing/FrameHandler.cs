@@ -15,7 +15,7 @@ namespace Symelor.Shared.Communication.Framing
     /// </summary>
     public abstract class FrameHandler : IFrameHandler, IFrameControlling, IDisposable
     {
-        private readonly IFrameHandler _frameHandler;
+        private readonly IFrameHandler _lowerLayeredFrameHandler;
         private readonly MultiThreadedQueue<IFrame> _sendQueue;
         private readonly object _frameExecutorLock = new object();
 
@@ -44,12 +44,12 @@ namespace Symelor.Shared.Communication.Framing
         /// <param name="frameHandler">The next lower layered <see cref="IFrameHandler"/> and its subscription.</param>
         protected FrameHandler(IFrameHandler frameHandler) : this()
         {
-            _frameHandler = frameHandler;
+            _lowerLayeredFrameHandler = frameHandler;
             // Subscribing here makes this handler the upper layer: the lower layer's receptions,
             // errors and sends are re-raised from this instance.
-            _frameHandler.FrameReceived += OnFrameReceived;
-            _frameHandler.ErrorOccured += OnFrameHandlerErrorOccured;
-            _frameHandler.FrameSent += OnFrameHandlerFrameSent;
+            _lowerLayeredFrameHandler.FrameReceived += OnFrameReceived;
+            _lowerLayeredFrameHandler.ErrorOccured += OnFrameHandlerErrorOccured;
+            _lowerLayeredFrameHandler.FrameSent += OnFrameHandlerFrameSent;
         }
 
         /// <summary>
@@ -225,9 +225,9 @@ namespace Symelor.Shared.Communication.Framing
                     Device.SendData(frame.FrameData);
                     FireFrameSentEvent(frame);
                 }
-                else if (_frameHandler != null)
+                else if (_lowerLayeredFrameHandler != null)
                 {
-                    _frameHandler.SendFrame(frame);
+                    _lowerLayeredFrameHandler.SendFrame(frame);
                     FireFrameSentEvent(frame);
                 }
                 else
@@ -253,21 +253,21 @@ namespace Symelor.Shared.Communication.Framing
                 // Each pending frame gets its own error event, with the frame as it was handed to
                 // SendFrame; the executors are not terminated here and keep running until their
                 // timeout or retries end.
-                foreach (FrameExecutor fe in FrameExecutors.Values)
+                foreach (FrameExecutor executor in FrameExecutors.Values)
                 {
-                    IFrame ef = fe.RequestFrame;
+                    IFrame requestFrame = executor.RequestFrame;
 
                     // Other ErrorType values raise no event.
                     switch (e.Error)
                     {
                         case ErrorType.DataSendingError:
-                            FireErrorOccuredEvent(FrameError.DataSendingError, ef);
+                            FireErrorOccuredEvent(FrameError.DataSendingError, requestFrame);
                             break;
                         case ErrorType.DriverClosed:
-                            FireErrorOccuredEvent(FrameError.DeviceClosed, ef);
+                            FireErrorOccuredEvent(FrameError.DeviceClosed, requestFrame);
                             break;
                         case ErrorType.Other:
-                            FireErrorOccuredEvent(FrameError.UnspecifiedError, ef);
+                            FireErrorOccuredEvent(FrameError.UnspecifiedError, requestFrame);
                             break;
                     }
                 }
@@ -390,12 +390,12 @@ namespace Symelor.Shared.Communication.Framing
             IFrame requestFrame = e.Frame;
             lock (_frameExecutorLock)
             {
-                FrameExecutor fe = sender as FrameExecutor;
-                if (fe != null)
+                FrameExecutor executor = sender as FrameExecutor;
+                if (executor != null)
                 {
-                    requestFrame = fe.RequestFrame;
+                    requestFrame = executor.RequestFrame;
 
-                    object key = fe.Key;
+                    object key = executor.Key;
 
                     if (Logger.IsOn)
                     {
@@ -439,14 +439,14 @@ namespace Symelor.Shared.Communication.Framing
                             TimeSpan timeout = wrappedFrame.ReceiveTimeout;
                             // Example with Frame defaults: 2 s timeout and 3 retries give up to 4
                             // sends and about 8 s before the Timeout error.
-                            var f = new FrameExecutor(wrappedFrame.Retries, true, timeout.TotalMilliseconds,
+                            var executor = new FrameExecutor(wrappedFrame.Retries, true, timeout.TotalMilliseconds,
                                  SendFrameInternal, wrappedFrame, key) { RequestFrame = e.Data };
-                            FrameExecutors.Add(key, f);
+                            FrameExecutors.Add(key, executor);
 
                             // now start the frame Executor
-                            f.FrameExecutionTimeout += OnFrameExecutionTimeout;
-                            f.RetriesExceeded += OnFrameExecutionTimeout;
-                            f.Start();
+                            executor.FrameExecutionTimeout += OnFrameExecutionTimeout;
+                            executor.RetriesExceeded += OnFrameExecutionTimeout;
+                            executor.Start();
                         }
                     }
                 }
@@ -490,7 +490,7 @@ namespace Symelor.Shared.Communication.Framing
 
         public IFrameHandler LowerLayeredFrameHandler
         {
-            get { return _frameHandler; }
+            get { return _lowerLayeredFrameHandler; }
         }
     }
 }
