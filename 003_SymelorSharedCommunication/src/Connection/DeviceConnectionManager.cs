@@ -58,7 +58,7 @@ namespace Symelor.Shared.Communication.Connection
             {
                 if (this.DeviceConnections.Count > 0)
                 {
-                    return new KeyValuePair<IDevice, TC>(this.DeviceConnections.ElementAt(0).Key, this.DeviceConnections.ElementAt(0).Value as TC);
+                    return new KeyValuePair<IDevice, TC>(this.DeviceConnections.ElementAt(0).Key, this.DeviceConnections.ElementAt(0).Value);
                 }
 
                 return null;
@@ -145,7 +145,7 @@ namespace Symelor.Shared.Communication.Connection
             {
                 if (this.DeviceConnections.Count > 0)
                 {
-                    return this.DeviceConnections.ElementAt(0).Value as TC;
+                    return this.DeviceConnections.ElementAt(0).Value;
                 }
 
                 return null;
