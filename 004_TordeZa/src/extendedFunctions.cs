@@ -133,7 +133,7 @@ namespace TordeZa
 			bool TestVerificacion;
 			byte[] Buffer = new byte[64];
 			int iDir_3FFF;
-			int usDataNVMAddress_Prog;
+			int verifyCommand;
 			int iCntW;
 			bool bVerifiedDone;
 			byte iTries;
@@ -171,7 +171,7 @@ namespace TordeZa
 
 				bJM128Done = false;
 				iTries = 0;
-				usDataNVMAddress_Prog = 135;
+				verifyCommand = 135;
 				while (!bJM128Done & iTries < 1) {
 					string DireccionFin_Prog_Hx = Microsoft.VisualBasic.Strings.Right("0000" + Microsoft.VisualBasic.Conversion.Hex(iDir_3FFF & 65535), 4);
 					string FinLow_Prog = Microsoft.VisualBasic.Strings.Mid(DireccionFin_Prog_Hx, 3, 2);
@@ -181,7 +181,7 @@ namespace TordeZa
 					// Example: 0x1234 is sent as 0x3412.
 					iDir_3FFF = System.Convert.ToInt32(System.Math.Round(Microsoft.VisualBasic.Conversion.Val("&H" + FinLow_Prog) * 256 + Microsoft.VisualBasic.Conversion.Val("&H" + Finalhigh_Prog)));
 					iNumBytesTX = 64;
-					if (modFunctionsWinUSB.fnWinusb_ControlOut(System.Convert.ToByte(usDataNVMAddress_Prog), System.Convert.ToUInt16(usDataServerAddress_Prog), System.Convert.ToUInt16(iDir_3FFF), System.Convert.ToUInt16(iNumBytesTX), Buffer)) {
+					if (modFunctionsWinUSB.fnWinusb_ControlOut(System.Convert.ToByte(verifyCommand), System.Convert.ToUInt16(usDataServerAddress_Prog), System.Convert.ToUInt16(iDir_3FFF), System.Convert.ToUInt16(iNumBytesTX), Buffer)) {
 						for (i = 0; i < 1 & !bJM128Done; i++) {
 							TestVerificacion = modFunctionsWinUSB.fnWinusb_ControlIn(143, 0, 0, 1, ref Buffer);
 							if (modFunctionsWinUSB.bDebugMode) {
@@ -242,7 +242,7 @@ namespace TordeZa
 		{
 			bool TestVerificacion, EraseOkLate = default;
 			int k = default;
-			long usNumberOfBatchesInFile_Late = 4096;
+			long eraseAddress = 4096;
 			long i;
 			string auxresp;
 			ushort forDataNVMAdress_Late;
@@ -254,11 +254,11 @@ namespace TordeZa
 			byte[] Buffer;
 			int iDir_ok = default;
 			do {
-				i = usNumberOfBatchesInFile_Late;
+				i = eraseAddress;
 				forDataNVMAdress_Late = 0;
 				// Addresses at or above 0x10000 put 256 into wValue. Only the low 16 bits go into
 				// wIndex.
-				if ((usNumberOfBatchesInFile_Late & 65536) / 65536 == 1) {
+				if ((eraseAddress & 65536) / 65536 == 1) {
 					forDataNVMAdress_Late = 256;
 				}
 
@@ -273,7 +273,7 @@ namespace TordeZa
 				while (!DoneLate & iTries < 3) {
 					auxresp = "S:" + Microsoft.VisualBasic.Conversion.Str(usCurrentDataIndex_Late) + "  Dir ini: " + Microsoft.VisualBasic.Conversion.Hex(i) + "  Dir Fin: " + Microsoft.VisualBasic.Conversion.Hex(iDir_ok);
 
-					string DireccionFin_Prog_Hx = Microsoft.VisualBasic.Strings.Right("0000" + Microsoft.VisualBasic.Conversion.Hex(usNumberOfBatchesInFile_Late & 65535), 4);
+					string DireccionFin_Prog_Hx = Microsoft.VisualBasic.Strings.Right("0000" + Microsoft.VisualBasic.Conversion.Hex(eraseAddress & 65535), 4);
 					string FinLow_Prog = Microsoft.VisualBasic.Strings.Mid(DireccionFin_Prog_Hx, 3, 2);
 					string Finalhigh_Prog = Microsoft.VisualBasic.Strings.Mid(DireccionFin_Prog_Hx, 1, 2);
 					DireccionFin_Prog_Hx = FinLow_Prog + Finalhigh_Prog;
@@ -301,15 +301,15 @@ namespace TordeZa
 				// increment below ends the loop. The result then reflects that failed step.
 				if (iTries >= 3) {
 					contentOfFile = "";
-					usNumberOfBatchesInFile_Late = 131071;
+					eraseAddress = 131071;
 				} else {
 					if (modFunctionsWinUSB.bDebugMode) {
 						System.Threading.Thread.Sleep(50);
 					}
 				}
 
-				usNumberOfBatchesInFile_Late += 1024;
-				if (usNumberOfBatchesInFile_Late > 131071) {
+				eraseAddress += 1024;
+				if (eraseAddress > 131071) {
 					break;
 				}
 			} while (true);
