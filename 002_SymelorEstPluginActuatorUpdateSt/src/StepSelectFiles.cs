@@ -223,9 +223,9 @@ namespace Symelor.Est.Plugin.ActuatorUpdate.Steps
         /// </summary>
         private bool IsOnProgrammer(ActuatorFirmwareData data)
         {
-            foreach (ActuatorFirmwareData fileOnLeftSide in this.FilesOnProgrammer)
+            foreach (ActuatorFirmwareData fileOnProgrammer in this.FilesOnProgrammer)
             {
-                if (string.Equals(data.FileNameWithoutExtension, fileOnLeftSide.FileNameWithoutExtension))
+                if (string.Equals(data.FileNameWithoutExtension, fileOnProgrammer.FileNameWithoutExtension))
                 {
                     return true;
                 }
