@@ -37,17 +37,17 @@ namespace Symelor.Est.Configuration.Application
             {
                XmlDocument xmlDoc = new XmlDocument();
                xmlDoc.Load(path);
-               XmlNodeList list = xmlDoc.SelectNodes("Application/Configuration/DownloadSection");
+               XmlNodeList downloadSections = xmlDoc.SelectNodes("Application/Configuration/DownloadSection");
                // Requires exactly one section; none or duplicates leave DownloadServerData
                // unchanged.
-               if (list != null && list.Count == 1)
+               if (downloadSections != null && downloadSections.Count == 1)
                {
-                  DownloadServerData = GetDownloadServerData(list[0]);
+                  DownloadServerData = GetDownloadServerData(downloadSections[0]);
                }
-               XmlNodeList list2 = xmlDoc.SelectNodes("Application/Configuration/SymelorNotifier");
-               if (list2 != null && list2.Count == 1)
+               XmlNodeList notifierSections = xmlDoc.SelectNodes("Application/Configuration/SymelorNotifier");
+               if (notifierSections != null && notifierSections.Count == 1)
                {
-                  SymelorNotifierXmlPath = GetNodeValue(list2[0], "XmlPath");
+                  SymelorNotifierXmlPath = GetNodeValue(notifierSections[0], "XmlPath");
                }
             }
          }
@@ -58,15 +58,15 @@ namespace Symelor.Est.Configuration.Application
       private DownloadServerData GetDownloadServerData(XmlNode node)
       {
          XmlNode serverNode = node.SelectSingleNode("Server");
-         DownloadServerData dw = new DownloadServerData
+         DownloadServerData serverData = new DownloadServerData
          {
             Adress = GetNodeValue(serverNode, "Name"),
             UserName = GetNodeValue(serverNode, "User"),
          };
          // Without a server name and user the whole section yields null, so the password and
          // firmware lists are not read.
-         if (string.IsNullOrWhiteSpace(dw.Adress) ||
-             string.IsNullOrWhiteSpace(dw.UserName))
+         if (string.IsNullOrWhiteSpace(serverData.Adress) ||
+             string.IsNullOrWhiteSpace(serverData.UserName))
          {
             return null;
          }
@@ -75,7 +75,7 @@ namespace Symelor.Est.Configuration.Application
          // A blank password skips decryption and leaves Password unset.
          if (!string.IsNullOrWhiteSpace(password))
          {
-            dw.Password = DownloadServerLoginEncryption.Decrypt(password);
+            serverData.Password = DownloadServerLoginEncryption.Decrypt(password);
          }
 
          XmlNodeList list = node.SelectNodes("DeviceFirmware");
@@ -92,7 +92,7 @@ namespace Symelor.Est.Configuration.Application
             }
             // Assigned whenever at least one node exists, so all-blank paths give an empty list;
             // no nodes leaves the property unset.
-            dw.DeviceFirmwareFilePaths = filenames;
+            serverData.DeviceFirmwareFilePaths = filenames;
          }
 
          list = node.SelectNodes("ActuatorFirmware");
@@ -107,10 +107,10 @@ namespace Symelor.Est.Configuration.Application
                   filenames.Add(filename);
                }
             }
-            dw.ActuatorFirmwareFilePaths = filenames;
+            serverData.ActuatorFirmwareFilePaths = filenames;
          }
 
-         return dw;
+         return serverData;
       }
    }
 }
