@@ -20,24 +20,24 @@ namespace Symelor.Est.Plugin.Bweb9108Update
 
         public BWeb9108UpdateWizard()
         {
-            UserSettings _UserSettings = new UserSettings();
+            UserSettings userSettings = new UserSettings();
             // Without a saved path, the newest-sorting zip whose name contains 85 in the firmware
             // folder is offered; otherwise the folder path itself stays.
-            if (string.IsNullOrWhiteSpace(_UserSettings.FirmwareUpdateBWeb9108FullFileName))
+            if (string.IsNullOrWhiteSpace(userSettings.FirmwareUpdateBWeb9108FullFileName))
             {
                 DataContext.FullFileName = Paths.UserFirmwareDevicesPath;
                 if (Directory.Exists(DataContext.FullFileName))
                 {
-                    string[] directories = Directory.GetFiles(DataContext.FullFileName, "*85*.zip");
-                    if (directories.Length > 0)
+                    string[] firmwareFiles = Directory.GetFiles(DataContext.FullFileName, "*85*.zip");
+                    if (firmwareFiles.Length > 0)
                     {
-                        DataContext.FullFileName = directories.Last();
+                        DataContext.FullFileName = firmwareFiles.Last();
                     }
                 }
             }
             else
             {
-                DataContext.FullFileName = _UserSettings.FirmwareUpdateBWeb9108FullFileName;
+                DataContext.FullFileName = userSettings.FirmwareUpdateBWeb9108FullFileName;
             }
 
             BackText = TranslationManager.Translate("WizardBackButton");
@@ -69,8 +69,8 @@ namespace Symelor.Est.Plugin.Bweb9108Update
             // Only a non-empty path is saved, so the last good choice survives an empty field.
             if (String.IsNullOrEmpty(DataContext.FullFileName) == false)
             {
-                UserSettings _UserSettings = new UserSettings { FirmwareUpdateBWeb9108FullFileName = DataContext.FullFileName };
-                _UserSettings.Save();
+                UserSettings userSettings = new UserSettings { FirmwareUpdateBWeb9108FullFileName = DataContext.FullFileName };
+                userSettings.Save();
             }
         }
 
