@@ -57,7 +57,7 @@ namespace Symelor.Est.Plugin.DumpProgrammer
 				// check ignores case.
 				if (!fileName.EndsWith(".zip", true, CultureInfo.CurrentCulture))
 				{
-					return directoryName + @fileName + ".zip";
+					return directoryName + fileName + ".zip";
 				}
 
 				return directoryName + fileName;
