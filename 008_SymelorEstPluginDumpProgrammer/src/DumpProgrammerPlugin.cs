@@ -38,9 +38,9 @@ namespace Symelor.Est.Plugin.DumpProgrammer
 
 				if (stream != null)
 				{
-					var bitmap = new System.Windows.Media.Imaging.PngBitmapDecoder(stream, System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat, System.Windows.Media.Imaging.BitmapCacheOption.Default);
+					var decoder = new System.Windows.Media.Imaging.PngBitmapDecoder(stream, System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat, System.Windows.Media.Imaging.BitmapCacheOption.Default);
 					// A PNG decoder gives a single frame, which is used as the icon.
-					return bitmap.Frames[0];
+					return decoder.Frames[0];
 				}
 
 				return null;

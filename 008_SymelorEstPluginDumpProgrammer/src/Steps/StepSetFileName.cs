@@ -93,7 +93,7 @@ namespace Symelor.Est.Plugin.DumpProgrammer.Steps
 
 		protected override IWizardStep OnNext()
 		{
-			var fileName = DumpProgrammerData.CreateFullFileName(DirectoryName, FileName);
+			var fullFileName = DumpProgrammerData.CreateFullFileName(DirectoryName, FileName);
 
 			try
 			{
@@ -115,9 +115,9 @@ namespace Symelor.Est.Plugin.DumpProgrammer.Steps
 
 			// Returning null keeps the wizard on this step; answering Yes lets the dump overwrite
 			// the file.
-			if (File.Exists(fileName) &&
+			if (File.Exists(fullFileName) &&
 				System.Windows.MessageBox.Show(
-					string.Format(TranslationManager.Translate("WizardDumpPdSetFileExistsMsg"), fileName),
+					string.Format(TranslationManager.Translate("WizardDumpPdSetFileExistsMsg"), fullFileName),
 					TranslationManager.Translate("MainWindowApplicationName"),
 					System.Windows.MessageBoxButton.YesNo,
 					System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.No)
