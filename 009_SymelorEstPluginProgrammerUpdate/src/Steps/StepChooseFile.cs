@@ -194,7 +194,7 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
         {
             //Check if there are any programmers on USB
             DeviceManager deviceManager;
-            FtdiSettings FtdiSettings = new FtdiSettings()
+            FtdiSettings ftdiSettings = new FtdiSettings()
             {
                 Baudrate = 38400,
                 DataBits = 8,
@@ -204,7 +204,7 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                 WriteTimeOut = 1000
             };
             // Only FTDI devices with this vendor/product id count as programmers.
-            deviceManager = new FtdiDeviceManager(0x0403, 0xD7F8, FtdiSettings);
+            deviceManager = new FtdiDeviceManager(0x0403, 0xD7F8, ftdiSettings);
             var devices = deviceManager.Lookup();
             // Exactly one programmer must be attached; otherwise the user is told why and the
             // wizard stays on this step.
@@ -308,11 +308,11 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
             {
                 // Display name = entry name minus an 18-character prefix and the ".lng" suffix.
                 // Names shorter than 22 characters would throw.
-                string Displayname = lngFile.Remove(0, 18);
-                Displayname = Displayname.Remove(Displayname.Length - 4, 4);
+                string displayName = lngFile.Remove(0, 18);
+                displayName = displayName.Remove(displayName.Length - 4, 4);
                 AvailableLanguageFiles.Add(new LanguagePair()
                 {
-                    LanguageFile = lngFile, DisplayName = Displayname
+                    LanguageFile = lngFile, DisplayName = displayName
                 });
             }
             AllAvailableLanguageFiles.Refresh();

@@ -83,14 +83,14 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
             : base(false, true, true, false)
         {
             InfoImages = new Dictionary<FirmwareCompatibility, ImageSource>();
-            var Uri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/Info.png", UriKind.RelativeOrAbsolute);
-            InfoImages.Add(FirmwareCompatibility.Compatible, BitmapFrame.Create(Uri));
-            InfoImages.Add(FirmwareCompatibility.CompatibleWithoutFirmwareVersion, BitmapFrame.Create(Uri));
-            Uri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/Error.png", UriKind.RelativeOrAbsolute);
-            InfoImages.Add(FirmwareCompatibility.IncompatibleRemoteProgrammer, BitmapFrame.Create(Uri));
-            InfoImages.Add(FirmwareCompatibility.IncompatibleStandardProgrammer, BitmapFrame.Create(Uri));
-            Uri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/NoneProgrammer.png", UriKind.RelativeOrAbsolute);
-            InfoImages.Add(FirmwareCompatibility.NoProgrammer, BitmapFrame.Create(Uri));
+            var imageUri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/Info.png", UriKind.RelativeOrAbsolute);
+            InfoImages.Add(FirmwareCompatibility.Compatible, BitmapFrame.Create(imageUri));
+            InfoImages.Add(FirmwareCompatibility.CompatibleWithoutFirmwareVersion, BitmapFrame.Create(imageUri));
+            imageUri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/Error.png", UriKind.RelativeOrAbsolute);
+            InfoImages.Add(FirmwareCompatibility.IncompatibleRemoteProgrammer, BitmapFrame.Create(imageUri));
+            InfoImages.Add(FirmwareCompatibility.IncompatibleStandardProgrammer, BitmapFrame.Create(imageUri));
+            imageUri = new Uri("pack://application:,,,/Symelor.Est.Plugin.ProgrammerUpdate1364;component/Images/NoneProgrammer.png", UriKind.RelativeOrAbsolute);
+            InfoImages.Add(FirmwareCompatibility.NoProgrammer, BitmapFrame.Create(imageUri));
 
             var settings = new FtdiSettings
             {
