@@ -177,14 +177,14 @@ namespace Symelor.Shared.Components.TaskPerformer
 
                 // optional
                 string visible = GetNodeValue(node, "IsVisible");
-                bool v;
+                bool isVisible;
                 // IsVisible is only overridden by a parseable "true"/"false" (any case). Anything
                 // else keeps the item's default.
                 if (!string.IsNullOrEmpty(visible))
                 {
-                    if (bool.TryParse(visible, out v))
+                    if (bool.TryParse(visible, out isVisible))
                     {
-                        item.IsVisible = v;
+                        item.IsVisible = isVisible;
                     }
                 }
 

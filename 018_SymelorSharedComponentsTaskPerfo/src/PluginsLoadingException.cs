@@ -22,17 +22,17 @@ namespace Symelor.Shared.Components.TaskPerformer
         /// </summary>
         public override string ToString()
         {
-            var s = new StringBuilder();
-            s.AppendLine(Message);
+            var text = new StringBuilder();
+            text.AppendLine(Message);
 
-            s.AppendLine("Error while loading these plugins:");
+            text.AppendLine("Error while loading these plugins:");
             // Plugins is stored as passed to the constructor, so a null list makes this loop
             // throw.
-            foreach (var p in Plugins)
+            foreach (var plugin in Plugins)
             {
-                s.AppendLine(p);
+                text.AppendLine(plugin);
             }
-            return s.ToString();
+            return text.ToString();
         }
 
         #endregion ToString

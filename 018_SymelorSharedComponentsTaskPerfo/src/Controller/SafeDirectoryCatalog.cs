@@ -57,9 +57,9 @@ namespace Symelor.Shared.Components.TaskPerformer.Controller
                     // resolved and are the useful part of the log entry.
                     if (e.LoaderExceptions != null)
                     {
-                        foreach (var x in e.LoaderExceptions)
+                        foreach (var loaderException in e.LoaderExceptions)
                         {
-                            loaderExceptions += x.ToString() + "\n";
+                            loaderExceptions += loaderException.ToString() + "\n";
                         }
                     }
                     if (Logger.IsOn)

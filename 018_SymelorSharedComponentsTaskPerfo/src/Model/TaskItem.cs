@@ -236,19 +236,19 @@ namespace Symelor.Shared.Components.TaskPerformer.Model
             {
                 // File.Exists is false for a null or empty name, so tasks without an executable
                 // fall through to RunMethod.
-                Process job = new Process();
+                Process process = new Process();
 
                 // A relative name resolves against the current working directory of this process,
                 // not the program's folder.
-                job.StartInfo.FileName = Path.GetFullPath(FullExecutableName);
-                job.StartInfo.Arguments = CommandLineArguments;
-                job.StartInfo.WorkingDirectory = Path.GetFullPath(Path.GetDirectoryName(FullExecutableName));
+                process.StartInfo.FileName = Path.GetFullPath(FullExecutableName);
+                process.StartInfo.Arguments = CommandLineArguments;
+                process.StartInfo.WorkingDirectory = Path.GetFullPath(Path.GetDirectoryName(FullExecutableName));
                 // CreateNoWindow only takes effect because UseShellExecute is false. The method
                 // returns right after Start without waiting for the process.
-                job.StartInfo.CreateNoWindow = true;
-                job.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.UseShellExecute = false;
 
-                job.Start();
+                process.Start();
             }
             else if (RunMethod != null)
             {

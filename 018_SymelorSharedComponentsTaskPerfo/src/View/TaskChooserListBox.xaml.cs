@@ -117,10 +117,10 @@ namespace Symelor.Shared.Components.TaskPerformer.View
                 // The wait cursor is reset only if ShowWizard returns normally; an exception
                 // leaves it set.
                 Cursor = Cursors.Wait;
-                var ti = taskChooserListBox.SelectedItem as TaskItem;
-                if (ti != null)
+                var taskItem = taskChooserListBox.SelectedItem as TaskItem;
+                if (taskItem != null)
                 {
-                    ti.ShowWizard(Application.Current.MainWindow);
+                    taskItem.ShowWizard(Application.Current.MainWindow);
                 }
                 Cursor = Cursors.Arrow;
             }
