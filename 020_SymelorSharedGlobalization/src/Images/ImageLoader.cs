@@ -32,12 +32,12 @@ namespace Symelor.Shared.Globalization.Images
             try
             {
                 BitmapImage result = null;
-                Assembly currenEntryAssembly = Assembly.GetEntryAssembly();
+                Assembly entryAssembly = Assembly.GetEntryAssembly();
                 string resPath = path.Replace('/', '\\');
                 // Drops the leading separator so Combine treats the remainder as relative to the
                 // executable folder.
                 resPath = resPath.Remove(0, 1);
-                string filePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(currenEntryAssembly.Location), resPath);
+                string filePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(entryAssembly.Location), resPath);
 
                 // A file beside the executable overrides the embedded resource of the same path.
                 if (File.Exists(filePath))

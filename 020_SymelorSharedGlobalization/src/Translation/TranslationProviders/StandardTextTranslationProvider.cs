@@ -102,8 +102,7 @@ namespace Symelor.Shared.Globalization.Translation.TranslationProviders
 
             if (languageFiles != null && languageFiles.Length > 0)
             {
-                // Despite the name, this becomes true once the requested file is found.
-                bool notFound = false;
+                bool found = false;
 
                 if (languageKey != null)
                 {
@@ -113,14 +112,14 @@ namespace Symelor.Shared.Globalization.Translation.TranslationProviders
                         // read its key.
                         if (languageKey.Equals(GetLanguage(item)?.LanguageKey))
                         {
-                            notFound = true;
+                            found = true;
                             LoadLanguageFile(item);
 							break;
                         }
                     }
                 }
 
-                if (!notFound)
+                if (!found)
                 {
                     LoadDefaultLanguage(languageFiles);
                 }
@@ -135,22 +134,22 @@ namespace Symelor.Shared.Globalization.Translation.TranslationProviders
         {
             // get system language if existing
             string cultureLanguageKey = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
-            foreach (string fn in languageFiles)
+            foreach (string languageFile in languageFiles)
             {
-                if (cultureLanguageKey.Equals(GetLanguage(fn)?.LanguageKey))
+                if (cultureLanguageKey.Equals(GetLanguage(languageFile)?.LanguageKey))
                 {
-                    LoadLanguageFile(fn);
+                    LoadLanguageFile(languageFile);
                     return;
                 }
             }
 
             // if not found, then default to EN or first one available
             cultureLanguageKey = "en";
-            foreach (string fn in languageFiles)
+            foreach (string languageFile in languageFiles)
             {
-                if (cultureLanguageKey.Equals(GetLanguage(fn)?.LanguageKey))
+                if (cultureLanguageKey.Equals(GetLanguage(languageFile)?.LanguageKey))
                 {
-                    LoadLanguageFile(fn);
+                    LoadLanguageFile(languageFile);
                     return;
                 }
             }
