@@ -30,21 +30,21 @@ namespace Symelor.Shared.Wpf.Threading
             var worker = new BackgroundWorker();
             worker.DoWork += ( s, e ) =>
               {
-                var res = new TaskResult();
+                var taskResult = new TaskResult();
                 try{
-                  res.Result = call();
+                  taskResult.Result = call();
                 }catch( Exception exp ){
-                  res.Exception = exp;
+                  taskResult.Exception = exp;
                 }
-                e.Result = res;
+                e.Result = taskResult;
               };
             worker.RunWorkerCompleted += ( s, e ) =>
               {
-                var res = (TaskResult)e.Result;
+                var taskResult = (TaskResult)e.Result;
                 modalBlock.Continue = false;
                 // An exception from call is rethrown here, on the calling thread.
-                if( res.Exception != null ) throw res.Exception;;
-                result = (T)res.Result;
+                if( taskResult.Exception != null ) throw taskResult.Exception;;
+                result = (T)taskResult.Result;
                 modalBlock.Continue = false;
               };
             worker.RunWorkerAsync();
