@@ -18,9 +18,9 @@ namespace Symelor.Garlenor.LegicAdvant2000
                 // For LEGIC, bytes 1 and 3 are swapped, so {A,B,C,D} becomes {A,D,C,B}. The UID
                 // must have at least 4 bytes or indexing throws.
                 case MediaTechnology.Legic:
-                    byte a = value.Uid.Value[1];
-                    byte b = value.Uid.Value[3];
-                    return new UID(new[] { value.Uid.Value[0], b, value.Uid.Value[2], a });
+                    byte uidByte1 = value.Uid.Value[1];
+                    byte uidByte3 = value.Uid.Value[3];
+                    return new UID(new[] { value.Uid.Value[0], uidByte3, value.Uid.Value[2], uidByte1 });
 
                 case MediaTechnology.Hitag1AB:
                 case MediaTechnology.Hitag1C:

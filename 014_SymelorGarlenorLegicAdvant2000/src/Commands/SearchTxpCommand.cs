@@ -40,17 +40,17 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
 
                 for (int txpCounter = 0; txpCounter < numberTransponders; txpCounter++)
                 {
-                    SearchedTransponder t = new SearchedTransponder();
+                    SearchedTransponder transponder = new SearchedTransponder();
 
                     // Each entry is RF standard, UID length, then the UID; with a 7-byte UID the
                     // next entry starts 9 bytes later.
-                    t.TxpRfStandard = (Enums.TxpRfStandard)receivedFrame.FrameData[currentOffset];
+                    transponder.TxpRfStandard = (Enums.TxpRfStandard)receivedFrame.FrameData[currentOffset];
 
                     var uidSize = receivedFrame.FrameData[currentOffset + 1];
                     var uidBytes = receivedFrame.FrameData.GetRange(currentOffset + 2, uidSize).ToArray();
-                    t.UID = new DTO.UID(uidBytes);
+                    transponder.UID = new DTO.UID(uidBytes);
 
-                    this.Result.Add(t);
+                    this.Result.Add(transponder);
 
                     currentOffset = currentOffset + 2 + uidSize;
                 }
@@ -71,10 +71,10 @@ namespace Symelor.Garlenor.LegicAdvant2000.Commands
         {
             if (LastSearchedTransponders != null)
             {
-                SearchedTransponder t = LastSearchedTransponders.FirstOrDefault(txp => txp.UID.Equals(uid));
-                if (t != null)
+                SearchedTransponder transponder = LastSearchedTransponders.FirstOrDefault(txp => txp.UID.Equals(uid));
+                if (transponder != null)
                 {
-                    return t.TxpRfStandard;
+                    return transponder.TxpRfStandard;
                 }
             }
 

@@ -45,15 +45,15 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                     TaskResultValue = new MasterTimeout();
 
                     // Timeout
-                    var t = result.Data.GetRange(0, 2).ToArray().ToUInt16BigEndian();
+                    var timeoutMinutes = result.Data.GetRange(0, 2).ToArray().ToUInt16BigEndian();
                     // TimeSpan normalises minutes beyond 59 into hours, so 720 minutes becomes
                     // 12:00:00.
-                    TaskResultValue.Timeout = new TimeSpan(0, t, 0);
+                    TaskResultValue.Timeout = new TimeSpan(0, timeoutMinutes, 0);
 
                     // RemainingTime
-                    var r = result.Data.GetRange(2, 2).ToArray().ToUInt16BigEndian();
+                    var remainingMinutes = result.Data.GetRange(2, 2).ToArray().ToUInt16BigEndian();
                     // Remaining time uses the same minutes format, read from bytes 2 and 3.
-                    TaskResultValue.RemainingTime = new TimeSpan(0, r, 0);
+                    TaskResultValue.RemainingTime = new TimeSpan(0, remainingMinutes, 0);
 
                     return AnalyzeFeedback.Finished;
                 }

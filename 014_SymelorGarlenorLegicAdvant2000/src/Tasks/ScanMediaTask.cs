@@ -76,14 +76,14 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 						// at least four bytes and replaces the reversed UID set above.
 						if (selectCommandResponse.FileSystemVersion == FileSystemVersion.MIM_IMS || selectCommandResponse.FileSystemVersion == FileSystemVersion.Undefined)
 						{
-							byte value2 = cmd.UID.Value[1];
-							byte num = cmd.UID.Value[3];
+							byte uidByte1 = cmd.UID.Value[1];
+							byte uidByte3 = cmd.UID.Value[3];
 							byte[] sortedUid = new byte[4]
 							{
 								cmd.UID.Value[0],
-								num,
+								uidByte3,
 								cmd.UID.Value[2],
-								value2
+								uidByte1
 							};
 							TaskResultValue.Uid = new DTO.UID(sortedUid);
 							TaskResultValue.Technology = MediaTechnology.Legic;
@@ -277,13 +277,13 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 						}
 						else if (TaskResultValue.Type == MediaType.ScC1 || TaskResultValue.Type == MediaType.ScC2)
 						{
-							List<byte> searchString2 = new List<byte>(segmentInfo.StampData);
-							searchString2.Add(240);
+							List<byte> searchString = new List<byte>(segmentInfo.StampData);
+							searchString.Add(240);
 							AddCommand(new SearchSegmentCommand((byte)1, LegicSegmentType.CardMasterSegment, new StandardSegmentData
 							{
-								SearchStringLength = searchString2.Count,
-								StampLengthPrime = searchString2.Count,
-								SearchStringList = searchString2
+								SearchStringLength = searchString.Count,
+								StampLengthPrime = searchString.Count,
+								SearchStringList = searchString
 							}));
 						}
 					}
