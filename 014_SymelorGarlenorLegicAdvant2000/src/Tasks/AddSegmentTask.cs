@@ -53,7 +53,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
         }
 
         public AddSegmentTask(Transponder transponder, BaseSegmentType segment, List<byte> data, ushort? userKey)
-            : this(SearchTxpCommand.GetAppropriateTxpRfStandard(transponder.GetEffectiveUid()), transponder.GetEffectiveUid(), segment, data, true, (ushort?)userKey)
+            : this(SearchTxpCommand.GetAppropriateTxpRfStandard(transponder.GetEffectiveUid()), transponder.GetEffectiveUid(), segment, data, true, userKey)
         {
         }
 
@@ -106,7 +106,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
         }
 
         public AddSegmentTask(TxpRfStandard txpRfStandard, UID uid, BaseSegmentType segment, List<byte> data, bool doSelectTxp, ushort? userKey)
-            : this(txpRfStandard, uid, segment, 0, 0, 0, 0, data, doSelectTxp, (ushort?)userKey)
+            : this(txpRfStandard, uid, segment, 0, 0, 0, 0, data, doSelectTxp, userKey)
         {
         }
 

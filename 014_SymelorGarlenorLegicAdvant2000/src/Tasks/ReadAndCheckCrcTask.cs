@@ -256,7 +256,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
                         }
                         else
                         {
-                            AddCommand(new ReadCommand(CrcType, CrcFlagsPrime, _CrcAdressList.ElementAt(_CurrentReadCommand), CurrentAdrHighLowWithOffset, (ushort)DataLength));
+                            AddCommand(new ReadCommand(CrcType, CrcFlagsPrime, _CrcAdressList.ElementAt(_CurrentReadCommand), CurrentAdrHighLowWithOffset, DataLength));
                         }
 
                         _CurrentReadCommand++;
@@ -285,7 +285,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
             }
             else
             {
-                AddCommand(new ReadCommand(CrcType, CrcFlagsPrime, CrcAdrHighLow, CurrentAdrHighLowWithOffset, (ushort)DataLength));
+                AddCommand(new ReadCommand(CrcType, CrcFlagsPrime, CrcAdrHighLow, CurrentAdrHighLowWithOffset, DataLength));
             }
         }
 
