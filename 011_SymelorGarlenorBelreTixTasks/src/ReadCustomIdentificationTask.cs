@@ -113,7 +113,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
         case ReadTask readTask:
         {
           // A null read result means the read itself failed and the whole task fails.
-          var readTaskResult = (readTask as ReadTask).TaskResultValue;
+          var readTaskResult = readTask.TaskResultValue;
 
           // Verify that a result was retrieved
           if (readTaskResult != null)
@@ -128,7 +128,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
 
             // The stamp actually found on the card is preferred for decoding; the configured stamp
             // is used only when the card reported no segment info or an empty stamp.
-            if ((DeserializeInfo)(CustomIdentification.TryDeserialize(readTaskResult.ToArray(), out customIdentification, _FoundSegment as CustomIdentificationSegment, foundSegmentStamp)) != DeserializeInfo.Ok)
+            if (CustomIdentification.TryDeserialize(readTaskResult.ToArray(), out customIdentification, _FoundSegment as CustomIdentificationSegment, foundSegmentStamp) != DeserializeInfo.Ok)
             {
               // A decode failure is not a task failure: the task still returns OK, with a null
               // result.

@@ -67,7 +67,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
       {
         case ReadTask readTask:
         {
-          var readTaskResult = (readTask as ReadTask).TaskResultValue;
+          var readTaskResult = readTask.TaskResultValue;
 
           // Verify that a result was retrieved
           if (readTaskResult != null)

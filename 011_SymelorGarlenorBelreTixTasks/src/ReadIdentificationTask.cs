@@ -86,7 +86,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
       {
         case ReadTask readTask:
         {
-          var readTaskResult = (readTask as ReadTask).TaskResultValue;
+          var readTaskResult = readTask.TaskResultValue;
 
           // Verify that a result was retrieved
           if (readTaskResult != null)
@@ -94,7 +94,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
             // Try to deserialized the retrieved data
             Identification identification = null;
             // A decode failure yields a null result but the task still reports OK.
-            if ((DeserializeInfo)(Identification.TryDeserialize(readTaskResult.ToArray(), out identification)) != DeserializeInfo.Ok)
+            if (Identification.TryDeserialize(readTaskResult.ToArray(), out identification) != DeserializeInfo.Ok)
             {
               identification = null;
             }

@@ -75,7 +75,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
       {
         case ReadTask readTask:
         {
-          var readTaskResult = (readTask as ReadTask).TaskResultValue;
+          var readTaskResult = readTask.TaskResultValue;
 
           // Verify that a result was retrieved
           if (readTaskResult != null)
@@ -83,7 +83,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
             // Try to deserialized the retrieved data
             LockerLock lockerLock = null;
             // The decoder gets only the raw bytes, with no segment or stamp context.
-            if ((DeserializeInfo)(LockerLock.TryDeserialize(readTaskResult.ToArray(), out lockerLock)) != DeserializeInfo.Ok)
+            if (LockerLock.TryDeserialize(readTaskResult.ToArray(), out lockerLock) != DeserializeInfo.Ok)
             {
               // A decode failure still returns OK with a null result; only a null read result
               // fails the task.

@@ -82,7 +82,7 @@ namespace Symelor.Garlenor.BelreTix.Tasks
         {
           // Layout: a 4-byte header (pattern type, slot count, item count, flags) followed by
           // 8-byte items; anything of 4 bytes or fewer fails.
-          var readTaskResult = (readTask as ReadTask).TaskResultValue;
+          var readTaskResult = readTask.TaskResultValue;
 
           // Verify that a result was retrieved
           if (readTaskResult != null && readTaskResult.Count > 4)
