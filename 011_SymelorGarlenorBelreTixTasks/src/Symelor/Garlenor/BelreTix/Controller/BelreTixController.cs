@@ -2831,16 +2831,16 @@ namespace Symelor.Garlenor.BelreTix.Controller
             string result;
             try
             {
-                StringBuilder stringWriter = new StringBuilder();
+                StringBuilder stringBuilder = new StringBuilder();
                 XmlSerializer serializer   = new XmlSerializer(typeof (ReaderControllerMessage));
 
-                using (var w = new StringWriter(stringWriter))
+                using (var stringWriter = new StringWriter(stringBuilder))
                 {
-                    serializer.Serialize(w, LastMessage);
+                    serializer.Serialize(stringWriter, LastMessage);
                 }
 
                 XmlDocument document = new XmlDocument();
-                document.LoadXml(stringWriter.ToString());
+                document.LoadXml(stringBuilder.ToString());
                 result = document.OuterXml;
             }
             catch
