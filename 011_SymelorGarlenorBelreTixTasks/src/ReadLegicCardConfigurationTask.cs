@@ -39,11 +39,11 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
 
         protected override AnalyzeFeedback AnalyzeTaskData(ITask executedTask) {
             if (executedTask is SearchSegmentTask) {
-                var TID = (executedTask as SearchSegmentTask).TaskResultValue;
+                var segmentIndex = (executedTask as SearchSegmentTask).TaskResultValue;
 
-                // A TID of 0 or less means no segment was found, so nothing more is queued.
-                if (TID > 0) {
-                    AddTask(new GetSegmentInfoTask(_Media.SelectedTransponder, TID));
+                // A segmentIndex of 0 or less means no segment was found, so nothing more is queued.
+                if (segmentIndex > 0) {
+                    AddTask(new GetSegmentInfoTask(_Media.SelectedTransponder, segmentIndex));
                 }
             } else if (executedTask is GetSegmentInfoTask) {
                 var segmentInfo = (executedTask as GetSegmentInfoTask).TaskResultValue;
@@ -60,8 +60,8 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
                     return AnalyzeFeedback.RestartOnError;
                 }
             } else if (executedTask is ReadTask) {
-                var readcardConfEntry = executedTask as ReadTask;
-                var resultList = readcardConfEntry.TaskResultValue;
+                var readTask = executedTask as ReadTask;
+                var resultList = readTask.TaskResultValue;
 
                 if (resultList != null) {
                     var result = resultList.ToArray();

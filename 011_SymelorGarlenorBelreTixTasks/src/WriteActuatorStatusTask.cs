@@ -69,11 +69,11 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
 
         protected override AnalyzeFeedback AnalyzeTaskData(ITask executedTask) {
             if (executedTask is HasSegmentTask<ActuatorStatusSegment>) {
-                var hasSConfigurationTask = executedTask as HasSegmentTask<ActuatorStatusSegment>;
+                var hasSegmentTask = executedTask as HasSegmentTask<ActuatorStatusSegment>;
 
                 // The segment is on the card, so the status is written in place at the offset. A
                 // null offset writes at 0.
-                if (hasSConfigurationTask.TaskResultValue) {
+                if (hasSegmentTask.TaskResultValue) {
                     AddTask(new WriteTask(_Media.SelectedTransponder, _FoundSegment.StampData,
                                           new List<Byte>(_ActuatorStatus.Serialize()), (UInt16)_Offset.GetValueOrDefault(),
                                           ((DataAndLegicAccessBaseSegmentType)_FoundSegment).CrcType,
@@ -83,10 +83,10 @@ namespace Symelor.Garlenor.BelreTix.Tasks {
                 } else
                     return AnalyzeFeedback.RestartOnError;
             } else if (executedTask is WriteTask) {
-                var writeCidEntry = executedTask as WriteTask;
-                var writeResult = writeCidEntry.TaskResultValue;
+                var writeTask = executedTask as WriteTask;
+                var writeResult = writeTask.TaskResultValue;
 
-                if (writeCidEntry.BatchResult == ProcessResult.Done && writeResult == WriteState.Ok) {
+                if (writeTask.BatchResult == ProcessResult.Done && writeResult == WriteState.Ok) {
                     return AnalyzeFeedback.Done;
                 }
 
