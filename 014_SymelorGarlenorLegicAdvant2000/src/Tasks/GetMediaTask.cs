@@ -45,8 +45,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 					_TransponderIndex = 0;
 					// Each scan is passed the total count, which changes how cards without a
 					// master segment are classified.
-					ScanMediaTask foundTransponder = new ScanMediaTask(_Transponders[_TransponderIndex].TxpRfStandard, _Transponders[_TransponderIndex].UID, _Transponders.Count);
-					AddTask(foundTransponder);
+					AddTask(new ScanMediaTask(_Transponders[_TransponderIndex].TxpRfStandard, _Transponders[_TransponderIndex].UID, _Transponders.Count));
 					AddTask(new GetStatusTask());
 				}
 				else
@@ -112,8 +111,7 @@ namespace Symelor.Garlenor.LegicAdvant2000.Tasks
 				else
 				{
 					++_TransponderIndex;
-                    ScanMediaTask foundTransponder = new ScanMediaTask(_Transponders[_TransponderIndex].TxpRfStandard, _Transponders[_TransponderIndex].UID, _Transponders.Count);
-					AddTask(foundTransponder);
+					AddTask(new ScanMediaTask(_Transponders[_TransponderIndex].TxpRfStandard, _Transponders[_TransponderIndex].UID, _Transponders.Count));
 					AddTask(new GetStatusTask());
 				}
 			}
