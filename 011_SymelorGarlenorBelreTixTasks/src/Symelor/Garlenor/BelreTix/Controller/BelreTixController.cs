@@ -690,11 +690,11 @@ namespace Symelor.Garlenor.BelreTix.Controller
                     // trying to get card id from custom identification
                     foreach (BaseSegmentType segment in allIdentificationTypeSegments.Where(seg => seg is CustomIdentificationSegment))
                     {
-                        CustomIdentificationSegment customIdentification = (CustomIdentificationSegment)segment;
+                        CustomIdentificationSegment customIdentificationSegment = (CustomIdentificationSegment)segment;
 
                         // Custom identification segments with SegmentType.Unknown are skipped
                         // without asking the card.
-                        if (customIdentification.SegmentType != SegmentType.Unknown && Has<CustomIdentificationSegment>(media, segment))
+                        if (customIdentificationSegment.SegmentType != SegmentType.Unknown && Has<CustomIdentificationSegment>(media, segment))
                         {
                             return ReadCIDFromCustomIdentification(media, segment.StampData);
                         }
