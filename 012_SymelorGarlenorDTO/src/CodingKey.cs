@@ -65,7 +65,7 @@ namespace Symelor.Garlenor.DTO
             for (int i = 0; i < value.Length / 2; ++i)
             {
                 string value2 = value.Substring(i * 2, 2);
-                this._Value[i] = Convert.ToByte(value2.ToString(), 16);
+                this._Value[i] = Convert.ToByte(value2, 16);
             }
         }
 

@@ -301,9 +301,9 @@ namespace Symelor.Garlenor.DTO.Actuator
             {
                 // The cast inside the is-check is never null, so "[None]" cannot occur in this
                 // branch.
-                var displayValue = (((CID)Uid as UID) == null ? "[None]" : (((CID)Uid as UID).ValueAsDecimalString + "/" + (((CID)Uid as CID).DisplayValue)));
+                var displayValue = (((CID)Uid as UID) == null ? "[None]" : (((CID)Uid as UID).ValueAsDecimalString + "/" + (((CID)Uid).DisplayValue)));
                 text.Append(", CID=").Append(displayValue);
-                text.Append(", UsedKeyIndex=").Append(((CID)Uid as CID).UsedKeyIndex);
+                text.Append(", UsedKeyIndex=").Append(((CID)Uid).UsedKeyIndex);
             }
             else
             {
