@@ -64,8 +64,8 @@ namespace Symelor.Garlenor.DTO
             this._Value = new byte[value.Length / 2];
             for (int i = 0; i < value.Length / 2; ++i)
             {
-                string value2 = value.Substring(i * 2, 2);
-                this._Value[i] = Convert.ToByte(value2, 16);
+                string hexPair = value.Substring(i * 2, 2);
+                this._Value[i] = Convert.ToByte(hexPair, 16);
             }
         }
 

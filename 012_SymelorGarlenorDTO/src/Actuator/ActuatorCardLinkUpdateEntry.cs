@@ -74,13 +74,13 @@ namespace Symelor.Garlenor.DTO.Actuator
             // A null payload prints as an empty hex field after the "0x" prefix.
             var hexData = this.CardLinkUpdateDataArray != null ? this.CardLinkUpdateDataArray.ToHexStringDebugBigEndian() : string.Empty;
 
-            string s1 = string.Empty;
+            string padding = string.Empty;
             // The UID is right-aligned in a 22-character column so entries line up; UIDs of 22
             // characters or more get no padding.
             for (int i = 0; i < 22 - valueUID.Length; i++)
-                s1 += " ";
+                padding += " ";
 
-            InfoBuilder.AddInfoLine(text, "UID={0}{1}, UidType={2}, Hash: 0x{3}, Data: 0x{4}", s1, valueUID, valueUIDType,
+            InfoBuilder.AddInfoLine(text, "UID={0}{1}, UidType={2}, Hash: 0x{3}, Data: 0x{4}", padding, valueUID, valueUIDType,
                 this.Hash.ToString("X8"), hexData);
 
             return text;

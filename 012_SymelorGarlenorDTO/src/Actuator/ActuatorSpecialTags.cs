@@ -187,10 +187,10 @@ namespace Symelor.Garlenor.DTO.Actuator
 		        cActuatorFabricationBlock.Append(text);
 		    }
 
-		    List<ActuatorApplicationByte> prBlocks = ApplicationBytes;
+		    List<ActuatorApplicationByte> applicationBytes = ApplicationBytes;
 		    InfoBuilder.AddInfoEmptyLine(text);
-		    InfoBuilder.AddInfoLine(text, "Number of Masked Application Bytes: {0}", prBlocks.Count);
-		    foreach (ActuatorApplicationByte cActuatorApplicationByte in prBlocks)
+		    InfoBuilder.AddInfoLine(text, "Number of Masked Application Bytes: {0}", applicationBytes.Count);
+		    foreach (ActuatorApplicationByte cActuatorApplicationByte in applicationBytes)
 		    {
 		        cActuatorApplicationByte.Append(text);
 		    }
