@@ -31,7 +31,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
         public GroupRight(int groupNumber)
         {
             // Groups 0 to 511 fit exactly into the 64-byte bitmap of 512 bits.
-            if (groupNumber < 0 || groupNumber > 511)
+            if (groupNumber < 0 || groupNumber > CardLinkAccess.MaxGroupNumber)
             {
                 throw new ArgumentOutOfRangeException("groupNumber", "The group number must be between 0 and 511!");
             }

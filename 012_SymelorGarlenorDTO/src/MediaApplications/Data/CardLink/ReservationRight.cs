@@ -217,7 +217,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
         public override String ToString()
         {
             // 511 is the highest group number, so larger values are shown as door numbers.
-            return String.Format((GroupOrDoorNumber <= 511 ? "Group Number" : "Door Number ") + ": {0:d5}, Time Profile Number: {1:d2}, Valid: {2:ddd, dd.MM.yyyy HH:mm} - {3:ddd, dd.MM.yyyy HH:mm}, Office Individual: {4}, Privacy Overwrite: {5}",
+            return String.Format((GroupOrDoorNumber <= CardLinkAccess.MaxGroupNumber ? "Group Number" : "Door Number ") + ": {0:d5}, Time Profile Number: {1:d2}, Valid: {2:ddd, dd.MM.yyyy HH:mm} - {3:ddd, dd.MM.yyyy HH:mm}, Office Individual: {4}, Privacy Overwrite: {5}",
                 GroupOrDoorNumber, TimeProfileNumber, this.FromDateTime.Value, this.ToDateTime.Value, IsOfficeIndividualActive, IsPrivacyOverwriteActive);
         }
     }

@@ -76,7 +76,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.CardLink
         /// </summary>
         public override String ToString()
         {
-            return String.Format((GroupOrDoorNumber <= 511 ? "Group Number" : "Door Number ") + ": {0:d5}, Time Profile Number: {1:d2}, Office Individual: {2}, Privacy Overwrite: {3}",
+            return String.Format((GroupOrDoorNumber <= CardLinkAccess.MaxGroupNumber ? "Group Number" : "Door Number ") + ": {0:d5}, Time Profile Number: {1:d2}, Office Individual: {2}, Privacy Overwrite: {3}",
                 GroupOrDoorNumber, TimeProfileNumber, IsOfficeIndividualActive, IsPrivacyOverwriteActive);
         }
     }
