@@ -318,11 +318,11 @@ namespace Symelor.Garlenor.FileHandler
             {
                 var tagValues = new List<ushort>();
 
-                var tmp = this;
-                while (tmp.Parent != null)
+                var block = this;
+                while (block.Parent != null)
                 {
-                    tagValues.Insert(0, tmp.TagValue);
-                    tmp = tmp.Parent;
+                    tagValues.Insert(0, block.TagValue);
+                    block = block.Parent;
                 }
 
                 return tagValues.ToArray();

@@ -138,8 +138,8 @@ namespace Symelor.Garlenor.FileHandler.Conversion
             // At most 20 entries are written; for example, 20 × 13 = 260 bytes, and an odd total
             // such as 13 gets one padding byte to make 14.
             var byteArrayLength = Math.Min(20, maintenanceMediasCount) * SizeOfServiceMediaEntry;
-            var dummy = byteArrayLength % 2;
-            var array = new byte[byteArrayLength + dummy];
+            var paddingLength = byteArrayLength % 2;
+            var array = new byte[byteArrayLength + paddingLength];
             var index = 0;
 
             if (actCabinetLockInformation.MaintenanceMedias != null)

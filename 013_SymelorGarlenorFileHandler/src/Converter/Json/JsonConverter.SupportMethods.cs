@@ -341,14 +341,14 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                 if (actuatorUserMediaMultiOutput.Outputs != null)
                 {
                     jsonWhitelistEntryMultiOutput.Outputs = new List<JsonActuatorOutput>();
-                    foreach (var ouput in actuatorUserMediaMultiOutput.Outputs)
+                    foreach (var output in actuatorUserMediaMultiOutput.Outputs)
                     {
                         jsonWhitelistEntryMultiOutput.Outputs.Add(new JsonActuatorOutput
                         {
-                            outputNumber = ouput.OutputNumber,
-                            isActive = ouput.IsActive,
-                            isOfficeIndividualActive = ouput.IsOfficeIndividualActive,
-                            timeProfileIndex = ouput.TimeProfileIndex
+                            outputNumber = output.OutputNumber,
+                            isActive = output.IsActive,
+                            isOfficeIndividualActive = output.IsOfficeIndividualActive,
+                            timeProfileIndex = output.TimeProfileIndex
                         });
                     }
                 }
@@ -402,19 +402,19 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
             }
 
             jsonActuator.outputConfigurations = new List<JsonOutputConfiguration>();
-            foreach (var outputConfigurationCount in actuatorFile.OutputConfigurations)
+            foreach (var outputConfiguration in actuatorFile.OutputConfigurations)
             {
                 // Null slots are skipped, so a position in the JSON list need not match the array
                 // index. OutputNumber carries the slot, and FromJsonOutputConfiguration rebuilds
                 // the array from it.
-                if (outputConfigurationCount == null) continue;
+                if (outputConfiguration == null) continue;
                 jsonActuator.outputConfigurations.Add(new JsonOutputConfiguration
                 {
-                    OutputNumber = outputConfigurationCount.OutputNumber,
-                    TimeProFunction = outputConfigurationCount.TimeProFunction.ToString(),
-                    TimeProActivation = outputConfigurationCount.TimeProActivation.ToString(),
-                    TimeProTimeProfileIndex = outputConfigurationCount.TimeProTimeProfileIndex,
-                    HolidaySpecialDayBlockIndex = outputConfigurationCount.HolidaySpecialDayBlockIndex
+                    OutputNumber = outputConfiguration.OutputNumber,
+                    TimeProFunction = outputConfiguration.TimeProFunction.ToString(),
+                    TimeProActivation = outputConfiguration.TimeProActivation.ToString(),
+                    TimeProTimeProfileIndex = outputConfiguration.TimeProTimeProfileIndex,
+                    HolidaySpecialDayBlockIndex = outputConfiguration.HolidaySpecialDayBlockIndex
                 });
             }
             return true;

@@ -191,8 +191,8 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                 // Only the technology family decides which configuration branch runs. The
                 // configuration must also be of the expected subtype, otherwise no containers are
                 // emitted for that transponder.
-                var filetype = SplitMediaTechnology(transponder.Technology);
-                if (filetype == "Segment")
+                var technologyFamily = SplitMediaTechnology(transponder.Technology);
+                if (technologyFamily == "Segment")
                 {
                     //cast configuration on subtype
                     if (transponder.Configuration is LegicCardConfiguration legicConfig)
@@ -225,7 +225,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                         }
                     }
                 }
-                if (filetype == "DesFire")
+                if (technologyFamily == "DesFire")
                 {
                     //cast configuration on subtype
                     if (transponder.Configuration is MifareCardConfiguration desFireConfig)
@@ -259,7 +259,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                         }
                     }
                 }
-                if (filetype == "Classic")
+                if (technologyFamily == "Classic")
                 {
                     //cast configuration on subtype
                     if (transponder.Configuration is MifareCardConfiguration classicConfig)
@@ -455,11 +455,11 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                             }
                             if (jsonCardLink != null && jsonCardLink.CardLinkType == "TemporaryMaster")
                             {
-                                var jsonCardLinkService = JsonConvert.DeserializeObject<JsonCardLinkTemporaryMaster>(data.Data.ToString());
+                                var jsonCardLinkTemporaryMaster = JsonConvert.DeserializeObject<JsonCardLinkTemporaryMaster>(data.Data.ToString());
                                 dataContext.CardLinkAccess = null;
                                 dataContext.CardLinkService = null;
                                 dataContext.CardLinkTemporaryMaster = new CardLinkTemporaryMaster();
-                                MapCardLinkTemporaryMasterData(dataContext.CardLinkTemporaryMaster, jsonCardLinkService);
+                                MapCardLinkTemporaryMasterData(dataContext.CardLinkTemporaryMaster, jsonCardLinkTemporaryMaster);
                             }
                         }
                     }
