@@ -98,13 +98,11 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                             IsTraceBackFull = entry.TracebackFull,
                             IsBatteryLow = entry.BatteryLow
                         };
-                        JsonActuatorStatusEntry statusEntry = actuatorStatusEntry;
-
                         // Entries with a door number under 512 become null slots rather than being
                         // removed, so each JSON position still matches its source entry.
-                        if (statusEntry.DoorNumber >= 512)
+                        if (actuatorStatusEntry.DoorNumber >= 512)
                         {
-                            (actuatorStatus.Data as List<JsonActuatorStatusEntry>).Add(statusEntry);
+                            (actuatorStatus.Data as List<JsonActuatorStatusEntry>).Add(actuatorStatusEntry);
                         }
                         else
                         {

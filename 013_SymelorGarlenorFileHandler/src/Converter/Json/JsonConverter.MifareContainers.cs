@@ -45,8 +45,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 								// identification
 								dataContext.Identification = new Identification();
 								// The card id is copied into an array before the CID is built.
-								Symelor.Garlenor.DTO.CID cid = new CID((JsonConvert.DeserializeObject<JsonIdentification>(applicationData.Data.ToString()).CardId).ToArray(), true);
-								dataContext.Identification.CardId = cid;
+								dataContext.Identification.CardId = new CID((JsonConvert.DeserializeObject<JsonIdentification>(applicationData.Data.ToString()).CardId).ToArray(), true);
 							}
 						}
 						else if(applicationData.ApplicationType == "cardLink")
@@ -214,8 +213,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 						{
 							// identification
 							dataContext.Identification = new Identification();
-							Symelor.Garlenor.DTO.CID cid = new CID((JsonConvert.DeserializeObject<JsonIdentification>(applicationData.Data.ToString()).CardId).ToArray(), true);
-							dataContext.Identification.CardId = cid;
+							dataContext.Identification.CardId = new CID((JsonConvert.DeserializeObject<JsonIdentification>(applicationData.Data.ToString()).CardId).ToArray(), true);
 						}
 						else if (applicationData.ApplicationType == "cardLink" && applicationData.Data != null)
 						{

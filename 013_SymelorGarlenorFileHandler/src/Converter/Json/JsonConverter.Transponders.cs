@@ -187,7 +187,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
 
             foreach (var transponder in media.TransponderContainers)
             {
-                var containers = new List<JsonTxpContainer>().ToList();
+                var containers = new List<JsonTxpContainer>();
                 // Only the technology family decides which configuration branch runs. The
                 // configuration must also be of the expected subtype, otherwise no containers are
                 // emitted for that transponder.
@@ -354,7 +354,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
         private static LegicCardConfiguration FromLegicContainer(IEnumerable<JsonTxpContainer> containers, MediaDataContext dataContext, CardConfiguration configuration)
         {
             var legicCardConfig = new LegicCardConfiguration();
-            legicCardConfig.Segments = new List<BaseSegmentType>().ToList();
+            legicCardConfig.Segments = new List<BaseSegmentType>();
             // segment is declared outside both loops, so an entry with an unknown applicationType
             // adds the previous segment object a second time.
             BaseSegmentType segment = null;
@@ -394,9 +394,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                             var jsonIdentification = JsonConvert.DeserializeObject<JsonIdentification>(data.Data.ToString());
                             // The card id bytes are copied into an array for the CID constructor.
                             // A null CardId in the JSON throws here.
-                            var cardId = new CID(jsonIdentification.CardId.ToArray(), true);
-
-                            dataContext.Identification.CardId = cardId;
+                            dataContext.Identification.CardId = new CID(jsonIdentification.CardId.ToArray(), true);
                         }
                     }
                     if (data.ApplicationType == "cardLink")
