@@ -47,7 +47,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                 fileStructure.AccessConditions = new List<byte>() { 0x78, 0x77, 0x88 };
                 // Integer division by the 16-byte block size; 48 bytes gives 3 blocks, and a size
                 // of 40 gives 2, dropping the partial block.
-                fileStructure.MemoryBlockUsage = cardLinkDataFile.Size / 16;
+                fileStructure.MemoryBlockUsage = cardLinkDataFile.Size / ClassicBlock.BlockSize;
                 // Copied into a new list so later edits to the JSON structure do not touch the
                 // file configuration's bitfield.
                 fileStructure.SectorNumbers = new List<byte>(cardLinkDataFile.MADlessBitfield);
@@ -73,7 +73,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                     fileStructure.SiteKeyIndex = (int)classicIdentificationFile.ApplyingSiteKey;
                     fileStructure.KeyType = "SiteKeyApplication";
                     fileStructure.AccessConditions = new List<byte>() { 0x78, 0x77, 0x88 };
-                    fileStructure.MemoryBlockUsage = classicIdentificationFile.Size / 16;
+                    fileStructure.MemoryBlockUsage = classicIdentificationFile.Size / ClassicBlock.BlockSize;
                     fileStructure.SectorNumbers =  new List<byte>(classicIdentificationFile.MADlessBitfield);
                 }
             }
@@ -117,7 +117,7 @@ namespace Symelor.Garlenor.FileHandler.Converter.Json
                     fileStructure.SiteKeyIndex = (int)actuatorStatusFile.ApplyingSiteKey;
                     fileStructure.KeyType = "SiteKeyApplication";
                     fileStructure.AccessConditions = new List<byte>() { 0x78, 0x77, 0x88 };
-                    fileStructure.MemoryBlockUsage = actuatorStatusFile.Size / 16;
+                    fileStructure.MemoryBlockUsage = actuatorStatusFile.Size / ClassicBlock.BlockSize;
                     fileStructure.SectorNumbers = new List<byte>(actuatorStatusFile.MADlessBitfield);
                 }
             }
