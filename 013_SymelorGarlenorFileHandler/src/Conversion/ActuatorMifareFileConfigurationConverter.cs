@@ -579,7 +579,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
 
                     if (legicAdvantSettings.ObjectInFieldSensitivity.HasValue)
                     {
-                        dataAsArray = new[] { (byte)legicAdvantSettings.ObjectInFieldSensitivity.Value, (byte)0 };
+                        dataAsArray = new[] { legicAdvantSettings.ObjectInFieldSensitivity.Value, (byte)0 };
                         actRfConfigBlock.AddSubBlock(new Block(TagInfo.InstanceActuator, "ACT_RF_LEA_SETTINGS_OIF_SENSITIVITY", dataAsArray));
                     }
 
@@ -591,7 +591,7 @@ namespace Symelor.Garlenor.FileHandler.Conversion
 
                     if (legicAdvantSettings.DynamicObjectInFieldWaitingPeriod.HasValue)
                     {
-                        dataAsArray = new[] { (byte)legicAdvantSettings.DynamicObjectInFieldWaitingPeriod.Value, (byte)0 };
+                        dataAsArray = new[] { legicAdvantSettings.DynamicObjectInFieldWaitingPeriod.Value, (byte)0 };
                         actRfConfigBlock.AddSubBlock(new Block(TagInfo.InstanceActuator, "ACT_RF_LEA_SETTINGS_OIF_DYNAMIC_PERIOD", dataAsArray));
                     }
                 }

@@ -305,7 +305,7 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
                 sub.TagValue = TagInfo.InstanceMifareCardConfiguration["DESFIRE_DATA_FILE_ID"].TagValue;
                 // FileId is written as a four-byte int to match ToInt32BigEndian in
                 // ToDesFireFileObject.
-                sub.Data = ((int)desFireFile.FileId).ToByteArrayBigEndian();
+                sub.Data = desFireFile.FileId.ToByteArrayBigEndian();
                 block.AddSubBlock(sub);
                 
                 sub = new Block(TagInfo.InstanceMifareCardConfiguration);
@@ -387,7 +387,7 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
 
                 sub = new Block(TagInfo.InstanceMifareCardConfiguration);
                 sub.TagValue = TagInfo.InstanceMifareCardConfiguration["DESFIRE_RECORD_FILE_ID"].TagValue;
-                sub.Data = ((int)desFireFile.FileId).ToByteArrayBigEndian();
+                sub.Data = desFireFile.FileId.ToByteArrayBigEndian();
                 block.AddSubBlock(sub);
                 
                 sub = new Block(TagInfo.InstanceMifareCardConfiguration);
@@ -526,7 +526,7 @@ namespace Symelor.Garlenor.FileHandler.ConversionCardConfiguration
             
             sub = new Block(TagInfo.InstanceMifareCardConfiguration);
             sub.TagValue = TagInfo.InstanceMifareCardConfiguration["DESFIRE_APP_FILE_ID"].TagValue;
-            sub.Data = ((int)desFireApplication.FileId).ToByteArrayBigEndian();
+            sub.Data = desFireApplication.FileId.ToByteArrayBigEndian();
             block.AddSubBlock(sub);
             
             // Size is optional. When absent no block is written and the reader leaves Size without
