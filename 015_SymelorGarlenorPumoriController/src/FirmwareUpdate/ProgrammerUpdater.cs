@@ -752,15 +752,15 @@ namespace Symelor.Garlenor.PumoriController.FirmwareUpdate
 
             if (Pd1460DeviceManager.Instance.IsProgrammerConnected)
             {
-                FtdiDevice d1 = Device as FtdiDevice;
-                FtdiDevice d2 = Pd1460DeviceManager.Instance.ConnectedDevice as FtdiDevice;
+                FtdiDevice targetDevice = Device as FtdiDevice;
+                FtdiDevice connectedDevice = Pd1460DeviceManager.Instance.ConnectedDevice as FtdiDevice;
 
                 // When the target is the device the manager already holds, that instance is used,
                 // so that both refer to the same FTDI device object. Serial numbers are compared
                 // ordinally via CompareTo.
-                if (d1 != null && d2 != null && d1.SerialNumber.CompareTo(d2.SerialNumber) == 0) // wegen Kontex -> FtdiDevice
+                if (targetDevice != null && connectedDevice != null && targetDevice.SerialNumber.CompareTo(connectedDevice.SerialNumber) == 0) // wegen Kontex -> FtdiDevice
                 {
-                    Device = d2;
+                    Device = connectedDevice;
                 }
 
                 // Step0 waits for the manager's Disconnected event in

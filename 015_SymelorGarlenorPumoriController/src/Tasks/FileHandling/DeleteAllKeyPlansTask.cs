@@ -35,12 +35,12 @@ namespace Symelor.Garlenor.PumoriController.Tasks.FileHandling
             {
                 // On success, the cached list is replaced with just the blank plan now on the
                 // device.
-                var lst = new List<ProgrammerKeyPlanInternal>();
-                var x = new ProgrammerKeyPlanInternal(null, 0, 0, true) { ActuatorHeaderFilesInternal = new List<DTO.Programmer.Content.ProgrammerFileHeader>(), TraceBackHeaderFilesInternal = new List<DTO.Programmer.Content.ProgrammerFileHeader>() };
-                lst.Add(x);
-                VirtualProgrammer.Instance.KeyPlansInternal = lst;
+                var keyPlansInternal = new List<ProgrammerKeyPlanInternal>();
+                var blankKeyPlan = new ProgrammerKeyPlanInternal(null, 0, 0, true) { ActuatorHeaderFilesInternal = new List<DTO.Programmer.Content.ProgrammerFileHeader>(), TraceBackHeaderFilesInternal = new List<DTO.Programmer.Content.ProgrammerFileHeader>() };
+                keyPlansInternal.Add(blankKeyPlan);
+                VirtualProgrammer.Instance.KeyPlansInternal = keyPlansInternal;
                 KeyPlans = new List<ProgrammerKeyPlan>();
-                KeyPlans.Add((ProgrammerKeyPlan)x);
+                KeyPlans.Add((ProgrammerKeyPlan)blankKeyPlan);
             }
             else
             {

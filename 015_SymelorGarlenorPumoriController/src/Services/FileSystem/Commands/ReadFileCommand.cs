@@ -103,10 +103,10 @@ namespace Symelor.Garlenor.PumoriController.Services.FileSystem.Commands
                     {
                         if (receivedFrame.Payload[3] == 0)
                         {
-                            byte[] tmp = new byte[receivedFrame.Payload.Length - 4];
-                            Array.Copy(receivedFrame.Payload, 4, tmp, 0, receivedFrame.Payload.Length - 4);
+                            byte[] fileFraction = new byte[receivedFrame.Payload.Length - 4];
+                            Array.Copy(receivedFrame.Payload, 4, fileFraction, 0, receivedFrame.Payload.Length - 4);
 
-                            FileFractionData.Add(tmp);
+                            FileFractionData.Add(fileFraction);
 
                             // Chunks are stored in the order they arrive. The index in the reply
                             // is not checked.

@@ -42,10 +42,10 @@ namespace Symelor.Garlenor.PumoriController.Services.ImageResources.Commands
 
             // Each packet reserves one leading byte, which is then overwritten with the data
             // opcode 0x02.
-            foreach (Byte[] k in Frame.CreatePackets(imageByteArray, sizeof(byte), CommunicationManager.Instance.MaxBufferSize))
+            foreach (Byte[] packet in Frame.CreatePackets(imageByteArray, sizeof(byte), CommunicationManager.Instance.MaxBufferSize))
             {
-                k[0] = 0x02;
-                AddFrame(k);
+                packet[0] = 0x02;
+                AddFrame(packet);
             }
 
             TotalSteps = Frames.Count;
