@@ -208,7 +208,7 @@ namespace Symelor.Garlenor.PumoriController.Services.FileOverview.Commands
                         case (byte)ProgrammingMasterType.UsbDongle:
                             fileSummary.ProgrammingMasterType = ProgrammingMasterType.UsbDongle;
                             break;
-                        case 0xFF:
+                        case (byte)ProgrammingMasterType.Unknown:
                         default:
                             // Programming master type: Unknown
                             fileSummary.ProgrammingMasterType = ProgrammingMasterType.Unknown;
