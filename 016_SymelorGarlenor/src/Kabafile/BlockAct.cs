@@ -23,34 +23,34 @@ namespace Symelor.Garlenor.Kabafile
 				// example from parsed data, are removed.
 				if (_Module.Mode != ExternModule.ExternModuleMode.Inactive)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)2561, (ushort)_Module.Mode));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_EXTERN_MODE, (ushort)_Module.Mode));
 					if (_Module.Mode != ExternModule.ExternModuleMode.Inactive)
 					{
-						_BlockElementList.AddUnique(new BlockElement((ushort)2562, (ushort)_Module.Action));
+						_BlockElementList.AddUnique(new BlockElement(Definitions.FT_EXTERN_ACTION, (ushort)_Module.Action));
 					}
 					// The delay is written only in AfterSwitchPressed mode and only when set. It
 					// is truncated to whole seconds, so 90.7 s becomes 90.
 					if (_Module.DelayTime != null && _Module.Mode == ExternModule.ExternModuleMode.AfterSwitchPressed)
 					{
-						_BlockElementList.AddUnique(new BlockElement((ushort)2563, (ushort)_Module.DelayTime.Value.TotalSeconds));
+						_BlockElementList.AddUnique(new BlockElement(Definitions.FT_EXTERN_DELAY_TIME, (ushort)_Module.DelayTime.Value.TotalSeconds));
 					}
 				}
 				else
 				{
-					_BlockElementList.Remove((ushort)2561);
-					_BlockElementList.Remove((ushort)2562);
-					_BlockElementList.Remove((ushort)2563);
+					_BlockElementList.Remove(Definitions.FT_EXTERN_MODE);
+					_BlockElementList.Remove(Definitions.FT_EXTERN_ACTION);
+					_BlockElementList.Remove(Definitions.FT_EXTERN_DELAY_TIME);
 				}
 
 				return base.BinaryData;
 			}
 		}
-		internal BlockActExternModule(byte[] data) : base((ushort)4106, data)
+		internal BlockActExternModule(byte[] data) : base((ushort)BlockTag.ACTUATOR_EXTERN_MODULE, data)
 		{
 			this._Module = new ExternModule();
 			this.StreamToProperties();			
 		}
-		internal BlockActExternModule() : base((ushort)4106)
+		internal BlockActExternModule() : base((ushort)BlockTag.ACTUATOR_EXTERN_MODULE)
 		{
 			this._Module = new ExternModule();
 		}
@@ -62,16 +62,16 @@ namespace Symelor.Garlenor.Kabafile
 			{
 				switch (SubBlock.Tag)
 				{
-					case 2561:
+					case Definitions.FT_EXTERN_MODE:
 						SubBlock.GetVal(ref Value);
 						_Module.Mode = (ExternModule.ExternModuleMode)Value;
 						break;
-					case 2563:
+					case Definitions.FT_EXTERN_DELAY_TIME:
 						SubBlock.GetVal(ref Value);
 						// Seconds arrive as ushort, so at most 65535 s can be restored.
 						_Module.DelayTime = new TimeSpan(0, 0, Value);
 						break;
-					case 2562:
+					case Definitions.FT_EXTERN_ACTION:
 						SubBlock.GetVal(ref Value);
 						_Module.Action = (ExternModule.ExternModuleAction)Value;
 						break;
@@ -117,7 +117,7 @@ namespace Symelor.Garlenor.Kabafile
 				// Record width follows the sub-block tag: 769 gives 6 bytes per key with a 4-byte
 				// UID, 770 gives 5 bytes per key with a 3-byte UID. Three keys give 18 or 15
 				// bytes. Any other type leaves the value array null.
-				if (_MasterType == 769)
+				if (_MasterType == Definitions.FT_PRIME_MASTER)
 				{
 					Values = new byte[_MasterList.Count * 6];
 					foreach (KeyEntry Entry in _MasterList)
@@ -127,7 +127,7 @@ namespace Symelor.Garlenor.Kabafile
 						SystemLib.ByteToArray(Values, ref IdxData, Entry.Flags);
 					}
 				}
-				else if (_MasterType == 770)
+				else if (_MasterType == Definitions.FT_STAR_MASTER)
 				{
 					Values = new byte[_MasterList.Count * 5];
 					foreach (KeyEntry Entry in _MasterList)
@@ -149,12 +149,12 @@ namespace Symelor.Garlenor.Kabafile
 			}
 		}
 		internal override string DataHash => _DataHash;
-		internal BlockActMaster(byte[] data) : base((ushort)4099, data)
+		internal BlockActMaster(byte[] data) : base(Definitions.FT_ACT_MASTER, data)
 		{
 			this._MastersAllowed = true;
 			this.StreamToProperties();			
 		}
-		internal BlockActMaster(ushort type) : base((ushort)4099)
+		internal BlockActMaster(ushort type) : base(Definitions.FT_ACT_MASTER)
 		{
 			this._MastersAllowed = true;
 			this._MasterList = new PrimeKeyCollection();
@@ -171,8 +171,8 @@ namespace Symelor.Garlenor.Kabafile
 			{
 				switch (SubBlock.Tag)
 				{
-					case 769:
-						_MasterType = 769;
+					case Definitions.FT_PRIME_MASTER:
+						_MasterType = Definitions.FT_PRIME_MASTER;
 						SubBlock.GetVal(ref Data);
 						// Reads 6-byte records (4-byte UID, master index, flags) while any bytes
 						// remain, so a trailing partial record reaches the array readers. The
@@ -192,8 +192,8 @@ namespace Symelor.Garlenor.Kabafile
 							}
 						}
 						break;
-					case 770:
-						_MasterType = 770;
+					case Definitions.FT_STAR_MASTER:
+						_MasterType = Definitions.FT_STAR_MASTER;
 						SubBlock.GetVal(ref Data);
 						// Reads 5-byte records (3-byte UID, master index, flags) only while a
 						// whole record still fits, so trailing bytes short of 5 are ignored. With
@@ -274,35 +274,35 @@ namespace Symelor.Garlenor.Kabafile
 				// its current value. A set value replaces any existing element with the same tag.
 				if (_AccessBuzzerState != State.NotSet)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)3331, (ushort)_AccessBuzzerState));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_BUZZER_ENABLED, (ushort)_AccessBuzzerState));
 				}
 				else
 				{
-					_BlockElementList.Remove((ushort)3331);
+					_BlockElementList.Remove(Definitions.FT_MISC_BUZZER_ENABLED);
 				}
 				if (_HackmodeState != State.NotSet)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)3332, (ushort)_HackmodeState));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_HACK_MODE_ENABLED, (ushort)_HackmodeState));
 				}
 				else
 				{
-					_BlockElementList.Remove((ushort)3332);
+					_BlockElementList.Remove(Definitions.FT_MISC_HACK_MODE_ENABLED);
 				}
 				if (_LightRingState != State.NotSet)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)3330, (ushort)_LightRingState));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_LED_ENABLED, (ushort)_LightRingState));
 				}
 				else
 				{
-					_BlockElementList.Remove((ushort)3330);
+					_BlockElementList.Remove(Definitions.FT_MISC_LED_ENABLED);
 				}
 				if (_BoltOpenTime != null)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)3329, (ushort)_BoltOpenTime));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_BOLT_OPEN_TIME, (ushort)_BoltOpenTime));
 				}
 				else
 				{
-					_BlockElementList.Remove((ushort)3329);
+					_BlockElementList.Remove(Definitions.FT_MISC_BOLT_OPEN_TIME);
 				}
                 // DoNotChange writes nothing, but an element already present from parsed data is
                 // not removed.
@@ -310,27 +310,27 @@ namespace Symelor.Garlenor.Kabafile
                 {
                     if(_TwinTimeTerminalEnabled == State.On)
                     {
-                        _BlockElementList.AddUnique(new BlockElement((ushort)3334, (ushort)1));
+                        _BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_TWIN_TIME_TERMINAL_MODE, (ushort)1));
                     }
                     else
                     {
-                        _BlockElementList.AddUnique(new BlockElement((ushort)3334, (ushort)0));
+                        _BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_TWIN_TIME_TERMINAL_MODE, (ushort)0));
                     }                    
                 }
 				if(_MutationSignalisation != null)
 				{
-					_BlockElementList.AddUnique(new BlockElement((ushort)3335, (ushort)(_MutationSignalisation.Value ? 1 : 0)));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_MUATION_SIGNAL, (ushort)(_MutationSignalisation.Value ? 1 : 0)));
 				}
 				if (_ModeModuleSet)
 				{
 					// Written whenever the property was assigned, including while parsing, even if
 					// the UID is zero.
-					_BlockElementList.AddUnique(new BlockElement((ushort)3333, _ModeModuleUid.PrimeValue));
+					_BlockElementList.AddUnique(new BlockElement(Definitions.FT_MISC_MODE_MODULE_UID, _ModeModuleUid.PrimeValue));
 				}
 				return base.BinaryData;
 			}
 		}
-		public BlockActMisc(byte[] data) : base((ushort)269, data)
+		public BlockActMisc(byte[] data) : base((ushort)BlockTag.DATA_ACTUATOR_MISCELLANEOUS_1, data)
 		{
 			// The twin-time state starts as DoNotChange and changes only if the data holds
 			// tag 3334.
@@ -344,7 +344,7 @@ namespace Symelor.Garlenor.Kabafile
 			this._MutationSignalisation = null;
 			this.StreamToProperties();
 		}
-		internal BlockActMisc() : base((ushort)269)
+		internal BlockActMisc() : base((ushort)BlockTag.DATA_ACTUATOR_MISCELLANEOUS_1)
 		{
 			this._ModeModuleSet = false;
 			this._AccessBuzzerState = State.NotSet;
@@ -368,31 +368,31 @@ namespace Symelor.Garlenor.Kabafile
 			{
 				switch (Block.Tag)
 				{
-					case 3329:
+					case Definitions.FT_MISC_BOLT_OPEN_TIME:
 						Block.GetVal(ref Time);
 						// 65534 is left as "no value", so the bolt time stays null and is omitted
 						// when written back.
 						if (Time != 65534) this._BoltOpenTime = Time;
 						break;
-					case 3331:
+					case Definitions.FT_MISC_BUZZER_ENABLED:
 						Block.GetVal(ref _AccessBuzzerState);
 						break;
-					case 3332:
+					case Definitions.FT_MISC_HACK_MODE_ENABLED:
 						Block.GetVal(ref _HackmodeState);
 						break;
-					case 3330:
+					case Definitions.FT_MISC_LED_ENABLED:
 						Block.GetVal(ref _LightRingState);
 						break;
-					case 3333:
+					case Definitions.FT_MISC_MODE_MODULE_UID:
 						Block.GetVal(ref Value);
 						this.ModeModuleUid = new Uid(Value);
 						break;
-					case 3335:
+					case Definitions.FT_MISC_MUATION_SIGNAL:
 						Block.GetVal(ref Time);
 						// Any nonzero value counts as enabled.
 						this.MutationSignalisation = (Time > 0);
 						break;
-					case 3334:
+					case Definitions.FT_MISC_TWIN_TIME_TERMINAL_MODE:
                         Block.GetVal(ref Time);
                         if (Time == 0)
                         {
@@ -412,7 +412,7 @@ namespace Symelor.Garlenor.Kabafile
 		private FileStatus _FileStatus;
 
 		public FileStatus Status => this._FileStatus;
-		public BlockActStatus(byte[] data) : base((ushort)267, data)
+		public BlockActStatus(byte[] data) : base(Definitions.FT_ACT_STATUS, data)
 		{
 			this.StreamToProperties();			
 		}
@@ -428,19 +428,19 @@ namespace Symelor.Garlenor.Kabafile
 			{
 				switch (SubBlock.Tag)
 				{
-					case 2817:
+					case Definitions.FT_DNLD_STATUS:
 						SubBlock.GetVal(ref Value16);
 						_FileStatus.Status = (Definitions.enumDNLD_STATUS)Value16;
 						break;
-					case 2818:
+					case Definitions.FT_DNLD_MESSAGE:
 						SubBlock.GetVal(ref Value16);
 						_FileStatus.Message = (Definitions.enumDNLD_MESSAGE)Value16;
 						break;
-					case 2819:
+					case Definitions.FT_DNLD_MESSAGE_INFO:
 						SubBlock.GetVal(ref Values);
 						_FileStatus.ErrorInfo = Values;
 						break;
-					case 2820:
+					case Definitions.FT_DNLD_TIMESTAMP:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						int Year = SystemLib.ArrayToUShort(Values, ref IdxData);
@@ -462,26 +462,26 @@ namespace Symelor.Garlenor.Kabafile
 						}
 
 						break;
-					case 2823:
+					case Definitions.FT_DNLD_BATTERY:
 						SubBlock.GetVal(ref Value16);
 						_FileStatus.Battery = Value16;
 						break;
-					case 2824:
+					case Definitions.FT_DNLD_DEVICE_ID:
 						SubBlock.GetVal(ref Value16);
 						// The low byte holds the device id and the high byte holds the version.
 						// 0x0305 gives id 5 and version 3.
 						_FileStatus.DeviceId = (DeviceId)(Value16 & 0xFF);
 						_FileStatus.Version = Value16 / 256;
 						break;
-					case 2834:
+					case Definitions.FT_DNLD_INFO_DATA:
 						SubBlock.GetVal(ref Value16);
 						_FileStatus.InfoField = (FileStatus.FirmwareFeatures)Value16;
 						break;
-					case 2822:
+					case Definitions.FT_DNLD_SERIAL:
 						SubBlock.GetVal(ref Value32);
 						_FileStatus.SerialNumber = Value32;
 						break;
-					case 2827:
+					case Definitions.FT_DNLD_LAST_CLOCK_SET:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						int LastClockSetYear = SystemLib.ArrayToUShort(Values, ref IdxData);
@@ -496,7 +496,7 @@ namespace Symelor.Garlenor.Kabafile
 							_FileStatus.LastClockSet = null;
 						}
 						break;
-					case 2826:
+					case Definitions.FT_DNLD_LAST_PROGRAMMER_LOGIN:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						int LastSetYear = SystemLib.ArrayToUShort(Values, ref IdxData);
@@ -511,13 +511,13 @@ namespace Symelor.Garlenor.Kabafile
 							_FileStatus.LastProgrammerLogin = null;
 						}
 						break;
-					case 2825:
+					case Definitions.FT_DNLD_VERSION:
 						SubBlock.GetVal(ref Values);
 						// The two bytes are BCD with the major version in the second byte. Bytes
 						// 0x12, 0x02 give version 2.12.
 						_FileStatus.FirmwareVersion = new Version(SystemLib.BCD2Dec(Values[1]), SystemLib.BCD2Dec(Values[0]));
 						break;
-					case 2833:
+					case Definitions.FT_DNLD_INFO_MASTER:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						// Each capacity record is a count followed by a capacity, two ushorts
@@ -527,7 +527,7 @@ namespace Symelor.Garlenor.Kabafile
 						_FileStatus.MasterCapacity = deviceCapacity;
 						_FileStatus.MasterNb = deviceCount;
 						break;
-					case 2832:
+					case Definitions.FT_DNLD_INFO_USER:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						deviceCount = SystemLib.ArrayToUShort(Values, ref IdxData);
@@ -535,7 +535,7 @@ namespace Symelor.Garlenor.Kabafile
 						_FileStatus.UserCapacity = deviceCapacity;
 						_FileStatus.UserNb = deviceCount;
 						break;
-					case 2821:
+					case Definitions.FT_DNLD_UID:
 						SubBlock.GetVal(ref Values);
 						IdxData = 0;
 						// Only a 4-byte UID is accepted; other lengths are logged and leave the

@@ -1,5 +1,6 @@
 using System;
 using Symelor.Garlenor.SmartCom.Control;
+using Symelor.Garlenor.Kabafile.Domain;
 namespace Symelor.Garlenor.Kabafile
 {
     /// <summary>
@@ -25,20 +26,20 @@ namespace Symelor.Garlenor.Kabafile
         #endregion
 
         #region constructors
-        public BlockFooter() : base((ushort)0xEEDD)
+        public BlockFooter() : base(Definitions.FT_FOOTER)
         {
         }
-        public BlockFooter(byte[] data) : base((ushort)0xEEDD, data)
+        public BlockFooter(byte[] data) : base(Definitions.FT_FOOTER, data)
         {
             base.StreamToProperties();
             foreach (BlockElement bElement in this._BlockElementList)
             {
                 switch (bElement.Tag)
                 {
-                    case 0xDD01:
+                    case Definitions.FT_FOOTER_HASH:
                         bElement.GetVal(ref this._Hash);
                         break;
-                    case 0xDD02:
+                    case Definitions.FT_FOOTER_PWD_VERIFICATION:
                         bElement.GetVal(ref this._PwdVerification);
                         break;
                     default:

@@ -210,14 +210,14 @@ namespace Symelor.Garlenor.Kabafile
             switch (tag)
             {
                 // traceback type
-                case 0x10A: 
+                case (ushort)ActTracebackControl.Tags.ActTracebackConfigurationBlock: 
                     this._Blocks.Remove(this._TracebackSettings);
                     this._TracebackSettings = new BlockActTraceback(data, Media.MediaTechnology.None);
                     this._Blocks.Add(this._TracebackSettings);
                     break;
 
                 // status
-                case 0x10B: 
+                case Definitions.FT_ACT_STATUS: 
                     BlockActStatus blockStatus = new BlockActStatus(data);
                     // Status blocks accumulate, one entry per tag occurrence, and are never
                     // cleared by a reload.

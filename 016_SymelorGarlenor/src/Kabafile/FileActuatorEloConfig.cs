@@ -258,7 +258,7 @@ namespace Symelor.Garlenor.Kabafile
                 switch (tag)
                 {
                     // user authorisation
-                    case 0x1004:
+                    case (ushort)Tags.TAGG_USER_AUTH:
                         // The old block is taken out of _Blocks before the field is reassigned, so
                         // the list never holds two authorisation blocks.
                         this._Blocks.Remove(this._ActUserAuthorisation);
@@ -268,7 +268,7 @@ namespace Symelor.Garlenor.Kabafile
                         break;
 
                     // master
-                    case 0x1003:
+                    case Definitions.FT_ACT_MASTER:
                         this._Blocks.Remove(this._ActMasters);
                         this._ActMasters = new BlockActMaster(data);
                         this._ActMasters.Masters.Sort();

@@ -104,8 +104,8 @@ namespace Symelor.Garlenor.Kabafile
         {
             // Elolegic uses 0x401 and 0x301 for its authorisation and master blocks; the Elostar
             // config uses 0x403 and 0x302.
-            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)0x401);
-            this._ActMasters = new BlockActMaster((ushort)0x301); 
+            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)Tags.TAG_AUTH);
+            this._ActMasters = new BlockActMaster(Definitions.FT_PRIME_MASTER); 
             this._Blocks.Add(this._ActUserAuthorisation);
             this._Blocks.Add(this._ActMasters); 
         }
@@ -113,8 +113,8 @@ namespace Symelor.Garlenor.Kabafile
         public FileActuatorElolegicConfig()
             : base(DeviceId.Undefined_Actuator, 1, enumFILETYPE.FT_FILETYPE_ACT_ELO_CONFIG)
         {
-            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)0x401);
-            this._ActMasters = new BlockActMaster((ushort)0x301);
+            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)Tags.TAG_AUTH);
+            this._ActMasters = new BlockActMaster(Definitions.FT_PRIME_MASTER);
             this._Blocks.Add(this._ActUserAuthorisation);
             this._Blocks.Add(this._ActMasters); 
         }

@@ -31,8 +31,8 @@ namespace Symelor.Garlenor.Kabafile
         {
             // Elostar block identifiers 0x403 and 0x302, distinct from the Elolegic 0x401 and
             // 0x301.
-            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)0x403); 
-            this._ActMasters = new BlockActMaster((ushort)0x302); 
+            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)Tags.TAG_AUTH_ELOSTAR); 
+            this._ActMasters = new BlockActMaster(Definitions.FT_STAR_MASTER); 
             this._Blocks.Add(this._ActUserAuthorisation);
             this._Blocks.Add(this._ActMasters); 
         }
@@ -40,8 +40,8 @@ namespace Symelor.Garlenor.Kabafile
         public FileActuatorElostarConfig(DeviceId deviceId)
             : base(deviceId, 1, enumFILETYPE.FT_FILETYPE_ACT_EST_CONFIG)
         {
-            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)0x403); 
-            this._ActMasters = new BlockActMaster((ushort)0x302);
+            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)Tags.TAG_AUTH_ELOSTAR); 
+            this._ActMasters = new BlockActMaster(Definitions.FT_STAR_MASTER);
             this._Blocks.Add(this._ActUserAuthorisation);
             this._Blocks.Add(this._ActMasters); 
         } 

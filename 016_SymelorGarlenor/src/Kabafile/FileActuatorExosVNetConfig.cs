@@ -323,7 +323,7 @@ namespace Symelor.Garlenor.Kabafile
             {
                 switch (tag)
                 {
-                    case 0x1009:
+                    case (ushort)Tags.TAGG_EXOS:
                         BlockExosVNet block = new BlockExosVNet(data);
                         this._Blocks.Remove(this._BlockExosVNet);
                         this._BlockExosVNet = block;
@@ -338,7 +338,7 @@ namespace Symelor.Garlenor.Kabafile
             catch (Exception ex)
             {
                 SystemDebugLog.WriteLine("Error: " + ex.Message + " Source: " + ex.Source + "\n" + ex.StackTrace);
-                if (tag == 0x1009)
+                if (tag == (ushort)Tags.TAGG_EXOS)
                 {
                     this._ExosVNetLoadFailed = true;
                 }

@@ -123,7 +123,7 @@ namespace Symelor.Garlenor.Kabafile
                 switch (tag)
                 {
                     // actuator time data
-                    case 0x1005:
+                    case (ushort)ActTimeControl.Tags.ActTimeBlock:
                         var loadedTimeData = new BlockActTimeData(this._Header.Version, data);
                            this._Blocks.Remove(this._ActTimeData);
                         // Merges into the existing block rather than replacing it, keeping values

@@ -37,7 +37,7 @@ namespace Symelor.Garlenor.Kabafile
         {
             // Starts with block identifier 0x401, the same as the Elolegic full config, until a
             // loaded block replaces it.
-            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)0x401);
+            this._ActUserAuthorisation = new BlockActUserAuthorisation((ushort)Tags.TAG_AUTH);
             this._Blocks.Add(this._ActUserAuthorisation);
         }
 
@@ -54,7 +54,7 @@ namespace Symelor.Garlenor.Kabafile
                 switch (tag)
                 {
                     // user authorisation
-                    case 0x1004:
+                    case (ushort)Tags.TAGG_USER_AUTH:
                         this._Blocks.Remove(this._ActUserAuthorisation);
                         // Replaces the default block and keeps the list sorted, as the full
                         // configs do.

@@ -49,7 +49,7 @@ namespace Symelor.Garlenor.Kabafile
 
         internal override void HandleLoadedData(ushort tag, byte[] data)
         {
-            if (tag == 266) {
+            if (tag == (ushort)ActTracebackControl.Tags.ActTracebackConfigurationBlock) {
                 BlockActTraceback block = new BlockActTraceback(data, this._Technology);
                 this._TracebackList = block.Traceback;
             }

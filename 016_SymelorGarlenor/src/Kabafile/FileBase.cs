@@ -437,8 +437,8 @@ namespace Symelor.Garlenor.Kabafile
         {
             switch (tag)
             {
-                case 4097: _StaticHeader = new BlockHeader(data); break;
-                case 61149: _StaticFooter = new BlockFooter(data); break;
+                case (ushort)BlockTag.FILE_STARTTAG: _StaticHeader = new BlockHeader(data); break;
+                case Definitions.FT_FOOTER: _StaticFooter = new BlockFooter(data); break;
                 default: break;
             }
         }
@@ -447,13 +447,13 @@ namespace Symelor.Garlenor.Kabafile
         {
             switch (tag)
             {
-                case 4097:
+                case (ushort)BlockTag.FILE_STARTTAG:
                     this._Blocks.Remove(this._Header);
                     this._Header = new BlockHeader(data);
                     this._Blocks.AddHeader(this._Header);
                     break;
 
-                case 61149:
+                case Definitions.FT_FOOTER:
                     this._Footer = new BlockFooter(data);
                     this._Blocks.AddFooter(this._Footer);
                     break;

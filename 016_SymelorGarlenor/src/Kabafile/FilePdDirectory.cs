@@ -33,7 +33,7 @@ namespace Symelor.Garlenor.Kabafile
             {
                 switch (tag)
                 {
-                    case 8193:
+                    case Definitions.FT_PD_DIR_INFO:
                         BlockFileInformation block = new BlockFileInformation(data);
                         this._DirInfo.Add(block.FileInfo);
                         break;

@@ -177,7 +177,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
                 // Null bytes produce a null string, not an empty one.
                 if (_ErrorInfo != null)
                 {
-                    BlockElement bl = new BlockElement(2819, _ErrorInfo);
+                    BlockElement bl = new BlockElement(Definitions.FT_DNLD_MESSAGE_INFO, _ErrorInfo);
                     bl.GetVal(ref returnInfo);
                 }
 
@@ -192,7 +192,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
                 }
                 else
                 {
-                    BlockElement bl = new BlockElement(2819, value);
+                    BlockElement bl = new BlockElement(Definitions.FT_DNLD_MESSAGE_INFO, value);
                     bl.GetVal(ref _ErrorInfo);
                 }
             }
