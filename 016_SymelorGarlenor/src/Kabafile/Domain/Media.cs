@@ -421,12 +421,12 @@ namespace Symelor.Garlenor.Kabafile.Domain
 
             // Mismatches in technology or type return 2 or 3, signed by the ordering of the
             // argument's value against this one.
-            if (m._Technology != (MediaTechnology)Technology)
+            if (m._Technology != Technology)
             {
                 return m._Technology > _Technology ? 2 : -2;
             }
 
-            if (m.MediaType != (MediaTypes)MediaType)
+            if (m.MediaType != MediaType)
             {
                 return m.MediaType > MediaType ? 3 : -3;
             }

@@ -36,7 +36,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
 		{
 			get
 			{
-				return (DayType)
+				return
 					((this._NormalDay ? DayType.NormalDay : 0) |
 					(this._SpecialDay ? DayType.SpecialDay : 0) |
 					(this._Holiday ? DayType.Holiday : 0));
