@@ -541,7 +541,7 @@ namespace Symelor.Garlenor.Kabafile
 
                     handler(t, d1);
 
-                    if (t == 61149)
+                    if (t == Definitions.FT_FOOTER)
                     {
                         loadedFooter = new BlockFooter(d1);
                         
