@@ -420,15 +420,15 @@ namespace Symelor.Garlenor.Kabafile {
                 ushort length = SystemLib.ArrayToUShort(data, ref index);
 
                 if (startTag == (ushort)GarlenorTimeControl.Tags.GarlenorSelectedSpecialDay) {
-                    int index2 = 0;
+                    int dayBytesIndex = 0;
 
                     // The 4 date bytes are copied out first so they can be read from an offset of
                     // zero.
                     byte[] dayBytes = SystemLib.ArrayToArray(data, ref index, 4);
 
-                    byte day = SystemLib.ArrayToByte(dayBytes, ref index2);
-                    byte month = SystemLib.ArrayToByte(dayBytes, ref index2);
-                    ushort year = SystemLib.ArrayToUShort(dayBytes, ref index2);
+                    byte day = SystemLib.ArrayToByte(dayBytes, ref dayBytesIndex);
+                    byte month = SystemLib.ArrayToByte(dayBytes, ref dayBytesIndex);
+                    ushort year = SystemLib.ArrayToUShort(dayBytes, ref dayBytesIndex);
 
                     // Dates that are not real dates, such as day 0 or month 13, make DateTime
                     // throw; such entries are logged and skipped.

@@ -111,15 +111,15 @@ namespace Symelor.Garlenor.Kabafile
                 return _NullHash;
             }
 
-            byte[] name2 = new byte[name.Length];
+            byte[] nameBytes = new byte[name.Length];
             for (int i = 0; i < name.Length; i++)
             {
-                name2[i] = Convert.ToByte(name[i]);
+                nameBytes[i] = Convert.ToByte(name[i]);
             }
 
             // Create a new instance of the SHA1 object to create a hash value.
             SHA1CryptoServiceProvider sha = new SHA1CryptoServiceProvider();
-            Byte[] tmpHash = sha.ComputeHash(name2, 0, name2.Length);
+            Byte[] tmpHash = sha.ComputeHash(nameBytes, 0, nameBytes.Length);
 
             String hashHexString = "";
             foreach (Byte b in tmpHash)

@@ -230,22 +230,22 @@ namespace Symelor.Garlenor.Kabafile
                 byte[] file  = new byte[size];
               
                
-                int pos1 = 0;
+                int offset = 0;
 
 
                 foreach (byte[] blockData in byteList)
                 {
                     if (blockData != null)
                     {
-                        blockData.CopyTo(file, pos1);
-                        pos1 += blockData.Length;
+                        blockData.CopyTo(file, offset);
+                        offset += blockData.Length;
                     }
                 }
                 
                 
                  // Create the file footer. 
-                byte[] footer = CreateFooter(file,pos1);
-                footer.CopyTo(file, pos1);
+                byte[] footer = CreateFooter(file,offset);
+                footer.CopyTo(file, offset);
 
                 return file;
             }
@@ -518,34 +518,34 @@ namespace Symelor.Garlenor.Kabafile
         {
             int index = 0;
 
-            ushort t = 0;
-            ushort l1;
-            byte[] d1;
+            ushort tag = 0;
+            ushort length;
+            byte[] blockData;
 
             BlockFooter loadedFooter = null;
             BlockFooter calculatedFooter = null;
                 
             while (index < data.Length && data[index] != 0)
             {
-                t = Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToUShort(data, ref index);
+                tag = Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToUShort(data, ref index);
 
-                if (t == 0)
+                if (tag == 0)
                 {
                     continue;
                 }
-                l1 = (ushort)(Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToUShort(data, ref index)*2);
+                length = (ushort)(Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToUShort(data, ref index)*2);
 
-                if (l1 > 0)
+                if (length > 0)
                 {
-                    d1 = Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToArray(data, ref index, l1);
+                    blockData = Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToArray(data, ref index, length);
 
-                    handler(t, d1);
+                    handler(tag, blockData);
 
-                    if (t == Definitions.FT_FOOTER)
+                    if (tag == Definitions.FT_FOOTER)
                     {
-                        loadedFooter = new BlockFooter(d1);
+                        loadedFooter = new BlockFooter(blockData);
                         
-                        byte[] otherfooter = CreateFooter(data, (index-d1.Length-4));
+                        byte[] otherfooter = CreateFooter(data, (index-blockData.Length-4));
                         int i=4;
                         calculatedFooter = new BlockFooter(Symelor.Garlenor.SmartCom.Control.SystemLib.ArrayToArray(otherfooter, ref i, (otherfooter.Length-6)));
                         
