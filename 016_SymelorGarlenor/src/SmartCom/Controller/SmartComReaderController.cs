@@ -52,7 +52,7 @@ namespace Symelor.Garlenor.SmartCom.Controller {
 
 			// Remembers whether media was present before this notification; the event below only
 			// fires when presence flips between none and some.
-			Boolean mediaToBeChanged = _CurrentMedia != null;
+			Boolean mediaWasPresent = _CurrentMedia != null;
 			_CurrentMedia = null;
 			MediaChangedEventArgs mediaChangedEventArgs = null;
 
@@ -114,10 +114,10 @@ namespace Symelor.Garlenor.SmartCom.Controller {
 				}
 			}
 
-			// Despite its name this flag means "media present now". Swapping one card for another
-			// while media stays present raises no event, because presence does not change.
-			Boolean mediaChanged = CurrentMedia != null;
-			if (mediaToBeChanged != mediaChanged) {
+			// Swapping one card for another while media stays present raises no event, because
+			// presence does not change.
+			Boolean mediaIsPresent = CurrentMedia != null;
+			if (mediaWasPresent != mediaIsPresent) {
 				// Passes whichever context was last given to Subscribe or UnSubscribe, not
 				// necessarily the subscriber's own.
 				mediaChangedEventArgs = new MediaChangedEventArgs(CurrentMedia, _Context);

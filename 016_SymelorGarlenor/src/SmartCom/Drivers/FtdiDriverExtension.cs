@@ -95,10 +95,10 @@ namespace Symelor.Garlenor.SmartCom.Drivers
         }
 
         /// <summary>
-        /// Same checks and locking as FtListDevices below, for the pointer form of the first
-        /// argument.
+        /// Same checks and locking as the FtListDevices overload below, for the pointer form of
+        /// the first argument.
         /// </summary>
-        public static unsafe LLD.FT_STATUS FrListDevices(void* pvArg1, void* pvArg2, uint dwFlags)
+        public static unsafe LLD.FT_STATUS FtListDevices(void* pvArg1, void* pvArg2, uint dwFlags)
         {
             if (!IsLowLevelDriverAvailable)
             {

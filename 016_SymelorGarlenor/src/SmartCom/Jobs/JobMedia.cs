@@ -29,15 +29,15 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 
         internal void CloseMedia(ushort channel)
         {
-            SignalLinearClose obj2 = new SignalLinearClose(channel);
-            base._SignalListOut.Add(obj2);
+            SignalLinearClose signal = new SignalLinearClose(channel);
+            base._SignalListOut.Add(signal);
         }
 
         internal void OpenMedia(byte segment, byte[] searchString)
         {
-            SignalLinearOpen obj2 = new SignalLinearOpen();
-            obj2.OpenMedia(segment, searchString);
-            base._SignalListOut.Add(obj2);
+            SignalLinearOpen signal = new SignalLinearOpen();
+            signal.OpenMedia(segment, searchString);
+            base._SignalListOut.Add(signal);
         }
 
         /// <summary>

@@ -24,8 +24,8 @@ namespace Symelor.Garlenor.SmartCom.Jobs
         internal override void Build(int instance)
         {
             base.Build(instance);
-            SignalMediaGetInfo obj2 = new SignalMediaGetInfo();
-            base._SignalListOut.Add(obj2);
+            SignalMediaGetInfo signal = new SignalMediaGetInfo();
+            base._SignalListOut.Add(signal);
         }
 
         internal override bool HandleReceivedSignal(Signal.CommandCode command, byte[] frame)

@@ -126,8 +126,8 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                             this._LastShownMaster = info.InsertedMedia;
                             this.ShotMasterRequiredEvent(new MediaInsertEventArgs(null, null, info.InsertedMedia));
                         }
-                        SignalMediaGetInfo signal2 = new SignalMediaGetInfo();
-                        base._SignalListOut.Add(signal2);
+                        SignalMediaGetInfo signal = new SignalMediaGetInfo();
+                        base._SignalListOut.Add(signal);
                     }
                 }
                 else if (this._Master.Technology == Media.MediaTechnology.LegicPrime)
