@@ -245,7 +245,7 @@ namespace Symelor.Garlenor.SmartCom.Control
     /// </summary>
     internal static uint ArrayToThreeBytes(byte[] array, ref int index)
     {
-      uint val = (uint)(array[index] + (Convert.ToUInt32(array[index + 1] * 256)) + (Convert.ToUInt32(array[index + 2] * Math.Pow(256, 2))));
+      uint val = array[index] + (Convert.ToUInt32(array[index + 1] * 256)) + (Convert.ToUInt32(array[index + 2] * Math.Pow(256, 2)));
       index = index + 3;
       return val;
 
@@ -267,10 +267,10 @@ namespace Symelor.Garlenor.SmartCom.Control
 
     internal static uint ArrayToUInt(byte[] array, ref int index)
     {
-      uint val = (uint)(array[index]
+      uint val = array[index]
                      + (Convert.ToUInt32(array[index + 1] * 256))
                      + (Convert.ToUInt32(array[index + 2] * Math.Pow(256, 2)))
-                     + (Convert.ToUInt32(array[index + 3] * Math.Pow(256, 3))));
+                     + (Convert.ToUInt32(array[index + 3] * Math.Pow(256, 3)));
       index = index + 4;
       return val;
     }
@@ -334,7 +334,7 @@ namespace Symelor.Garlenor.SmartCom.Control
         }
         else
         {
-          result[i] = (byte)b;
+          result[i] = b;
         }
         i++;
       }

@@ -26,7 +26,7 @@ namespace Symelor.Garlenor.SmartCom.Data
                 return null;
             }
 
-            PdDbEntry entry = (PdDbEntry)this[0];
+            PdDbEntry entry = this[0];
             // Every entry is assumed to have the size of the first one, since the buffer is sized
             // from it.
             int blockSize = PdDbEntryHeader.EntryHeaderSize + entry.EntrySize;
@@ -48,7 +48,7 @@ namespace Symelor.Garlenor.SmartCom.Data
                 // Keys run on from startIndex, e.g. startIndex 5 with three entries gives 5, 6 and
                 // 7.
                 header.PKey = (ushort)(startIndex + i);
-                header.RootKey = ((PdDbEntry)this[i]).RootKey;
+                header.RootKey = this[i].RootKey;
                 if (i == 0)
                 {
                     // 0xFFFF marks no neighbour at either end of the chain.
@@ -68,7 +68,7 @@ namespace Symelor.Garlenor.SmartCom.Data
                 }
                 SystemLib.ArrayToArray(bin, ref idx, header.BinaryData);
 
-                SystemLib.ArrayToArray(bin, ref idx, ((PdDbEntry)this[i]).BinaryData);
+                SystemLib.ArrayToArray(bin, ref idx, this[i].BinaryData);
             }
 
             return bin;
@@ -89,7 +89,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 
                 for (int i = 0; i < InnerList.Count; i++)
                 {
-                    SystemLib.UShortToArray(bin, ref idx, ((PdDbEntry)this[i]).HashValue);
+                    SystemLib.UShortToArray(bin, ref idx, this[i].HashValue);
                 }
 
                 return bin;
@@ -149,7 +149,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 
         public void Sort(int index, int count, IComparer comparer)
         {
-            InnerList.Sort(index, count, (IComparer)comparer);
+            InnerList.Sort(index, count, comparer);
         }
         #endregion
 

@@ -713,7 +713,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                 Symelor.Garlenor.SmartCom.Communication.SignalFileDelete signal = new Symelor.Garlenor.SmartCom.Communication.SignalFileDelete();
                 signal.FileName = _FilesToDelete[0].LogicalName;
                 signal.Keyplan = _FilesToDelete[0].Keyplan;
-                signal.FileType = Convert.ToByte((enumFILETYPE)_FilesToDelete[0].Type);
+                signal.FileType = Convert.ToByte(_FilesToDelete[0].Type);
                 _SignalListOut.Add(signal);
             }
         }
@@ -871,7 +871,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
                         Symelor.Garlenor.SmartCom.Communication.SignalFileDelete signalDelete2 = new Symelor.Garlenor.SmartCom.Communication.SignalFileDelete();
                         signalDelete2.FileName = _FilesToDelete[_FileIndex].LogicalName;
                         signalDelete2.Keyplan = _FilesToDelete[_FileIndex].Keyplan;
-                        signalDelete2.FileType = Convert.ToByte((enumFILETYPE)_FilesToDelete[_FileIndex].Type);
+                        signalDelete2.FileType = Convert.ToByte(_FilesToDelete[_FileIndex].Type);
                         _SignalListOut.Add(signalDelete2);
                     }
                 }

@@ -106,7 +106,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 				PdFileDb pdFileDb		= new PdFileDb(_LocalPath, _Keyplan, _FileType);
 				// On the local path the count is the number of entries in the local file database
 				// for the plan and type.
-				_FileNb					= (Int32)pdFileDb.FileEntries.Length;
+				_FileNb					= pdFileDb.FileEntries.Length;
 			}
 
 			return result;
