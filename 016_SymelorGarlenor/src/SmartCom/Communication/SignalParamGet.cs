@@ -18,8 +18,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
         {
           int iPointer = 0;
           int iCount = _Data.Length;
-          byte[] bArray = SystemLib.ArrayToArray( _Data, ref iPointer, iCount );
-          return bArray;
+          return SystemLib.ArrayToArray( _Data, ref iPointer, iCount );
         }
         else
         {

@@ -716,8 +716,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                     // An exception thrown inside the overload arrives as
                     // TargetInvocationException, and the catch below reports its InnerException.
                     pFromMethodInfo.Invoke(null, parameters);
-                    var vExecutedEventArgs = (TExecutedEventArgs)parameters[1];
-                    return vExecutedEventArgs;
+                    return (TExecutedEventArgs)parameters[1];
                 }
             }
             catch (Exception e)
