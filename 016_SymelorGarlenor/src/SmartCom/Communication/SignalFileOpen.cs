@@ -142,7 +142,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 		    SystemLib.StringToArray(_Data, ref i, _FileName); //32
 		    // The padding runs from the name's length up to 33, so a 10-character name gets 23
 		    // zero bytes and the keyplan always starts at offset 35.
-		    for (int j=_FileName.Length; j<33; j++)
+		    for (int j=_FileName.Length; j<MaxLogicalFilenameLength; j++)
 		    {
 			    SystemLib.ByteToArray(_Data,ref i,0);
 		    }

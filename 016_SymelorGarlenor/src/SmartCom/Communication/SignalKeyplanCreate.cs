@@ -50,7 +50,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 				}
 				// Designations longer than 21 characters are cut to 20 characters plus an explicit
 				// zero terminator.
-				if (_Designation.Length > 21)
+				if (_Designation.Length > MaxDesignationLength)
 				{
 					_Designation=_Designation.Substring(0,20);
 					_Designation +="\0";
@@ -98,7 +98,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 			SystemLib.StringToArray(_Data, ref i,_Keyplan);
 			// The designation always starts at offset 13, after the 12-byte keyplan field and its
 			// terminator, whatever the keyplan's length.
-			i=13;
+			i=MaxKeyplanLength;
 			SystemLib.StringToArray(_Data, ref i, designation);
 		}
 	}

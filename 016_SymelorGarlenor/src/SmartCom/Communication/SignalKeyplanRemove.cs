@@ -50,7 +50,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
 		protected override void CreateBinarySignal()
 		{
 			// 13 bytes hold a 12-character keyplan name plus its terminator.
-			_Data = new byte[13];
+			_Data = new byte[MaxKeyplanLength];
 			int i = 0;
 			SystemLib.StringToArray(_Data,ref i,_Keyplan);
 		}

@@ -73,13 +73,13 @@ namespace Symelor.Garlenor.SmartCom.Communication
     /// </summary>
     protected override void CreateBinarySignal()
     {
-      _Data	= new byte[1+33+13];  
+      _Data	= new byte[1+MaxLogicalFilenameLength+MaxKeyplanLength];  
 
       //the filename
       int iPointer = 0;
       SystemLib.ByteToArray( _Data, ref iPointer, System.Convert.ToByte(_FileType) );
       SystemLib.StringToArray( _Data, ref iPointer, _FileName );
-      for (int i=_FileName.Length; i<33; i++)
+      for (int i=_FileName.Length; i<MaxLogicalFilenameLength; i++)
       {
         SystemLib.ByteToArray( _Data, ref iPointer, 0);
       }
@@ -88,7 +88,7 @@ namespace Symelor.Garlenor.SmartCom.Communication
       SystemLib.StringToArray( _Data, ref iPointer, _Keyplan );
       // A keyplan longer than 13 characters would overrun the fixed field, so its length must stay
       // at 13 or less.
-      for (int i=_Keyplan.Length; i<13; i++)
+      for (int i=_Keyplan.Length; i<MaxKeyplanLength; i++)
       {
         SystemLib.ByteToArray( _Data, ref iPointer, 0);
       }

@@ -47,13 +47,13 @@ namespace Symelor.Garlenor.SmartCom.Communication
 
     protected override void CreateBinarySignal()
     {
-      _Data	= new byte[1 + 13];  
+      _Data	= new byte[1 + MaxKeyplanLength];  
 
       //the file type and the keyplan
       int iPointer = 0;
       SystemLib.ByteToArray( _Data, ref iPointer, System.Convert.ToByte(_FileType) );
       SystemLib.StringToArray( _Data, ref iPointer, _Keyplan );
-      for (int i=_Keyplan.Length; i<13; i++)
+      for (int i=_Keyplan.Length; i<MaxKeyplanLength; i++)
       {
         SystemLib.ByteToArray( _Data, ref iPointer, 0);
       }
