@@ -42,8 +42,8 @@ namespace Symelor.Garlenor.SmartCom.Data
         {
             _Header = new PdDbHeader();
             // Every slot gets an empty collection so Save can read Count without null checks.
-            _EntryCollection = new PdDbEntryCollection[63];
-            for (int i = 0; i < 63; i++)
+            _EntryCollection = new PdDbEntryCollection[PdDbHeader.HeaderEntryNb];
+            for (int i = 0; i < PdDbHeader.HeaderEntryNb; i++)
             {
                 _EntryCollection[i] = new PdDbEntryCollection();
             }
@@ -195,7 +195,7 @@ namespace Symelor.Garlenor.SmartCom.Data
                 // Keys are handed out in slot order. With counts 2, 0 and 3, slots 0 and 2 get
                 // keys 0 and 2, and MaxKey becomes 5. Empty slots keep 0xFFFF and count 0.
                 ushort idx = 0;
-                for (int i = 0; i < 63; i++)
+                for (int i = 0; i < PdDbHeader.HeaderEntryNb; i++)
                 {
                     if (_EntryCollection[i].Count > 0)
                     {
@@ -213,7 +213,7 @@ namespace Symelor.Garlenor.SmartCom.Data
 
                 // Reset so the second pass gives out the same start keys as the header pass.
                 idx = 0;
-                for (int i = 0; i < 63; i++)
+                for (int i = 0; i < PdDbHeader.HeaderEntryNb; i++)
                 {
                     if (_EntryCollection[i].Count > 0)
                     {

@@ -263,14 +263,14 @@ namespace Symelor.Garlenor.SmartCom.Data
 			}
 
 			// Add the file entries
-			int pos = 272;
+			int pos = PdDbHeader.HeaderSize;
 			// Entries start after a 272-byte header. Each record is a 10-byte header plus a
 			// 54-byte entry, 64 bytes in all. Records with zero flags are empty slots and are
 			// skipped.
 			while (pos < _LoadedData.Length)
 			{
 				// Load the entry
-				PdDbEntryHeader h = new PdDbEntryHeader(SystemLib.ArrayToArray(_LoadedData, ref pos, 10));
+				PdDbEntryHeader h = new PdDbEntryHeader(SystemLib.ArrayToArray(_LoadedData, ref pos, PdDbEntryHeader.EntryHeaderSize));
 				PdFileDbEntry entry = new PdFileDbEntry(SystemLib.ArrayToArray(_LoadedData, ref pos, PdFileDbEntry.EntrySizeConst));
 
 				// Not empty

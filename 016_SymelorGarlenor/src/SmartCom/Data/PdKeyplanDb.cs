@@ -215,13 +215,13 @@ namespace Symelor.Garlenor.SmartCom.Data
 			}
 
 			// Add the file entries
-			int pos = 272;
+			int pos = PdDbHeader.HeaderSize;
 			// This uses the same layout as the file index: a 272-byte header, then records of a
 			// 10-byte header plus a 54-byte entry. Records with zero flags are skipped.
 			while (pos < _LoadedData.Length)
 			{
 				// Load the entry
-				PdDbEntryHeader h = new PdDbEntryHeader(SystemLib.ArrayToArray(_LoadedData, ref pos, 10));
+				PdDbEntryHeader h = new PdDbEntryHeader(SystemLib.ArrayToArray(_LoadedData, ref pos, PdDbEntryHeader.EntryHeaderSize));
 				PdKeyplanDbEntry entry = new PdKeyplanDbEntry(SystemLib.ArrayToArray(_LoadedData, ref pos, PdKeyplanDbEntry.EntrySizeConst));
 
 				// Not empty
