@@ -292,7 +292,7 @@ namespace Symelor.Garlenor.SmartCom.Control
                     // deleted.
                     if (lfi.Name.StartsWith(fi.Name.Substring(0, 23)))
                     {
-                      using (BinaryWriter br = new BinaryWriter(archive.CreateEntry(lfi.Name).Open()))
+                      using (BinaryWriter entryWriter = new BinaryWriter(archive.CreateEntry(lfi.Name).Open()))
                       {
                         // FileShare.ReadWrite lets the read succeed while another handle still has
                         // the file open.
@@ -300,9 +300,9 @@ namespace Symelor.Garlenor.SmartCom.Control
                         byte[] bytes = new byte[fs.Length];
                         fs.Read(bytes, 0, bytes.Length);
                         fs.Close();
-                        br.Write(bytes);
-                        br.Flush();
-                      } // End of using (BinaryWriter br;
+                        entryWriter.Write(bytes);
+                        entryWriter.Flush();
+                      } // End of using (BinaryWriter entryWriter;
                       try
                       {
                         lfi.Delete();
