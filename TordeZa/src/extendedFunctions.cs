@@ -146,18 +146,11 @@ namespace TordeZa
 			
 			iCntW = 0;
 			
-			{
-				var withBlock = Buffer;
-				// An all-0xFF block is what the device is asked to compare with. The fill is
-				// repeated for every block because the status read below overwrites Buffer[0].
-				for (int jj = 0; jj <= 63; jj++) {
-					withBlock[jj] = 255;
-				}
-			}
-			
 			// 1984 blocks: 0x1000 + 1983*64 = 0x1FFC0, so the last block ends at 0x1FFFF.
 			for (int CntW = 0; CntW <= 1983; CntW++) {
 				short iNumBytesTX;
+				// An all-0xFF block is what the device is asked to compare with. The fill is
+				// repeated for every block because the status read below overwrites Buffer[0].
 				for (int jj = 0; jj <= 63; jj++) {
 					Buffer[jj] = 255;
 				}
