@@ -21,11 +21,7 @@ namespace Symelor.Shared.Diagnostics.Tests
             Directory.CreateDirectory(folder);
             try
             {
-                var configuration = Path.Combine(folder, "LoggerConfiguration.xml");
-                File.WriteAllText(configuration,
-                    "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LoggerConfiguration>\n  <Settings isOn=\"True\" />\n" +
-                    "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
-                    "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
+                var configuration = WriteConfiguration(folder);
 
                 // The program reads the file beside its executable first; pointed at this one,
                 // the logger reads it.
@@ -62,12 +58,7 @@ namespace Symelor.Shared.Diagnostics.Tests
             Directory.CreateDirectory(folder);
             try
             {
-                var configuration = Path.Combine(folder, "LoggerConfiguration.xml");
-                File.WriteAllText(configuration,
-                    "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LoggerConfiguration>\n  <Settings isOn=\"True\" />\n" +
-                    "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
-                    "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
-                Logger.ConfigurationFullFileName = configuration;
+                Logger.ConfigurationFullFileName = WriteConfiguration(folder);
                 var key = new byte[32];
                 var iv = new byte[16];
                 Logger.EnableAesEncryption(Convert.ToBase64String(key), Convert.ToBase64String(iv), 256);
@@ -93,6 +84,20 @@ namespace Symelor.Shared.Diagnostics.Tests
                 Logger.Terminate();
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// A configuration with a text file output in the folder's Logs and a Warning rule for
+        /// this namespace.
+        /// </summary>
+        private static string WriteConfiguration(string folder)
+        {
+            var configuration = Path.Combine(folder, "LoggerConfiguration.xml");
+            File.WriteAllText(configuration,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LoggerConfiguration>\n  <Settings isOn=\"True\" />\n" +
+                "  <OutputTypes><OutputType destination=\"TextFile\" filePath=\"" + Path.Combine(folder, "Logs") + "\" /></OutputTypes>\n" +
+                "  <LogTypes><LogType logLevel=\"Warning\" logNamespace=\"Symelor.Shared.Diagnostics.Tests\" /></LogTypes>\n</LoggerConfiguration>\n");
+            return configuration;
         }
     }
 }
