@@ -61,6 +61,28 @@ namespace Symelor.Shared.Communication.Tests
         }
 
         /// <summary>
+        /// With the length check on, a too-short reply makes the frame be resent, and the full
+        /// reply read with it in the same buffer still completes the command.
+        /// </summary>
+        [Fact]
+        public void ReplyAfterATooShortOneInTheSameBufferCompletesTheCommand()
+        {
+            var driver = new ModelDriver { Answers = true, ShortReplyFirst = true };
+            using (var connection = new LengthConnection(new ModelDevice(driver), minFrameDataLength: 3))
+            {
+                Assert.True(connection.Connect());
+
+                var command = new ByteCommand(0x21, 0x41);
+                var job = new Job(connection);
+                job.AddTask(command);
+                job.ExecuteSynchronized(TimeSpan.FromSeconds(10));
+
+                Assert.Equal(ProcessResult.Success, command.BatchResult);
+                Assert.Equal(0x42, command.CommandResultValue);
+            }
+        }
+
+        /// <summary>
         /// A job built without a connection runs its tasks on the one given to Execute.
         /// </summary>
         [Fact]
@@ -126,6 +148,11 @@ namespace Symelor.Shared.Communication.Tests
 
             public bool Answers { get; set; }
 
+            /// <summary>
+            /// Puts a reply one data byte short in front of each answer.
+            /// </summary>
+            public bool ShortReplyFirst { get; set; }
+
             public List<byte[]> Sent { get; } = new List<byte[]>();
 
             protected override bool OpenInternal() => true;
@@ -141,6 +168,11 @@ namespace Symelor.Shared.Communication.Tests
                     Sent.Add(data.ToArray());
                     if (Answers)
                     {
+                        if (ShortReplyFirst)
+                        {
+                            _replies.Enqueue(0x01);
+                            _replies.Enqueue(0x00);
+                        }
                         foreach (var b in new byte[] { 0x02, data[1], (byte)(data[2] + 1) })
                         {
                             _replies.Enqueue(b);
@@ -205,8 +237,13 @@ namespace Symelor.Shared.Communication.Tests
 
         private sealed class LengthConnection : DeviceConnection
         {
-            public LengthConnection(IDevice device, FrameControlling frameControlling = FrameControlling.SendControlled)
-                : base(new LengthFrameHandler(device) { FrameControlling = frameControlling }, TimeSpan.FromSeconds(30))
+            public LengthConnection(IDevice device, FrameControlling frameControlling = FrameControlling.SendControlled, int minFrameDataLength = 0)
+                : base(new LengthFrameHandler(device)
+                {
+                    FrameControlling = frameControlling,
+                    IsFrameDataLenghtCheckEnabled = minFrameDataLength > 0,
+                    MinFrameDataLenght = minFrameDataLength
+                }, TimeSpan.FromSeconds(30))
             {
             }
         }

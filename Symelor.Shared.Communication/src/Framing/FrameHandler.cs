@@ -328,9 +328,8 @@ namespace Symelor.Shared.Communication.Framing
                             {
                                 FrameExecutors[key].Resend();
                                 
-                                // Returning here also drops any later frames in the same list
-                                // without matching or reporting them.
-                                return;
+                                // Later frames in the same list are still matched and reported.
+                                continue;
                             }
 
                             IFrame sendFrame = FrameExecutors[key].ExecutingFrame;
