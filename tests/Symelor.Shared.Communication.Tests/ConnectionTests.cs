@@ -83,6 +83,36 @@ namespace Symelor.Shared.Communication.Tests
         }
 
         /// <summary>
+        /// A handler layered over another raises FrameSent once per frame, with the frame as it
+        /// went onto the wire.
+        /// </summary>
+        [Fact]
+        public void LayeredHandlerRaisesFrameSentOnceTheFrameIsOnTheWire()
+        {
+            var device = new ModelDevice(new ModelDriver());
+            Assert.True(device.Open());
+            var sent = new List<byte[]>();
+            using (var onWire = new ManualResetEvent(false))
+            using (var handler = new UpperFrameHandler(new LengthFrameHandler(device) { FrameControlling = FrameControlling.SendUnControlled }))
+            {
+                handler.FrameControlling = FrameControlling.SendUnControlled;
+                handler.FrameSent += (sender, e) =>
+                {
+                    sent.Add(e.Frame.FrameData.ToArray());
+                    if (e.Frame.FrameData.Count == 3)
+                    {
+                        onWire.Set();
+                    }
+                };
+                handler.SendFrame(new Frame(new List<byte> { 0x21, 0x41 }));
+
+                Assert.True(onWire.WaitOne(TimeSpan.FromSeconds(5)));
+                Assert.Equal(new[] { new byte[] { 0x02, 0x21, 0x41 } }, sent);
+            }
+            device.Close();
+        }
+
+        /// <summary>
         /// A job built without a connection runs its tasks on the one given to Execute.
         /// </summary>
         [Fact]
@@ -232,6 +262,13 @@ namespace Symelor.Shared.Communication.Tests
                     RxDataBuffer.RemoveRange(0, length);
                 }
                 return frames;
+            }
+        }
+
+        private sealed class UpperFrameHandler : FrameHandler
+        {
+            public UpperFrameHandler(IFrameHandler frameHandler) : base(frameHandler)
+            {
             }
         }
 

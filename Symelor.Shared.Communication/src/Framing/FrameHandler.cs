@@ -219,7 +219,7 @@ namespace Symelor.Shared.Communication.Framing
             if (frame != null)
             {
                 // A handler with a device writes raw bytes itself; otherwise the frame goes to the
-                // lower layer's send queue.
+                // lower layer's send queue, whose FrameSent is re-raised from here once it is sent.
                 if (Device != null)
                 {
                     Device.SendData(frame.FrameData);
@@ -228,7 +228,6 @@ namespace Symelor.Shared.Communication.Framing
                 else if (_lowerLayeredFrameHandler != null)
                 {
                     _lowerLayeredFrameHandler.SendFrame(frame);
-                    FireFrameSentEvent(frame);
                 }
                 else
                 {
