@@ -164,7 +164,7 @@ namespace TordeZa
         public static extern bool usb_QueryPipe(byte AlternateInterfaceNumber, byte PipeIndex, ref WINUSB_PIPE_INFORMATION PipeInformation);
 
         [DllImport("FslWinusb_v2.dll", ExactSpelling=true, CharSet=CharSet.Ansi, SetLastError=true)]
-        public static extern bool usb_SetPipePolicy(byte PipeID, int PolicyType, int ValueLength, ref object Value);
+        public static extern bool usb_SetPipePolicy(byte PipeID, int PolicyType, int ValueLength, ref int Value);
 
         [DllImport("FslWinusb_v2.dll", ExactSpelling=true, CharSet=CharSet.Ansi, SetLastError=true)]
         public static extern bool usb_GetPipePolicy(byte PipeID, int PolicyType, ref int ValueLength, ref object Value);
