@@ -167,7 +167,7 @@ namespace TordeZa
         public static extern bool usb_SetPipePolicy(byte PipeID, int PolicyType, int ValueLength, ref int Value);
 
         [DllImport("FslWinusb_v2.dll", ExactSpelling=true, CharSet=CharSet.Ansi, SetLastError=true)]
-        public static extern bool usb_GetPipePolicy(byte PipeID, int PolicyType, ref int ValueLength, ref object Value);
+        public static extern bool usb_GetPipePolicy(byte PipeID, int PolicyType, ref int ValueLength, ref int Value);
 
         /// <summary>
         /// LengthTransferred receives the byte count actually moved. A true return can still report
