@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Pd1460StandIn;
@@ -223,6 +224,24 @@ namespace Symelor.Garlenor.PumoriController.Tests
             Assert.Equal(ExecutionResult.Successful, deleted.GeneralResult);
             listed = Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h));
             Assert.DoesNotContain(listed.KeyPlans, p => p.Name == "Plan 42");
+        }
+
+        [Fact]
+        public void ElementCountSkipsAnotherFileOverviewConfirmation()
+        {
+            // The file overview service hands each of its frames to every command it runs; a key
+            // plan list confirmation (0x01) comes before the configurations count (0x05) of 3.
+            var assembly = typeof(PumoriProgrammerController).Assembly;
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var command = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.Services.FileOverview.Commands.GetNumberOfElementsCommand"),
+                flags, null, new object[] { (ushort)0 }, null);
+            foreach (var payload in new[] { new byte[] { 0x01, 0x00, 0x00, 0x01 }, new byte[] { 0x05, 0x00, 0x00, 0x03 } })
+            {
+                var frame = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.Communication.Frame"), flags, null, new object[] { (byte)0x15, payload }, null);
+                var args = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.EventArguments.CommandFrameReceivedEventArgs"), flags, null, new[] { frame }, null);
+                command.GetType().GetMethod("OnCommandFrameReceived", flags).Invoke(command, new[] { null, args });
+            }
+            Assert.Equal((ushort)3, command.GetType().GetProperty("NumberOfActuatorFiles").GetValue(command));
         }
 
         /// <summary>

@@ -88,13 +88,13 @@ namespace Symelor.Garlenor.PumoriController.Services.FileOverview.Commands
 
         protected override void ValidFrameReceived(Frame receivedFrame)
         {
-            // Confirmations are matched to requests only by arrival order, so the counter must
-            // advance on every valid frame, including ones that are ignored below.
-            CommandNumber++;
-
             if(receivedFrame.Payload.Length != 0 
                 && receivedFrame.Payload[0] == (byte)FileOverviewServiceConfirmationId.NumberOfElementsConfirmation)
             {
+                // Confirmations are matched to requests only by arrival order, so the counter
+                // advances on each count confirmation and on no other frame.
+                CommandNumber++;
+
                 if(receivedFrame.Payload.Length >= 4) //Payload = FileOverviewServiceConfirmationId, CommandResult, NumberOfElements (2 byte)
                 {
                     if(receivedFrame.Payload[1] == (byte)FileOverviewResult.NoError)
