@@ -13,6 +13,7 @@ using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Programmer.Content;
 using Symelor.Garlenor.DTO.Programmer.EventArguments;
 using Symelor.Garlenor.DTO.Programmer.Parameter;
+using Symelor.Garlenor.DTO.Programmer.Results;
 using Symelor.Garlenor.DTO.Timing;
 using Symelor.Garlenor.PumoriController.Controller;
 using Symelor.Garlenor.PumoriController.Device;
@@ -196,12 +197,17 @@ namespace Symelor.Garlenor.PumoriController.Tests
         [Fact]
         public void FormatMemoryEmptiesTheDrive()
         {
+            var controller = PumoriProgrammerController.Instance;
             Programmer.FileSystem.CreateFile("/KEYPLAN/0000/0001.BMC", new byte[10]);
-            var formatted = Run<MemoryFormattedEventArgs>(h => PumoriProgrammerController.Instance.FormatMemory(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlanCreatedEventArgs>(h => controller.CreateKeyPlan(new CreateKeyPlanContext { KeyPlanName = "Plan 42" }, h)).GeneralResult);
+            var formatted = Run<MemoryFormattedEventArgs>(h => controller.FormatMemory(new ContextBase(), h));
             Assert.Equal(ExecutionResult.Successful, formatted.GeneralResult);
             // Only the default key plan is left.
             Assert.Equal(new[] { "KEYPLAN" }, Programmer.FileSystem.Root.Children.Select(c => c.Name));
             Assert.Equal(new[] { "STAT", "INFO.KPI" }, Programmer.FileSystem.Resolve("/KEYPLAN/0000").Children.Select(c => c.Name));
+            // The key plans known before the format are read anew before one is created.
+            Assert.Equal(CreateKeyPlanResult.KeyPlanNotLoaded, Run<KeyPlanCreatedEventArgs>(h => controller.CreateKeyPlan(new CreateKeyPlanContext { KeyPlanName = "Plan 42" }, h)).SpecificResult);
         }
 
         [Fact]

@@ -14,12 +14,9 @@ namespace Symelor.Garlenor.PumoriController.Tasks.FileHandling
 
         protected override void TaskExecuted(CommandResult result)
         {
-            if (result != CommandResult.Successful)
-            {
-                // A failed format leaves the device content unknown, so the cached key plans are
-                // dropped to force a reload.
-                VirtualProgrammer.Instance.KeyPlansInternal = null;
-            }
+            // A format empties the device and a failed one leaves its content unknown, so either
+            // way the cached key plans are dropped to force a reload.
+            VirtualProgrammer.Instance.KeyPlansInternal = null;
         }
     }
 }
