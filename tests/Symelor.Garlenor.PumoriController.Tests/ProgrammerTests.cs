@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Pd1460StandIn;
@@ -12,6 +13,7 @@ using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Programmer.Content;
 using Symelor.Garlenor.DTO.Programmer.EventArguments;
 using Symelor.Garlenor.DTO.Programmer.Parameter;
+using Symelor.Garlenor.DTO.Programmer.Results;
 using Symelor.Garlenor.DTO.Timing;
 using Symelor.Garlenor.PumoriController.Controller;
 using Symelor.Garlenor.PumoriController.Device;
@@ -195,12 +197,17 @@ namespace Symelor.Garlenor.PumoriController.Tests
         [Fact]
         public void FormatMemoryEmptiesTheDrive()
         {
+            var controller = PumoriProgrammerController.Instance;
             Programmer.FileSystem.CreateFile("/KEYPLAN/0000/0001.BMC", new byte[10]);
-            var formatted = Run<MemoryFormattedEventArgs>(h => PumoriProgrammerController.Instance.FormatMemory(new ContextBase(), h));
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h)).GeneralResult);
+            Assert.Equal(ExecutionResult.Successful, Run<KeyPlanCreatedEventArgs>(h => controller.CreateKeyPlan(new CreateKeyPlanContext { KeyPlanName = "Plan 42" }, h)).GeneralResult);
+            var formatted = Run<MemoryFormattedEventArgs>(h => controller.FormatMemory(new ContextBase(), h));
             Assert.Equal(ExecutionResult.Successful, formatted.GeneralResult);
             // Only the default key plan is left.
             Assert.Equal(new[] { "KEYPLAN" }, Programmer.FileSystem.Root.Children.Select(c => c.Name));
             Assert.Equal(new[] { "STAT", "INFO.KPI" }, Programmer.FileSystem.Resolve("/KEYPLAN/0000").Children.Select(c => c.Name));
+            // The key plans known before the format are read anew before one is created.
+            Assert.Equal(CreateKeyPlanResult.KeyPlanNotLoaded, Run<KeyPlanCreatedEventArgs>(h => controller.CreateKeyPlan(new CreateKeyPlanContext { KeyPlanName = "Plan 42" }, h)).SpecificResult);
         }
 
         [Fact]
@@ -223,6 +230,24 @@ namespace Symelor.Garlenor.PumoriController.Tests
             Assert.Equal(ExecutionResult.Successful, deleted.GeneralResult);
             listed = Run<KeyPlansLoadedEventArgs>(h => controller.LoadKeyPlans(new ContextBase(), h));
             Assert.DoesNotContain(listed.KeyPlans, p => p.Name == "Plan 42");
+        }
+
+        [Fact]
+        public void ElementCountSkipsAnotherFileOverviewConfirmation()
+        {
+            // The file overview service hands each of its frames to every command it runs; a key
+            // plan list confirmation (0x01) comes before the configurations count (0x05) of 3.
+            var assembly = typeof(PumoriProgrammerController).Assembly;
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var command = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.Services.FileOverview.Commands.GetNumberOfElementsCommand"),
+                flags, null, new object[] { (ushort)0 }, null);
+            foreach (var payload in new[] { new byte[] { 0x01, 0x00, 0x00, 0x01 }, new byte[] { 0x05, 0x00, 0x00, 0x03 } })
+            {
+                var frame = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.Communication.Frame"), flags, null, new object[] { (byte)0x15, payload }, null);
+                var args = Activator.CreateInstance(assembly.GetType("Symelor.Garlenor.PumoriController.EventArguments.CommandFrameReceivedEventArgs"), flags, null, new[] { frame }, null);
+                command.GetType().GetMethod("OnCommandFrameReceived", flags).Invoke(command, new[] { null, args });
+            }
+            Assert.Equal((ushort)3, command.GetType().GetProperty("NumberOfActuatorFiles").GetValue(command));
         }
 
         /// <summary>
