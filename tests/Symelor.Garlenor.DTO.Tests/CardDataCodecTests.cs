@@ -109,6 +109,20 @@ namespace Symelor.Garlenor.DTO.Tests
         }
 
         [Fact]
+        public void OssCustomerExtension_DecodesToTheSameEntries()
+        {
+            var custExt = new OSSCustExt { CustomerExtensionSize = 6 };
+            custExt.CumstomerExtension.Add(new CustomerExtensionEntry(5, 2, new byte[] { 0xAB, 0xCD }));
+
+            var result = Assert.IsType<OSSCustExt>(OSSCustExt.Deserialize(custExt.Serialize(), 0));
+
+            var entry = result.CumstomerExtension[0];
+            Assert.Equal(1, result.CustomerExtensionCount);
+            Assert.Equal(5u, entry.TagInt);
+            Assert.Equal(new byte[] { 0xAB, 0xCD }, entry.Info);
+        }
+
+        [Fact]
         public void OssDoorRight_DecodesAGroupRightFromItsThreeBytes()
         {
             Assert.Equal(DeserializeInfo.OK, DoorRight.TryDeserialize(new DoorRight(513, 4, false, true, false).Serialize(), out DoorRight right));

@@ -42,7 +42,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
              return byteArray.ToArray();
          }
 
-        public static OSSBlacklist Deserialize(byte[] byteArray, int maxBlacklist)
+        public static OSSCustExt Deserialize(byte[] byteArray, int maxBlacklist)
         {
             OSS oSS = new OSS();
             oSS.oSSInfo.MaxBlacklistNumber = maxBlacklist;
@@ -50,7 +50,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
             DeserializeInfo deserialize = TryDeserialize(byteArray, ref oSS);
 
             if (deserialize == DeserializeInfo.OK)
-                return oSS.oSSBlacklist;
+                return oSS.oSSCustExt;
             else
                 throw new OSSDeserializeException(deserialize);
         }
