@@ -122,6 +122,20 @@ namespace Symelor.Garlenor.DTO.Tests
             Assert.Equal(new byte[] { 0xAB, 0xCD }, entry.Info);
         }
 
+        [Theory]
+        [InlineData(7, 1, 0)]
+        [InlineData(1, 5, 1)]
+        public void OssData_RefusesDayAndPeriodCountsItsHeaderCannotHold(int days, int periods, int schedules)
+        {
+            var oss = new OSS();
+            oss.oSSData.DTSchedules.NrOfDays = days;
+            oss.oSSData.DTSchedules.NrOfTimePeriods = periods;
+            for (int i = 0; i < schedules; i++)
+                oss.AddDTSchedule(new DTSchedule());
+
+            Assert.Throws<Symelor.Garlenor.DTO.MediaApplications.Data.OSS.Exceptions.SizeExceededException>(() => oss.oSSData.Serialize());
+        }
+
         [Fact]
         public void OssDoorRight_DecodesAGroupRightFromItsThreeBytes()
         {

@@ -54,7 +54,7 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
         }
 
         /// <summary>
-        /// <b>DTSchedules </b>Time table with up to 7 days, each with multiple time periods (start-end) where opening is possible.
+        /// <b>DTSchedules </b>Time table with up to 4 day IDs (each a set of week days), each with up to 4 time periods (start-end) where opening is possible.
         /// </summary>
         public DTScheduleRightsCollection DTSchedules
         {
@@ -85,10 +85,14 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.OSS
         /// <summary>
         /// Builds the block as a 16-byte header, then 3 bytes per door right, then every schedule
         /// at NrOfDays days of (NrOfTimePeriods * 4 + 1) bytes each. With 2 doors and 1 schedule of
-        /// 7 days and 2 periods that is 16 + 6 + 63 = 85 bytes.
+        /// 4 days and 2 periods that is 16 + 6 + 36 = 58 bytes.
         /// </summary>
         public byte[] Serialize()
         {
+            // The header holds the day and period counts in two bits each, so each must be 1 to 4.
+            if (DTSchedules.NrOfDays < 1 || DTSchedules.NrOfDays > 4 || DTSchedules.NrOfTimePeriods < 1 || DTSchedules.NrOfTimePeriods > 4)
+                throw new SizeExceededException("The number of days and of time periods must each be between 1 and 4!");
+
             byte[] byteArray;
             byteArray = new byte[16 + 3 * DoorRights.Count + DTSchedules.Count * DTSchedules.NrOfDays * (DTSchedules.NrOfTimePeriods * 4 + 1)];
             //YearHigh
