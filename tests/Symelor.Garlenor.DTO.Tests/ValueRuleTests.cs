@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Symelor.Garlenor.Common.Misc;
+using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.MediaApplications.Data.CardLink;
 using Symelor.Garlenor.DTO.Timing;
 using Symelor.Shared.Common.Timing;
@@ -56,6 +57,13 @@ namespace Symelor.Garlenor.DTO.Tests
             // year-2000 in 7 bits, month 4, day 5, hour 5 bits, low byte first.
             byte[] stamp = CardLinkBaseAccessAndTemporaryMaster.GetValidationStamp(new CardLinkDateTime(2127, 12, 31, 23, 59, 0));
             Assert.Equal(new byte[] { 0xF7, 0xF3, 0x1F }, stamp);
+        }
+
+        [Fact]
+        public void CommunicationTechnology_PersonalManualInputReportsNoIso14443()
+        {
+            Assert.False(CommunicationTechnology.ManualInputPersonal.HasFlag(CommunicationTechnology.Iso14443A));
+            Assert.False(CommunicationTechnology.ManualInputPersonal.HasFlag(CommunicationTechnology.Iso14443B));
         }
 
         [Fact]

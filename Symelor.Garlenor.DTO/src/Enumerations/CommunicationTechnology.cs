@@ -22,11 +22,7 @@ namespace Symelor.Garlenor.DTO.Enumerations
         // Manuelle Eingabe kann allgemein erfolgen (UID_MEDIA_UNKNOWN)
         // oder personalisiert (UID_MEDIA_UNKNOWN_CODECARD).
         ManualInputGeneral = 0x00080,
-        /// <summary>
-        /// Bit-combination of other members, not a separate bit; it overlaps Iso14443A and
-        /// Iso14443B.
-        /// </summary>
-        ManualInputPersonal = 0x10C,
+        ManualInputPersonal = 0x00100,
         Legic65ByteTransponder = 0x00200,
         Dual1kProtocolTransponder = 0x00400,
         Legic4kAdvisTransponder = 0x00800
