@@ -246,9 +246,16 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                     }
                 }
             }
-            // The version is null if no ".bin" marker was found, and the Substring below needs at
-            // least 11 characters.
+            // The version is null if the ".bin" holds no marker: such a package is refused and the
+            // wizard stays on this step. A version found has the 11 characters the Substring needs.
             DataContext.FirmwareVersionFile = GetFirmwareVersion(DataContext.FirmwareUpdateFullFileName);
+            if (DataContext.FirmwareVersionFile == null)
+            {
+                string message = TranslationManager.Translate("WizardPdFwChooseFileFileInvalidMsg");
+                string caption = TranslationManager.Translate("WizardPd1364FwTitle");
+                MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return null;
+            }
 
             //Check if new firmware is already host mode 
             if (string.Equals(DataContext.FirmwareVersionFile.Substring(9, 2),"HA") || string.Equals(DataContext.FirmwareVersionFile.Substring(9, 2), "IA"))
