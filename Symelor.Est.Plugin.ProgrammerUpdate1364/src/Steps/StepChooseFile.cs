@@ -161,11 +161,11 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                     byte[] bytes = new byte[fileInfo.Length];
                     fileStream.Read(bytes, 0, bytes.Length);
 
-                    for (int i = 0; i < fileInfo.Length; i++)
+                    for (int i = 0; i + 11 <= fileInfo.Length; i++)
                     {
                         // The byte check is a cheap prefilter before decoding four characters. The
-                        // string reads assume at least 4 and 11 bytes remain after the match
-                        // position.
+                        // loop stops where fewer than the 11 bytes of a version remain, so a
+                        // marker there counts as none.
                         if (bytes[i] == 0x4B && Encoding.ASCII.GetString(bytes, i, 4).Equals("KEF_"))
                         {
                             return Encoding.ASCII.GetString(bytes, i, 11);
