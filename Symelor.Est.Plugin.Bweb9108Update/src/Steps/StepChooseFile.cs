@@ -131,26 +131,33 @@ namespace Symelor.Est.Plugin.Bweb9108Update.Steps
 
             if (File.Exists(fullFileName))
             {
-                using (var zipArchive = new ZipArchive(File.OpenRead(fullFileName)))
+                try
                 {
-                    int entryCount = 0;
-                    bool hasCorrectHexFileEntry = false;
-                    foreach (ZipArchiveEntry entry in zipArchive.Entries)
+                    using (var zipArchive = new ZipArchive(File.OpenRead(fullFileName)))
                     {
-                        entryCount++;
-
-                        // Name is the entry's file name without folders, so a single S19 inside a
-                        // subfolder still counts.
-                        if (entry.Name.EndsWith(".S19", StringComparison.InvariantCulture) && entry.Length > 0)
+                        int entryCount = 0;
+                        bool hasCorrectHexFileEntry = false;
+                        foreach (ZipArchiveEntry entry in zipArchive.Entries)
                         {
-                            hasCorrectHexFileEntry = true;
+                            entryCount++;
+
+                            // Name is the entry's file name without folders, so a single S19 inside a
+                            // subfolder still counts.
+                            if (entry.Name.EndsWith(".S19", StringComparison.InvariantCulture) && entry.Length > 0)
+                            {
+                                hasCorrectHexFileEntry = true;
+                            }
+                        }
+
+                        if (entryCount == 1 && hasCorrectHexFileEntry)
+                        {
+                            return true;
                         }
                     }
-
-                    if (entryCount == 1 && hasCorrectHexFileEntry)
-                    {
-                        return true;
-                    }
+                }
+                catch (InvalidDataException)
+                {
+                    // A corrupt file, or one that is no zip at all, is not acceptable either.
                 }
             }
 
