@@ -88,18 +88,25 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
         /// </summary>
         private bool IsZipFileOk()
         {
-            using (var zipArchive = new ZipArchive(File.OpenRead(DataContext.ZipFullFileName)))
+            try
             {
-                foreach (ZipArchiveEntry entry in zipArchive.Entries)
+                using (var zipArchive = new ZipArchive(File.OpenRead(DataContext.ZipFullFileName)))
                 {
-                    if (entry.Name.EndsWith(".bin", StringComparison.InvariantCulture))
+                    foreach (ZipArchiveEntry entry in zipArchive.Entries)
                     {
-                        if (entry.Length > 0)
+                        if (entry.Name.EndsWith(".bin", StringComparison.InvariantCulture))
                         {
-                            return true;
+                            if (entry.Length > 0)
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
+            }
+            catch (InvalidDataException)
+            {
+                // A corrupt archive, or a file that is no zip at all, is not usable either.
             }
             return false;
         }
