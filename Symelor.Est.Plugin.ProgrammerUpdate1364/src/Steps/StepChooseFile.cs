@@ -88,18 +88,25 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
         /// </summary>
         private bool IsZipFileOk()
         {
-            using (var zipArchive = new ZipArchive(File.OpenRead(DataContext.ZipFullFileName)))
+            try
             {
-                foreach (ZipArchiveEntry entry in zipArchive.Entries)
+                using (var zipArchive = new ZipArchive(File.OpenRead(DataContext.ZipFullFileName)))
                 {
-                    if (entry.Name.EndsWith(".bin", StringComparison.InvariantCulture))
+                    foreach (ZipArchiveEntry entry in zipArchive.Entries)
                     {
-                        if (entry.Length > 0)
+                        if (entry.Name.EndsWith(".bin", StringComparison.InvariantCulture))
                         {
-                            return true;
+                            if (entry.Length > 0)
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
+            }
+            catch (InvalidDataException)
+            {
+                // A corrupt archive, or a file that is no zip at all, is not usable either.
             }
             return false;
         }
@@ -161,11 +168,11 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                     byte[] bytes = new byte[fileInfo.Length];
                     fileStream.Read(bytes, 0, bytes.Length);
 
-                    for (int i = 0; i < fileInfo.Length; i++)
+                    for (int i = 0; i + 11 <= fileInfo.Length; i++)
                     {
                         // The byte check is a cheap prefilter before decoding four characters. The
-                        // string reads assume at least 4 and 11 bytes remain after the match
-                        // position.
+                        // loop stops where fewer than the 11 bytes of a version remain, so a
+                        // marker there counts as none.
                         if (bytes[i] == 0x4B && Encoding.ASCII.GetString(bytes, i, 4).Equals("KEF_"))
                         {
                             return Encoding.ASCII.GetString(bytes, i, 11);
@@ -246,9 +253,16 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                     }
                 }
             }
-            // The version is null if no ".bin" marker was found, and the Substring below needs at
-            // least 11 characters.
+            // The version is null if the ".bin" holds no marker: such a package is refused and the
+            // wizard stays on this step. A version found has the 11 characters the Substring needs.
             DataContext.FirmwareVersionFile = GetFirmwareVersion(DataContext.FirmwareUpdateFullFileName);
+            if (DataContext.FirmwareVersionFile == null)
+            {
+                string message = TranslationManager.Translate("WizardPdFwChooseFileFileInvalidMsg");
+                string caption = TranslationManager.Translate("WizardPd1364FwTitle");
+                MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return null;
+            }
 
             //Check if new firmware is already host mode 
             if (string.Equals(DataContext.FirmwareVersionFile.Substring(9, 2),"HA") || string.Equals(DataContext.FirmwareVersionFile.Substring(9, 2), "IA"))
