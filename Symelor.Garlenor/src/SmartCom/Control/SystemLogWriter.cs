@@ -452,9 +452,9 @@ namespace Symelor.Garlenor.SmartCom.Control
       }
       Console.WriteLine("Log Writing Thread #" + _Instance.ToString() + " says Goodbye!");
       // Close all remaining tags.
-      _StreamWriter.WriteLine("</table>");
       try
       {
+        _StreamWriter.WriteLine("</table>");
         _StreamWriter.WriteLine("</body>\n</html>");
         _StreamWriter.Close();
       }
