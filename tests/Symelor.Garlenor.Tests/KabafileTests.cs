@@ -345,6 +345,28 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(new DateTime(2000, 1, 2), loaded.Date);
         }
 
+        private class PasswordSegment : SmartCom.Data.MediaSegmentMobileUnicateNumbers
+        {
+            public PasswordSegment(byte[] data) : base((ushort)data.Length)
+            {
+                _Data = data;
+            }
+        }
+
+        [Fact]
+        public void MobileUnicateSegment_Timestamp_DecodesItsYear()
+        {
+            // 15.06.2024 08:30: minute and hour bits 0-1; hour bits 2-4 and day; month and year-2000
+            // bits 0-3; year-2000 bits 4-6 and the timestamp flag (bit 3)
+            byte[] data = new byte[33];
+            data[27] = 30;
+            data[28] = (15 << 3) | 2;
+            data[29] = 0x86;
+            data[30] = 0x09;
+
+            Assert.Equal(new DateTime(2024, 6, 15, 8, 30, 0), new PasswordSegment(data).MediaPasswordTimestamp);
+        }
+
         [Fact]
         public void PdDirectory_HandMade_ListsItsFiles()
         {

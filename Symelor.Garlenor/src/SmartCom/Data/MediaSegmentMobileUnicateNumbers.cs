@@ -45,7 +45,8 @@ namespace Symelor.Garlenor.SmartCom.Data
 					int hour = ((_Data[MediaPasswordDurationStart] & 0xCF) >> 6) | ((_Data[TimeStampPasswordStart] & 0x07) << 2);
 					int day = (_Data[TimeStampPasswordStart]&0xF8) >> 3 ;
 					int month = _Data[29]&0x0F;
-					int year = ((_Data[29]&0xF0) >> 4)+ _Data[30] & 0x07;
+					// The year counts from 2000 in 7 bits: bits 0-3 in byte 29, bits 4-6 in byte 30.
+					int year = 2000 + (((_Data[29]&0xF0) >> 4) | ((_Data[30]&0x07) << 4));
 					// The DateTime constructor throws if any decoded field is out of range, such
 					// as a day of 0.
 					return new System.DateTime(year,month,day,hour,minute,0);
