@@ -276,6 +276,14 @@ namespace Symelor.Garlenor.Tests
             Assert.Throws<FileValidationException>(() => new FileActuatorElolegicConfig().Load(data));
         }
 
+        [Fact]
+        public void GetFileInfo_OfMissingFile_Throws()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), "kaba_" + Guid.NewGuid().ToString("N") + ".kef");
+
+            Assert.Throws<ArgumentException>(() => FileBase.GetFileInfo(missing));
+        }
+
         // Hand-made files of the kinds only a device writes: element = tag, length in words,
         // payload (padded to even), tag; file = blocks + footer with the SHA-1 of what precedes it.
         private static byte[] El(ushort tag, params byte[][] parts)

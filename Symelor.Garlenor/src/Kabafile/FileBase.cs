@@ -389,8 +389,7 @@ namespace Symelor.Garlenor.Kabafile
 
             try
             {
-                LoadFile(new HandleLoadedDataDelegate(FileBase.HandleLoadedDataStatic), fileName);
-                ok = true;
+                ok = LoadFile(new HandleLoadedDataDelegate(FileBase.HandleLoadedDataStatic), fileName);
             }
             catch (Symelor.Garlenor.Kabafile.FileException fe)
             {
