@@ -162,17 +162,15 @@ namespace Symelor.Garlenor.Kabafile.Domain
         {
             get
             {
-                // With an actuator UID, each entry's UID is overwritten with its decoded value
-                // before the entry is added to the new collection. The entries are the same
-                // objects as in this collection, so afterwards this collection holds decoded UIDs
-                // as well.
+                // With an actuator UID, each entry is copied with its decoded UID into the new
+                // collection. This collection's entries keep their coded UIDs, so every read
+                // decodes the same values.
                 if (_ActuatorUid != null)
                 {
                     PrimeKeyCollection decodedCollection = new PrimeKeyCollection();
                     foreach (KeyEntry entry in this.InnerList)
                     {
-                        entry.UID = ActuatorCrypt.DecodeUID(entry.UID, _ActuatorUid);
-                        decodedCollection.Add(entry);
+                        decodedCollection.Add(new KeyEntry { UID = ActuatorCrypt.DecodeUID(entry.UID, _ActuatorUid), MasterIndex = entry.MasterIndex, Flags = entry.Flags });
                     }
                     // Sorting runs after decoding, so the order follows the decoded UIDs; the new
                     // collection itself has a null ActuatorUid.
