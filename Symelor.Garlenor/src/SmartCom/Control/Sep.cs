@@ -6,9 +6,9 @@ namespace Symelor.Garlenor.SmartCom.Control
 	{
 		public static void Activate()
 		{
-			// Each call flips the state, so two calls leave it inactive. Deactivate always forces
+			// Each call sets the state, so a second call leaves it active. Deactivate always forces
 			// it to false.
-			_Active = !_Active;
+			_Active = true;
 		}
 		internal static void Deactivate()
 		{
