@@ -180,6 +180,32 @@ namespace Symelor.Garlenor.Tests
         }
 
         /// <summary>
+        /// A file of 64 KB or more is read whole, its size not cut to 16 bits.
+        /// </summary>
+        [Fact]
+        public void FileOf64KbOrMore_UploadsBackWhole()
+        {
+            Download("KP3", "HALL 9", 0x01020304u, c =>
+            {
+                for (uint i = 0; i < 6000; i++)
+                {
+                    c.UserAuthorisationList.Add(new KeyEntry(new Uid(0xA0000000u + i), 1, 2, true, false));
+                    c.Masters.Add(new KeyEntry(new Uid(0x0B000000u + i), 0, 0));
+                }
+            });
+            byte[] stored = _Pd.GetFile("KP3", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "HALL 9");
+            Assert.True(stored.Length >= 0x10000, stored.Length.ToString());
+
+            JobFileUpload upload = new JobFileUpload();
+            upload.Keyplan = "KP3";
+            upload.LogicalName = new ActuatorName("HALL 9");
+            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
+            Run(upload);
+
+            Assert.Equal(stored, upload.BinaryFileData);
+        }
+
+        /// <summary>
         /// Uploading a file the programmer does not hold ends the job Aborted, and a second run of
         /// the same job reports its end again.
         /// </summary>

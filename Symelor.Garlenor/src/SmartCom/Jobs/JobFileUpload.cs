@@ -210,7 +210,7 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 						// Read data from drive
 						SignalLinearRead[]	lrsFile	= SignalLinearRead.FragmentRequest(	sigFileOpen.Channel,
 																							0,
-							                                                           (UInt16) sigFileOpen.FileSize, 
+							                                                           (UInt32) sigFileOpen.FileSize, 
 																							        ComDataLink.GetInstance(_ComControlInstance).MaxPayloadLength);
 						_Log.Write("Adding "+lrsFile.Length.ToString()+" Read requests");
 
