@@ -7,10 +7,12 @@ using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
 using ContextBase = Symelor.Garlenor.DTO.ContextBase;
 using UID = Symelor.Garlenor.DTO.UID;
+using TimeZoneData = Symelor.Garlenor.DTO.Timing.TimeZoneData;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Programmer.Content;
 using Symelor.Garlenor.DTO.Programmer.EventArguments;
 using Symelor.Garlenor.DTO.Programmer.Parameter;
+using Symelor.Garlenor.DTO.Timing;
 using Symelor.Garlenor.SmartCom;
 using Symelor.Garlenor.SmartCom.Controller;
 using Symelor.Garlenor.SmartCom.Data;
@@ -264,7 +266,8 @@ namespace Symelor.Garlenor.Tests
         public void ProgrammerController_SavedSettingsReadBack()
         {
             SmartComProgrammerController controller = SmartComProgrammerController.Instance;
-            ProgrammerSettings settings = new ProgrammerSettings { ProgrammerName = "DESK 2", DisplayContrast = DisplayContrast.Level2 };
+            ProgrammerSettings settings = new ProgrammerSettings { ProgrammerName = "DESK 2", DisplayContrast = DisplayContrast.Level2,
+                TimeZone = new TimeZoneData { BaseUtcOffset = -60, DaylightSavingTimeType = DaylightSavingTimeType.None } };
             ProgrammerSettingsSavedEventArgs saved = Call<ProgrammerSettingsSavedEventArgs>(h => controller.SaveProgrammerSettings(new SaveProgrammerSettingsContext { Settings = settings }, h));
             ProgrammerSettingsLoadedEventArgs loaded = Call<ProgrammerSettingsLoadedEventArgs>(h => controller.LoadProgrammerSettings(new ContextBase(), h));
 
@@ -272,6 +275,7 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(ExecutionResult.Success, loaded.GeneralResult);
             Assert.Equal("DESK 2", loaded.Settings.ProgrammerName);
             Assert.Equal(DisplayContrast.Level2, loaded.Settings.DisplayContrast);
+            Assert.Equal(-60, loaded.Settings.TimeZone.BaseUtcOffset);
         }
 
         [Fact]

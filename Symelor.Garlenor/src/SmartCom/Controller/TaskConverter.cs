@@ -308,7 +308,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                         // device is overwritten even when DST is off.
                         jobList.Add(new JobParamSetUint(JobParam.SourceType.GeneralParameterPool, JobParam.UintParam.TimeZoneIndex, context.Settings.TimeZone.Id));
                         // The cast to uint keeps the bit pattern of a negative offset, for example
-                        // -60 becomes 4294967236. The loader casts it back through int, which
+                        // -60 becomes 4294967236. The loader casts it back to short, which
                         // restores -60.
                         jobList.Add(new JobParamSetUint(JobParam.SourceType.GeneralParameterPool, JobParam.UintParam.CustomTimeZoneOffset, (uint)context.Settings.TimeZone.BaseUtcOffset));
                         AddJobParamSet(jobList, JobParam.ByteParam.CustomDstSettings, 0x0A);  // Version 10 for CF
@@ -907,9 +907,9 @@ namespace Symelor.Garlenor.SmartCom.Controller
                 // Time zone and daylight saving time
                 var vTimeZoneName = GetStringOutOfTask(task, vJobNumber++);
                 var vCurrentTimeZoneIndex = GetUInt32OutOfTask(task, vJobNumber++);
-                // This is the zone base offset written by the saver as uint. The cast through int
+                // This is the zone base offset written by the saver as uint. The cast to short
                 // below restores negative offsets.
-                var vDstOffset = GetUInt32OutOfTask(task, vJobNumber++);
+                var vBaseUtcOffset = GetUInt32OutOfTask(task, vJobNumber++);
                 // Read only to advance the position. Skipping this call would shift every DST
                 // field that follows by one.
                 GetByteOutOfTask(task, vJobNumber++);  // Do not use DST settings: they specify daylight saving time validity and motivation to use DST
@@ -931,7 +931,7 @@ namespace Symelor.Garlenor.SmartCom.Controller
                 {
                     Name = vTimeZoneName == "" ? null : vTimeZoneName,
                     Id = vCurrentTimeZoneIndex,
-                    DaylightSavingTimeOffset = (short)vDstOffset,
+                    BaseUtcOffset = (short)vBaseUtcOffset,
                     DaylightSavingTimeType = vDstType,
                     DaylightSavingTimeRuleStart = vDstType == DaylightSavingTimeType.None ? null :
                         new DaylightSavingTimeRule
