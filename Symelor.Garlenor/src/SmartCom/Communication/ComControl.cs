@@ -374,8 +374,8 @@ namespace Symelor.Garlenor.SmartCom.Communication
                 // The worker is stopped before Disconnected is announced, so listeners see
                 // Disconnected only after the thread has been joined or aborted.
                 KillThread();
-                SendConnectionEvent(new ConnectionEventArgs(ConnectionEventTypes.Disconnected, reason));
                 ChangeState(ComControlState.Disconnected);
+                SendConnectionEvent(new ConnectionEventArgs(ConnectionEventTypes.Disconnected, reason));
             }
             else
             {
