@@ -7,10 +7,12 @@ using Symelor.Garlenor.Kabafile;
 using Symelor.Garlenor.Kabafile.Domain;
 using ContextBase = Symelor.Garlenor.DTO.ContextBase;
 using UID = Symelor.Garlenor.DTO.UID;
+using TimeZoneData = Symelor.Garlenor.DTO.Timing.TimeZoneData;
 using Symelor.Garlenor.DTO.Enumerations;
 using Symelor.Garlenor.DTO.Programmer.Content;
 using Symelor.Garlenor.DTO.Programmer.EventArguments;
 using Symelor.Garlenor.DTO.Programmer.Parameter;
+using Symelor.Garlenor.DTO.Timing;
 using Symelor.Garlenor.SmartCom;
 using Symelor.Garlenor.SmartCom.Controller;
 using Symelor.Garlenor.SmartCom.Data;
@@ -180,6 +182,32 @@ namespace Symelor.Garlenor.Tests
         }
 
         /// <summary>
+        /// A file of 64 KB or more is read whole, its size not cut to 16 bits.
+        /// </summary>
+        [Fact]
+        public void FileOf64KbOrMore_UploadsBackWhole()
+        {
+            Download("KP3", "HALL 9", 0x01020304u, c =>
+            {
+                for (uint i = 0; i < 6000; i++)
+                {
+                    c.UserAuthorisationList.Add(new KeyEntry(new Uid(0xA0000000u + i), 1, 2, true, false));
+                    c.Masters.Add(new KeyEntry(new Uid(0x0B000000u + i), 0, 0));
+                }
+            });
+            byte[] stored = _Pd.GetFile("KP3", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "HALL 9");
+            Assert.True(stored.Length >= 0x10000, stored.Length.ToString());
+
+            JobFileUpload upload = new JobFileUpload();
+            upload.Keyplan = "KP3";
+            upload.LogicalName = new ActuatorName("HALL 9");
+            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
+            Run(upload);
+
+            Assert.Equal(stored, upload.BinaryFileData);
+        }
+
+        /// <summary>
         /// Uploading a file the programmer does not hold ends the job Aborted, and a second run of
         /// the same job reports its end again.
         /// </summary>
@@ -238,7 +266,8 @@ namespace Symelor.Garlenor.Tests
         public void ProgrammerController_SavedSettingsReadBack()
         {
             SmartComProgrammerController controller = SmartComProgrammerController.Instance;
-            ProgrammerSettings settings = new ProgrammerSettings { ProgrammerName = "DESK 2", DisplayContrast = DisplayContrast.Level2 };
+            ProgrammerSettings settings = new ProgrammerSettings { ProgrammerName = "DESK 2", DisplayContrast = DisplayContrast.Level2,
+                TimeZone = new TimeZoneData { BaseUtcOffset = -60, DaylightSavingTimeType = DaylightSavingTimeType.None } };
             ProgrammerSettingsSavedEventArgs saved = Call<ProgrammerSettingsSavedEventArgs>(h => controller.SaveProgrammerSettings(new SaveProgrammerSettingsContext { Settings = settings }, h));
             ProgrammerSettingsLoadedEventArgs loaded = Call<ProgrammerSettingsLoadedEventArgs>(h => controller.LoadProgrammerSettings(new ContextBase(), h));
 
@@ -246,6 +275,7 @@ namespace Symelor.Garlenor.Tests
             Assert.Equal(ExecutionResult.Success, loaded.GeneralResult);
             Assert.Equal("DESK 2", loaded.Settings.ProgrammerName);
             Assert.Equal(DisplayContrast.Level2, loaded.Settings.DisplayContrast);
+            Assert.Equal(-60, loaded.Settings.TimeZone.BaseUtcOffset);
         }
 
         [Fact]
