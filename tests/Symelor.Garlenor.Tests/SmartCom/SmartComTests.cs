@@ -152,6 +152,19 @@ namespace Symelor.Garlenor.Tests
             return config;
         }
 
+        /// <summary>
+        /// Uploads the Elolegic configuration of that name back from the programmer.
+        /// </summary>
+        private JobFileUpload Upload(string keyplan, string name)
+        {
+            JobFileUpload upload = new JobFileUpload();
+            upload.Keyplan = keyplan;
+            upload.LogicalName = new ActuatorName(name);
+            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
+            Run(upload);
+            return upload;
+        }
+
         [Fact]
         public void DownloadedFile_UploadsBackEqual_AndKabafileReadsIt()
         {
@@ -166,11 +179,7 @@ namespace Symelor.Garlenor.Tests
             byte[] stored = _Pd.GetFile("KP1", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "DOOR 1");
             Assert.NotNull(stored);
 
-            JobFileUpload upload = new JobFileUpload();
-            upload.Keyplan = "KP1";
-            upload.LogicalName = new ActuatorName("DOOR 1");
-            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
-            Run(upload);
+            JobFileUpload upload = Upload("KP1", "DOOR 1");
 
             Assert.Equal(stored, upload.BinaryFileData);
             FileActuatorElolegicConfig uploaded = Assert.IsType<FileActuatorElolegicConfig>(upload.File);
@@ -198,11 +207,7 @@ namespace Symelor.Garlenor.Tests
             byte[] stored = _Pd.GetFile("KP3", (byte)FileType.FT_FILETYPE_ACT_ELO_CONFIG, "HALL 9");
             Assert.True(stored.Length >= 0x10000, stored.Length.ToString());
 
-            JobFileUpload upload = new JobFileUpload();
-            upload.Keyplan = "KP3";
-            upload.LogicalName = new ActuatorName("HALL 9");
-            upload.Type = FileType.FT_FILETYPE_ACT_ELO_CONFIG;
-            Run(upload);
+            JobFileUpload upload = Upload("KP3", "HALL 9");
 
             Assert.Equal(stored, upload.BinaryFileData);
         }
