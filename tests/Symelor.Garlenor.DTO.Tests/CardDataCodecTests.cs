@@ -195,6 +195,18 @@ namespace Symelor.Garlenor.DTO.Tests
         }
 
         [Fact]
+        public void FreeSelection_ThreeLockersWithTheDefaultLockCountComeBackWhole()
+        {
+            var freeSelection = new FreeSelectionData();
+            foreach (uint number in new uint[] { 1, 2, 3 })
+                freeSelection.LockerNumbers.Add(new FreeSelectionLockerNumber(number));
+
+            FreeSelectionData result = FreeSelectionData.Deserialize(freeSelection.Serialize());
+
+            Assert.Equal(new uint[] { 1, 2, 3 }, result.LockerNumbers.Select(l => l.Number));
+        }
+
+        [Fact]
         public void LockerLock_DecodesToTheSameLockersAndSerializesAlike()
         {
             var lockerLock = new LockerLockData

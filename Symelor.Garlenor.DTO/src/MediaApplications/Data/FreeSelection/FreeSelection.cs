@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Symelor.Garlenor.Common.Misc;
 using Symelor.Garlenor.DTO.Enumerations;
+using Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection.Exceptions;
 using Symelor.Shared.Common.Extensions;
 
 namespace Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection
@@ -76,6 +77,11 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection
             {
                 numberOfLockers = LockerNumbers.Count;
             }
+            // The header's lock count holds 1 to 4 locker blocks.
+            if (numberOfLockers > 4)
+            {
+                throw new SizeExceededException("The maximum number of 4 lockers has exceeded!");
+            }
             // One header block plus one block per locker, so two lockers give (1 + 2) * 8 = 24
             // bytes.
             int realLength = (1 + numberOfLockers) * LOCKER_BLOCK_LENGTH;
@@ -93,8 +99,9 @@ namespace Symelor.Garlenor.DTO.MediaApplications.Data.FreeSelection
             }
             lockerNumbersByteArray = new byte[realLength];
             lockerNumbersByteArray[0] = Type;
-            // Bytes 2 to 7 of the header block stay zero.
-            lockerNumbersByteArray[1] = NoOfLocks;
+            // Bytes 2 to 7 of the header block stay zero. The lock count is the number of locker
+            // blocks written; the empty block written for no lockers counts as one.
+            lockerNumbersByteArray[1] = (byte)Math.Max(numberOfLockers, 1);
 
             int index = LOCKER_BLOCK_LENGTH;
             // Each locker block holds the 4-byte little-endian number, a CRC over those 4 bytes,
