@@ -26,5 +26,18 @@ namespace Symelor.Shared.Common.Tests
                 Assert.True(elapsed.WaitOne(TimeSpan.FromSeconds(5)));
             }
         }
+
+        [Fact]
+        public void HandlerAddedAfterStopFiresAfterStart()
+        {
+            using (var elapsed = new AutoResetEvent(false))
+            using (var watchdog = new WatchdogTimer(TimeSpan.FromMilliseconds(50)))
+            {
+                watchdog.Stop();
+                watchdog.Elapsed += (sender, e) => elapsed.Set();
+                watchdog.Start();
+                Assert.True(elapsed.WaitOne(TimeSpan.FromSeconds(2)));
+            }
+        }
     }
 }

@@ -23,8 +23,8 @@ namespace Symelor.Shared.Common.Timers
         /// </summary>
         public event ElapsedEventHandler Elapsed
             {
-            // Each handler goes on both the live timer and ElapsedBackup, so CreateTimer can
-            // reattach it to a new timer after Stop.
+            // Each handler goes on ElapsedBackup, and on the live timer if there is one, so
+            // CreateTimer can attach it to a new timer after Stop.
             add
                 {
                 lock( TimerLock )
@@ -32,8 +32,8 @@ namespace Symelor.Shared.Common.Timers
                     if( _timer != null )
                         {
                         _timer.Elapsed += value;
-                        ElapsedBackup += value;
                         }
+                    ElapsedBackup += value;
                     }
                 }
             remove
@@ -43,8 +43,8 @@ namespace Symelor.Shared.Common.Timers
                     if( _timer != null )
                         {
                         _timer.Elapsed -= value;
-                        ElapsedBackup -= value;
                         }
+                    ElapsedBackup -= value;
                     }
                 }
             }
