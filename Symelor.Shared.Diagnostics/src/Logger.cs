@@ -423,9 +423,8 @@ namespace Symelor.Shared.Diagnostics
 
 		private void WriteLog(LogItem logItem)
 		{
-			// The level filter is applied first and covers every destination; IsOn is not checked
-			// here.
-			if (!IsToLog(logItem.Method.DeclaringType, logItem.LogLevel))
+			// IsOn and the level filter are applied first and cover every destination.
+			if (!IsOn || !IsToLog(logItem.Method.DeclaringType, logItem.LogLevel))
 			{
 				return;
 			}

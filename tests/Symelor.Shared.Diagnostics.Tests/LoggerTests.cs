@@ -86,6 +86,27 @@ namespace Symelor.Shared.Diagnostics.Tests
             }
         }
 
+        [Fact]
+        public void LoggerSwitchedOffWritesNothing()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "LoggerTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Logger.ConfigurationFullFileName = WriteConfiguration(folder);
+                Logger.IsOn = false;
+                Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Error, "error line");
+                Logger.Terminate();
+
+                Assert.Single(File.ReadAllLines(Logger.CurrentLogFullFileName));
+            }
+            finally
+            {
+                Logger.Terminate();
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>
         /// A configuration with a text file output in the folder's Logs and a Warning rule for
         /// this namespace.
