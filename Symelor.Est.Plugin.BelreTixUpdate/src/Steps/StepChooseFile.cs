@@ -128,8 +128,8 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
             // wizard data.
             FullFileName = this.DataContext.FullFileName;
 
-            // Handlers are added on every activation and never removed, so going back and forth
-            // adds duplicates.
+            // The handlers are removed again in OnDeactivated, when the step is left or the wizard
+            // closes.
             BelreTixConnectionManager.Instance.PasswordProtectionStateEstablished += OnPasswordProtectionStateEstablished;
             BelreTixConnectionManager.Instance.ConnectionStateChanged += OnConnectionStateChanged;
             BelreTixConnectionManager.Instance.ConnectionMode = ConnectionMode.AutoConnect;
@@ -174,6 +174,8 @@ namespace Symelor.Est.Plugin.BelreTixUpdate.Steps
         protected override void OnDeactivated()
         {
             this.DataContext.FullFileName = FullFileName;
+            BelreTixConnectionManager.Instance.PasswordProtectionStateEstablished -= OnPasswordProtectionStateEstablished;
+            BelreTixConnectionManager.Instance.ConnectionStateChanged -= OnConnectionStateChanged;
         }
 
         private delegate void NormalMethodHandler();
