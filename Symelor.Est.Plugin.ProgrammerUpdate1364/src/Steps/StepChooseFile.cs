@@ -134,8 +134,8 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
         }
 
         /// <summary>
-        /// A single Read call is not guaranteed to fill the buffer for compressed streams; the
-        /// buffer length comes from the entry's uncompressed Length.
+        /// Reads until the buffer is full or the entry ends, since one Read of a compressed stream
+        /// may return less; the buffer length comes from the entry's uncompressed Length.
         /// </summary>
         private void CreateFile(string fullFileName, ZipArchiveEntry zipArchiveEntry)
         {
@@ -144,7 +144,12 @@ namespace Symelor.Est.Plugin.ProgrammerUpdate1364.Steps
                 byte[] buffer = new byte[zipArchiveEntry.Length];
                 using (Stream stream = zipArchiveEntry.Open())
                 {
-                    stream.Read(buffer, 0, buffer.Length);
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = stream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    {
+                        offset += read;
+                    }
                 }
                 fileStream.Write(buffer, 0, buffer.Length);
             }
