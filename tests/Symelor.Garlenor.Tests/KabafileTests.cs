@@ -411,6 +411,20 @@ namespace Symelor.Garlenor.Tests
         }
 
         [Fact]
+        public void BlockListCollection_PackingFailure_ThrowsInsteadOfReturningAPartArray()
+        {
+            BlockElementListCollection lists = new BlockElementListCollection();
+            for (ushort tag = 1; tag <= 2; tag++)
+            {
+                BlockElementList list = new BlockElementList(tag);
+                list.Add(new BlockElement(tag, new byte[40000]));
+                lists.Add(list);
+            }
+
+            Assert.ThrowsAny<Exception>(() => lists.GetBinaryData(false));
+        }
+
+        [Fact]
         public void WorldTimeZone_ComesFromTheEmbeddedTable()
         {
             WorldTimeZone zone = WorldTimeZone.GetWorldTimeZone(22);

@@ -62,15 +62,14 @@ namespace Symelor.Garlenor.Kabafile.Domain
         {
             //get length of array
             ushort daLaenge = (ushort)BinaryDataLength;
-            // darAusgabe stays null on the empty path and when allocation fails, so callers must
-            // handle a null result.
+            // darAusgabe stays null on the empty path, so callers must handle a null result.
             byte[] darAusgabe = null;
             int start = 0;
 
             byte[] arPartial = null;
 
-            // Any exception while packing is logged (only when logging is on) and swallowed; the
-            // caller then gets the array as far as it was filled, with no sign of the failure.
+            // Any exception while packing is logged (only when logging is on) and rethrown, so the
+            // caller never gets a partly filled array.
             try
             {
                 // An empty collection, or blocks whose lengths add up to 0, yield null, not an
@@ -103,6 +102,7 @@ namespace Symelor.Garlenor.Kabafile.Domain
                 {
                     Logger.LogCatch(MethodBase.GetCurrentMethod(), ex);
                 }
+                throw;
             }
 
             //finish with the outputarry
