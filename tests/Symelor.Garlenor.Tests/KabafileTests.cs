@@ -277,6 +277,14 @@ namespace Symelor.Garlenor.Tests
         }
 
         [Fact]
+        public void LoadBytes_CutShort_ReturnsFalse()
+        {
+            byte[] data = MakeBoxLockConfig().BinaryData.Take(3).ToArray();
+
+            Assert.False(new FileActuatorElolegicConfig().Load(data));
+        }
+
+        [Fact]
         public void GetFileInfo_OfMissingFile_Throws()
         {
             string missing = Path.Combine(Path.GetTempPath(), "kaba_" + Guid.NewGuid().ToString("N") + ".kef");

@@ -598,6 +598,7 @@ namespace Symelor.Garlenor.Kabafile
             catch (Exception ex)
             {
                 Symelor.Garlenor.SmartCom.Control.SystemDebugLog.WriteLine(ex.Message);
+                return false;
             }
 
             return true;

@@ -312,64 +312,64 @@ namespace Symelor.Garlenor.SmartCom.Jobs
 				{
 					case enumFILETYPE.FT_FILETYPE_ACT_ELO_CONFIG :
 						 _File	= new FileActuatorElolegicConfig();
-						 _File.Load(_FileData);
+						 if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						 break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_ELO_PARTIAL :
 						_File	= new FileActuatorElolegicPartialConfig();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_ELO_SUMMARY :
 						// Unlike the local path, the info classes are created here without a type
 						// argument.
 						_File	= new FileActuatorElolegicInfo();			
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_ELO_INFO :
 						_File	= new FileActuatorElolegicInfo();			
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EST_SUMMARY :
 						_File	= new FileActuatorElostarInfo();			
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EST_PARTIAL :
 						_File	= new FileActuatorElostarPartialConfig();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_ELO_TRACEBACK :
 						_File	= new FileActuatorElolegicTraceback();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EST_TRACEBACK :
 						_File	= new FileActuatorElostarTraceback();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EST_CONFIG :
 						_File	= new FileActuatorElostarConfig();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EST_INFO :
 						_File	= new FileActuatorElostarInfo();			
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_ACT_EXOS_VN_CONFIG :
 						_File	= new Symelor.Garlenor.Kabafile.FileActuatorExosVNetConfig();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					case enumFILETYPE.FT_FILETYPE_PD_DIR :
 						_File	= new FilePdDirectory();
-						_File.Load(_FileData);
+						if (!_File.Load(_FileData)) Abort(JobAbortReason.FileError);
 						break;
 
 					default :
