@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Symelor.Garlenor.Kabafile;
@@ -16,6 +18,7 @@ using Symelor.Garlenor.DTO.Timing;
 using Symelor.Garlenor.SmartCom;
 using Symelor.Garlenor.SmartCom.Controller;
 using Symelor.Garlenor.SmartCom.Data;
+using Symelor.Garlenor.SmartCom.Drivers;
 using Symelor.Garlenor.SmartCom.Jobs;
 using Symelor.Garlenor.SmartCom.Update;
 using Symelor.Stubs.Pd1364;
@@ -104,6 +107,38 @@ namespace Symelor.Garlenor.Tests
             _SmartCom.Disconnect();
             WaitFor(() => _SmartCom.ConnectionState == ConnectionEventTypes.Disconnected);
             WaitFor(() => !_Pd.Connected);
+        }
+
+        [Fact]
+        public void TapiThread_TwoWritesBeforeTheWorkerSends_SendsBoth()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("TAPI_STUB_LINES", "Modem 2,127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            TapiThread tapi = TapiThread.Instance("Modem 2", "0123");
+            ConnectionState state = ConnectionState.Disconnected;
+            ConnectionStateChangedDelegate onState = (sender, e) => state = e.State;
+            tapi.ConnectionStateChanged += onState;
+            tapi.Communication();
+            tapi.MakeCallEvent.Set();
+            WaitFor(() => state == ConnectionState.Connected);
+            byte[] got = new byte[4];
+            using (TcpClient line = listener.AcceptTcpClient())
+            {
+                tapi.BytesToTransmit = new byte[] { 1, 2 };
+                tapi.BytesToTransmit = new byte[] { 3, 4 };
+                tapi.TransmitEvent.Set();
+                line.ReceiveTimeout = 5000;
+                for (int n = 0, r = 1; n < 4 && r > 0; n += r)
+                {
+                    r = line.GetStream().Read(got, n, 4 - n);
+                }
+                tapi.HangupEvent.Set();
+                WaitFor(() => state == ConnectionState.Disconnected);
+            }
+            tapi.ConnectionStateChanged -= onState;
+            listener.Stop();
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, got);
         }
 
         [Fact]

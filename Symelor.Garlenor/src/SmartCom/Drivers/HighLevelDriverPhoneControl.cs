@@ -288,8 +288,8 @@ namespace Symelor.Garlenor.SmartCom.Drivers
             frame.SetCRC();
             byte[] data = frame.GetBinaryFrame();
             _Log.Write("Writing Frame " + frame.ToString(), data, SystemLog.CssClass.SendFrame);
-            // Only one buffer is handed over. A second write before the TAPI thread picks it up
-            // replaces the first.
+            // Appended to the bytes the TAPI thread has not sent yet, so a second write before it
+            // picks them up is sent too.
             _TapiThread.BytesToTransmit = data;
             _TapiThread.TransmitEvent.Set();
             if (Logger.IsOn) Logger.Log(MethodInfo.GetCurrentMethod(),

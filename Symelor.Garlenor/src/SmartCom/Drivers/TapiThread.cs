@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Symelor.Shared.Diagnostics;
@@ -36,6 +37,7 @@ namespace Symelor.Garlenor.SmartCom.Drivers
         private string _PhoneNo = string.Empty;
         private string _ModemName = string.Empty;
         private byte[] _BytesToTransmit;
+        private readonly object _TransmitLock = new object();
         private int _MakeCallTimeOut = 50000;
         private int _AcceptTimeOut = 20000;
         private int _HangUpTimeOut = 20000;
@@ -70,6 +72,10 @@ namespace Symelor.Garlenor.SmartCom.Drivers
         #endregion Connected
 
         #region BytesToTransmit
+        /// <summary>
+        /// Setting appends to the bytes not yet sent, so a second write before the worker
+        /// transmits does not replace the first. Transmit takes and clears them.
+        /// </summary>
         public byte[] BytesToTransmit
         {
             get
@@ -78,7 +84,10 @@ namespace Symelor.Garlenor.SmartCom.Drivers
             }
             set
             {
-                _BytesToTransmit = value;
+                lock (_TransmitLock)
+                {
+                    _BytesToTransmit = _BytesToTransmit == null ? value : _BytesToTransmit.Concat(value).ToArray();
+                }
             }
         }
         #endregion BytesToTransmit
@@ -425,18 +434,25 @@ namespace Symelor.Garlenor.SmartCom.Drivers
 
         #region Transmit
         /// <summary>
-        /// Sends the current BytesToTransmit. Set the property before signalling TransmitEvent,
-        /// because the worker reads it only when it wakes. Nothing is sent while not connected.
+        /// Takes and sends all bytes set through BytesToTransmit since the last Transmit. Set the
+        /// property before signalling TransmitEvent, because the worker reads it only when it
+        /// wakes. Nothing is sent while not connected, and the taken bytes are dropped then.
         /// </summary>
         private void Transmit()
         {
-            if (IsPhoneControllerLibaryConnected)
+            byte[] bytes;
+            lock (_TransmitLock)
             {
-                _Connection.Transmit(BytesToTransmit);
+                bytes = _BytesToTransmit;
+                _BytesToTransmit = null;
+            }
+            if (IsPhoneControllerLibaryConnected && bytes != null)
+            {
+                _Connection.Transmit(bytes);
                 if (Logger.IsOn)
                 {
                     // The bytes are logged as one character per byte.
-                    Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Information, "TapiThread.Transmit" + ByteArrayToString(BytesToTransmit));
+                    Logger.Log(MethodBase.GetCurrentMethod(), LogLevel.Information, "TapiThread.Transmit" + ByteArrayToString(bytes));
                 }
             }
         }
