@@ -563,10 +563,13 @@ namespace Symelor.Garlenor.SmartCom.Drivers
                 }
                 catch (TapiConnection.InvalidLineDeviceNameException)
                 {
-                    // Unlike the GARLENORTapiException branch, the handler is invoked without a null
-                    // check.
+                    // As in the GARLENORTapiException branch, the handler is invoked only when
+                    // someone subscribes.
                     IsPhoneControllerLibaryConnected = false;
-                    ConnectionStateChanged(this, new ConnectionStateChangedArgs(ConnectionState.Disconnected, DisconnectReasons.Undefined));
+                    if (ConnectionStateChanged != null)
+                    {
+                        ConnectionStateChanged(this, new ConnectionStateChangedArgs(ConnectionState.Disconnected, DisconnectReasons.Undefined));
+                    }
                     return;
                 }
                 finally
