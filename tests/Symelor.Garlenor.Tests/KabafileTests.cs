@@ -277,6 +277,14 @@ namespace Symelor.Garlenor.Tests
         }
 
         [Fact]
+        public void LoadBytes_CutShort_ReturnsFalse()
+        {
+            byte[] data = MakeBoxLockConfig().BinaryData.Take(3).ToArray();
+
+            Assert.False(new FileActuatorElolegicConfig().Load(data));
+        }
+
+        [Fact]
         public void GetFileInfo_OfMissingFile_Throws()
         {
             string missing = Path.Combine(Path.GetTempPath(), "kaba_" + Guid.NewGuid().ToString("N") + ".kef");
@@ -408,6 +416,20 @@ namespace Symelor.Garlenor.Tests
             Assert.Contains("Blacklist, 2 entries", text);
             Assert.Contains("A1B2C3D4", text);
             Assert.Contains("Time Profiles", text);
+        }
+
+        [Fact]
+        public void BlockListCollection_PackingFailure_ThrowsInsteadOfReturningAPartArray()
+        {
+            BlockElementListCollection lists = new BlockElementListCollection();
+            for (ushort tag = 1; tag <= 2; tag++)
+            {
+                BlockElementList list = new BlockElementList(tag);
+                list.Add(new BlockElement(tag, new byte[40000]));
+                lists.Add(list);
+            }
+
+            Assert.ThrowsAny<Exception>(() => lists.GetBinaryData(false));
         }
 
         [Fact]
